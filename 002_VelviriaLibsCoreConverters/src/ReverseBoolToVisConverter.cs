@@ -1,0 +1,41 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Velviria.Libs.Core.Converters
+{
+    public class ReverseBoolToVisConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Anything that does not parse as "true" or "false", including an empty string, falls
+            // through to Collapsed.
+            if (bool.TryParse (value.ToString (), out var val))
+            {
+                if (val)
+                {
+                    // Only a value that parses as true is shown.
+                    return Visibility.Visible;
+                }
+            }
+
+            return Visibility.Collapsed;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (bool.TryParse (value.ToString (), out var val))
+            {
+                if (val)
+                {
+                    // This mirrors Convert in reverse, so true maps back to Collapsed and
+                    // everything else to Visible.
+                    return Visibility.Collapsed;
+                }
+            }
+
+            return Visibility.Visible;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+namespace Velviria.Libs.Data.Migrations {
+    /// <inheritdoc />
+    public partial class add_sms_settings : Migration {
+    }
+}

@@ -1,0 +1,17 @@
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore;
+using Velviria.Libs.Data;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    /// <inheritdoc />
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20241005085915_ak_permissions_update")]
+    public partial class ak_permissions_update : Migration
+    {
+    }
+}

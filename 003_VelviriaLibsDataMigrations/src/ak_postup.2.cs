@@ -1,0 +1,14 @@
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Velviria.Libs.Data;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    /// <inheritdoc />
+    public partial class ak_postup : Migration
+    {
+    }
+}

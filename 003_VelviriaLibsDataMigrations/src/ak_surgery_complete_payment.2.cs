@@ -1,0 +1,6 @@
+namespace Velviria.Libs.Data.Migrations
+{
+    public partial class ak_surgery_complete_payment
+    {
+    }
+}

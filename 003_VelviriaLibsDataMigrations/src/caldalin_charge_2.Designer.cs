@@ -1,0 +1,24 @@
+using Velviria.Libs.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20230519143518_caldalin_charge_2")]
+    public partial class caldalin_charge_2 : Migration
+    {
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropTable(
+                name: "CaldalinChargePersons");
+
+            migrationBuilder.DropTable(
+                name: "CaldalinCharges");
+        }
+    }
+}

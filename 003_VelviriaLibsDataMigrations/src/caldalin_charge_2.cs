@@ -1,0 +1,14 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20230519143518_caldalin_charge_2")]
+    public partial class caldalin_charge_2 : Migration
+    {
+    }
+}

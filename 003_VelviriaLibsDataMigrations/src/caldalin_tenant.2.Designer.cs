@@ -1,0 +1,10 @@
+using Velviria.Libs.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+namespace Velviria.Libs.Data.Migrations
+{
+    public partial class caldalin_tenant : Migration
+    {
+    }
+}

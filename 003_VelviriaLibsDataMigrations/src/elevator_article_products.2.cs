@@ -1,0 +1,14 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    /// <inheritdoc />
+    public partial class elevator_article_products : Migration
+    {
+    }
+}

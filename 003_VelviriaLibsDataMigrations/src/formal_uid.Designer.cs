@@ -1,0 +1,19 @@
+using Velviria.Libs.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20230313133602_formal_uid")]
+    public partial class formal_uid : Migration
+    {
+        public formal_uid()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    public partial class group_roles : Migration
+    {
+    }
+}

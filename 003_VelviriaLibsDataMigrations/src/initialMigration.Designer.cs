@@ -1,0 +1,16 @@
+using Velviria.Libs.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20220318082139_initialMigration")]
+    public partial class initialMigration : Migration
+    {
+    }
+}

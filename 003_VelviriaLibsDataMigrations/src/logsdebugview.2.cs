@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    public partial class logsdebugview : Migration
+    {
+    }
+}

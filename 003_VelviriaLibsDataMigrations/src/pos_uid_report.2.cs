@@ -1,0 +1,17 @@
+#region
+
+using Velviria.Libs.Data.Config;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#endregion
+
+#pragma warning disable CA1814 // Prefer jagged arrays over multidimensional
+
+namespace Velviria.Libs.Data.Migrations;
+
+[DbContext(typeof (DatabaseContext))]
+[Migration("20221231072605_pos_uid_report")]
+public partial class pos_uid_report : Migration { }

@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    /// <inheritdoc />
+    public partial class preorder_extra_columns : Migration
+    {
+    }
+}

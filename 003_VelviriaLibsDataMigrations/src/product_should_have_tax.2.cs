@@ -1,0 +1,17 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+using Microsoft.EntityFrameworkCore.Metadata;
+
+#nullable disable
+
+namespace Velviria.Libs.Data.Migrations
+{
+    [DbContext(typeof(DatabaseContext))]
+    [Migration("20240501084522_product_should_have_tax")]
+    /// <inheritdoc />
+    public partial class product_should_have_tax : Migration
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Velviria.Main.Updater.Data.Context;
+using Velviria.Main.Updater.Data.Models.Entities;
+using Microsoft.EntityFrameworkCore;
+
+namespace Velviria.Main.Updater.Data.Repository
+{
+    public class UpdaterRepository : IUpdaterRepository
+    {
+        private readonly UpdaterContext context;
+
+        public UpdaterRepository(UpdaterContext context)
+        {
+            this.context = context;
+        }
+
+        public async Task<Launchers> GetLatestLauncher() {
+            // Version is a string, so newest means last in text order, not numeric order.
+            return await context.Set<Launchers>().AsNoTracking().OrderByDescending(a => a.Version).FirstOrDefaultAsync();
+        }
+        public async Task<Dictionary<string, ModuleVersions>> GetLatestModuleVersions(List<string> moduleNames)
+        {
+            // Names with no versions are left out of the result; two modules sharing one name
+            // would throw on the duplicate key.
+            return await context.Set<ModuleVersions>().Where(a => moduleNames.Contains(a.Module.Name)).Include(a => a.Module).GroupBy(a => a.ModuleId).Select(a => a.OrderByDescending(x => x.Version).First()).AsNoTracking().ToDictionaryAsync(a => a.Module.Name, a => a);
+        }
+        public async Task<Launchers> GetLauncher(string version)
+        {
+            // Returns null for an unknown version; the split query loads compatible modules
+            // separately rather than repeating launcher columns on every row.
+            return await context.Set<Launchers>().Include(a => a.CompatibleModules).ThenInclude(a => a.Module).AsNoTracking().AsSplitQuery().FirstOrDefaultAsync(a => a.Version == version);
+        }
+    }
+}

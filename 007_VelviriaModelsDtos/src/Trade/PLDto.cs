@@ -1,0 +1,1 @@
+namespace Velviria.Models.Dtos.Trade;

@@ -1,0 +1,17 @@
+using Velviria.Modules.Accountant.Main.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Velviria.Modules.Accountant.Main.Views;
+
+public partial class AccTarazView : UserControl
+{
+
+    public AccTarazView()
+    {
+        InitializeComponent();
+
+    }
+
+   
+}

@@ -1,0 +1,6 @@
+namespace Velviria.Projects.Solratix.Data.Repository.Contracts
+{
+    public partial class SolratixRepo : ISolratixRepo
+    {
+    }
+}

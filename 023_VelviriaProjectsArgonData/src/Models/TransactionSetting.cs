@@ -1,0 +1,10 @@
+using Velviria.Projects.Argon.Data.Models.Enums;
+
+namespace Velviria.Projects.Argon.Data.Models
+{
+    /// <summary>
+    /// Any mix of HasPerson, PersonSide and PersonGroupId is accepted; they are not cross-checked
+    /// here.
+    /// </summary>
+    public record TransactionSetting(TxTypes TxType, int BedAccountId, int BesAccountId, bool HasPerson, Velviria.Projects.Argon.Data.Models.Enums.PersonSides? PersonSide, int? PersonGroupId);
+}
