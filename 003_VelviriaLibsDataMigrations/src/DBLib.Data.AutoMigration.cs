@@ -9,8 +9,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240606124958_arg_offsets")]
     public partial class arg_offsets : Migration
     {
     }

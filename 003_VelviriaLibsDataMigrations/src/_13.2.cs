@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20220331083218_1.3")]
     public partial class _13 : Migration
     {
     }

@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230622162851_ak_holiday_type")]
     public partial class ak_holiday_type : Migration
     {
     }

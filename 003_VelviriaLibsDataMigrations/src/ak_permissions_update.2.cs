@@ -9,8 +9,6 @@ using Velviria.Libs.Data;
 namespace Velviria.Libs.Data.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20241005085915_ak_permissions_update")]
     public partial class ak_permissions_update : Migration
     {
     }

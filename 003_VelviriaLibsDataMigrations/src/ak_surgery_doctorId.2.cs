@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230809133104_ak_surgery_doctorId")]
     public partial class ak_surgery_doctorId : Migration
     {
     }

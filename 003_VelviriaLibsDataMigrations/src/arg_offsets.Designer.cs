@@ -1,4 +1,3 @@
-using Velviria.Libs.Data.Context;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
@@ -7,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240606124958_arg_offsets")]
     public partial class arg_offsets : Migration
     {
         /// <inheritdoc />

@@ -4,8 +4,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20220903114234_cashier_settings_missed")]
     public partial class cashier_settings_missed : Migration
     {
         /// <summary>

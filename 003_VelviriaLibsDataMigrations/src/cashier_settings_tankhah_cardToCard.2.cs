@@ -6,8 +6,6 @@ using Velviria.Libs.Data;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20220728135736_cashier_settings_tankhah_cardToCard")]
     public partial class cashier_settings_tankhah_cardToCard : Migration
     {
     }

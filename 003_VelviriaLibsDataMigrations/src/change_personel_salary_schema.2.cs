@@ -5,9 +5,6 @@ namespace Velviria.Libs.Data.Migrations
     using Microsoft.EntityFrameworkCore;
     using Microsoft.EntityFrameworkCore.Infrastructure;
     using Microsoft.EntityFrameworkCore.Migrations;
-
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230215143129_change_personel_salary_schema")]
     public partial class change_personel_salary_schema : Migration
     {
         /// <summary>

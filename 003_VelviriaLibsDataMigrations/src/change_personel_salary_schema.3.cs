@@ -6,8 +6,6 @@ using Velviria.Libs.Data;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230215143129_change_personel_salary_schema")]
     public partial class change_personel_salary_schema : Migration
     {
     }

@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230508091139_complete_trTaxFactors")]
     public partial class complete_trTaxFactors : Migration
     {
         /// <summary>

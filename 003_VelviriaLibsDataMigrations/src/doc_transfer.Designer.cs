@@ -9,8 +9,6 @@ using Velviria.Models.Entities;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240227092330_doc_transfer")]
     public partial class doc_transfer : Migration
     {
     }

@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Velviria.Libs.Data.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240923131808_el_undone-cascade")]
     public partial class el_undonecascade : Migration
     {
         /// <summary>

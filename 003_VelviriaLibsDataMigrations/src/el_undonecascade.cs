@@ -8,7 +8,7 @@ namespace Velviria.Libs.Data.Migrations
 {
     [DbContext(typeof(DatabaseContext))]
     [Migration("20240923131808_el_undone-cascade")]
-    public class el_undonecascade : Migration
+    public partial class el_undonecascade : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
         {

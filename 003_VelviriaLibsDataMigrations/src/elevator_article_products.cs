@@ -6,7 +6,7 @@ namespace Velviria.Libs.Data.Migrations
 {
     [DbContext(typeof(DatabaseContext))]
     [Migration("20240904093207_elevator_article_products")]
-    public class elevator_article_products : Microsoft.EntityFrameworkCore.Migrations.Migration
+    public partial class elevator_article_products : Microsoft.EntityFrameworkCore.Migrations.Migration
     {
         /// <summary>
         /// Moves the sales invoice link from ElServiceArticles to ElServiceArticleDevices, adds the

@@ -1,6 +1,5 @@
 #region
 
-using Velviria.Libs.Data.Config;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -11,7 +10,4 @@ using Microsoft.EntityFrameworkCore.Migrations;
 #pragma warning disable CA1814 // Prefer jagged arrays over multidimensional
 
 namespace Velviria.Libs.Data.Migrations;
-
-[DbContext(typeof (DatabaseContext))]
-[Migration("20221231072605_pos_uid_report")]
 public partial class pos_uid_report : Migration { }

@@ -5,8 +5,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Velviria.Libs.Data.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240804133328_pre_order_show_package")]
     public partial class pre_order_show_package : Migration
     {
     }

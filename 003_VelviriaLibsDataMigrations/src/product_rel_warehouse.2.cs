@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Velviria.Libs.Data.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230208082727_product_rel_warehouse")]
     public partial class product_rel_warehouse : Migration
     {
     }

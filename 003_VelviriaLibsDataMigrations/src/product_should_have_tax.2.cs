@@ -8,8 +8,6 @@ using Microsoft.EntityFrameworkCore.Metadata;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240501084522_product_should_have_tax")]
     /// <inheritdoc />
     public partial class product_should_have_tax : Migration
     {

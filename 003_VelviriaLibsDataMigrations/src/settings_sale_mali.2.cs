@@ -7,8 +7,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace Velviria.Libs.Data.Migrations
 {
     /// <inheritdoc />
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240409122732_settings_sale_mali")]
     public partial class settings_sale_mali : Migration
     {
     }

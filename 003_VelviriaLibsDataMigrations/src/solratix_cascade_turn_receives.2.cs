@@ -8,8 +8,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20240304060930_solratix_cascade_turn_receives")]
     public partial class solratix_cascade_turn_receives : Migration
     {
     }

@@ -7,8 +7,6 @@ using Velviria.Libs.Data;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20241123103304_tr_tax_back_factors_revert")]
     public partial class tr_tax_back_factors_revert : Migration
     {
     }

@@ -7,7 +7,7 @@ namespace Velviria.Libs.Data.Migrations;
 
 [DbContext(typeof(DatabaseContext))]
 [Migration("20221220154005_trvars_product")]
-public class trvars_product : Migration
+public partial class trvars_product : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
     {

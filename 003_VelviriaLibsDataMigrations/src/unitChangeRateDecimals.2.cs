@@ -9,8 +9,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20220420142621_unitChangeRateDecimals")]
     public partial class unitChangeRateDecimals : Migration
     {
     }

@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Entities;
 using Velviria.Models.Base;
 using Velviria.Models.Enums.Solratix;
 using System.ComponentModel.DataAnnotations.Schema;

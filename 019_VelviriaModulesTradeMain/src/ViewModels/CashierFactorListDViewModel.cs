@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Solratix;
 using System;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;

@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Solratix;
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;

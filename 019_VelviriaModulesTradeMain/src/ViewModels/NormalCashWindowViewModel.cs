@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Solratix;
 using Velviria.Models.Dtos;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Velviria.Models.Entities;

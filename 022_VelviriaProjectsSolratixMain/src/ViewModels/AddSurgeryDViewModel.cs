@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Entities;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Velviria.Libs.Core.Helpers;

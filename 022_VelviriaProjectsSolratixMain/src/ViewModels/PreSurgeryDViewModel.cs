@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Entities;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Solratix;

@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Entities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Entities;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;
 using Velviria.Models.Dtos.Common;

@@ -1,3 +1,4 @@
+using Velviria.Models.Enums.Solratix;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;

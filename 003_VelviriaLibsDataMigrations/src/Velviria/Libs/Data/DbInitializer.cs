@@ -580,10 +580,6 @@ namespace Velviria.Libs.Data
             #endregion TrCashierChairs
 
             #region Seed ostan shahr
-            // EPPlus refuses to open a package until a license context is set. This runs even when
-            // both spreadsheet seeds are skipped.
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
-
             if (!context.MainProviences.Any())
             {
                 var lst = new List<MainProviences>();
@@ -689,7 +685,7 @@ namespace Velviria.Libs.Data
                         // Every later row is read by watching for the row number to change, so the
                         // first cell enumerated in a new row only closes the previous item and
                         // opens a new one; that cell's own text is never stored.
-                        i = cel.EntireRow.StartRow;
+                        i = cel.Start.Row;
 
                         if (i <= 3) continue;
 

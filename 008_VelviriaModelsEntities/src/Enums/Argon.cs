@@ -1,0 +1,10 @@
+namespace Velviria.Models.Enums.Argon
+{
+    public enum ArgonCoins
+    {
+    }
+
+    public enum ArgonCommissionTypes
+    {
+    }
+}

@@ -1,0 +1,18 @@
+namespace Velviria.Models.Enums.Elevator
+{
+    public enum ElServiceStatuses
+    {
+        Created,
+        Submitted,
+        Closed,
+        Init
+    }
+
+    public enum ElInsuranceTypes
+    {
+    }
+
+    public enum ElInsuranceCompanies
+    {
+    }
+}

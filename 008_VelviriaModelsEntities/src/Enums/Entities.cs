@@ -1,0 +1,860 @@
+namespace Velviria.Models.Enums.Entities
+{
+    public enum AccountNatures
+    {
+        Definition,
+        KolLevel,
+        GroupLevel,
+        Kol,
+        Moein,
+        Tafsili,
+        Moin,
+        Tafsili1,
+        Tafsili2,
+        Asset,
+        Income,
+        Liability,
+        Detailed,
+        Group,
+        Tafzil,
+        Groupable,
+        Financial,
+        FloatItem
+    }
+
+    public enum AccountTypes
+    {
+        Debtor,
+        Creditor,
+        PL,
+        BS,
+        PublicAccount,
+        TemporaryAccount
+    }
+
+    public enum ArticleNature
+    {
+        Mado,
+        Bede,
+        Creditor,
+        Bestankar,
+        Bedehkar,
+        Ba,
+        Bb,
+        Debitor,
+        Debit,
+        Credit,
+        Debtor,
+        Bed,
+        Bes,
+        Walfare,
+        Create,
+        Invoice,
+        Deptor
+    }
+
+    public enum ArticleStatus
+    {
+
+    }
+
+    public enum BuyCheckoutTypes
+    {
+        Card,
+        Cash,
+        Credit
+    }
+
+    public enum ChequeStatuses
+    {
+        Barkasht,
+        DarJaryanVosool,
+        Vagozari,
+        Vosool,
+        Daryafti,
+        Vasool,
+        Received,
+        LaterToReceived,
+        Transferred,
+        Back,
+        Spent,
+        Receive,
+        Jaryan,
+        Vagozar,
+        Vosul,
+        Vosul2,
+        Create,
+        Current,
+        ReceivedCheques,
+        Transfer,
+        NotSettled,
+        Spend,
+        Return,
+        SpendTheBalance,
+        OnPayements,
+        InSafe,
+        Sending,
+        ReverCharge,
+        Addition,
+        Collection,
+        Collecting,
+        Issued,
+        Barkashti,
+        InRahandazi,
+        Vosoolshodeh,
+        BackedCheque,
+        ChequeGarantee,
+        Owdat,
+        Enteghal
+    }
+
+    public enum CorporateTypes
+    {
+        Person,
+        Personnel,
+        Customer
+    }
+
+    public enum DiscountTypes
+    {
+
+    }
+
+    public enum DocCats
+    {
+        NotSet = 0,
+        OpenDocAuto,
+        CloseDocAuto,
+        HavaleAnbar,
+        Production,
+        HesabKharid,
+        Payment,
+        Cartable,
+        General,
+        BuyFactor,
+        SellFactor,
+        ServiceFactor,
+        Mixed,
+        FirstPeriod,
+        EndPeriod,
+        CloseAccDoc,
+        Normal,
+        PLClose,
+        Close,
+        Open,
+        AccDoc,
+        IncomingDoc,
+        Other,
+        EndOfTime,
+        BeginningOfTime,
+        ClosureOfIncomeExpenseAccounts,
+        Auto,
+        Final,
+        Initial,
+        LossAndProfit,
+        PurchaseResult,
+        Purchase,
+        SellResult,
+        Producing,
+        Sell,
+        Warehouse,
+        Receipt,
+        CheckTransfer,
+        Services,
+        Charges,
+        Exchequer,
+        Receive,
+        ReturnedSellInvoice,
+        Temp,
+        ManagerAccount,
+        SellServiceFactor,
+        BackOfBuy
+    }
+
+    public enum DocReferenceTypes
+    {
+        WarehouseFactor,
+        BuyFactor,
+        SellFactors,
+        Production,
+        SellFactor,
+        FactorService,
+        Buy,
+        Sell,
+        BuyOrder,
+        BackOfBuy,
+        ServiceFactor,
+        CyclePayment,
+        Payment,
+        Receive,
+        ChequeStatus,
+        BackOfSell,
+        TrBackOfBuy,
+        Exchequer,
+        ReceiveFactor,
+        PaymentFactor,
+        Warehouse,
+        BackfOfBuy,
+        BackOfBuyFactor,
+        BackOfSellFactor,
+        Trade
+    }
+
+    public enum DocSections
+    {
+        Receive,
+        Payment,
+        SellFactor,
+        BuyFactor
+    }
+
+    public enum DocStatus
+    {
+        NotSet = 0,
+        Final_Verified,
+        Checked,
+        Final,
+        Accepted,
+        Approved,
+        Pishnevis,
+        Aadi,
+        Created,
+        Drafted,
+        Active,
+        Permanent,
+        Confirmed,
+        Registered,
+        Failed,
+        PreDoc,
+        Permenant
+    }
+
+    public enum Educations
+    {
+        Diploma,
+        Associate,
+        Bachelor,
+        Master,
+        Doctorate
+    }
+
+    public enum EmploymentTypes
+    {
+        FullTime,
+        PartTime,
+        Contractual
+    }
+
+    public enum ExcelPersonTypes
+    {
+        Person,
+        Legal
+    }
+
+    public enum FacProductionModes
+    {
+
+    }
+
+    public enum FacProductionStatuses
+    {
+
+    }
+
+    public enum FactorReasons
+    {
+        None = 0,
+        Retail,
+        Sell,
+        Sale
+    }
+
+    public enum FactorTypes
+    {
+        Rasmi,
+        Qabz,
+        Sell,
+        BUY_TMP_OPEN,
+        Taxable,
+        Receipt,
+        NormalFactor,
+        PreFactor,
+        Buy,
+        Normal,
+        Return,
+        POS,
+        Cash,
+        SellFactor,
+        Device,
+        Official
+    }
+
+    public enum FloatTypes
+    {
+        Person,
+        Project,
+        CostCenter,
+        Customer,
+        Float,
+        HesabTafsili,
+        Tafzil,
+        DetailFloat,
+        Persons,
+        CostCenters,
+        Projects,
+        Activity,
+        costCenter,
+        People,
+        Normal,
+        PERSON
+    }
+
+    public enum Genders
+    {
+        Male,
+        Female
+    }
+
+    public enum InsuranceTypes
+    {
+        SocialSecurity,
+        Other
+    }
+
+    public enum Marriages
+    {
+        Single,
+        Married
+    }
+
+    public enum Nationalities
+    {
+        Iranian,
+        Foreign
+    }
+
+    public enum PSPs
+    {
+
+    }
+
+    public enum PatternTypes
+    {
+        SellFinalize,
+        SellFactorGeneral,
+        RegisterSellDoc,
+        MizanOrderFinished,
+        FloatReview
+    }
+
+    public enum PaySlipStatuses
+    {
+        C,
+        Confirmed,
+        Submitted,
+        Temporary
+    }
+
+    public enum PayamakStatus
+    {
+
+    }
+
+    public enum PaymentMethods
+    {
+        Monthly,
+        Daily
+    }
+
+    public enum PaymentReasons
+    {
+        Undefined = 0,
+        FactorKharid
+    }
+
+    public enum PaymentTypes
+    {
+        Cheque,
+        Again,
+        ReceivedCheques,
+        Havale,
+        Cash,
+        Other,
+        NoCollected,
+        Received
+    }
+
+    public enum PermissionEnums
+    {
+        AddBuyRequest,
+        ServiceOrder_Edit,
+        ServiceOrder_New,
+        TradeCashierRemoveSellFactor,
+        ChangeSellFactor,
+        ChangeTransferedSellFactor,
+        RegisterSellFactor,
+        DeletePackage,
+        DeleteDoc,
+        InsertUpdatePackage,
+        TrBillEditTransfered,
+        SellPreOrder,
+        AddDoc,
+        EditDoc,
+        NewAcc,
+        EditAcc,
+        DeleteAcc,
+        ListAcc,
+        AccBrowse,
+        FloatReport,
+        Account,
+        AllCoding,
+        FloatCenters,
+        FloatProjects,
+        FloatPersons,
+        Coding,
+        GenerateProfitLossReport,
+        GenerateTrialBalanceReport,
+        LegalDepartments,
+        NewBuyRequest,
+        InsertBuyFactor,
+        EditBuyFactor,
+        ReceiptList,
+        AllFacilities,
+        InsertFacility,
+        EditFacility,
+        AllBarTransport,
+        InsertBarTransport,
+        EditBarTransport,
+        AllPurchaseVouchers,
+        InsertPurchaseVouchers,
+        EditPurchaseVouchers,
+        AllSaleVouchers,
+        InsertSaleFactor,
+        EditSaleVouchers,
+        EditSaleFactor,
+        AllSalesInvoices,
+        ViewTransactionDocuments,
+        InvoiceSettlement,
+        SendEInvoiceAsync,
+        ServicesInvoices,
+        InsertServiceInvoice,
+        EditServiceInvoice,
+        Services,
+        CommodityDetail,
+        AllCommodity,
+        InsertBarInSaleVouchers,
+        BarInSaleVouchers,
+        AllWarehouses,
+        InsertWarehouse,
+        EditWarehouse,
+        StockRial,
+        stockQuantities,
+        AllCommodityUnits,
+        Tamudi,
+        CommoditySaleReport,
+        SalePersonReport,
+        PersonSales,
+        ChangeCostPermission,
+        DeleteInvoice,
+        DefineAccounts,
+        DefineCostCenter,
+        DefineProject,
+        DefinePerson,
+        ListAccounts,
+        ListDocs,
+        DetailedAccounts,
+        AccMovement,
+        FloatAccounts,
+        MainPLReport,
+        CMatrixReport,
+        GLedgerReport,
+        DefineProduct,
+        BOrderList,
+        BOrderRequests,
+        WFactorList,
+        WTransferList,
+        HOList,
+        HODefine,
+        HBList,
+        HBDefine,
+        SOList,
+        ODefine,
+        TaxManager,
+        AvgPriceCorrecting,
+        CustomerSaleReport,
+        PoorSaleReport,
+        PersonSaleReport,
+        BreakingReport,
+        MojudyReport,
+        TedadyReport,
+        SBackList,
+        SBackSell,
+        UnitManager,
+        WStoreDefine,
+        NewDoc
+    }
+
+    public enum PermissionUnits
+    {
+        Acc,
+        Sal,
+        List,
+        Report,
+        Cashier,
+        Dashboard
+    }
+
+    public enum PersonTypes
+    {
+        Person,
+        Legal
+    }
+
+    public enum PriceSides
+    {
+        None = 0,
+        Unknown,
+        Customer,
+        Sell,
+        Buy,
+        Price,
+        Bargozar,
+        JustBuySaleFactor,
+        Bid,
+        Ask,
+        Debit,
+        Credit,
+        Sales
+    }
+
+    public enum ProductTypes
+    {
+        Simple,
+        Retail,
+        MultiDimensional,
+        Goods,
+        Raw,
+        Manufacturable,
+        Gold,
+        Kala,
+        OutCom,
+        Compound,
+        Production
+    }
+
+    public enum ProductionReasons
+    {
+        Retail,
+        PreparingTheProduct,
+        ProductionLine
+    }
+
+    public enum PubTradeSellTypes
+    {
+
+    }
+
+    public enum ReceiveTypes
+    {
+        Bank,
+        Cheque,
+        Cash,
+        Havale,
+        Cheaque,
+        BankDeposit,
+        CHEQUE,
+        CASH,
+        HAVALE,
+        CreditCard,
+        Other
+    }
+
+    public enum ReportFilterTypes
+    {
+        FromToDate,
+        ByDate,
+        ByNumber
+    }
+
+    public enum SalPaySlipTypes
+    {
+        Monthly,
+        Daily
+    }
+
+    public enum SalStatuses
+    {
+        Active,
+        Inactive
+    }
+
+    public enum Seasons
+    {
+        Autumn,
+        Spring,
+        Summer,
+        Winter
+    }
+
+    public enum SelectedAccountTypes
+    {
+        Buy,
+        CashBox,
+        ServiceFactor,
+        Sell,
+        SellWarehouse,
+        SellDiscount,
+        Kala,
+        P_Sell,
+        Warehouse,
+        Discount,
+        Float,
+        AccountTotalTaxs,
+        AccountSefareshBuy,
+        POSFloatAccount,
+        Buyer,
+        FactorTaxesAccount,
+        ProductSells,
+        FinalPrice,
+        ExpenseOfTransportation,
+        AdditionalFactorAccount,
+        ExReceiveCoding,
+        ExCashCoding,
+        ExReceiveChequeCoding,
+        ExPayChequeCoding,
+        ExPayRecieveCoding,
+        ExEntezamiCoding,
+        ExGiftCoding,
+        ExFPCoding,
+        ExEshantionCoding,
+        ExDiscountCoding,
+        ExNesieCoding,
+        ExBackCoding,
+        SupplierAccountCoding,
+        OfficialCustomerAccountCoding,
+        UnofficialCustomerAccountCoding,
+        WarehouseCoding,
+        BuyCostAccount,
+        SellCostAccount,
+        BuyDiscountCoding,
+        EndPriceCoding,
+        SellDiscountCoding,
+        BuyTaxCoding,
+        SellTaxCoding,
+        BuyExtraCoding,
+        SellExtraCoding,
+        SellOfficialCoding,
+        SellUnofficialCoding,
+        SellBackOfficialCoding,
+        SellBackUnofficialCoding,
+        Receive_Havale_Online_AccountTo,
+        Receive_Cheque_Physical_Account,
+        Receive_Cash_AccountFrom,
+        Fixed_Purchase_Cash_Repository,
+        ChequeWithPersonLaterToReceived,
+        ChequeLaterToReceived,
+        ChequeTransferred,
+        PROFIT_LOSS_CHECQUE,
+        SANAD_CHECK,
+        PROFIT_LOSS_NAGHD,
+        PayableChequeAccount,
+        CashAccount,
+        PayableChequeAccountForFP,
+        AccsRecieveChequesNotClearedRow1,
+        AccsRecieveChequesNotClearedRow2,
+        SellReceivableDetail,
+        ServicesReceivableDetail,
+        TransactionCash,
+        BackOfSell,
+        TaxAvarez,
+        ReceivableDetail,
+        TaxAvarezDue,
+        DiscountIssuedInSales,
+        CostSell,
+        AddSell,
+        TaxAvarezReceivable,
+        DiscountReceiveInPurchases,
+        CostPurchases,
+        Increase,
+        FloatAccount,
+        OfferAccount,
+        SaleAccount,
+        TaxAccount,
+        DiscountAccount,
+        CostAccount,
+        ExtraAccount
+    }
+
+    public enum SellFactorOuterTypes
+    {
+        None = 0,
+        Vitrin,
+        Standing,
+        SelfService,
+        ReadyToEat,
+        Main,
+        Media1,
+        Media2
+    }
+
+    public enum SellFactorStatuses
+    {
+        None = 0,
+        Pending,
+        Approved,
+        NeedApproved,
+        Temporary,
+        Saved,
+        Opened,
+        Havale,
+        WaitForRegister,
+        Submited,
+        Peyment
+    }
+
+    public enum SettingScopes
+    {
+        Application
+    }
+
+    public enum SourceTypes
+    {
+        None = 0,
+        Velviria,
+        Vitrin,
+        Snapp,
+        DJet,
+        DigiJet,
+        Normal,
+        Snap,
+        Jet
+    }
+
+    public enum StatusTypes
+    {
+        Undefined = 0,
+        ProfitAndLoss,
+        Perpetual,
+        Active
+    }
+
+    public enum TaxFactorStatuses
+    {
+        Success,
+        New,
+        IsNotSend
+    }
+
+    public enum ThirdParties
+    {
+
+    }
+
+    public enum TransactionTypes
+    {
+        Buy,
+        Sell,
+        SellFactor,
+        StockOpening,
+        BuyOrder,
+        BackOfSell,
+        FirstPeriod,
+        Production,
+        TransferInProductionMade,
+        Warehouse,
+        Transferring,
+        BackOfBuy,
+        TransferredFromPreviousPeriod,
+        Inventory,
+        StartBalance,
+        EndBalance,
+        FinalCostDefine,
+        Transfer,
+        Kharid,
+        MahsoolatTaved,
+        FoorushKala,
+        ModreficationFi,
+        BargardanHavale,
+        EntegalAnbar,
+        BargardanForosh,
+        BargardanKharid,
+        Mojudi,
+        MojudiAvalDore,
+        Anbargardani,
+        BuyFactor,
+        ProductionFact,
+        ProductionCom,
+        WarehouseFactor,
+        WarehouseTransfer,
+        SDS,
+        PDP,
+        PDS,
+        FinalProduct,
+        Component,
+        WarehouseTransferInput,
+        WarehouseFactorIn,
+        FactorReturn,
+        WarehouseFactorOut,
+        WarehouseCoupon,
+        Variable,
+        WarehouseTransaction,
+        ReturnFromBuy,
+        ReturnFromSell,
+        Transfered,
+        WarehouseCount,
+        ProductionProductComponent
+    }
+
+    public enum TxTypes
+    {
+        ReyGiriPardakht,
+        BardashtFee,
+        Variz,
+        Bardasht,
+        BargashtReyGiri,
+        BargashtBardashtFee,
+        SellCommision,
+        Receive,
+        Payment,
+        Hedging,
+        Arbitrage,
+        Reygiri,
+        FeeBardasht,
+        FeeVariz,
+        ReyBardasht,
+        FeeBardashtBargasht,
+        FeeForoosh,
+        Pay,
+        Referral
+    }
+
+    public enum WarehouseTypes
+    {
+        GENERAL,
+        INCOMPLETE,
+        Main
+    }
+
+    [Flags]
+    public enum WorkingDays
+    {
+        Saturday = 1,
+        Sunday = 2,
+        Monday = 4,
+        Tuesday = 8,
+        Wednesday = 16,
+        Thursday = 32,
+        Friday = 64
+    }
+
+    public enum ReceiveReasons
+    {
+        Unknown = 0,
+        BuyFactor,
+        SellFactor,
+        Surgery,
+        CardToCard,
+        Center,
+        Prepayment
+    }
+}

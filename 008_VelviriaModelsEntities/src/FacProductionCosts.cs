@@ -1,0 +1,18 @@
+using Velviria.Models.Base;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Velviria.Models.Entities
+{
+    public class FacProductionCosts : EntityDef
+    {
+        public int ProductionId { get; set; }
+        public FacProductions Production { get; set; }
+        public int AccountId { get; set; }
+        public AccAccounts Account { get; set; }
+        public string Desc { get; set; }
+        [Column(TypeName = "DECIMAL(18,2)")]
+        public decimal UnitPrice { get; set; }
+        [Column(TypeName = "DECIMAL(18,2)")]
+        public decimal TotalPrice { get; set; }
+    }
+}
