@@ -13,15 +13,15 @@ namespace Stimulsoft.Report
         public StiDictionary Dictionary { get; } = new StiDictionary();
         public Dictionary<string, object> BusinessObjects { get; } = new();
         public List<StiReport> SubReports { get; } = new();
+        // A template has at least one page; callers set options on Pages[0].
         public List<StiPage> Pages { get; } = new() { new StiPage() };
         public bool IsRendered { get; private set; }
         public PrinterSettings PrinterSettings { get; private set; }
 
-        public StiReport Load(string path)
+        public void Load(string path)
         {
             Template = File.ReadAllBytes(path);
             ReportFile = path;
-            return this;
         }
 
         public void RegBusinessObject(string name, object value) => BusinessObjects[name] = value;

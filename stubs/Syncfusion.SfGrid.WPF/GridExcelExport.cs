@@ -32,8 +32,14 @@ namespace Syncfusion.UI.Xaml.Grid.Converter
                     var value = GetValue(record.Data, columns[c].MappingName);
                     if (value == null) continue;
                     var cell = sheet.Range[row, c + 1];
-                    if (options.ExportMode == ExportMode.Value && (value.GetType().IsPrimitive || value is decimal || value is DateTime))
-                        cell.Value2 = value is bool or char ? value.ToString() : value;
+                    // ExportMode.Value keeps numbers and dates as such; otherwise the cell gets the text.
+                    if (options.ExportMode == ExportMode.Value && value is DateTime)
+                    {
+                        cell.Value2 = value;
+                        cell.NumberFormat = "yyyy/mm/dd";
+                    }
+                    else if (options.ExportMode == ExportMode.Value && (value is decimal || (value.GetType().IsPrimitive && value is not bool and not char)))
+                        cell.Value2 = value;
                     else
                         cell.Text = value.ToString();
                 }

@@ -37,7 +37,6 @@ namespace Syncfusion.UI.Xaml.Grid
         public SfDataGrid()
         {
             Columns = new Columns();
-            GridColumnSizer = new GridColumnSizer(this);
             View = new CollectionViewAdv(null);
         }
 
@@ -51,7 +50,7 @@ namespace Syncfusion.UI.Xaml.Grid
         public GridLengthUnitType ColumnSizer { get => (GridLengthUnitType)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
         public AddNewRowPosition AddNewRowPosition { get => (AddNewRowPosition)GetValue(AddNewRowPositionProperty); set => SetValue(AddNewRowPositionProperty, value); }
         public ICollectionViewAdv View { get; private set; }
-        public GridColumnSizer GridColumnSizer { get; set; }
+        public GridColumnSizer GridColumnSizer { get; } = new();
         public GridRowDragDropController RowDragDropController { get; set; }
 
         public event GridFilterEventHandler FilterChanged;
@@ -112,9 +111,6 @@ namespace Syncfusion.UI.Xaml.Grid
 
     public class GridColumnSizer
     {
-        private readonly SfDataGrid grid;
-        public GridColumnSizer(SfDataGrid grid) { this.grid = grid; }
-
         // Heights come from measured cells; nothing is drawn here, so no height is measured.
         public bool GetAutoRowHeight(int rowIndex, GridRowSizingOptions options, out double autoHeight, bool canMeasureHeight = false)
         {
@@ -127,9 +123,6 @@ namespace Syncfusion.UI.Xaml.Grid
     {
         public event GridRowDropEventHandler Drop;
         public event GridRowDroppedEventHandler Dropped;
-
-        public void RaiseDrop(GridRowDropEventArgs e) => Drop?.Invoke(this, e);
-        public void RaiseDropped(GridRowDroppedEventArgs e) => Dropped?.Invoke(this, e);
     }
 
     public class GridHandledEventArgs : EventArgs
@@ -137,12 +130,7 @@ namespace Syncfusion.UI.Xaml.Grid
         public bool Handled { get; set; }
     }
 
-    public class GridFilterEventArgs : GridHandledEventArgs
-    {
-        public GridFilterEventArgs(object originalSource) { OriginalSource = originalSource; }
-        public object OriginalSource { get; }
-        public GridColumn Column { get; set; }
-    }
+    public class GridFilterEventArgs : EventArgs { }
 
     public class QueryRowHeightEventArgs : GridHandledEventArgs
     {
@@ -156,26 +144,20 @@ namespace Syncfusion.UI.Xaml.Grid
         public RowValidatingEventArgs(object rowData, int rowIndex) { RowData = rowData; RowIndex = rowIndex; }
         public object RowData { get; }
         public int RowIndex { get; }
-        public bool IsValid { get; set; } = true;
-        public Dictionary<string, string> ErrorMessages { get; } = new();
     }
 
     public class CurrentCellDropDownSelectionChangedEventArgs : EventArgs
     {
-        public CurrentCellDropDownSelectionChangedEventArgs(RowColumnIndex rowColumnIndex, int selectedIndex, object selectedItem)
-        { RowColumnIndex = rowColumnIndex; SelectedIndex = selectedIndex; SelectedItem = selectedItem; }
+        public CurrentCellDropDownSelectionChangedEventArgs(RowColumnIndex rowColumnIndex, object selectedItem)
+        { RowColumnIndex = rowColumnIndex; SelectedItem = selectedItem; }
         public RowColumnIndex RowColumnIndex { get; }
-        public int SelectedIndex { get; }
         public object SelectedItem { get; }
     }
 
     public class CurrentCellValueChangedEventArgs : EventArgs
     {
-        public CurrentCellValueChangedEventArgs(RowColumnIndex rowColumnIndex, object record, GridColumn column)
-        { RowColumnIndex = rowColumnIndex; Record = record; Column = column; }
-        public RowColumnIndex RowColumnIndex { get; }
+        public CurrentCellValueChangedEventArgs(object record) { Record = record; }
         public object Record { get; }
-        public GridColumn Column { get; }
     }
 
     public class CurrentCellEndEditEventArgs : EventArgs
@@ -184,31 +166,16 @@ namespace Syncfusion.UI.Xaml.Grid
         public RowColumnIndex RowColumnIndex { get; }
     }
 
-    public enum UnBoundActions { QueryData, CommitData, PasteData }
-
+    // Raised for an unbound (summary) row cell; a handler sets Value and Handled.
     public class GridUnBoundRowEventsArgs : GridHandledEventArgs
     {
-        public GridUnBoundRowEventsArgs(GridColumn column, RowColumnIndex rowColumnIndex, UnBoundActions action = UnBoundActions.QueryData)
-        { Column = column; RowColumnIndex = rowColumnIndex; UnBoundAction = action; }
+        public GridUnBoundRowEventsArgs(GridColumn column) { Column = column; }
         public GridColumn Column { get; }
-        public RowColumnIndex RowColumnIndex { get; }
-        public UnBoundActions UnBoundAction { get; }
         public object Value { get; set; }
     }
 
-    public class GridRowDropEventArgs : GridHandledEventArgs
-    {
-        public GridRowDropEventArgs(object targetRecord, IList draggingRecords) { TargetRecord = targetRecord; DraggingRecords = draggingRecords; }
-        public object TargetRecord { get; }
-        public IList DraggingRecords { get; }
-    }
-
-    public class GridRowDroppedEventArgs : EventArgs
-    {
-        public GridRowDroppedEventArgs(object targetRecord, IList draggingRecords) { TargetRecord = targetRecord; DraggingRecords = draggingRecords; }
-        public object TargetRecord { get; }
-        public IList DraggingRecords { get; }
-    }
+    public class GridRowDropEventArgs : EventArgs { }
+    public class GridRowDroppedEventArgs : EventArgs { }
 
     public delegate void GridFilterEventHandler(object sender, GridFilterEventArgs e);
     public delegate void QueryRowHeightEventHandler(object sender, QueryRowHeightEventArgs e);

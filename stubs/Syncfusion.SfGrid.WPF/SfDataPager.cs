@@ -47,6 +47,8 @@ namespace Syncfusion.UI.Xaml.Controls.DataPager
             return true;
         }
 
+        // PageIndexChanged comes first, so a handler that fetches the page there has it ready when
+        // OnDemandLoading asks for it.
         private void OnPageIndexChanged(int oldIndex, int newIndex)
         {
             if (newIndex < 0) return;
@@ -62,12 +64,17 @@ namespace Syncfusion.UI.Xaml.Controls.DataPager
                 ShowSourcePage();
         }
 
+        // A Source given directly is paged here; with on-demand paging it still replaces what is shown.
         private void OnSourceChanged()
         {
-            if (UseOnDemandPaging || Source == null) return;
-            var count = Source.Cast<object>().Count();
-            PageCount = Math.Max(1, (int)Math.Ceiling(count / (double)Math.Max(PageSize, 1)));
-            if (PageIndex < 0 || PageIndex >= PageCount) PageIndex = 0;
+            if (Source == null) return;
+            loadedPages.Clear();
+            if (!UseOnDemandPaging)
+            {
+                var count = Source.Cast<object>().Count();
+                PageCount = Math.Max(1, (int)Math.Ceiling(count / (double)Math.Max(PageSize, 1)));
+                if (PageIndex < 0 || PageIndex >= PageCount) PageIndex = 0;
+            }
             ShowSourcePage();
         }
 

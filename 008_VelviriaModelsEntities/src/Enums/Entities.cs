@@ -802,7 +802,8 @@ namespace Velviria.Models.Enums.Entities
         ReturnFromSell,
         Transfered,
         WarehouseCount,
-        ProductionProductComponent
+        ProductionProductComponent,
+        بازگشت_از_فروش
     }
 
     public enum TxTypes
@@ -856,5 +857,11 @@ namespace Velviria.Models.Enums.Entities
         CardToCard,
         Center,
         Prepayment
+    }
+
+    /// <summary>Licensed features of a company that the vendor's server answers for.</summary>
+    public enum FeatureTypes
+    {
+        Payment
     }
 }

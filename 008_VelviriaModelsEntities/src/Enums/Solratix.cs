@@ -177,7 +177,8 @@ namespace Velviria.Models.Enums.Solratix
         InService,
         Removed,
         Reserved,
-        ReserveCanceled
+        ReserveCanceled,
+        Expired
     }
 
     public enum AkTurnTypes
@@ -263,7 +264,8 @@ namespace Velviria.Models.Enums.Solratix
         Photography,
         Pledge,
         Payment,
-        Laboratory
+        Laboratory,
+        FinalPayment
     }
 
     public enum SurgeryReceiveTypes
@@ -301,7 +303,9 @@ namespace Velviria.Models.Enums.Solratix
         Done,
         Waiting,
         Ready,
-        FinalPatient
+        FinalPatient,
+        Plan,
+        Closed
     }
 
 }

@@ -67,7 +67,7 @@ internal class AccPLViewModel : ViewModelBase, INavigationAware
         string path = "Reports/PLReport.mrt";
         StiReport report = new();
         report.Load(path);
-        ((StiExpression)report.Dictionary.Variables["Date"]).Value = ((object)PersianDateTime.PersianDateTime.Now).ToString();
+        ((StiExpression)report.Dictionary.Variables["Date"]).Value = ((object)PersianDateTime.Now).ToString();
         ((StiExpression)report.Dictionary.Variables["User"]).Value = (object)ConstValues.User.Name;
         ((StiExpression)report.Dictionary.Variables["FromDate"]).Value = (object)From.GetValueOrDefault().ConvertMiladiToShamsi();
         ((StiExpression)report.Dictionary.Variables["UntilDate"]).Value = (object)Until.GetValueOrDefault().ConvertMiladiToShamsi();

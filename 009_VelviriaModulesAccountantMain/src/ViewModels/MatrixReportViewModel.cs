@@ -112,8 +112,8 @@ internal class MatrixReportViewModel : ViewModelBase, INavigationAware
         DateTime from, until;
         try
         {
-            from = PersianDateTime.PersianDateTime.Parse(From).ToDateTime();
-            until = PersianDateTime.PersianDateTime.Parse(Until).ToDateTime();
+            from = PersianDateTime.Parse(From).ToDateTime();
+            until = PersianDateTime.Parse(Until).ToDateTime();
         }
         catch
         {

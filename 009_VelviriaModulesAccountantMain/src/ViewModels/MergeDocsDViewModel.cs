@@ -134,8 +134,8 @@ internal class MergeDocsDViewModel : BindableBase, IDialogAware
         DateTime from, until;
         try
         {
-            from = PersianDateTime.PersianDateTime.Parse(FromDate).ToDateTime();
-            until = PersianDateTime.PersianDateTime.Parse(UntilDate).ToDateTime();
+            from = PersianDateTime.Parse(FromDate).ToDateTime();
+            until = PersianDateTime.Parse(UntilDate).ToDateTime();
         }
         catch
         {

@@ -17,7 +17,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
 using Prism.Services.Dialogs;
-using PersianDateTime = PersianToolkit.PersianDateTime;
 
 namespace Velviria.Modules.Trade.Main.ViewModels
 {

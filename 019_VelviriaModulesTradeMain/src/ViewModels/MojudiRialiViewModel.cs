@@ -16,7 +16,6 @@ using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Trade.Data.Models;
 using Velviria.Modules.Trade.Data.Models.Dto;
 using Velviria.Modules.Trade.Data.Service.Contracts;
-using PersianDateTime = Velviria.Models.Helpers.Extensions.PersianDateTime.PersianDateTime;
 using Prism.Commands;
 using Prism.Regions;
 using Prism.Services.Dialogs;

@@ -433,8 +433,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
       MojudiFindRequest request = new MojudiFindRequest
       {
-        FromDate = string.IsNullOrEmpty(From) ? null : PersianDateTime.PersianDateTime.Parse(From).ToDateTime(),
-        UntilDate = string.IsNullOrEmpty(Until) ? null :PersianDateTime.PersianDateTime.Parse(Until).ToDateTime(),
+        FromDate = string.IsNullOrEmpty(From) ? null : PersianDateTime.Parse(From).ToDateTime(),
+        UntilDate = string.IsNullOrEmpty(Until) ? null :PersianDateTime.Parse(Until).ToDateTime(),
         WarehouseId = Warehouse?.Id == 0 ? null : Warehouse?.Id,
         FloatItemId = this.Person?.Id,
         TransactionType = TransactionTypeIndex > 0 ?(TransactionTypes) TransactionTypeIndex : null,
@@ -473,8 +473,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
     {
       MojudiFindRequest request = new MojudiFindRequest
       {
-        FromDate = string.IsNullOrEmpty(From) ? null :PersianDateTime.PersianDateTime.Parse(From).ToDateTime(),
-        UntilDate = string.IsNullOrEmpty(Until) ? null :PersianDateTime.PersianDateTime.Parse(Until).ToDateTime(),
+        FromDate = string.IsNullOrEmpty(From) ? null :PersianDateTime.Parse(From).ToDateTime(),
+        UntilDate = string.IsNullOrEmpty(Until) ? null :PersianDateTime.Parse(Until).ToDateTime(),
         ProductId = product?.Id,
         WarehouseId = Warehouse?.Id == 0 ? null : Warehouse?.Id,
         FloatItemId = this.Person?.Id,

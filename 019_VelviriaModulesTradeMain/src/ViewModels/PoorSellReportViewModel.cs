@@ -10,7 +10,6 @@ using Velviria.Modules.Trade.Data.Service.Contracts;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PersianDateTime = PersianDate.PersianDateTime;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Regions;

@@ -175,7 +175,7 @@ internal class SendCounterDViewModel : BindableBase, IDialogAware
         {
             // Date is read as a Persian calendar string. Any parse failure shows the warning and
             // returns before Turns is cleared, so the previous results stay on screen.
-            date = PersianDateTime.PersianDateTime.Parse(Date).ToDateTime();
+            date = PersianDateTime.Parse(Date).ToDateTime();
         }
         catch
         {

@@ -190,7 +190,7 @@ internal class SendSurgeryCounterDViewModel : BindableBase, IDialogAware
 		{
 			// Date holds a Persian calendar string; a parse failure is reported to the user and
 			// stops the search.
-			date = PersianDateTime.PersianDateTime.Parse(Date).ToDateTime(); ;
+			date = PersianDateTime.Parse(Date).ToDateTime(); ;
 		}
 		catch
 		{

@@ -261,7 +261,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             {
                 // Receive dates are entered and parsed as Persian calendar dates; a string that
                 // cannot be parsed stops the add with a warning and leaves the list unchanged.
-                date = PersianDateTime.PersianDateTime.Parse(ReceiveDate).ToDateTime();
+                date = PersianDateTime.Parse(ReceiveDate).ToDateTime();
             }
             catch
             {

@@ -282,7 +282,7 @@ internal class TurnProfileDViewModel: BindableBase, IDialogAware
         try
         {
             // Any parse exception is treated as a bad date format.
-            turnDate = PersianDateTime.PersianDateTime.Parse(TurnDate).ToDateTime();
+            turnDate = PersianDateTime.Parse(TurnDate).ToDateTime();
         }
         catch
         {
@@ -397,7 +397,7 @@ internal class TurnProfileDViewModel: BindableBase, IDialogAware
         DateTime? receiveDate = null;
         try
         {
-            receiveDate = PersianDateTime.PersianDateTime.Parse(ReceiveDate).ToDateTime();
+            receiveDate = PersianDateTime.Parse(ReceiveDate).ToDateTime();
         }
         catch
         {

@@ -50,8 +50,8 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 			DateTime until;
 			try
 			{
-				from = PersianDateTime.PersianDateTime.Parse(FromDate).ToDateTime();
-				until = PersianDateTime.PersianDateTime.Parse(UntilDate).ToDateTime();
+				from = PersianDateTime.Parse(FromDate).ToDateTime();
+				until = PersianDateTime.Parse(UntilDate).ToDateTime();
 			}
 			catch
 			{

@@ -51,8 +51,8 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 			// only a warning and both logs stay cleared.
 			try
 			{
-				from = PersianDateTime.PersianDateTime.Parse(FromDate).ToDateTime();
-				until = PersianDateTime.PersianDateTime.Parse(UntilDate).ToDateTime();
+				from = PersianDateTime.Parse(FromDate).ToDateTime();
+				until = PersianDateTime.Parse(UntilDate).ToDateTime();
 			}
 			catch
 			{

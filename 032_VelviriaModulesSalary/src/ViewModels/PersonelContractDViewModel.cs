@@ -343,9 +343,9 @@ namespace Velviria.Modules.Salary.ViewModels
             // to the same single message. Nothing is saved in that case.
             try
             {
-                from = PersianDateTime.PersianDateTime.Parse(FromDate).ToDateTime();
-                until = PersianDateTime.PersianDateTime.Parse(UntilDate).ToDateTime();
-                ruzname = PersianDateTime.PersianDateTime.Parse(RuznameSubmitDate).ToDateTime();
+                from = PersianDateTime.Parse(FromDate).ToDateTime();
+                until = PersianDateTime.Parse(UntilDate).ToDateTime();
+                ruzname = PersianDateTime.Parse(RuznameSubmitDate).ToDateTime();
             }
             catch
             {

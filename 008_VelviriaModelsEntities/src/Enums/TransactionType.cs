@@ -1,0 +1,9 @@
+namespace Velviria.Models.Enums;
+
+public enum TransactionType
+{
+    Sale,
+    Purchase,
+    BackOfSale,
+    WarehouseFactor
+}
