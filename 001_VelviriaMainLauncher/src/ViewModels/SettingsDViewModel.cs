@@ -17,7 +17,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velviria.Libs.Core.Helpers;
-using Velviria.Libs.Data.Shared.Iterfaces;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Enums.Entities;
 

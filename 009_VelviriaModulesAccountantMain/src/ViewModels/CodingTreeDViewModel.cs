@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velviria.Libs.Core.Helpers;
-using Velviria.Libs.Data.Shared.Repository;
 using Velviria.Models;
 using Velviria.Models.Dtos;
 using Prism.Events;

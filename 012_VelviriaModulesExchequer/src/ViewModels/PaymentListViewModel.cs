@@ -7,7 +7,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Libs.Data.Shared.Services.Sms.Contracts;
-using Velviria.Models.Dtos.Enums;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;

@@ -1,5 +1,4 @@
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
-using Velviria.Libs.Data.Shared.Services.Org.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -15,7 +14,6 @@ using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Org;
 using Velviria.Models.Entities;
 using Velviria.Models.Helpers;
-using Velviria.Libs.Data.Shared.Helpers.Compacter;
 using Velviria.Models.Enums;
 using Syncfusion.XlsIO.Implementation.PivotAnalysis;
 using System.Transactions;

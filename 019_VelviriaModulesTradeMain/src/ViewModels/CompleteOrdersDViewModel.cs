@@ -1,7 +1,6 @@
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
-using Velviria.Libs.Data.Shared.Services.FloatGroup.Contracts;
 using Velviria.Libs.Data.Shared.Services.Production.Contracts;
 using Velviria.Models.Base;
 using Velviria.Models.Dtos;

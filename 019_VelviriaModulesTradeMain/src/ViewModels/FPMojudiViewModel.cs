@@ -2,7 +2,6 @@ using Velviria.Libs.Core.Extensions;
 using System.Windows;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Data;
-using Velviria.Libs.Data.Shared.Helpers.Extensions;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Velviria.Modules.Trade.Data.Events;

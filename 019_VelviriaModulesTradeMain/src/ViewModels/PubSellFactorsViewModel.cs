@@ -9,8 +9,6 @@ using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Services;
 using Velviria.Libs.Data.Services.Sequence.Contracts;
-using Velviria.Libs.Data.Shared.Services.Currency.Contracts;
-using Velviria.Libs.Data.Shared.Services.WareHouse.Contracts;
 using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using Velviria.Modules.Shared.Data.Services.Products.Contracts;
 using Velviria.Modules.Shared.Data.Services.Ware.Contracts;

@@ -9,7 +9,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data.Shared.Services;
-using Velviria.Libs.Data.Shared.Services.Currency.Contracts;
 using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using Velviria.Models.Helpers;
 using Velviria.Models.Helpers.Model;

@@ -5,7 +5,6 @@ using Prism.Services.Dialogs;
 using Syncfusion.Windows.Shared;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Data.Shared.Services.Currency.Contracts;
 using Velviria.Models.Helpers;
 using Velviria.Models.Helpers.Model;
 using Velviria.Models.Entities.Transaction.WareTransaction.Op;

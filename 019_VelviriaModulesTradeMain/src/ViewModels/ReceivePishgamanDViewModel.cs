@@ -13,7 +13,6 @@ using Prism.Regions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Services;
-using Velviria.Libs.Data.Shared.Services.Currency.Contracts;
 using Velviria.Models.Helpers;
 using Velviria.Models.Helpers.Model;
 using Velviria.Models.Entities.Transaction.WareTransaction.Op;

@@ -9,7 +9,6 @@ using Syncfusion.Windows.Shared;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Services;
-using Velviria.Libs.Data.Shared.Services.Currency.Contracts;
 using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Velviria.Models.Helpers;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Data.Shared.Services.AccessControl.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;

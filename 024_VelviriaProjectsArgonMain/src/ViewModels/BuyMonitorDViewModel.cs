@@ -1,6 +1,5 @@
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Data.Shared.Interfaces;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Projects.Argon.Data.Models;

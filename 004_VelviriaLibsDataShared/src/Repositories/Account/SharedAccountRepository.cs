@@ -4,7 +4,6 @@ using Velviria.Models;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
-using Velviria.Models.Strings;
 using Dapper;
 using Microsoft.EntityFrameworkCore;
 using System.Data.SqlClient;
@@ -77,7 +76,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
             && (string.IsNullOrEmpty(request.Query) || EF.Functions.Like(a.Desc, string.Format("%{0}%", request.Query)))
             && (!request.FromNum.HasValue || a.UId >= request.FromNum)
             && (!request.UntilNum.HasValue || a.UId <= request.UntilNum)
-            && (!request.Cat.HasValue || a.Cat == (int?)request.Cat)
+            && (!request.Cat.HasValue || a.Cat == request.Cat)
             && (!request.UserId.HasValue || a.UserId == request.UserId)
             && (!request.PersonGroupId.HasValue || a.Children.Any(x => x.FloatDocArticles.Any(z => z.FloatGroupId == request.PersonGroupId)))
             && (!request.PersonId.HasValue || a.Children.Any(x => x.FloatDocArticles.Any(z => z.FloatItemId == request.PersonId)))

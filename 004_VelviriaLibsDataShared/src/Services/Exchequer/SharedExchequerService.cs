@@ -1,7 +1,6 @@
 using Velviria.Libs.Data.Shared.Repositories.Exchequer.Contracts;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Libs.Data.Shared.Services.Exchequer.Contracts;
-using Velviria.Models.Dtos.Financial;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 

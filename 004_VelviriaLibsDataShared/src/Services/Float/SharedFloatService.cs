@@ -33,7 +33,7 @@ namespace Velviria.Libs.Data.Shared.Services.Float
         {
             return await repo.GetFloatItemGroupDtos(floatType);
         }
-        public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons)
+        public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons = FloatTypes.Person)
         {
             return repo.GetFloatGroupsWithAccounts(persons);
         }

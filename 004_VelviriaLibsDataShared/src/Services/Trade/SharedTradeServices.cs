@@ -168,7 +168,7 @@ namespace Velviria.Libs.Data.Shared.Services.Trade
             return result;
         }
 
-        public async Task<IEnumerable<TrProducts>> GetSimpleProducts(ProductTypes? productType)
+        public async Task<IEnumerable<TrProducts>> GetSimpleProducts(ProductTypes? productType = null)
         {
             return await repo.GetSimpleProducts(productType);
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Data.Shared.Extensions;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
