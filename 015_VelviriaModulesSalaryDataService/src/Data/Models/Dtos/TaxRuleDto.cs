@@ -1,0 +1,9 @@
+using Velviria.Models.Entities;
+
+namespace Velviria.Modules.Salary.Data.Models.Dtos;
+
+public class TaxRuleDto
+{
+    public SalTaxRules TaxRule { get; set; }
+    public int Row { get; set; }
+}
