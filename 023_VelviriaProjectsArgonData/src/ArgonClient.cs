@@ -9,8 +9,14 @@ namespace Velviria.Projects.Argon.Data
     public class ArgonClient : GraphQLHttpClient
     {
         /// <summary>
+        /// The exchange's GraphQL address: the ArgonServerUrl app setting, this machine when it is
+        /// not set.
+        /// </summary>
+        public static string ServerUrl => System.Configuration.ConfigurationManager.AppSettings["ArgonServerUrl"] ?? "http://127.0.0.1/graphql/";
+
+        /// <summary>
         /// Queries and results are serialized as JSON with Newtonsoft.
         /// </summary>
-        public ArgonClient() : base("http://203.0.113.10/graphql/", new NewtonsoftJsonSerializer()) { }
+        public ArgonClient() : base(ServerUrl, new NewtonsoftJsonSerializer()) { }
     }
 }

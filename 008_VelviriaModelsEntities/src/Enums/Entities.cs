@@ -276,22 +276,22 @@ namespace Velviria.Models.Enums.Entities
 
     public enum FactorTypes
     {
-        Rasmi,
-        Qabz,
-        Sell,
-        BUY_TMP_OPEN,
-        Taxable,
-        Receipt,
-        NormalFactor,
+        Official,
         PreFactor,
+        Cash,
+        POS,
         Buy,
+        SellFactor,
         Normal,
         Return,
-        POS,
-        Cash,
-        SellFactor,
-        Device,
-        Official
+        Rasmi = Official,
+        NormalFactor = Official,
+        Taxable = Official,
+        Qabz = PreFactor,
+        Receipt = PreFactor,
+        Sell = Cash,
+        Device = Cash,
+        BUY_TMP_OPEN = POS
     }
 
     public enum FloatTypes
@@ -382,13 +382,13 @@ namespace Velviria.Models.Enums.Entities
     public enum PaymentTypes
     {
         Cheque,
-        Again,
         ReceivedCheques,
         Havale,
         Cash,
+        Again,
         Other,
-        NoCollected,
-        Received
+        NoCollected = Cheque,
+        Received = ReceivedCheques
     }
 
     public enum PermissionEnums
@@ -520,33 +520,34 @@ namespace Velviria.Models.Enums.Entities
     public enum PriceSides
     {
         None = 0,
-        Unknown,
-        Customer,
-        Sell,
         Buy,
-        Price,
-        Bargozar,
-        JustBuySaleFactor,
-        Bid,
-        Ask,
-        Debit,
-        Credit,
-        Sales
+        Sell,
+        Unknown,
+        Price = None,
+        JustBuySaleFactor = Buy,
+        Bid = Buy,
+        Credit = Buy,
+        Bargozar = Sell,
+        Customer = Sell,
+        Sales = Sell,
+        Ask = Sell,
+        Debit = Sell
     }
 
     public enum ProductTypes
     {
-        Simple,
-        Retail,
-        MultiDimensional,
-        Goods,
-        Raw,
+        Simple = 0,
         Manufacturable,
+        MultiDimensional,
         Gold,
-        Kala,
-        OutCom,
-        Compound,
-        Production
+        Raw = Simple,
+        Goods = Simple,
+        Kala = Simple,
+        Production = Manufacturable,
+        Retail = MultiDimensional,
+        Single = MultiDimensional,
+        Compound = MultiDimensional,
+        OutCom = Gold
     }
 
     public enum ProductionReasons
@@ -566,14 +567,14 @@ namespace Velviria.Models.Enums.Entities
         Bank,
         Cheque,
         Cash,
-        Havale,
-        Cheaque,
-        BankDeposit,
-        CHEQUE,
-        CASH,
-        HAVALE,
         CreditCard,
-        Other
+        Other,
+        Havale = Bank,
+        HAVALE = Bank,
+        BankDeposit = Bank,
+        Cheaque = Cheque,
+        CHEQUE = Cheque,
+        CASH = Cash
     }
 
     public enum ReportFilterTypes
@@ -707,16 +708,16 @@ namespace Velviria.Models.Enums.Entities
     public enum SellFactorStatuses
     {
         None = 0,
-        Pending,
-        Approved,
-        NeedApproved,
         Temporary,
-        Saved,
-        Opened,
         Havale,
-        WaitForRegister,
-        Submited,
-        Peyment
+        NeedApproved,
+        Approved,
+        Pending = Havale,
+        Opened = Havale,
+        Peyment = Havale,
+        WaitForRegister = NeedApproved,
+        Submited = Approved,
+        Saved = Approved
     }
 
     public enum SettingScopes
@@ -726,15 +727,15 @@ namespace Velviria.Models.Enums.Entities
 
     public enum SourceTypes
     {
-        None = 0,
-        Velviria,
+        Velviria = 0,
         Vitrin,
         Snapp,
-        DJet,
         DigiJet,
-        Normal,
-        Snap,
-        Jet
+        None = Velviria,
+        Normal = Velviria,
+        Snap = Snapp,
+        DJet = DigiJet,
+        Jet = DigiJet
     }
 
     public enum StatusTypes
@@ -759,58 +760,59 @@ namespace Velviria.Models.Enums.Entities
 
     public enum TransactionTypes
     {
+        FirstPeriod = 0,
         Buy,
         Sell,
-        SellFactor,
-        StockOpening,
-        BuyOrder,
-        BackOfSell,
-        FirstPeriod,
         Production,
         TransferInProductionMade,
         Warehouse,
         Transferring,
+        BackOfSell,
         BackOfBuy,
         TransferredFromPreviousPeriod,
         Inventory,
-        StartBalance,
-        EndBalance,
         FinalCostDefine,
-        Transfer,
-        Kharid,
-        MahsoolatTaved,
-        FoorushKala,
-        ModreficationFi,
-        BargardanHavale,
-        EntegalAnbar,
-        BargardanForosh,
-        BargardanKharid,
-        Mojudi,
-        MojudiAvalDore,
-        Anbargardani,
-        BuyFactor,
-        ProductionFact,
-        ProductionCom,
-        WarehouseFactor,
-        WarehouseTransfer,
-        SDS,
-        PDP,
-        PDS,
-        FinalProduct,
-        Component,
-        WarehouseTransferInput,
         WarehouseFactorIn,
-        FactorReturn,
         WarehouseFactorOut,
-        WarehouseCoupon,
-        Variable,
-        WarehouseTransaction,
-        ReturnFromBuy,
-        ReturnFromSell,
-        Transfered,
-        WarehouseCount,
-        ProductionProductComponent,
-        بازگشت_از_فروش
+        StockOpening = FirstPeriod,
+        Mojudi = FirstPeriod,
+        StartBalance = FirstPeriod,
+        Kharid = Buy,
+        BuyFactor = Buy,
+        BuyOrder = Buy,
+        PDS = Buy,
+        SellFactor = Sell,
+        FoorushKala = Sell,
+        SDS = Sell,
+        فروش = Sell,
+        MahsoolatTaved = Production,
+        ProductionFact = Production,
+        FinalProduct = Production,
+        ModreficationFi = TransferInProductionMade,
+        ProductionCom = TransferInProductionMade,
+        Component = TransferInProductionMade,
+        Variable = TransferInProductionMade,
+        ProductionProductComponent = TransferInProductionMade,
+        BargardanHavale = Warehouse,
+        WarehouseFactor = Warehouse,
+        WarehouseCoupon = Warehouse,
+        EntegalAnbar = Transferring,
+        WarehouseTransfer = Transferring,
+        WarehouseTransferInput = Transferring,
+        WarehouseTransaction = Transferring,
+        Transfer = Transferring,
+        BargardanForosh = BackOfSell,
+        ReturnFromSell = BackOfSell,
+        PDP = BackOfSell,
+        FactorReturn = BackOfSell,
+        بازگشت_از_فروش = BackOfSell,
+        BargardanKharid = BackOfBuy,
+        ReturnFromBuy = BackOfBuy,
+        MojudiAvalDore = TransferredFromPreviousPeriod,
+        Transfered = TransferredFromPreviousPeriod,
+        EndBalance = TransferredFromPreviousPeriod,
+        Anbargardani = Inventory,
+        WarehouseCount = Inventory
     }
 
     public enum TxTypes

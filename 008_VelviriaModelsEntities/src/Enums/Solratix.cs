@@ -159,26 +159,26 @@ namespace Velviria.Models.Enums.Solratix
     public enum AkTurnStatuses
     {
         None = 0,
-        Default,
-        Done,
         NoAnswer,
         Confirmed,
-        Waiting,
-        Present,
+        Done,
         Paid,
-        WaitForConfirm,
-        NoResponce,
-        InWaiting,
-        Approved,
         Canceled,
-        Returned,
         Called,
-        Cancel,
+        Returned,
         InService,
         Removed,
         Reserved,
         ReserveCanceled,
-        Expired
+        Expired,
+        Default = None,
+        Waiting = None,
+        WaitForConfirm = None,
+        InWaiting = None,
+        NoResponce = NoAnswer,
+        Present = Done,
+        Approved = Paid,
+        Cancel = Canceled
     }
 
     public enum AkTurnTypes
@@ -211,11 +211,11 @@ namespace Velviria.Models.Enums.Solratix
 
     public enum CheckoutTypes
     {
-        Cash,
+        Cash = 0,
         Pos,
         CardToCard,
+        Wallet,
         Outside,
-        Credit,
         Cheque,
         Anesthetist,
         SpecificDoctor,
@@ -223,10 +223,10 @@ namespace Velviria.Models.Enums.Solratix
         DoctorCommission,
         Realy,
         Cost,
-        CashBox,
-        Wallet,
-        CardTransfer,
-        PhoneCash
+        CashBox = Cash,
+        Credit = Pos,
+        CardTransfer = CardToCard,
+        PhoneCash = Wallet
     }
 
     public enum HolidayTypes

@@ -1,12 +1,12 @@
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Repository.Contracts;
-using Velviria.Modules.Exchequer.Data.Repository.CRUD;
 using Velviria.Libs.Data;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Microsoft.EntityFrameworkCore;
+using ReceiveFindRequest = Velviria.Modules.Exchequer.Data.Models.Dtos.ReceiveFindRequest;
 
 namespace Velviria.Modules.Exchequer.Data.Repository
 {

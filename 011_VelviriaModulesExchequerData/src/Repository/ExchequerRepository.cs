@@ -162,25 +162,4 @@ public partial class ExchequerRepository : IExchequerRepository
                                                     DocUId = a.Doc.UId
                                                 })
                                                 .ToListAsync();
-
-    /// <summary>
-    /// Reads the largest bank UId in float item group 3, split on "." and returns the number after
-    /// the first dot, e.g. "12.47" gives 47. A UId with no dot makes numbers[1] throw, a
-    /// non-numeric part makes int.Parse throw, and an empty group makes Max fail before any
-    /// parsing.
-    /// </summary>
-    public async Task<int> GetLatestBankUId() {
-        var uIds = new List<int>();
-
-        // Max over strings compares text, not numbers, so "1.9" ranks above "1.10"; the returned
-        // part is the one from the text-largest UId, not necessarily the largest number.
-        string GetLatestClientBankUId() => context.FloatItemGroups.Where(a => a.Id == 3).Max(a => a.Floats.Max(x => x.Bank.UId));
-        void GetLatestUId(string uId) {
-            var splitted = uId.Split(".");
-            int[] numbers = splitted.Select(a => int.Parse(a)).ToArray();
-            uIds.Add(numbers[1]);
-        }
-        GetLatestUId(GetLatestClientBankUId());
-        return uIds.Max();
-    }
 }

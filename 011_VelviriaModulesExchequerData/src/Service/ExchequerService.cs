@@ -1,7 +1,4 @@
 using Velviria.Libs.Data;
-using Velviria.Libs.Data.Service;
-using Velviria.Libs.Data.Enums;
-using Velviria.Libs.Data.Repository.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Microsoft.EntityFrameworkCore;
@@ -19,9 +16,12 @@ using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Models.Dtos;
 using Velviria.Models.Enums;
 using Prism.Events;
-using Velviria.Models.Messages;
 using DocDef = Velviria.Models.Base.CatDef<Velviria.Models.Entities.AccDocArticles>;
 using EntityDef = Velviria.Models.Base.EntityDef;
+using ChequeDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ChequeDto;
+using ChequeStatusDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ChequeStatusDto;
+using ReceiveDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ReceiveDto;
+using ReceiveFindRequest = Velviria.Modules.Exchequer.Data.Models.Dtos.ReceiveFindRequest;
 
 namespace Velviria.Modules.Exchequer.Data.Service
 {

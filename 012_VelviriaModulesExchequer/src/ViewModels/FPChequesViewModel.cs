@@ -1,6 +1,5 @@
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
-using Velviria.Libs.Core.Resources;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
 using Velviria.Modules.Exchequer.Events;

@@ -1,4 +1,3 @@
-using Velviria.Libs.Core.Events.Args;
 using Velviria.Models.Entities;
 using System.Windows;
 using System.Windows.Controls;

@@ -16,7 +16,6 @@ using Velviria.Models.Enums;
 using Velviria.Models.Entities;
 using Syncfusion.XlsIO.XmlSerialization;
 using Velviria.Models.Helpers.Extensions;
-using Velviria.Libs.Core.Helpers.Enums;
 using Stimulsoft.Report;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Prism.Regions;

@@ -18,7 +18,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using Velviria.Libs.Core.Events.FloatEvent;
 using Syncfusion.UI.Xaml.ScrollAxis;
 
 namespace Velviria.Modules.Trade.Main.ViewModels;

@@ -7,7 +7,6 @@ using Prism.Services.Dialogs;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Core.Services;
 using Velviria.Libs.Data.Services.Sequence.Contracts;
 using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using Velviria.Modules.Shared.Data.Services.Products.Contracts;

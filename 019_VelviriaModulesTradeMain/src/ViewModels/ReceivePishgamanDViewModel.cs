@@ -12,7 +12,6 @@ using NumberToWordsLib;
 using Prism.Regions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Events;
-using Velviria.Libs.Core.Services;
 using Velviria.Models.Helpers;
 using Velviria.Models.Helpers.Model;
 using Velviria.Models.Entities.Transaction.WareTransaction.Op;

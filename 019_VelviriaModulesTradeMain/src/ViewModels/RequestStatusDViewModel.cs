@@ -8,7 +8,6 @@ using Prism.Services.Dialogs;
 using Syncfusion.Windows.Shared;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Extensions;
-using Velviria.Libs.Core.Services;
 using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Velviria.Models.Helpers;

@@ -1,6 +1,5 @@
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
-using Velviria.Libs.Core.Services.DataControl.Parameters;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Velviria.Libs.Core.Helpers.Data;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;

@@ -14,7 +14,6 @@ using Prism.Regions;
 using Prism.Services.Dialogs;
 using Syncfusion.UI.Xaml.Grid;
 using System.Collections.ObjectModel;
-using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Velviria.Projects.Solratix.Main.Net.Tests")]
 namespace Velviria.Projects.Solratix.Main.ViewModels

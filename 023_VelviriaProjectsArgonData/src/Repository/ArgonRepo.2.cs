@@ -3,6 +3,7 @@ using Velviria.Libs.Data;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
+using Velviria.Models.Enums.Entities;
 using Velviria.Projects.Argon.Data.Models;
 using Velviria.Projects.Argon.Data.Models.Dtos;
 using Mapster;
@@ -34,12 +35,12 @@ namespace Velviria.Projects.Argon.Data.Repository
 
         public async Task<IEnumerable<FloatGroups>> GetPersonGroups()
         {
-            return await context.Set<FloatGroups>().Where(a => a.FloatType == FloatType.فرد).ToListAsync();
+            return await context.Set<FloatGroups>().Where(a => a.FloatType == FloatTypes.Person).ToListAsync();
         }
 
         public async Task<IEnumerable<FloatItems>> GetPersons()
         {
-            return await context.Set<FloatItems>().Where(a => a.FloatType == FloatType.فرد).ToListAsync();
+            return await context.Set<FloatItems>().Where(a => a.FloatType == FloatTypes.Person).ToListAsync();
         }
 
         public async Task<IEnumerable<MainSaleMali>> GetSaleMalis()
@@ -178,20 +179,21 @@ namespace Velviria.Projects.Argon.Data.Repository
                 .Where(a => !request.From.HasValue || a.DocDate.Date >= request.From.Value.Date)
                 .Where(a => !request.Until.HasValue || a.DocDate.Date <= request.Until.Value.Date)
                 .Where(a => string.IsNullOrEmpty(request.Subject) || a.Subject.Equals(request.Subject))
+                .Include(a => a.Children).ThenInclude(a => a.FloatDocArticles)
                 .OrderBy(a => a.DocDate);
             // Skip and Take run on a query ordered by DocDate so that paging stays in date order.
             // Documents sharing a date have no tie-breaker, so their order across pages is not
             // fixed.
             var result = query
-                .Skip(request.Skip)
-                .Take(request.PerPage)
+                .Skip(request.Skip ?? 0)
+                .Take(request.Take ?? int.MaxValue)
                 .AsSplitQuery()
                 .ToList()
                 .Adapt<List<DocDto>>();
             foreach (var item in result)
             {
                 // The time part is dropped after mapping, so callers get dates only.
-                item.DocDate = item.DocDate.Date;
+                item.Doc.DocDate = item.Doc.DocDate.Date;
             }
             return result;
         }

@@ -2,7 +2,6 @@ using System.Data;
 using Velviria.Libs.Data;
 using Velviria.Models.Dtos;
 using Velviria.Projects.Argon.Data.Models.Find;
-using Velviria.Projects.Argon.Data.Models.HelperClasses;
 using Velviria.Projects.Argon.Data.Repository.Contracts;
 using Velviria.Projects.Argon.Data.Repository.Helpers;
 using Dapper;

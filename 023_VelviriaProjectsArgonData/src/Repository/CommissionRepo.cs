@@ -9,6 +9,7 @@ using Velviria.Projects.Argon.Data.Repository.Contracts;
 using Microsoft.EntityFrameworkCore;
 using MapsterMapper;
 using Velviria.Models.Enums.Entities;
+using Velviria.Models.Enums.Argon;
 
 namespace Velviria.Projects.Argon.Data.Repository;
 
@@ -32,7 +33,7 @@ public class CommissionRepo : GenericRepository<ArgonCommissions>, ICommissionRe
             .Where(a => a.CreatedDateTime.Date >= request.From.Date
                         && a.CreatedDateTime.Date <= request.Until.Date
                         && (!request.PersonId.HasValue || a.PersonId ==
-                            request.PersonId) && a.Coin == ArgCoins.NobitexArgon)
+                            request.PersonId) && a.Coin == ArgonCoins.NobitexArgon)
             .Select(a => new ArgBalanceItemDto
             {
                 Amount = a.Commission,

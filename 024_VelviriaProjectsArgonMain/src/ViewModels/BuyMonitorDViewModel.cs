@@ -15,7 +15,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static Velviria.Libs.Core.Helpers.GeneralHelper;
 
 namespace Velviria.Projects.Argon.Main.ViewModels
 {

@@ -1,4 +1,3 @@
-using Velviria.Projects.Argon.Data.Models.Entities;
 using Velviria.Projects.Argon.Data.Models.Enums;
 
 namespace Velviria.Projects.Argon.Data.Models.Inputs

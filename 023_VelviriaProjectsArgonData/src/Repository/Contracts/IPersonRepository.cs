@@ -1,0 +1,7 @@
+using Velviria.Models.Entities;
+
+namespace Velviria.Projects.Argon.Data.Repository.Contracts;
+
+public interface IPersonRepository : IGenericRepository<FloatItems>
+{
+}

@@ -1,0 +1,10 @@
+using Velviria.Models.Entities;
+using Velviria.Projects.Argon.Data.Models.Dtos;
+using Velviria.Projects.Argon.Data.Models.Find;
+
+namespace Velviria.Projects.Argon.Data.Repository.Contracts;
+
+public interface ISellRepo : IGenericRepository<TrSellFactors>
+{
+    Task<List<ArgBalanceItemDto>> GetBalanceItems(PersonFindRequest request);
+}
