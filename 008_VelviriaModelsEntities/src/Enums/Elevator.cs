@@ -2,10 +2,10 @@ namespace Velviria.Models.Enums.Elevator
 {
     public enum ElServiceStatuses
     {
-        Created,
+        Init = 0,
         Submitted,
-        Closed,
-        Init
+        Created = Init,
+        Closed = Submitted
     }
 
     public enum ElInsuranceTypes

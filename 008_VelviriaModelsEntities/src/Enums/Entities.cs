@@ -2,34 +2,34 @@ namespace Velviria.Models.Enums.Entities
 {
     public enum AccountNatures
     {
-        Definition,
-        KolLevel,
-        GroupLevel,
+        Group = 0,
         Kol,
         Moein,
         Tafsili,
-        Moin,
-        Tafsili1,
         Tafsili2,
-        Asset,
-        Income,
-        Liability,
-        Detailed,
-        Group,
-        Tafzil,
-        Groupable,
-        Financial,
-        FloatItem
+        Groupable = Group,
+        Financial = Kol,
+        GroupLevel = Kol,
+        Liability = Kol,
+        Moin = Moein,
+        Detailed = Moein,
+        KolLevel = Moein,
+        Income = Moein,
+        Tafzil = Tafsili,
+        Tafsili1 = Tafsili,
+        FloatItem = Tafsili,
+        Definition = Tafsili,
+        Asset = Tafsili
     }
 
     public enum AccountTypes
     {
-        Debtor,
-        Creditor,
+        BS = 0,
         PL,
-        BS,
-        PublicAccount,
-        TemporaryAccount
+        Debtor = BS,
+        PublicAccount = BS,
+        Creditor = PL,
+        TemporaryAccount = PL
     }
 
     public enum ArticleNature
@@ -114,9 +114,9 @@ namespace Velviria.Models.Enums.Entities
 
     public enum CorporateTypes
     {
-        Person,
-        Personnel,
-        Customer
+        Personnel = 0,
+        Customer,
+        Person = Personnel
     }
 
     public enum DiscountTypes
@@ -271,7 +271,7 @@ namespace Velviria.Models.Enums.Entities
         None = 0,
         Retail,
         Sell,
-        Sale
+        Sale = Sell
     }
 
     public enum FactorTypes
@@ -356,10 +356,10 @@ namespace Velviria.Models.Enums.Entities
 
     public enum PaySlipStatuses
     {
-        C,
-        Confirmed,
+        Temporary = 0,
         Submitted,
-        Temporary
+        Confirmed = Temporary,
+        C = Submitted
     }
 
     public enum PayamakStatus
@@ -393,20 +393,12 @@ namespace Velviria.Models.Enums.Entities
 
     public enum PermissionEnums
     {
-        AddBuyRequest,
-        ServiceOrder_Edit,
-        ServiceOrder_New,
         TradeCashierRemoveSellFactor,
-        ChangeSellFactor,
         ChangeTransferedSellFactor,
-        RegisterSellFactor,
         DeletePackage,
         DeleteDoc,
         InsertUpdatePackage,
-        TrBillEditTransfered,
         SellPreOrder,
-        AddDoc,
-        EditDoc,
         NewAcc,
         EditAcc,
         DeleteAcc,
@@ -463,52 +455,62 @@ namespace Velviria.Models.Enums.Entities
         PersonSales,
         ChangeCostPermission,
         DeleteInvoice,
-        DefineAccounts,
-        DefineCostCenter,
-        DefineProject,
-        DefinePerson,
-        ListAccounts,
-        ListDocs,
-        DetailedAccounts,
-        AccMovement,
-        FloatAccounts,
-        MainPLReport,
-        CMatrixReport,
-        GLedgerReport,
-        DefineProduct,
-        BOrderList,
-        BOrderRequests,
-        WFactorList,
-        WTransferList,
-        HOList,
-        HODefine,
-        HBList,
-        HBDefine,
-        SOList,
-        ODefine,
-        TaxManager,
-        AvgPriceCorrecting,
-        CustomerSaleReport,
         PoorSaleReport,
-        PersonSaleReport,
-        BreakingReport,
-        MojudyReport,
-        TedadyReport,
-        SBackList,
-        SBackSell,
-        UnitManager,
-        WStoreDefine,
-        NewDoc
+        DefineAccounts = AllCoding,
+        DefineCostCenter = FloatCenters,
+        DefineProject = FloatProjects,
+        DefinePerson = FloatPersons,
+        ListAccounts = Coding,
+        ListDocs = ListAcc,
+        DetailedAccounts = Account,
+        AccMovement = AccBrowse,
+        FloatAccounts = FloatReport,
+        MainPLReport = GenerateProfitLossReport,
+        CMatrixReport = GenerateTrialBalanceReport,
+        GLedgerReport = LegalDepartments,
+        DefineProduct = AllCommodity,
+        BOrderList = ReceiptList,
+        BOrderRequests = NewBuyRequest,
+        AddBuyRequest = NewBuyRequest,
+        WFactorList = AllFacilities,
+        WTransferList = AllBarTransport,
+        HOList = AllSaleVouchers,
+        HODefine = InsertSaleFactor,
+        HBList = AllPurchaseVouchers,
+        HBDefine = InsertPurchaseVouchers,
+        SOList = AllSalesInvoices,
+        ODefine = ServicesInvoices,
+        TaxManager = Tamudi,
+        AvgPriceCorrecting = ChangeCostPermission,
+        CustomerSaleReport = CommoditySaleReport,
+        PersonSaleReport = SalePersonReport,
+        BreakingReport = CommodityDetail,
+        MojudyReport = StockRial,
+        TedadyReport = stockQuantities,
+        SBackList = BarInSaleVouchers,
+        SBackSell = InsertBarInSaleVouchers,
+        UnitManager = AllCommodityUnits,
+        WStoreDefine = AllWarehouses,
+        AddDoc = NewAcc,
+        NewDoc = NewAcc,
+        EditDoc = EditAcc,
+        ServiceOrder_New = InsertServiceInvoice,
+        ServiceOrder_Edit = EditServiceInvoice,
+        RegisterSellFactor = InsertSaleFactor,
+        ChangeSellFactor = EditSaleFactor,
+        TrBillEditTransfered = DeleteDoc,
+        حذف_فاکتور_فروش = DeleteInvoice,
+        ویرایش_فاکتور_محتوم = ChangeTransferedSellFactor
     }
 
     public enum PermissionUnits
     {
-        Acc,
+        Acc = 0,
         Sal,
-        List,
-        Report,
         Cashier,
-        Dashboard
+        Dashboard,
+        List = Acc,
+        Report = Sal
     }
 
     public enum PersonTypes
@@ -552,9 +554,9 @@ namespace Velviria.Models.Enums.Entities
 
     public enum ProductionReasons
     {
-        Retail,
-        PreparingTheProduct,
-        ProductionLine
+        Retail = 0,
+        ProductionLine,
+        PreparingTheProduct = Retail
     }
 
     public enum PubTradeSellTypes
@@ -579,9 +581,9 @@ namespace Velviria.Models.Enums.Entities
 
     public enum ReportFilterTypes
     {
-        FromToDate,
-        ByDate,
-        ByNumber
+        ByDate = 0,
+        ByNumber,
+        FromToDate = ByDate
     }
 
     public enum SalPaySlipTypes
@@ -621,11 +623,8 @@ namespace Velviria.Models.Enums.Entities
         AccountSefareshBuy,
         POSFloatAccount,
         Buyer,
-        FactorTaxesAccount,
         ProductSells,
         FinalPrice,
-        ExpenseOfTransportation,
-        AdditionalFactorAccount,
         ExReceiveCoding,
         ExCashCoding,
         ExReceiveChequeCoding,
@@ -676,21 +675,24 @@ namespace Velviria.Models.Enums.Entities
         BackOfSell,
         TaxAvarez,
         ReceivableDetail,
-        TaxAvarezDue,
-        DiscountIssuedInSales,
-        CostSell,
-        AddSell,
-        TaxAvarezReceivable,
-        DiscountReceiveInPurchases,
-        CostPurchases,
-        Increase,
         FloatAccount,
         OfferAccount,
         SaleAccount,
-        TaxAccount,
-        DiscountAccount,
-        CostAccount,
-        ExtraAccount
+        TaxAvarezDue = SellTaxCoding,
+        TaxAvarezReceivable = BuyTaxCoding,
+        DiscountIssuedInSales = SellDiscountCoding,
+        DiscountReceiveInPurchases = BuyDiscountCoding,
+        CostSell = SellCostAccount,
+        CostPurchases = BuyCostAccount,
+        AddSell = SellExtraCoding,
+        Increase = BuyExtraCoding,
+        TaxAccount = SellTaxCoding,
+        DiscountAccount = SellDiscountCoding,
+        CostAccount = SellCostAccount,
+        ExtraAccount = SellExtraCoding,
+        FactorTaxesAccount = SellTaxCoding,
+        ExpenseOfTransportation = SellCostAccount,
+        AdditionalFactorAccount = SellExtraCoding
     }
 
     public enum SellFactorOuterTypes
@@ -700,9 +702,9 @@ namespace Velviria.Models.Enums.Entities
         Standing,
         SelfService,
         ReadyToEat,
-        Main,
-        Media1,
-        Media2
+        Main = Standing,
+        Media1 = SelfService,
+        Media2 = ReadyToEat
     }
 
     public enum SellFactorStatuses
@@ -740,17 +742,17 @@ namespace Velviria.Models.Enums.Entities
 
     public enum StatusTypes
     {
-        Undefined = 0,
-        ProfitAndLoss,
+        ProfitAndLoss = 0,
         Perpetual,
-        Active
+        Undefined = ProfitAndLoss,
+        Active = Perpetual
     }
 
     public enum TaxFactorStatuses
     {
-        Success,
-        New,
-        IsNotSend
+        New = 0,
+        Success = New,
+        IsNotSend = New
     }
 
     public enum ThirdParties
@@ -817,7 +819,7 @@ namespace Velviria.Models.Enums.Entities
 
     public enum TxTypes
     {
-        ReyGiriPardakht,
+        ReyGiriPardakht = 0,
         BardashtFee,
         Variz,
         Bardasht,
@@ -828,21 +830,21 @@ namespace Velviria.Models.Enums.Entities
         Payment,
         Hedging,
         Arbitrage,
-        Reygiri,
-        FeeBardasht,
-        FeeVariz,
-        ReyBardasht,
-        FeeBardashtBargasht,
-        FeeForoosh,
-        Pay,
-        Referral
+        Referral,
+        Reygiri = ReyGiriPardakht,
+        FeeBardasht = BardashtFee,
+        FeeVariz = Variz,
+        ReyBardasht = BargashtReyGiri,
+        FeeBardashtBargasht = BargashtBardashtFee,
+        FeeForoosh = SellCommision,
+        Pay = Payment
     }
 
     public enum WarehouseTypes
     {
-        GENERAL,
+        GENERAL = 0,
         INCOMPLETE,
-        Main
+        Main = GENERAL
     }
 
     [Flags]

@@ -2,28 +2,28 @@ namespace Velviria.Models.Enums.Solratix
 {
     public enum AkCategories
     {
-        Tashkhisi,
-        Visit,
+        Visit = 0,
+        Skin,
+        Surgery,
+        PostUp,
+        Laser,
+        Medical,
         Emergency,
         Internal,
         Others,
-        SkinHair,
-        Medical,
-        Examination,
-        Consult,
-        Health,
-        PostUp,
-        Co,
-        Surgery,
         SkinComing,
         SkinFollowup,
-        Skin,
         LaserSkin,
         Main,
         Clinic,
-        Laser,
-        SkinSection,
-        Dr
+        Tashkhisi = Visit,
+        Examination = Visit,
+        SkinHair = Skin,
+        Health = Skin,
+        SkinSection = Skin,
+        Co = Surgery,
+        Dr = Surgery,
+        Consult = PostUp
     }
 
     public enum AkLogTypes
@@ -33,10 +33,10 @@ namespace Velviria.Models.Enums.Solratix
 
     public enum AkNationalities
     {
-        Iran,
-        Iranian,
+        Iranian = 0,
         NonIranian,
-        NotIranian
+        Iran = Iranian,
+        NotIranian = NonIranian
     }
 
     public enum AkOperations
@@ -125,13 +125,13 @@ namespace Velviria.Models.Enums.Solratix
     public enum AkReportStatuses
     {
         None = 0,
-        Accepted,
-        Rejected,
-        Pending,
         Approved,
-        Sent,
-        Disapproved,
-        WaitingForManager
+        Rejected,
+        Pending = None,
+        Sent = None,
+        WaitingForManager = None,
+        Accepted = Approved,
+        Disapproved = Rejected
     }
 
     public enum AkRoles
@@ -147,13 +147,13 @@ namespace Velviria.Models.Enums.Solratix
 
     public enum AkTurnModes
     {
-        Definded,
-        Normal,
-        Counter,
-        Free,
-        NotSend,
-        Unsent,
-        Waiting
+        Definded = 0,
+        Waiting,
+        NotSend = Definded,
+        Unsent = Definded,
+        Free = Definded,
+        Normal = Definded,
+        Counter = Waiting
     }
 
     public enum AkTurnStatuses
@@ -183,22 +183,22 @@ namespace Velviria.Models.Enums.Solratix
 
     public enum AkTurnTypes
     {
-        Header,
-        Normal,
+        Header = 0,
+        Skin,
+        PostUp,
         Emergency,
         Internal,
-        LaserDermatology,
         Treatment,
-        PostUp,
-        SkinMask,
-        Surgery,
-        Visit,
         Coming,
         FollowUp,
-        Skin,
-        Clinic,
-        Surgicial,
-        Restorative
+        Restorative,
+        Visit = Header,
+        Normal = Header,
+        Clinic = Header,
+        SkinMask = Skin,
+        LaserDermatology = Skin,
+        Surgery = PostUp,
+        Surgicial = PostUp
     }
 
     public enum AkUnits
@@ -231,81 +231,81 @@ namespace Velviria.Models.Enums.Solratix
 
     public enum HolidayTypes
     {
-        PublicHoliday,
-        Group,
-        DoctorVacation,
-        Nationally,
-        Manual,
-        DoctorLeave,
-        Public,
-        Org,
-        Doctor,
-        Clinic,
-        Friday,
+        Friday = 0,
         Calendar,
-        ClinicHoliday,
-        DoctorAbsence
+        Clinic,
+        Doctor,
+        PublicHoliday = Calendar,
+        Nationally = Calendar,
+        Public = Calendar,
+        Group = Clinic,
+        Manual = Clinic,
+        Org = Clinic,
+        ClinicHoliday = Clinic,
+        DoctorVacation = Doctor,
+        DoctorLeave = Doctor,
+        DoctorAbsence = Doctor
     }
 
     public enum PreSurgeryTaskStatuses
     {
-        Unknown = 0,
-        Done,
-        UnDone,
-        Paid,
-        NotPaid,
-        Confirmed
+        UnDone = 0,
+        Done = 1,
+        Unknown = UnDone,
+        NotPaid = UnDone,
+        Paid = Done,
+        Confirmed = Done
     }
 
     public enum PreSurgeryTaskTypes
     {
-        Azmayesh,
-        Photogaraphy,
-        Photography,
+        Photography = 0,
+        Laboratory = 1,
         Pledge,
-        Payment,
-        Laboratory,
-        FinalPayment
+        FinalPayment,
+        Photogaraphy = Photography,
+        Azmayesh = Laboratory,
+        Payment = Pledge
     }
 
     public enum SurgeryReceiveTypes
     {
         Instant,
         FromPatientAccount,
-        ToPatientAccount,
+        Return,
         Cash,
         CardToCard,
         PartnerDiscount,
         Prepayment,
         Pledge,
-        Cast,
-        Return,
         Deposit,
-        BinaePishPardakht,
-        Discount
+        ToPatientAccount = Return,
+        BinaePishPardakht = Return,
+        Discount = Return,
+        Cast = Deposit
     }
 
     public enum SurgeryServiceStatus
     {
         None = 0,
-        NotDone,
-        Pending,
         Done,
-        New,
-        NotDoneYet,
-        Waiting,
-        Failed
+        Failed,
+        NotDone = None,
+        Pending = None,
+        New = None,
+        NotDoneYet = None,
+        Waiting = None
     }
 
     public enum SurgeryStatuses
     {
-        Confirm,
-        Done,
-        Waiting,
-        Ready,
-        FinalPatient,
-        Plan,
-        Closed
+        Waiting = 0,
+        Done = 1,
+        Ready = 3,
+        Confirm = Ready,
+        Plan = Ready,
+        FinalPatient = Done,
+        Closed = Done
     }
 
 }

@@ -1,5 +1,4 @@
 using System.Text;
-using Velviria.Models.Dtos.Common;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 

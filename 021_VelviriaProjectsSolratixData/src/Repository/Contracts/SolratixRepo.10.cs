@@ -1,14 +1,6 @@
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Solratix;
-using Velviria.Models.Helpers.Queries.Objective.Details;
-using Velviria.Models.Helpers.Queries.Objective.MonthlyCounter;
-using Velviria.Models.Helpers.Queries.Objective.MonthlyEvals;
-using Velviria.Models.Helpers.Queries.Objective.PersonelEval;
-using Velviria.Models.Helpers.Queries.Objective.PersonelMonthlyEval;
-using Velviria.Models.Helpers.Queries.Operating;
 using Velviria.Projects.Solratix.Data.Dtos;
-using Velviria.Projects.Solratix.Data.Dtos.Counter;
-using Velviria.Projects.Solratix.Data.Helpers.Queries.Operating;
 using Dapper;
 using System.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;

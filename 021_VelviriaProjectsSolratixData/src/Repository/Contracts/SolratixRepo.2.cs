@@ -100,7 +100,7 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
             // Only confirmed tasks are returned, and final payments are left out, so the result
             // holds the payments made before the final one.
             return await context.Set<AkPreSurgeryTasks>()
-                .Where(a=>a.SurgeryId == surgeryId && a.TaskType != AkSurgeryTaskTypes.FinalPayment && a.Status == AkSurgeryTaskStatuses.Confirmed).ToListAsync();
+                .Where(a=>a.SurgeryId == surgeryId && a.TaskType != PreSurgeryTaskTypes.FinalPayment && a.Status == PreSurgeryTaskStatuses.Confirmed).ToListAsync();
         }
 
         public async Task<List<PreSurgeryTaskDto>> GetPreSurgeryTasks(PreSurgeryFindRequest req)

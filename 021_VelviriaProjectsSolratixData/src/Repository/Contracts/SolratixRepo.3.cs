@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace Velviria.Projects.Solratix.Data.Repository.Contracts
 {
-    public class SolratixRepo : ISolratixRepo
+    public partial class SolratixRepo : ISolratixRepo
     {
         private readonly DatabaseContext context;
         private readonly SqlConnection connection;

@@ -255,7 +255,7 @@ AND (@SurgeryStatus IS NULL OR s.Status = @SurgeryStatus)
 	public async Task<int> GetUncomingTurnsCount(int patientId)
 	{
 		return await context.Set<AkTurns>()
-							.Where(a => a.PatientId == patientId && a.TurnStatus == EAkTurnStatus.Waiting)
+							.Where(a => a.PatientId == patientId && a.TurnStatus == AkTurnStatuses.Waiting)
 							.CountAsync();
 	}
 

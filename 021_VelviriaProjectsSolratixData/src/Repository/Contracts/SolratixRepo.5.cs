@@ -1,9 +1,6 @@
 using Velviria.Libs.Data;
-using Velviria.Libs.Data.Helpers;
 using Velviria.Models.Entities;
-using Velviria.Models.Entities.User;
 using Velviria.Models.Enums.Solratix;
-using Velviria.Models.Enums.Range;
 using Velviria.Projects.Solratix.Data.Dtos;
 using System.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
@@ -14,10 +11,6 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Velviria.Models.Entities.SignalRS;
-using Velviria.Models.Entities.WaitingList;
-using Velviria.Models.Enums.Solratix.Reports;
-using Velviria.Models.Enums.Clinic.Patients;
 using Velviria.Models.Helpers;
 using Dapper;
 
@@ -270,32 +263,10 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
         }
 
         /// <summary>
-        /// The passed DTOs are filled in place and returned as a list, so the caller's objects
-        /// change too. Each turn costs two queries.
+        /// Fills each turn's service prices and receipts from the database (see SetPrice), which
+        /// TurnDto's totals are computed from.
         /// </summary>
-        public async Task<List<TurnDto>> GetFinancialTurns(IEnumerable<TurnDto> turns)
-        {
-            foreach (var turn in turns)
-            {
-                // ReceivedAmount is the sum of all receipts for the turn, and is 0 when there are
-                // none.
-                turn.ReceivedAmount = await context.Set<AkTurnReceives>().Where(a => a.TurnId == turn.Turn.Id).SumAsync(a => a.Amount);
-                turn.TurnDuration = turn.Turn.Duration;
-                var s = await context.Set<AkTurnServices>().Where(a => a.TurnId == turn.Turn.Id)
-                    .Select(a => new TurnServiceDto
-                    {
-                        Price = a.Service.Price,
-                        Service = a.Service,
-                        ServiceDuration = a.Service.Duration
-                    }).ToListAsync();
-                turn.Services = s;
-                // TotalPrice is the sum of those current prices. For example, services at 200 and
-                // 300 give 500.
-                turn.TotalPrice = s.Sum(a => a.Price);
-            }
-
-            return turns.ToList();
-        }
+        public async Task<List<TurnDto>> GetFinancialTurns(IEnumerable<TurnDto> turns) => await SetPrice(turns);
 
         public async Task SendCounterTurns(IEnumerable<int> turnIds)
         {

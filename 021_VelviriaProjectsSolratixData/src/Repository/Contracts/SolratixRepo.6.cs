@@ -46,7 +46,7 @@ public partial class SolratixRepo : ISolratixRepo
     /// <summary>
     /// Only surgeries in Plan or Closed status count. Other statuses return false.
     /// </summary>
-    public bool PatientHasSurgery(int id) => context.Set<AkSurgery>().Any(a => a.PatientId == id && (a.Status == AkSurgeryStatuses.Plan || a.Status == AkSurgeryStatuses.Closed));
+    public bool PatientHasSurgery(int id) => context.Set<AkSurgery>().Any(a => a.PatientId == id && (a.Status == SurgeryStatuses.Plan || a.Status == SurgeryStatuses.Closed));
 
     /// <summary>
     /// This is a soft delete. The visit, its services and its receives are flagged together and

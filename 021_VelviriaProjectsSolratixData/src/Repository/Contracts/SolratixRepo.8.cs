@@ -5,8 +5,6 @@ using Velviria.Models.Enums;
 using Velviria.Models.Helpers;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Models.Enums.Solratix;
-using Velviria.Projects.Solratix.Data.Helpers;
-using Velviria.Projects.Solratix.Data.Repositories.Interfaces;
 using Dapper;
 using Microsoft.EntityFrameworkCore;
 using static Dapper.SqlMapper;

@@ -123,28 +123,6 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
                  .FirstOrDefaultAsync());
 
         /// <summary>
-        /// Split queries keep the several collection includes from multiplying rows in one joined
-        /// result.
-        /// </summary>
-        public async Task<List<PatientReceiveDto>> GetPatientReceives(int patientId)
-        {
-            return await context.Set<AkTurns>()
-                .Where(a => a.PatientId.Equals(patientId))
-                .Include(a => a.Descs)
-                .ThenInclude(a => a.User)
-                 .Include(a => a.Services)
-                .ThenInclude(a => a.Service)
-                .Include(a => a.Patient)
-                .Include(a => a.Referral)
-                .Select(a => new PatientReceiveDto
-                {
-                    Receive = a
-                })
-                .AsSplitQuery()
-                .ToListAsync();
-        }
-
-        /// <summary>
         /// Each filter applies only when its field is set, so an empty request returns every
         /// patient, newest first. Phone is skipped on whitespace, while the other text filters are
         /// skipped only on null or empty. Without Skip or Take, all rows from the start are
