@@ -4,6 +4,12 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
 using System.Collections.Generic;
+using Velviria.Modules.Production.Data.Repository;
+using Velviria.Modules.Production.Data.Repository.Contracts;
+using Velviria.Modules.Production.Data.Service;
+using Velviria.Modules.Production.Data.Service.Contracts;
+using Velviria.Modules.Production.Main.ViewModels;
+using Velviria.Modules.Production.Main.Views;
 
 namespace Velviria.Modules.Production.Main
 {
@@ -26,6 +32,17 @@ namespace Velviria.Modules.Production.Main
         {
             // Hands the menu tree built in the constructor to subscribers of MenuItemAddedEvent.
             containerProvider.Resolve<IEventAggregator>().GetEvent<MenuItemAddedEvent>().Publish(menuItems);
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<IProductionRepository, ProductionRepository>();
+            containerRegistry.Register<IProductionService, ProductionService>();
+            containerRegistry.RegisterForNavigation<ProductFormulasView>("ProductFormulasView");
+            containerRegistry.RegisterForNavigation<ProductionsListView>("ProductionsListView");
+            containerRegistry.RegisterDialog<AddProductFormulaDView, AddProductFormulaDViewModel>("AddProductFormulaDView");
+            containerRegistry.RegisterDialog<AddProductionDView, AddProductionDViewModel>("AddProductionDView");
+            containerRegistry.RegisterDialog<ProductionFilterDView, ProductionFilterDViewModel>("ProductionFilterDView");
         }
         #endregion ---[ Public ]---
 

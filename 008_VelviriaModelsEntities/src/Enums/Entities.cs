@@ -109,7 +109,8 @@ namespace Velviria.Models.Enums.Entities
         Enteghal = Issued,
         NotSettled = Issued,
         Owdat = ReverCharge,
-        در_جریان_وصول = Vosul2
+        در_جریان_وصول = Vosul2,
+        Remove = OnPayements + 1
     }
 
     public enum CorporateTypes

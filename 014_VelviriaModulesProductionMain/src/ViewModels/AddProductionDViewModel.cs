@@ -13,8 +13,6 @@ using Velviria.Models.Entities;
 using Prism.Services.Dialogs;
 using Velviria.Modules.Production.Data.Service.Contracts;
 using PersianDateTime;
-using Velviria.Models.Entities.Accounts;
-using Velviria.Models.Dtos.Common.Request;
 using Prism.Commands;
 using Velviria.Models.Dtos.Common.Response;
 using System.Linq;

@@ -136,7 +136,7 @@ namespace Velviria.Modules.Production.Main.ViewModels
             {
                 FromDate = from,
                 UntilDate = until,
-                ProductionReason = (ProductionReasons?)ProductionReason?.Value,
+                ProductionReason = (ProductionReasons?)ProductionReason?.Key,
                 FromUId = FromUId == 0 ? null : FromUId,
                 ProductId = Product?.Id,
                 UntilUId = UntilUId == 0 ? null : UntilUId,

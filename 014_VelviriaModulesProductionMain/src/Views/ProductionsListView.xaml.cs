@@ -1,3 +1,4 @@
+using Velviria.Models.Dtos;
 using Velviria.Modules.Production.Data.Models;
 using Velviria.Modules.Production.Main.ViewModels;
 using Syncfusion.UI.Xaml.Controls.DataPager;

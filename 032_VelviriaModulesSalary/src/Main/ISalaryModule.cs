@@ -3,6 +3,14 @@ using Velviria.Models.Entities;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
+using Velviria.Modules.Salary.Data.Repository;
+using Velviria.Modules.Salary.Data.Repository.Contracts;
+using Velviria.Modules.Salary.Data.Service;
+using Velviria.Modules.Salary.Data.Service.Contracts;
+using Velviria.Modules.Salary.Main.ViewModels;
+using Velviria.Modules.Salary.Main.Views;
+using Velviria.Modules.Salary.ViewModels;
+using Velviria.Modules.Salary.Views;
 
 namespace Velviria.Modules.Salary.Main;
 
@@ -25,6 +33,24 @@ public class ISalaryModule : IModule
     {
         var ea = containerProvider.Resolve<IEventAggregator>();
         ea.GetEvent<MenuItemAddedEvent>().Publish(menuItems);
+    }
+
+    public void RegisterTypes(IContainerRegistry containerRegistry)
+    {
+        containerRegistry.Register<ISalaryRepository, SalaryRepository>();
+        containerRegistry.Register<ISalaryService, SalaryService>();
+        containerRegistry.RegisterForNavigation<RulingsListView>("RulingsListView");
+        containerRegistry.RegisterForNavigation<ShiftListView>("ShiftListView");
+        containerRegistry.RegisterForNavigation<PaySlipView>("PaySlipView");
+        containerRegistry.RegisterForNavigation<PersonelListView>("PersonelListView");
+        containerRegistry.RegisterDialog<AddWorkshopDView, AddWorkshopDViewModel>("AddWorkshopDView");
+        containerRegistry.RegisterDialog<AddTaxRuleDView, AddTaxRuleDViewModel>("AddTaxRuleDView");
+        containerRegistry.RegisterDialog<PersonelTerafficDView>("PersonelTerafficDView");
+        containerRegistry.RegisterDialog<EditPersonelDView, EditPersonelDViewModel>("EditPersonelDView");
+        containerRegistry.RegisterDialog<PersonelContractDView, PersonelContractDViewModel>("PersonelContractDView");
+        containerRegistry.RegisterDialog<AddRulingDView, AddRulingDViewModel>("AddRulingDView");
+        containerRegistry.RegisterDialog<AddShiftDView, AddShiftDViewModel>("AddShiftDView");
+        containerRegistry.RegisterDialog<PersonelPaySlipDView, PersonelPaySlipDViewModel>("PersonelPaySlipDView");
     }
 
     public ISalaryModule()

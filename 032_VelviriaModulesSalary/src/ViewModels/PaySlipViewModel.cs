@@ -13,7 +13,7 @@ namespace Velviria.Modules.Salary.ViewModels;
 /// Lists one pay slip row per contract overlapping the chosen month of the current Persian year,
 /// and lets rows be edited or all temporary slips finalised.
 /// </summary>
-internal class PaySlipViewModel : ViewModelBase, INavigationAware
+internal partial class PaySlipViewModel : ViewModelBase, INavigationAware
 {
     public string From { get; set; }
     public string Until { get; set; }

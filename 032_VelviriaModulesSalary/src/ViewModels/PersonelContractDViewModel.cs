@@ -9,7 +9,6 @@ using Velviria.Modules.Salary.Data.Models;
 using Velviria.Modules.Salary.Data.Service.Contracts;
 using Velviria.Modules.Salary.Models.Dtos;
 using Velviria.Modules.Salary.Views;
-using Velviria.Modules.Salary.Views.Dialogs;
 using PersianDateTime;
 using Prism.Commands;
 using Prism.Mvvm;
