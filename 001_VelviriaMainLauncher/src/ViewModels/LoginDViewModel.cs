@@ -112,7 +112,7 @@ namespace Velviria.Main.Launcher.ViewModels
                 SaveUserKey(User.Id);
             }
 
-            RequestClose?.Invoke(new DialogResult(ButtonResult.OK, dialogParameters));
+            RequestClose?.Invoke(new DialogResult(ButtonResult.Yes, dialogParameters));
         }
 
 
