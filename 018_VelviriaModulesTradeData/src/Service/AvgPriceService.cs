@@ -64,7 +64,7 @@ public class AvgPriceService : IAvgPriceService
                     {
                         // For returns the discount is taken off the value that comes back into
                         // stock.
-                        totalMajors += (double)((a.Quantity * a.AvgPrice) - (a.Discount ?? 0));
+                        totalMajors += (double)((a.Quantity * a.AvgPrice) - a.Discount);
                     }
                     else
                     {
@@ -140,7 +140,7 @@ public class AvgPriceService : IAvgPriceService
                 {
                     if (a.TransactionType == TransactionTypes.FactorReturn)
                     {
-                        totalMajors += (double)((a.Quantity * a.AvgPrice) - (a.Discount ?? 0));
+                        totalMajors += (double)((a.Quantity * a.AvgPrice) - a.Discount);
                     }
                     else
                     {
@@ -333,7 +333,7 @@ public class AvgPriceService : IAvgPriceService
                 {
                     if (a.TransactionType == TransactionTypes.FactorReturn)
                     {
-                        totalMajors += (double)((a.Quantity * a.AvgPrice) - (a.Discount ?? 0));
+                        totalMajors += (double)((a.Quantity * a.AvgPrice) - a.Discount);
                     }
                     else
                     {

@@ -11,7 +11,6 @@ namespace Velviria.Modules.Trade.Data.Service
 {
     public partial class MojudiService : IMojudiService
     {
-        private readonly ITradeRepository tradeRepository;
 
         public IEnumerable<MojudiDto> GetWarehouseMojudi(MojudiFindRequest request)
         {

@@ -10,10 +10,8 @@ using Velviria.Libs.Data;
 
 namespace Velviria.Modules.Trade.Data.Service
 {
-    public class MojudiService: IMojudiService
+    public partial class MojudiService: IMojudiService
     {
-        private readonly ITradeRepository tradeRepository;
-        private readonly ISharedProductionService productionService;
 
         public async Task<List<ProductItemMojudiDto>> GetSimpleProductMojudi(MojudiFindRequest request, List<TrWarehouses> warehouses, List<FloatItems> floatItems)
         {

@@ -1,9 +1,5 @@
-using Velviria.Libs.Data.Repositories;
 using Velviria.Modules.Trade.Data.Models;
 using Velviria.Modules.Trade.Data.Service.Contracts;
-using Velviria.Modules.Trade.Data.Service.Products.Contracts;
-using Velviria.Modules.Trade.Domains;
-using Velviria.Modules.Trade.Domains.Contracts;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Mapster;

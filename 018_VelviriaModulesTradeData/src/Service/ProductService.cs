@@ -6,15 +6,12 @@ using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Trade;
 using Velviria.Models.Entities;
-using Velviria.Models.Entities.TrInv;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Microsoft.EntityFrameworkCore;
 using TrackableEntities;
-using Velviria.Models.Dtos.Common.Request;
-using Velviria.Models.Entities.Bnk;
-using Velviria.Models.Entities.Common;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 using Velviria.Modules.Trade.Data.Repository.Contracts;
 
 

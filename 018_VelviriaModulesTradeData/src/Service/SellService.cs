@@ -14,6 +14,8 @@ namespace Velviria.Modules.Trade.Data.Service
     using Velviria.Models.Enums.Entities;
     using Velviria.Modules.Trade.Data.Models;
     using Velviria.Modules.Trade.Data.Models.Dto;
+    using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
+    using BackOfSellDto = Velviria.Modules.Trade.Data.Models.Dto.BackOfSellDto;
     using Velviria.Modules.Trade.Data.Repository.Contracts;
     using Velviria.Modules.Trade.Data.Service.Contracts;
     using Mapster;
@@ -888,7 +890,7 @@ namespace Velviria.Modules.Trade.Data.Service
         }
 
         /// <inheritdoc />
-        public async Task<(int CustomerSells, int CustomerList, int MarketerList, int MarketerSales, int Remained, decimal SaleAmount, decimal ReceiveAmount)> GetCashierQuantities(int warehouseId, DateTime? date)
+        public async Task<(int Factors, int Artciles, int Back, int BackArticle, int OfflineFactor, decimal Amount, decimal Cash)> GetCashierQuantities(int warehouseId, DateTime? date)
         {
             return await this.tradeRepository.GetCashierQuantities(warehouseId, date);
         }

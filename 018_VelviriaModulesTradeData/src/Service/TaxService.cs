@@ -1,5 +1,4 @@
 using Velviria.Libs.Data;
-using Velviria.Models.Dtos.Forms;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Models;

@@ -8,6 +8,9 @@ using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Models;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
+using BackOfSellDto = Velviria.Modules.Trade.Data.Models.Dto.BackOfSellDto;
+using AnbargardaniDto = Velviria.Modules.Trade.Data.Models.Dto.AnbargardaniDto;
 
 namespace Velviria.Modules.Trade.Data.Repository.Contracts
 {

@@ -1,6 +1,7 @@
 using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Trade;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 
 namespace Velviria.Modules.Trade.Data.Service.Contracts;
 

@@ -3,6 +3,7 @@ using Velviria.Models.Dtos.Trade;
 using Velviria.Modules.Trade.Data.Models;
 using Velviria.Models.Entities;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using BackOfSellDto = Velviria.Modules.Trade.Data.Models.Dto.BackOfSellDto;
 using Velviria.Models.Enums.Entities;
 
 namespace Velviria.Modules.Trade.Data.Service.Contracts;

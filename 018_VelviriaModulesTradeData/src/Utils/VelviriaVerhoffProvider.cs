@@ -1,0 +1,5 @@
+namespace Velviria.Modules.Trade.Data.Utils;
+
+public class VelviriaVerhoffProvider : TaxCollectData.Library.VerhoffProvider
+{
+}
