@@ -3,7 +3,6 @@ using Velviria.Libs.Data.Shared;
 using Velviria.Models.Entities;
 using Velviria.Projects.Caldalin.Models.Dtos;
 using Velviria.Projects.Caldalin.Models.Repository.Contracts;
-using Velviria.Projects.Caldalin.Models.Shared;
 using Microsoft.EntityFrameworkCore;
 
 namespace Velviria.Projects.Caldalin.Models.Repository;

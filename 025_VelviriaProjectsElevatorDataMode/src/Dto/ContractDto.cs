@@ -6,6 +6,10 @@ namespace Velviria.Projects.Elevator.Data.Models.Dto
 {
     public class ContractDto : NumericDto<ElContract>
     {
+        public ContractDto(ElContract contract) : base(contract, 0)
+        {
+        }
+
         public ContractDto(ElContract contract, int row) : base(contract, row)
         {
         }

@@ -5,6 +5,10 @@ namespace Velviria.Projects.Elevator.Data.Models.Dto
 {
     public class ServicemanDto : NumericDto<ElServiceman>
     {
+        public ServicemanDto(ElServiceman item) : base(item, 0)
+        {
+        }
+
         public ServicemanDto(ElServiceman item, int row) : base(item, row)
         {
         }

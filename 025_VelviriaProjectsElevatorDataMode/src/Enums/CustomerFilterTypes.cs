@@ -8,6 +8,9 @@ namespace Velviria.Projects.Elevator.Data.Models.Enums
         /// </summary>
         AllCustomers = 0,
         CustomerGroups = 1,
-        RemainCustomers = 2
+        RemainCustomers = 2,
+        RelatedContract = AllCustomers,
+        ByGroup = CustomerGroups,
+        CustomersWithoutService = RemainCustomers
     }
 }

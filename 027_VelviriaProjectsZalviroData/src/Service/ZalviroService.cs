@@ -149,7 +149,7 @@ namespace Velviria.Projects.Zalviro.Data.Service
             // read.
             foreach (var cell in worksheet.Cells)
             {
-                newRow = cell.EntireRow.StartRow;
+                newRow = cell.Start.Row;
 
                 // Row 1 is the header row and carries no factor data.
                 if (newRow <= 1)

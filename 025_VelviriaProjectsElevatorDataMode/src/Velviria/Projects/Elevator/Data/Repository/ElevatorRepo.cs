@@ -374,12 +374,13 @@ namespace Velviria.Projects.Elevator.Data.Repository
             // Keys on the customer of the most recent closed service before the date, and keeps
             // only customers whose last closed visit was not marked done. Services still open are
             // ignored entirely.
-            var lastServices = await context.Set<ElServiceArticles>()
+            var lastServices = (await context.Set<ElServiceArticles>()
                 .Where(a => a.Service.Date.Date < date.Date && a.Service.Status == ElServiceStatuses.Closed)
                 .Include(a => a.Customer).ThenInclude(a => a.FloatItem)
                 .OrderByDescending(a => a.Service.Date)
+                .ToListAsync())
                 .GroupBy(a => a.Customer)
-                .ToDictionaryAsync(a => a.First().Customer, a => a.First().IsDone);
+                .ToDictionary(a => a.First().Customer, a => a.First().IsDone);
 
             return lastServices.Where(a => !a.Value).Select(a => a.Key).ToList();
         }
@@ -401,8 +402,8 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .Include(a => a.Doc)
                 .ThenInclude(a => a.MergingDoc)
                 .Include(a => a.Doc)
-                .Where(a => ((a.AccountId == request.AccountId && (request.FloatItemId == null || a.Doc.MergingDocId == request.FloatItemId)) ||
-                             (request.FloatItemId != null && a.Doc.MergingDocId == request.FloatItemId && (a.Account.Kol == 1003 || a.Account.Kol == 1004))) &&
+                .Where(a => ((a.AccountId == request.AccountId && (request.PersonId == null || a.Doc.MergingDocId == request.PersonId)) ||
+                             (request.PersonId != null && a.Doc.MergingDocId == request.PersonId && (a.Account.Code.StartsWith("1003") || a.Account.Code.StartsWith("1004")))) &&
                             (request.From == null ? a.Doc.DocDate.Date <= request.Until!.Value.Date : a.Doc.DocDate.Date <= request.Until!.Value.Date))
                 .AsNoTracking()
                 .ToListAsync();
@@ -419,10 +420,10 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .Select(da => { var d = da.Doc; var md = d.MergingDoc; var a = da.Account;
                     // Builds FloatDocArticles per article from the requested float item only, so
                     // each returned article carries just that item's float row.
-                    var fda = request.FloatItemId.HasValue ? da.FloatDocArticles.FirstOrDefault(a => a.ItemId == request.FloatItemId) : null;
+                    var fda = request.PersonId.HasValue ? da.FloatDocArticles.FirstOrDefault(a => a.FloatItemId == request.PersonId) : null;
                     // This lookup runs once per article in memory against the database, so a long
                     // ledger issues one query per row.
-                    var f = request.FloatItemId.HasValue ? context.Set<FloatItems>().FirstOrDefault(a => a.Id == request.FloatItemId.Value) : null;
+                    var f = request.PersonId.HasValue ? context.Set<FloatItems>().FirstOrDefault(a => a.Id == request.PersonId.Value) : null;
                     if (md != null && md.UId > 0)
                     {
                         d.MergingDoc = md;

@@ -1,0 +1,82 @@
+using Velviria.Models.Dtos;
+using Velviria.Models.Entities;
+using Velviria.Projects.Elevator.Data.Models.Dto;
+using Velviria.Projects.Elevator.Data.Models.Inputs;
+
+namespace Velviria.Projects.Elevator.Data.Repository
+{
+    public interface IElevatorRepo
+    {
+        Task<Dictionary<int, List<int>>> GetPersonGroupsDictionary();
+        Task<List<ElPersonGroup>> GetPersonGroups();
+        Task<List<FloatPersons>> GetPersons();
+        List<FloatPersons> GetPersons(int groupId);
+        Task<List<FloatPersons>> GetPersonsAsync(int groupId);
+        Task<ElPersonGroup> InsertPersonGroup(ElPersonGroup group);
+        Task<ElPersonGroup> UpdatePersonGroup(ElPersonGroup editedGroup);
+        Task<IEnumerable<ElContract>> GetCustomerContracts(int id);
+        Task<ElContract> InsertContract(ElContract contract);
+        Task<ElContract> UpdateContract(ElContract editedContract);
+        Task<ElPersonDevice> InsertDevice(ElPersonDevice device);
+        Task<ElPersonDevice> UpdateDevice(ElPersonDevice editedDevice);
+        Task<List<ElPersonDevice>> GetCustomerDevices(int id);
+        Task<ElDeviceInsurance> InsertInsurance(ElDeviceInsurance insurance);
+        Task<ElDeviceInsurance> UpdateInsurance(ElDeviceInsurance editedInsurance);
+        Task<List<ElDeviceInsurance>> GetDeviceInsurances(int deviceId);
+        Task<List<ElServiceman>> GetServicemen();
+        Task<ElServiceman> InsertServiceman(ElServiceman serviceman);
+        Task<List<FloatPersons>> GetFullPersons();
+        Task<Dictionary<int, List<DateRange>>> GetPersonContracts();
+        Task<int> GetNextServiceUId();
+        Task<IEnumerable<ElPersonGroup>> GetSimplePersonGroups();
+        Task<IEnumerable<ElServiceman>> GetSimpleServicemen();
+        Task<List<ElServiceArticles>> GetLatestServiceArticles(List<int> personIds, DateTime date);
+        Task<List<ElContract>> GetPersonContracts(List<int> contractIds);
+        Task<List<ElPersonDevice>> GetPersonDevices(List<int> personIds);
+        Task<List<ElServiceArticles>> GetCustomerServiceArticles(int customerId);
+        Task<TrServices> GetFirstService();
+        Task<ElService> InsertService(ElService newService);
+        Task<List<ElService>> GetServices(ServiceFindRequest request);
+        Task<ElService> GetService(int serviceId);
+        Task<ElService> UpdateService(ElService elService);
+        Task<ElServiceArticles> UpdateServiceArticle(ElServiceArticles serviceArticle);
+        Task<int> GetLatestDocUId();
+        Task<int> GetLatestSellFactorUId();
+        Task RemoveSellFactors(List<int> toRemoveSellFactors);
+        Task<List<FloatPersons>> GetUndoneCustomers(DateTime date);
+        Task<List<FloatPersons>> GetAllPersons();
+        Task<IEnumerable<DocArticleDto>> GetLedgerArticles(DocFindRequest request);
+        Task<int> GetNextRepairUId();
+        Task<IEnumerable<ElRepairUnit>> GetRepairUnits();
+        Task<IEnumerable<ElRepairReason>> GetRepairReasons();
+        Task<List<ElRepair>> GetPersonRepairs(int personId);
+        Task<ElRepairReason> InsertRepairReason(ElRepairReason reason);
+        Task<ElRepairUnit> InsertRepairUnit(ElRepairUnit unit);
+        Task<ElRepair> UpdateRepair(ElRepair repair);
+        Task<ElRepair> InsertRepair(ElRepair repair);
+        Task<IEnumerable<RepairDto>> GetRepairs(ServiceFindRequest req);
+        Task<TrSellFactors> GetSellFactor(int? sellFactorId);
+        Task<FloatPersons> GetPerson(int id);
+        Task<IEnumerable<FloatGroups>> GetFloatGroups();
+        Task<List<ServicePlanDto>> GetReservedPlans(DateTime date);
+        Task<List<int>> GetCustomersThatHasServiceInDate(DateTime date, IEnumerable<int> customerIds);
+        Task<IEnumerable<ElContract>> GetContracts(DateTime startDate, DateTime endDate);
+        Task<IEnumerable<SellListDto>> GetSellFactorList(SellFactorFindRequest request);
+        Task<IEnumerable<FloatPersons>> GetPersons(CustomerFindRequest req);
+        int GetAllPersonsCount(CustomerFindRequest req);
+        Task<Dictionary<int, ElContract>> GetActiveContracts(List<int> personIds);
+        Task<Dictionary<int, DateTime?>> GetFirstExpireInsuranceDates(List<int> personIds);
+        Task<IEnumerable<FloatPersons>> GetGroupPersons(CustomerFindRequest req);
+        Task<Dictionary<int, (DateTime, DateTime)>> GetLatestCustomerContracts();
+        Task<List<FloatPersons>> GetCustomers(List<int> personIds);
+        Task<Dictionary<int, DateTime?>> GetLatestServiceDates(List<int> personIds);
+        Task<Dictionary<int, DateTime?>> GetLatestReservedDates(List<int> personIds);
+        Task<List<int>> GetCustomerIdsInPlan(DateTime date);
+        Task AddCustomerToPlan(int id, DateTime date);
+        Task RemoveCustomerFromPlan(int id, DateTime date);
+        Task<List<ElServicePlan>> GetReservedPlans(int customerId);
+        Task RevertPreviousPlanStatuses(DateTime date, int servicemanId);
+        Task UpdatePlanStatuses(DateTime date, int servicemanId, List<int> customerIds);
+        Task<IEnumerable<ServicemanReportDto>> GetServicemanReport(ServiceFindRequest req);
+    }
+}

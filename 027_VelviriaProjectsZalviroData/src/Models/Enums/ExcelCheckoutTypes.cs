@@ -1,0 +1,8 @@
+namespace Velviria.Projects.Zalviro.Data.Models.Enums
+{
+    public enum ExcelCheckoutTypes
+    {
+        Cash,
+        Check
+    }
+}

@@ -1,0 +1,7 @@
+using Velviria.Models.Entities;
+
+namespace Velviria.Projects.Caldalin.Models.Dtos;
+public class CaldalinChargeDto
+{
+    public CaldalinCharge CaldalinCharge { get; set; }
+}

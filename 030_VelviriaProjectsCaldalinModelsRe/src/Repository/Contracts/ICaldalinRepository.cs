@@ -1,0 +1,11 @@
+using Velviria.Models.Entities;
+using Velviria.Projects.Caldalin.Models.Dtos;
+
+namespace Velviria.Projects.Caldalin.Models.Repository.Contracts;
+public interface ICaldalinRepository
+{
+    Task<CaldalinCharge> AddCharge(CaldalinCharge charge);
+    Task<IEnumerable<CaldalinChargeDto>> GetCharges();
+    Task<List<CaldalinPersons>> GetPersons();
+    Task RemoveCharge(CaldalinCharge charge);
+}
