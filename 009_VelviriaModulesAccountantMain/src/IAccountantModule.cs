@@ -1,7 +1,11 @@
 using Velviria.Core.Events;
 using Velviria.Libs.Core.Events;
 using Velviria.Models.Entities;
-using Velviria.Modules.Accountant.Data.Models.Context;
+using Velviria.Modules.Accountant.Data.Repository;
+using Velviria.Modules.Accountant.Data.Repository.Contract;
+using Velviria.Modules.Accountant.Data.Service.Contracts;
+using Velviria.Modules.Accountant.Data.Services;
+using Velviria.Modules.Accountant.Main.ViewModels;
 using Velviria.Modules.Accountant.Main.Views;
 using Prism.Events;
 using Prism.Ioc;
@@ -53,6 +57,49 @@ public class IAccountantModule : IModule
         });
 
         #endregion
+    }
+
+    public void RegisterTypes(IContainerRegistry containerRegistry)
+    {
+        containerRegistry.Register<IAccountRepository, AccountRepository>();
+        containerRegistry.Register<AccountRepository>();
+        containerRegistry.Register<IAccountService, AccountService>();
+        containerRegistry.Register<IDocService, DocService>();
+        containerRegistry.Register<IFloatService, FloatService>();
+
+        containerRegistry.RegisterForNavigation<CodingView>("CodingView");
+        containerRegistry.RegisterForNavigation<PersonsView>("PersonsView");
+        containerRegistry.RegisterForNavigation<CostCentersView>("CostCentersView");
+        containerRegistry.RegisterForNavigation<ProjectsView>("ProjectsView");
+        containerRegistry.RegisterForNavigation<SelectCodingView>("SelectCodingView");
+        containerRegistry.RegisterForNavigation<TankhahView>("TankhahView");
+        containerRegistry.RegisterForNavigation<AddDocView>("AddDocView");
+        containerRegistry.RegisterForNavigation<DocListView>("DocListView");
+        containerRegistry.RegisterForNavigation<LedgerView>("LedgerView");
+        containerRegistry.RegisterForNavigation<AccTarazView>("AccTarazView");
+        containerRegistry.RegisterForNavigation<FloatsReviewView>("FloatsReviewView");
+        containerRegistry.RegisterForNavigation<AccPLView>("AccPLView");
+        containerRegistry.RegisterForNavigation<MatrixReportView>("MatrixReportView");
+        containerRegistry.RegisterForNavigation<KolLedgerView>("KolLedgerView");
+
+        containerRegistry.RegisterDialog<TankhahCostDView, TankhahCostDViewModel>("TankhahCostDView");
+        containerRegistry.RegisterDialog<MergeDocsDView, MergeDocsDViewModel>("MergeDocsDView");
+        containerRegistry.RegisterDialog<ClosingDView, ClosingDViewModel>("ClosingDView");
+        containerRegistry.RegisterDialog<TransferDocsDView, TransferDocsDViewModel>("TransferDocsDView");
+        containerRegistry.RegisterDialog<TotalBalanceDView, TotalBalanceDViewModel>("TotalBalanceDView");
+        containerRegistry.RegisterDialog<DailyReportDView, DailyReportDViewModel>("DailyReportDView");
+        containerRegistry.RegisterDialog<AddCostCenterDView, AddCostCenterDViewModel>("AddCostCenterDView");
+        containerRegistry.RegisterDialog<AddPersonGroupDView, AddPersonGroupDViewModel>("AddPersonGroupDView");
+        containerRegistry.RegisterDialog<AddProjectDView, AddProjectDViewModel>("AddProjectDView");
+        containerRegistry.RegisterDialog<AddTankhahDView, AddTankhahDViewModel>("AddTankhahDView");
+        containerRegistry.RegisterDialog<AddRoleDView, AddRoleDViewModel>("AddRoleDView");
+        containerRegistry.RegisterDialog<AutoDocDescDView, AutoDocDescDViewModel>("AutoDocDescDView");
+        containerRegistry.RegisterDialog<CodingEditDView, CodingEditDViewModel>("CodingEditDView");
+        containerRegistry.RegisterDialog<CodingTreeDView, CodingTreeDViewModel>("CodingTreeDView");
+        containerRegistry.RegisterDialog<DocFilterDView, DocFilterDViewModel>("DocFilterDView");
+        containerRegistry.RegisterDialog<DocMergeDView, DocMergeDViewModel>("DocMergeDView");
+        containerRegistry.RegisterDialog<EditArticleDView, EditArticleDViewModel>("EditArticleDView");
+        containerRegistry.RegisterDialog<FilterReviewDView, FilterReviewDViewModel>("FilterReviewDView");
     }
 
     /// <summary>

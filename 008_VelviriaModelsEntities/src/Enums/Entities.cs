@@ -173,7 +173,9 @@ namespace Velviria.Models.Enums.Entities
         Temp = Receipt,
         Exchequer = CheckTransfer,
         ServiceFactor = Services,
-        SellServiceFactor = Services
+        SellServiceFactor = Services,
+        دفترروزنامه = General,
+        انتقال = CheckTransfer
     }
 
     public enum DocReferenceTypes
@@ -232,7 +234,8 @@ namespace Velviria.Models.Enums.Entities
         Aadi = Final,
         Pishnevis = PreDoc,
         Drafted = PreDoc,
-        Permanent = Permenant
+        Permanent = Permenant,
+        ثبت_موقت = PreDoc
     }
 
     public enum Educations

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Velviria.Modules.Accountant.Main.Models;
+using Velviria.Models.Enums.Entities;
 
 namespace Velviria.Modules.Accountant.Main.Converters
 {

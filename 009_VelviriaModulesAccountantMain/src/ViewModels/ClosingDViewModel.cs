@@ -364,6 +364,7 @@ internal class ClosingDViewModel : BindableBase, IDialogAware
             opArticles.Add(new AccDocArticles
             {
                 Account = item.Account,
+                AccountId = item.AccountId,
                 Amount = item.Amount,
                 Desc = "آرتیکل  حساب افتتاحیه",
                 Row = opArticles.Count + 1,

@@ -11,7 +11,6 @@ using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Accountant.Data.Models;
 using Velviria.Modules.Accountant.Data.Models.Dto;
 using Velviria.Modules.Accountant.Data.Repository.Contract;
-using Velviria.Modules.Shared.Data.Models.Entities;
 using NumberToWordsLib;
 using PersianToolkit;
 using Prism.Commands;
@@ -26,7 +25,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using DocArticleDto = Velviria.Modules.Accountant.Data.Models.Dto.DocArticleDto;
 
 namespace Velviria.Modules.Accountant.Main.ViewModels
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Data.Shared.Clients;
 using Velviria.Models.Base;
-using Velviria.Models.Documents;
 using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Inputs;

@@ -9,7 +9,6 @@ using Velviria.Modules.Accountant.Data.Events;
 using Velviria.Modules.Accountant.Data.Models;
 using Velviria.Modules.Accountant.Data.Models.Dto;
 using Velviria.Modules.Accountant.Data.Repository;
-using Velviria.Modules.Accountant.Main.Models;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;

@@ -7,7 +7,6 @@ using Velviria.Models.Base;
 using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Entities;
-using Velviria.Models.Entities.Queries;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Accountant.Data.Models.Dto;
 using Velviria.Modules.Accountant.Data.Service.Contracts;

@@ -5,7 +5,6 @@ using System.Linq;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Modules.Accountant.Data.Repository.Contract;
-using Velviria.Modules.Accountant.Main.Views.Dialogs;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Prism.Commands;

@@ -1,15 +1,12 @@
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Modules.Accountant.Data.Service.Contracts;
-using Velviria.Modules.Accountant.Main.Services.Contracts;
-using Velviria.Modules.Shared.Data.UnitOfWork.Contracts;
 using Prism.Commands;
 using Prism.Regions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Velviria.Modules.Accountant.Main.Utils;
 using Prism.Services.Dialogs;
 using Velviria.Models.Entities;
 using Velviria.Models.Dtos;

@@ -1,6 +1,6 @@
 using Velviria.Libs.Core.Extensions;
-using Velviria.Modules.Accountant.Data.Models.Context;
 using Velviria.Modules.Accountant.Data.Models.Dto;
+using Velviria.Models.Dtos;
 using Velviria.Modules.Accountant.Main.ViewModels;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Helpers;
