@@ -47,7 +47,8 @@ namespace Velviria.Models.Entities
         public enum WarehouseFactorTypes
         {
             Normal,
-            Closing
+            Closing,
+            Warehouse_InRemainAuto = Closing
         }
     }
 }

@@ -4,6 +4,12 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
 using System.Collections.Generic;
+using Velviria.Modules.Exchequer.Data.Repository;
+using Velviria.Modules.Exchequer.Data.Repository.Contracts;
+using Velviria.Modules.Exchequer.Data.Service;
+using Velviria.Modules.Exchequer.Data.Service.Contracts;
+using Velviria.Modules.Exchequer.Main.Views;
+using Velviria.Modules.Exchequer.Views;
 
 namespace Velviria.Modules.Exchequer.Main
 {
@@ -27,6 +33,38 @@ namespace Velviria.Modules.Exchequer.Main
         public void OnInitialized(IContainerProvider containerProvider)
         {
             containerProvider.Resolve<IEventAggregator>().GetEvent<MenuItemAddedEvent>().Publish(menuItems);
+        }
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<IExchequerRepository, ExchequerRepository>();
+            containerRegistry.Register<IExchequerService, ExchequerService>();
+            // The screens the menu names and the screens the lists open by name.
+            containerRegistry.RegisterForNavigation<BanksView>("BanksView");
+            containerRegistry.RegisterForNavigation<FPChequesView>("FPChequesView");
+            containerRegistry.RegisterForNavigation<ReceiveView>("ReceiveView");
+            containerRegistry.RegisterForNavigation<ReceiveListView>("ReceiveListView");
+            containerRegistry.RegisterForNavigation<ManagerChequesView>("ManagerChequesView");
+            containerRegistry.RegisterForNavigation<PaymentView>("PaymentView");
+            containerRegistry.RegisterForNavigation<PaymentListView>("PaymentListView");
+            containerRegistry.RegisterForNavigation<PaidChequesView>("PaidChequesView");
+            containerRegistry.RegisterForNavigation<ExReportsView>("ExReportsView");
+            // The dialogs the menu and the view models open by name; each view finds its view
+            // model by the Views -> ViewModels naming.
+            containerRegistry.RegisterDialog<BankToBankDView>("BankToBankDView");
+            containerRegistry.RegisterDialog<ExFilterDView>("ExFilterDView");
+            containerRegistry.RegisterDialog<CheckPrintDView>("CheckPrintDView");
+            containerRegistry.RegisterDialog<CheckPreviewDView>("CheckPreviewDView");
+            containerRegistry.RegisterDialog<AddBankDView>("AddBankDView");
+            containerRegistry.RegisterDialog<AddReceiveDView>("AddReceiveDView");
+            containerRegistry.RegisterDialog<AddPaymentDView>("AddPaymentDView");
+            containerRegistry.RegisterDialog<ReceiveFactorDView>("ReceiveFactorDView");
+            containerRegistry.RegisterDialog<ManageChequeDView>("ManageChequeDView");
+            containerRegistry.RegisterDialog<SelectPersonDView>("SelectPersonDView");
+            containerRegistry.RegisterDialog<ChequeHistoryDView>("ChequeHistoryDView");
+            containerRegistry.RegisterDialog<VosulChequesDView>("VosulChequesDView");
+            containerRegistry.RegisterDialog<PaidChequesVosulDView>("PaidChequesVosulDView");
+            containerRegistry.RegisterDialog<OwdatChequeDView>("OwdatChequeDView");
+            containerRegistry.RegisterDialog<OwdatChequesDView>("OwdatChequesDView");
         }
         public IExchequerModule()
         {

@@ -1,8 +1,6 @@
 using Velviria.Libs.Core.Events;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;
-using Velviria.Libs.Data.Helpers;
-using Velviria.Libs.Data.Service.Contracts;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Velviria.Models.Dtos;
@@ -633,12 +631,12 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     editedCheque.Price = ChequePrice;
                     editedCheque.ReceiptDate = receiptDate;
                     editedCheque = await exService.UpdateCheque(editedCheque, ChequeFromAccount.Account.Id,ChequeToAccount.Account.Id,true);
-                    DialogParameters parameters = new()
+                    DialogParameters fpParameters = new()
                     {
                         { "cheque", editedCheque }
                     };
                     
-                    RequestClose.Invoke(new DialogResult(ButtonResult.OK, parameters));
+                    RequestClose.Invoke(new DialogResult(ButtonResult.OK, fpParameters));
                     return;
                 }
                 #endregion

@@ -5,7 +5,6 @@ using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
 using Velviria.Models.Entities;
-using Velviria.Models.Entities.Filter;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Prism.Commands;
@@ -112,9 +111,9 @@ internal class ExReportsViewModel : ViewModelBase, INavigationAware
             { "allColumns", AllColumns },
             { "activeColumns", ActiveColumns }
         };
-        dialogService.ShowDialog(nameof(Views.GridDView.GridColumnSelectorDView), parameters, r =>
+        dialogService.ShowDialog("GridColumnSelectorDView", parameters, r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
                 ActiveColumns = r.Parameters.GetValue<Columns>("activeColumns");
                 // Also a signal to the view, which is expected to rebuild the grid columns from

@@ -79,7 +79,7 @@ internal class FPChequesViewModel : ViewModelBase, INavigationAware
         }
         dialogService.ShowMessageDialog("هشدار", "آیا از حذف این چک اطمینان دارید؟", MessageButton.OKCancel, async r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
                 await exchequerService.RemoveCheque(obj.Cheque);
                 // The row is removed only after the service call completes. If the call throws,
@@ -158,7 +158,7 @@ internal class FPChequesViewModel : ViewModelBase, INavigationAware
         {
             // A null filter is passed to the service, and only cheques without a PersonId are kept
             // as opening-period cheques.
-            Cheques.AddRange((await exchequerService.GetCheques(null)).Where(a => !a.Cheque.PersonId.HasValue));
+            Cheques.AddRange((await exchequerService.GetCheques((ExFindRequest)null)).Where(a => !a.Cheque.PersonId.HasValue));
             Cheques.Refresh();
             loaded = true;
         }

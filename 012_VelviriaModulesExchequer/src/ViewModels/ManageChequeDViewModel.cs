@@ -4,6 +4,7 @@ using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
+using ChequeDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ChequeDto;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
@@ -467,7 +468,7 @@ internal class ManageChequeDViewModel : BindableBase, IDialogAware
             // list stays empty.
             dialogService.ShowDialog("SelectPersonDView", dialogParameters, r =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     var person = r.Parameters.GetValue<FloatItemGroupDto>("person");
                     result = new List<FloatDocArticles>

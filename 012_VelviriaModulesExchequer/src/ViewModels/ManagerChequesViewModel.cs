@@ -24,6 +24,7 @@ using Velviria.Models.Enums.Entities;
 
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
+using ChequeDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ChequeDto;
 
 namespace Velviria.Modules.Exchequer.ViewModels;
 

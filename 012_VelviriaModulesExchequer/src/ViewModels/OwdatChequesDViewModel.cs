@@ -51,7 +51,7 @@ internal class OwdatChequesDViewModel : BindableBase, IDialogAware
 
         dialogService.ShowMessageDialog("هشدار", "آیا از بازگشت این چک وصول شده به لیست چک های تعیین تکلیف نشده اطمینان دارید؟", MessageBoxButton.OKCancel, async r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
                 // Only the status with the highest Row is removed, so one undo steps back exactly
                 // one stage; First throws if the cheque has no statuses.

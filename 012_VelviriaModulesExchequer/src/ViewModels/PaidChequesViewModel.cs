@@ -121,7 +121,7 @@ internal class PaidChequesViewModel : ViewModelBase, INavigationAware
 
         dialogService.ShowMessageDialog("هشدار", "آیا از بازگشت این چک ها به وصول نشده اطمینان دارید؟", MessageBoxButton.OKCancel, async r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
 
                 foreach (var item in SelectedVosuledCheques.Cast<ChequeDto>())

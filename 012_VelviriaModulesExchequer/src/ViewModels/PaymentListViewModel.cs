@@ -10,7 +10,6 @@ using Velviria.Libs.Data.Shared.Services.Sms.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
-using Velviria.Modules.Exchequer.Common;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
 using MD.PersianDateTime;
@@ -182,7 +181,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
             // The confirmation appears only after every cheque has passed the status check.
             dialogService.ShowMessageDialog("هشدار", "آیا از حذف این پرداخت اطمینان دارید؟", DialogButton.OKCancel, async (r) =>
             {
-                if (r.Result == ButtonResult.OK)
+                if (r.Result == ButtonResult.Yes)
                 {
                     await exchequerService.RemovePayment(obj.Payment);
 

@@ -13,6 +13,7 @@ using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
+using ChequeDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ChequeDto;
 using Velviria.Modules.Exchequer.Events;
 using NumberToWordsLib;
 using Prism.Commands;

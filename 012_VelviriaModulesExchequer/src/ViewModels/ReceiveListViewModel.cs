@@ -6,6 +6,7 @@ using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Exchequer.Data.Models.Dtos;
 using Velviria.Modules.Exchequer.Data.Service.Contracts;
+using ReceiveDto = Velviria.Modules.Exchequer.Data.Models.Dtos.ReceiveDto;
 using NumberToWordsLib;
 using Prism.Commands;
 using Prism.Regions;
@@ -78,7 +79,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
         {
             dialogService.ShowDialog("ExFilterDView", r =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     // A new filter replaces the old one wholesale; Refresh then makes the view
                     // reload from page data built on it.

@@ -1,6 +1,5 @@
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;
-using Velviria.Libs.Data.Constants;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
