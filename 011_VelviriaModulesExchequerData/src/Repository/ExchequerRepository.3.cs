@@ -52,15 +52,13 @@ public partial class ExchequerRepository : Contracts.IExchequerRepository
     }
 
     /// <summary>
-    /// Skip and Take are applied before Count, so this returns the size of the requested page, not
-    /// the total. With 30 rows, Skip 20 and Take 20 gives 10; no Take means no limit.
+    /// The total of the fiscal year's receipts, for the list's page count; the request's Skip and
+    /// Take are not applied.
     /// </summary>
     public int GetReceivesCount(Velviria.Models.Dtos.FindRequest request)
     {
         return context.ExReceives
             .Where(a => !a.IsDeleted && a.SaleMaliId == Libs.Data.ConstValues.SaleMali.Id)
-            .Skip(request.Skip.GetValueOrDefault())
-            .Take(request.Take.GetValueOrDefault(int.MaxValue))
             .Count();
     }
 
