@@ -3,6 +3,15 @@ using Velviria.Core;
 using Velviria.Core.Events;
 using Velviria.Models.Entities;
 using Mapster;
+using MapsterMapper;
+using Velviria.Projects.Argon.Data;
+using Velviria.Projects.Argon.Data.Repository;
+using Velviria.Projects.Argon.Data.Repository.Contracts;
+using Velviria.Projects.Argon.Data.Repository.Helpers;
+using Velviria.Projects.Argon.Data.Services;
+using Velviria.Projects.Argon.Data.Services.Contracts;
+using Velviria.Projects.Argon.Main.ViewModels;
+using Velviria.Projects.Argon.Main.Views;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -87,6 +96,11 @@ namespace Velviria.Projects.Argon.Main
                                     Name = "لیست تهاتر ها",
                                     ActionView = "ArgonOffsetListView"
                                 },
+                                new MainModuleMenus
+                                {
+                                    Name = "لیست اسناد",
+                                    ActionView = "ArgonDocListView"
+                                },
                             }
                         },
                         new MainModuleMenus
@@ -156,6 +170,48 @@ namespace Velviria.Projects.Argon.Main
         {
             // Publishes the list reference itself, so every subscriber receives the same instance.
             containerProvider.Resolve<IEventAggregator>().GetEvent<MenuItemAddedEvent>().Publish(menuItems);
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // The exchange's mapping rules on the global config, and a mapper over it.
+            TypeAdapterConfig.GlobalSettings.Apply(new ArgonMappings());
+            containerRegistry.RegisterInstance<IMapper>(new Mapper());
+            containerRegistry.RegisterSingleton<ArgonClient>();
+            containerRegistry.Register<IArgonRepo, ArgonRepo>();
+            containerRegistry.Register<IBuyRepo, BuyRepo>();
+            containerRegistry.Register<ISellRepo, SellRepo>();
+            containerRegistry.Register<ICommissionRepo, CommissionRepo>();
+            containerRegistry.Register<IOffsetRepo, OffsetRepo>();
+            containerRegistry.Register<IPersonRepository, PersonRepository>();
+            containerRegistry.Register<IArgonService, ArgonService>();
+            containerRegistry.Register<ICommissionService, CommissionService>();
+            containerRegistry.Register<IOffsetService, OffsetService>();
+            containerRegistry.Register<IPersonService, PersonService>();
+            containerRegistry.Register<IBalanceService, BalanceService>();
+            // The screens the menu names.
+            containerRegistry.RegisterForNavigation<ArgonSettingView>("ArgonSettingView");
+            containerRegistry.RegisterForNavigation<ArgonBuyListView>("ArgonBuyListView");
+            containerRegistry.RegisterForNavigation<ArgonSellFactorListView>("ArgonSellFactorListView");
+            containerRegistry.RegisterForNavigation<ArgonReceiveListView>("ArgonReceiveListView");
+            containerRegistry.RegisterForNavigation<ArgonPaymentListView>("ArgonPaymentListView");
+            containerRegistry.RegisterForNavigation<ArgonCommissionListView>("ArgonCommissionListView");
+            containerRegistry.RegisterForNavigation<ArgonOffsetListView>("ArgonOffsetListView");
+            containerRegistry.RegisterForNavigation<ArgonDocListView>("ArgonDocListView");
+            containerRegistry.RegisterForNavigation<ArgonWeightBalanceView>("ArgonWeightBalanceView");
+            // The monitor dialogs the menu names and the compare dialogs the lists open by name.
+            containerRegistry.RegisterDialog<BuyMonitorDView, BuyMonitorDViewModel>("BuyMonitorDView");
+            containerRegistry.RegisterDialog<SellMonitorDView, SellMonitorDViewModel>("SellMonitorDView");
+            containerRegistry.RegisterDialog<ReceiveMonitorDView, ReceiveMonitorDViewModel>("ReceiveMonitorDView");
+            containerRegistry.RegisterDialog<PaymentMonitorDView, PaymentMonitorDViewModel>("PaymentMonitorDView");
+            containerRegistry.RegisterDialog<ArgonOffsetMonitorDView, ArgonOffsetMonitorDViewModel>("ArgonOffsetMonitorDView");
+            containerRegistry.RegisterDialog<ArgonLogMonitorDView, ArgonLogMonitorDViewModel>("ArgonLogMonitorDView");
+            containerRegistry.RegisterDialog<ArgonCollectiveDiscrepancyDView, ArgonCollectiveDiscrepancyDViewModel>("ArgonCollectiveDiscrepancyDView");
+            containerRegistry.RegisterDialog<BuyFactorCompareDView, BuyFactorCompareDViewModel>("BuyFactorCompareDView");
+            containerRegistry.RegisterDialog<SellFactorCompareDView, SellFactorCompareDViewModel>("SellFactorCompareDView");
+            containerRegistry.RegisterDialog<DocCompareDView, DocCompareDViewModel>("DocCompareDView");
+            containerRegistry.RegisterDialog<PaymentCompareDView, PaymentCompareDViewModel>("PaymentCompareDView");
+            containerRegistry.RegisterDialog<ReceiveCompareDView, ReceiveCompareDViewModel>("ReceiveCompareDView");
         }
     }
 }

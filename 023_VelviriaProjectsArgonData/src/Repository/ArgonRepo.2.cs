@@ -114,8 +114,8 @@ namespace Velviria.Projects.Argon.Data.Repository
             // The results of the three queries are cast and concatenated in the order sells, buys,
             // offsets. No reordering by date follows.
             agents.AddRange((IEnumerable<ArgonSellFactorDto>)sells);
-            agents.AddRange((IEnumerable<ArgonSellFactorDto>)buys);
-            agents.AddRange((IEnumerable<ArgonSellFactorDto>)offsets);
+            agents.AddRange(buys.OfType<ArgonSellFactorDto>());
+            agents.AddRange(offsets.OfType<ArgonSellFactorDto>());
             return agents;
         }
 
@@ -133,7 +133,7 @@ namespace Velviria.Projects.Argon.Data.Repository
         {
             return await context.Set<AccDocs>()
                 .Where(a => a.Serial == serial && a.Subject.Equals("کمیسیون فروش"))
-                .Select(a => a.UId)
+                .Select(a => (int?)a.UId)
                 .FirstOrDefaultAsync();
         }
 

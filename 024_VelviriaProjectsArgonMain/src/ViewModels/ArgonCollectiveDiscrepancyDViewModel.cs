@@ -5,7 +5,6 @@ using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using System;
 using System.Collections.ObjectModel;
-using Velviria.Models.Dtos.Common.Interface;
 
 namespace Velviria.Projects.Argon.Main.ViewModels
 {

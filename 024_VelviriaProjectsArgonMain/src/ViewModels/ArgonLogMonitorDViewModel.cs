@@ -1,4 +1,3 @@
-using Velviria.Models.Dtos.Common.Interface;
 using Velviria.Projects.Argon.Data.Models;
 using Velviria.Projects.Argon.Data.Models.Dtos;
 using Velviria.Projects.Argon.Data.Services.Contracts;
@@ -16,7 +15,7 @@ namespace Velviria.Projects.Argon.Main.ViewModels
     /// Dialog that lists platform log files by number range and shows the lines of the selected
     /// file.
     /// </summary>
-    internal class ArgonLogMonitorDViewModel : BindableBase, IDialogAware
+    internal partial class ArgonLogMonitorDViewModel : BindableBase, IDialogAware
     {
         public class LogModel
         {

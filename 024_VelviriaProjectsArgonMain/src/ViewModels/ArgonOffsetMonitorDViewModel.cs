@@ -19,7 +19,7 @@ using Velviria.Projects.Argon.Data.Repository.Contracts;
 namespace Velviria.Projects.Argon.Main.ViewModels;
 
 [NavPage("VelviriaCross", "فرایند بررسی خرید های پلتفرم و داریک", "فرایند بررسی خرید های پلتفرم و داریک", "sales")]
-internal class ArgonOffsetMonitorDViewModel : BindableBase, IDialogAware
+internal partial class ArgonOffsetMonitorDViewModel : BindableBase, IDialogAware
 {
     #region Props
     public ObservableCollection<LogModel> MainLogs { get; set; }

@@ -23,7 +23,7 @@ namespace Velviria.Projects.Argon.Main.ViewModels
     /// It logs invoice IDs found on only one side, then field differences for invoices found on
     /// both.
     /// </summary>
-    class BuyMonitorDViewModel : BindableBase, IDialogAware
+    partial class BuyMonitorDViewModel : BindableBase, IDialogAware
     {
 
         #region Params

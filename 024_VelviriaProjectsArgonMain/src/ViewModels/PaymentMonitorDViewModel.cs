@@ -17,7 +17,7 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 	/// Dialog that reconciles book payments against platform withdrawals for a Persian date range,
 	/// writing summary lines to MainLogs and per-record findings to TxLogs.
 	/// </summary>
-	internal class PaymentMonitorDViewModel : BindableBase, IDialogAware
+	internal partial class PaymentMonitorDViewModel : BindableBase, IDialogAware
 	{
 		private string txLogSubject;
 

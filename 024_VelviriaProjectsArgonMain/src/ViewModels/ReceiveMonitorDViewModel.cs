@@ -16,7 +16,7 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 	/// Dialog that reconciles book receipts against platform deposits for a Persian date range,
 	/// writing summary lines to MainLogs and per-record findings to TxLogs.
 	/// </summary>
-	internal class ReceiveMonitorDViewModel : BindableBase, IDialogAware
+	internal partial class ReceiveMonitorDViewModel : BindableBase, IDialogAware
 	{
 		private string txLogSubject;
 
