@@ -3,6 +3,8 @@ using Velviria.Libs.Data;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Solratix;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;
+using Velviria.Projects.Solratix.Main.ViewModels;
+using Velviria.Projects.Solratix.Main.Views;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -39,6 +41,55 @@ namespace Velviria.Projects.Solratix.Main
             // Needs ConstValues.User.Id to be set before this module initializes.
             var person = await repo.GetPersonel(ConstValues.User.Id);
             PermissionChecker.SetPermissions(person);
+        }
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<ISolratixRepo, SolratixRepo>();
+            containerRegistry.RegisterForNavigation<PermissionGroupsView>("PermissionGroupsView");
+            containerRegistry.RegisterForNavigation<ClinicListView>("ClinicListView");
+            containerRegistry.RegisterForNavigation<ServicesListView>("ServicesListView");
+            containerRegistry.RegisterForNavigation<PersonelListView>("PersonelListView");
+            containerRegistry.RegisterForNavigation<DoctorListView>("DoctorListView");
+            containerRegistry.RegisterForNavigation<PatientListView>("PatientListView");
+            containerRegistry.RegisterForNavigation<TurnListView>("TurnListView");
+            containerRegistry.RegisterForNavigation<SurgeryListView>("SurgeryListView");
+            containerRegistry.RegisterForNavigation<PostUpListView>("PostUpListView");
+            containerRegistry.RegisterForNavigation<PersonelCounterListView>("PersonelCounterListView");
+            containerRegistry.RegisterForNavigation<ManagerCounterListView>("ManagerCounterListView");
+            containerRegistry.RegisterForNavigation<SurgeryCounterListView>("SurgeryCounterListView");
+            containerRegistry.RegisterForNavigation<SurgeryManagerCounterListView>("SurgeryManagerCounterListView");
+            containerRegistry.RegisterForNavigation<SkinTurnListView>("SkinTurnListView");
+            containerRegistry.RegisterForNavigation<SurgeryReportView>("SurgeryReportView");
+            containerRegistry.RegisterForNavigation<DoctorSurgeryReportView>("DoctorSurgeryReportView");
+            containerRegistry.RegisterDialog<HolidaysDView, HolidaysDViewModel>("HolidaysDView");
+            containerRegistry.RegisterDialog<AddTurnDView, AddTurnDViewModel>("AddTurnDView");
+            containerRegistry.RegisterDialog<AddSkinTurnDView, AddSkinTurnDViewModel>("AddSkinTurnDView");
+            containerRegistry.RegisterDialog<AddDoctorDView, AddDoctorDViewModel>("AddDoctorDView");
+            containerRegistry.RegisterDialog<AddPersonelDView, AddPersonelDViewModel>("AddPersonelDView");
+            containerRegistry.RegisterDialog<AddPostUpDView, AddPostUpDViewModel>("AddPostUpDView");
+            containerRegistry.RegisterDialog<AddSurgeryDView, AddSurgeryDViewModel>("AddSurgeryDView");
+            containerRegistry.RegisterDialog<PatientProfileDView, PatientProfileDViewModel>("PatientProfileDView");
+            containerRegistry.RegisterDialog<TurnComingDView, TurnComingDViewModel>("TurnComingDView");
+            containerRegistry.RegisterDialog<TurnConfirmDView, TurnConfirmDViewModel>("TurnConfirmDView");
+            containerRegistry.RegisterDialog<TurnFollowUpDView, TurnFollowUpDViewModel>("TurnFollowUpDView");
+            containerRegistry.RegisterDialog<TurnProfileDView, TurnProfileDViewModel>("TurnProfileDView");
+            containerRegistry.RegisterDialog<SkinReceiveDView, SkinReceiveDViewModel>("SkinReceiveDView");
+            containerRegistry.RegisterDialog<SkinTurnWarehouseDView, SkinTurnWarehouseDViewModel>("SkinTurnWarehouseDView");
+            containerRegistry.RegisterDialog<PreSurgeryDView, PreSurgeryDViewModel>("PreSurgeryDView");
+            containerRegistry.RegisterDialog<SurgeryCheckListDView, SurgeryCheckListDViewModel>("SurgeryCheckListDView");
+            containerRegistry.RegisterDialog<SurgeryConfirmDView, SurgeryConfirmDViewModel>("SurgeryConfirmDView");
+            containerRegistry.RegisterDialog<SurgeryProfileDView, SurgeryProfileDViewModel>("SurgeryProfileDView");
+            containerRegistry.RegisterDialog<SurgeryReceiveDView, SurgeryReceiveDViewModel>("SurgeryReceiveDView");
+            containerRegistry.RegisterDialog<SurgeryPaymentDetailsDView, SurgeryPaymentDetailsDViewModel>("SurgeryPaymentDetailsDView");
+            containerRegistry.RegisterDialog<SurgeryReportDView, SurgeryReportDViewModel>("SurgeryReportDView");
+            containerRegistry.RegisterDialog<ShowCheckListDView, ShowCheckListDViewModel>("ShowCheckListDView");
+            containerRegistry.RegisterDialog<PostUpCheckListDView, PostUpCheckListDViewModel>("PostUpCheckListDView");
+            containerRegistry.RegisterDialog<SendCounterDView, SendCounterDViewModel>("SendCounterDView");
+            containerRegistry.RegisterDialog<SendSurgeryCounterDView, SendSurgeryCounterDViewModel>("SendSurgeryCounterDView");
+            containerRegistry.RegisterDialog<PersonelEditCounterDView, PersonelEditCounterDViewModel>("PersonelEditCounterDView");
+            containerRegistry.RegisterDialog<ManagerCheckCounterDView, ManagerCheckCounterDViewModel>("ManagerCheckCounterDView");
+            containerRegistry.RegisterDialog<SurgeryCounterDView, SurgeryCounterDViewModel>("SurgeryCounterDView");
+            containerRegistry.RegisterDialog<ManagerSurgeryCounterDView, ManagerSurgeryCounterDViewModel>("ManagerSurgeryCounterDView");
         }
         public ISolratixModule()
         {

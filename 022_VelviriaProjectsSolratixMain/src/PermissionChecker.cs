@@ -17,7 +17,7 @@ namespace Velviria.Projects.Solratix.Main
         static AkPermissions permissions;
         public static void SetPermissions(AkPersonels person)
         {
-            permissions = person.Permissions;
+            permissions = person?.Permissions ?? default;
         }
 
         /// <summary>

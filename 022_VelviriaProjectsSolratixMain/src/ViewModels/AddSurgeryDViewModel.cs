@@ -5,7 +5,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;
 using Velviria.Projects.Solratix.Data.Dtos;
-using Velviria.Projects.Solratix.Data.MessageResources;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;
 using Velviria.Projects.Solratix.Main.Views;
 using Velviria.Models.Entities;
@@ -19,7 +18,6 @@ using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.ScrollAxis;
 using Syncfusion.Windows.Controls;
 using System.Windows;
-using Velviria.Libs.Data.Statics;
 
 
 namespace Velviria.Projects.Solratix.Main.ViewModels;

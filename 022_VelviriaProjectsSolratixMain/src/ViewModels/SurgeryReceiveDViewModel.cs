@@ -6,7 +6,6 @@ using Velviria.Models.Enums.Solratix;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;
-using Velviria.Projects.Solratix.Main.ViewModels.Base;
 using Velviria.Projects.Solratix.Main.Views;
 using PersianDateTime;
 using Prism.Commands;

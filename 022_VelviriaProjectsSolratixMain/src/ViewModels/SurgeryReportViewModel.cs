@@ -7,7 +7,6 @@ using Velviria.Libs.Data;
 using Velviria.Models.Dtos.Common;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Solratix;
-using Velviria.Models.Extensions;
 using Velviria.Projects.Solratix.Data;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;

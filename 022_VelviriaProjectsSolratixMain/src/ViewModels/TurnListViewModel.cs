@@ -15,7 +15,7 @@ using Prism.Services.Dialogs;
 using Syncfusion.UI.Xaml.Grid;
 using System.Collections.ObjectModel;
 
-[assembly: InternalsVisibleTo("Velviria.Projects.Solratix.Main.Net.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Velviria.Projects.Solratix.Main.Net.Tests")]
 namespace Velviria.Projects.Solratix.Main.ViewModels
 {
     internal class TurnListViewModel : ViewModelBase, INavigationAware

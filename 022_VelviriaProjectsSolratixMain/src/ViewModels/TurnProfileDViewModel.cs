@@ -9,6 +9,7 @@ using Velviria.Libs.Data;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
 using Velviria.Models.Enums.Solratix;
+using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Data.Repository.Contracts;
