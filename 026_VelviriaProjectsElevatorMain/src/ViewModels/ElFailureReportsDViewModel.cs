@@ -141,6 +141,8 @@ class ElFailureReportsDViewModel : ViewModelBase, IDialogAware
 
     #region Priv Props 
     private DateTime date = DateTime.Now;
+    private readonly IElevatorService service;
+    private readonly IDialogService dialogService;
     #endregion
 
     #region Ctor

@@ -80,7 +80,7 @@ internal sealed class ElFailureReportsViewModel : ViewModelBase, INavigationAwar
         };
         this.dialogService.ShowDialog(nameof(ElFailureReportsDView), parameters, r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
                 RefreshCommand.Execute();
             }
@@ -92,7 +92,7 @@ internal sealed class ElFailureReportsViewModel : ViewModelBase, INavigationAwar
         // No parameters are passed, so the dialog opens without a report to edit.
         this.dialogService.ShowDialog(nameof(ElFailureReportsDView), r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
                 RefreshCommand.Execute();
             }

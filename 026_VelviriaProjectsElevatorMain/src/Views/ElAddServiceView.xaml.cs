@@ -2,7 +2,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
 using Velviria.Projects.Elevator.Main.ViewModels;
-using Velviria.Projects.Elevator.Main.Views.TECWindows;
 using Ionic.Zlib;
 using Syncfusion.UI.Xaml.Grid;
 using System.Windows;

@@ -1,7 +1,6 @@
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
 using Velviria.Projects.Elevator.Main.ViewModels;
-using Velviria.Projects.Elevator.Main.Views.TECWindows;
 using Syncfusion.UI.Xaml.Controls.DataPager;
 using Syncfusion.UI.Xaml.Grid;
 using System.ComponentModel;

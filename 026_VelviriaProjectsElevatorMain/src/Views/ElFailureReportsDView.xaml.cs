@@ -3,7 +3,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
 using Velviria.Projects.Elevator.Main.ViewModels;
-using Velviria.Projects.Elevator.Main.Views.TECWindows;
 using Ionic.Zlib;
 using System.Windows;
 using System.Windows.Controls;

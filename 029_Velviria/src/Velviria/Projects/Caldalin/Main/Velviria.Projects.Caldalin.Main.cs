@@ -3,6 +3,12 @@ using Velviria.Models.Entities;
 using Prism.Ioc;
 using Prism.Modularity;
 using System.Collections.Generic;
+using Velviria.Projects.Caldalin.Main.ViewModels;
+using Velviria.Projects.Caldalin.Main.Views;
+using Velviria.Projects.Caldalin.Models.Repository;
+using Velviria.Projects.Caldalin.Models.Repository.Contracts;
+using Velviria.Projects.Caldalin.Models.Service;
+using Velviria.Projects.Caldalin.Models.Service.Contracts;
 
 namespace Velviria.Projects.Caldalin.Main
 {
@@ -27,6 +33,15 @@ namespace Velviria.Projects.Caldalin.Main
             // Subscribers receive the same list instance the constructor built, with the whole
             // menu tree in one event.
             eventAggregator.GetEvent<MenuItemAddedEvent>().Publish(menuItems);
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<ICaldalinRepository, CaldalinRepository>();
+            containerRegistry.Register<ICaldalinService, CaldalinService>();
+            containerRegistry.RegisterForNavigation<CaldalinPersonsListView>("CaldalinPersonsListView");
+            containerRegistry.RegisterForNavigation<CaldalinChargeListView>("CaldalinChargeListView");
+            containerRegistry.RegisterDialog<CaldalinChargeDView, CaldalinChargeDViewModel>("CaldalinChargeDView");
         }
 
         public ICaldalinModule()

@@ -46,7 +46,7 @@ namespace Velviria.Projects.Caldalin.Main.ViewModels
             dialogService.ShowMessageDialog(
                 "هشدار",
                 "آیا از حذف این عملیات اطمینان دارید؟",
-                Prism.Services.Dialogs.MessageBoxButton.YesNo,
+                System.Windows.MessageBoxButton.YesNo,
                 r =>
             {
                 // Only a Yes answer removes anything. The row is dropped from Charges right after

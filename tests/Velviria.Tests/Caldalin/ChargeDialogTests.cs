@@ -1,0 +1,44 @@
+using System.Runtime.CompilerServices;
+using Microsoft.Extensions.DependencyInjection;
+using Velviria.Libs.Data;
+using Velviria.Libs.Data.Shared.Services.Account.Contracts;
+using Velviria.Libs.Data.Shared.Services.Float.Contracts;
+using Velviria.Models.Entities;
+using Velviria.Models.Enums.Entities;
+using Velviria.Projects.Caldalin.Models.Repository;
+using Velviria.Projects.Caldalin.Models.Repository.Contracts;
+using Velviria.Projects.Caldalin.Models.Service;
+using Velviria.Projects.Caldalin.Models.Service.Contracts;
+using Xunit;
+
+namespace Velviria.Tests.Caldalin;
+
+public class ChargeDialogTests
+{
+    [Fact]
+    public async Task The_charge_dialog_offers_person_groups_and_as_debit_accounts_only_those_linked_to_the_chosen_group()
+    {
+        // Registered as the launcher (shared services) and ICaldalinModule (the Caldalin ones) do.
+        using var db = new TestDb(s =>
+        {
+            s.AddSingleton((DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection)));
+            Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+            s.AddScoped<ICaldalinRepository, CaldalinRepository>();
+            s.AddScoped<ICaldalinService, CaldalinService>();
+        });
+        var residents = new AccAccounts { Code = "1301", Desc = "ساکنین" };
+        var income = new AccAccounts { Code = "6101", Desc = "درآمد شارژ" };
+        var block = new FloatGroups { Name = "بلوک A", FloatType = FloatTypes.Person, GroupAccounts = [new() { Account = residents }] };
+        db.Context.AddRange(residents, income, block, new FloatGroups { Name = "پروژه", FloatType = FloatTypes.Project });
+        db.Context.SaveChanges();
+
+        // As CaldalinChargeDViewModel loads them and filters the debit accounts on choosing the group.
+        var group = Assert.Single(db.Get<ISharedFloatService>().GetFloatGroupsWithAccounts());
+        var accounts = (await db.Get<ISharedAccountService>().GetRawAccountsWithParent(true)).Result;
+        var debit = accounts.Where(x => group.GroupAccounts.Select(a => a.AccountId).Contains(x.Account.Id));
+
+        Assert.Equal("بلوک A", group.Name);
+        Assert.Equal(["1301", "6101"], accounts.Select(a => a.Account.Code).Order());
+        Assert.Equal(["1301"], debit.Select(a => a.Account.Code));
+    }
+}
