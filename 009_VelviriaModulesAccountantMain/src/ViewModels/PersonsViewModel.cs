@@ -156,8 +156,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
         {
             if (obj == null) return;
             var person = await accountRepository.GetPerson(obj.FloatItemId);
-            // A person without personnel records has no contracts; only the first record is passed
-            // to the dialog.
+            // A person without personnel records has no contracts; the dialog works on the
+            // person's first record.
             if (person.Personels == null || !person.Personels.Any())
             {
                 dialogService.ShowMessageDialog("هشدار", "اطلاعات پرسنلی وارد نشده است");
@@ -166,7 +166,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
             var param = new DialogParameters()
             {
-               { "personel", person.Personels.First() }
+               { "person", person }
             };
             dialogService.ShowDialog("PersonelContractDView", param, rs =>
             {
