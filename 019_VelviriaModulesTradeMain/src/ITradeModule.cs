@@ -10,6 +10,12 @@ using Velviria.Modules.Trade.Main.Views;
 using Stimulsoft.Base;
 using Velviria.Libs.Data;
 using Velviria.Models.Enums;
+using Velviria.Modules.Trade.Data.Repository;
+using Velviria.Modules.Trade.Data.Repository.Contracts;
+using Velviria.Modules.Trade.Data.Service;
+using Velviria.Modules.Trade.Data.Service.Contracts;
+using Velviria.Modules.Trade.Main.ViewModels;
+using Velviria.Modules.Trade.Main.Views.Sells;
 
 namespace Velviria.Modules.Trade.Main;
 
@@ -18,7 +24,7 @@ namespace Velviria.Modules.Trade.Main;
 /// string used in that request. OnInitialized runs at that point, not at shell startup.
 /// </summary>
 [Module(ModuleName = "ITradeModule", OnDemand = true)]
-public class ITradeModule : IModule
+public partial class ITradeModule : IModule
 {
     /// <summary>
     /// This menu tree is sent to the shell in OnInitialized. Each node has either Children (a
@@ -311,4 +317,73 @@ public class ITradeModule : IModule
         }
 
     }
+    public void RegisterTypes(IContainerRegistry containerRegistry)
+    {
+        containerRegistry.Register<ITradeRepository, TradeRepository>();
+        containerRegistry.Register<IAvgPriceService, AvgPriceService>();
+        containerRegistry.Register<AvgPriceService>();
+        containerRegistry.Register<IProductService, ProductService>();
+        containerRegistry.Register<IBuyService, BuyService>();
+        containerRegistry.Register<ISellService, SellService>();
+        containerRegistry.Register<IMojudiService, MojudiService>();
+        containerRegistry.Register<IWarehouseService, WarehouseService>();
+        containerRegistry.Register<ITradeReportService, TradeReportService>();
+        containerRegistry.Register<ITaxService, TaxService>();
+        containerRegistry.Register<IPosService, PosService>();
+        containerRegistry.Register<IPubTradeService, PubTradeService>();
+
+        containerRegistry.RegisterForNavigation<AnbargardaniView>("AnbargardaniView");
+        containerRegistry.RegisterForNavigation<BackOfBuyListView>("BackOfBuyListView");
+        containerRegistry.RegisterForNavigation<BackOfBuysView>("BackOfBuysView");
+        containerRegistry.RegisterForNavigation<BackOfSellListView>("BackOfSellListView");
+        containerRegistry.RegisterForNavigation<BackOfSellsView>("BackOfSellsView");
+        containerRegistry.RegisterForNavigation<BreakingReportView>("BreakingReportView");
+        containerRegistry.RegisterForNavigation<BuyHavaleConfirmListView>("BuyHavaleConfirmListView");
+        containerRegistry.RegisterForNavigation<BuyHavaleListView>("BuyHavaleListView");
+        containerRegistry.RegisterForNavigation<BuyHavaleView>("BuyHavaleView");
+        containerRegistry.RegisterForNavigation<BuyOrderListView>("BuyOrderListView");
+        containerRegistry.RegisterForNavigation<BuyOrderView>("BuyOrderView");
+        containerRegistry.RegisterForNavigation<BuyRequestsView>("BuyRequestsView");
+        containerRegistry.RegisterForNavigation<CashierDailyReportView>("CashierDailyReportView");
+        containerRegistry.RegisterForNavigation<CustomerSellReportView>("CustomerSellReportView");
+        containerRegistry.RegisterForNavigation<FPMojudiView>("FPMojudiView");
+        containerRegistry.RegisterForNavigation<HavaleConfirmListView>("HavaleConfirmListView");
+        containerRegistry.RegisterForNavigation<MarketersView>("MarketersView");
+        containerRegistry.RegisterForNavigation<MojudiControlView>("MojudiControlView");
+        containerRegistry.RegisterForNavigation<MojudiRialiView>("MojudiRialiView");
+        containerRegistry.RegisterForNavigation<MojudiTedadiView>("MojudiTedadiView");
+        containerRegistry.RegisterForNavigation<AddBuyRequestView>("AddBuyRequestView");
+        containerRegistry.RegisterForNavigation<AddPreOrderView>("AddPreOrderView");
+        containerRegistry.RegisterForNavigation<WarehousesView>("WarehousesView");
+
+        containerRegistry.RegisterDialog<AddBackOfSellDView, AddBackOfSellDViewModel>("AddBackOfSellDView");
+        containerRegistry.RegisterDialog<AddFactorArticleDView, AddFactorArticleDViewModel>("AddFactorArticleDView");
+        containerRegistry.RegisterDialog<AddMarketerDView, AddMarketerDViewModel>("AddMarketerDView");
+        containerRegistry.RegisterDialog<AddMarketerGroupDView, AddMarketerGroupDViewModel>("AddMarketerGroupDView");
+        containerRegistry.RegisterDialog<AddProductCatDView, AddProductCatDViewModel>("AddProductCatDView");
+        containerRegistry.RegisterDialog<AddProductDView, AddProductDViewModel>("AddProductDView");
+        containerRegistry.RegisterDialog<AddServiceArticleDView, AddServiceArticleDViewModel>("AddServiceArticleDView");
+        containerRegistry.RegisterDialog<AddServiceDView, AddServiceDViewModel>("AddServiceDView");
+        containerRegistry.RegisterDialog<AddTankhahCostDView, AddTankhahCostDViewModel>("AddTankhahCostDView");
+        containerRegistry.RegisterDialog<AddWarehouseDView, AddWarehouseDViewModel>("AddWarehouseDView");
+        containerRegistry.RegisterDialog<AnbargardaniListDView, AnbargardaniListDViewModel>("AnbargardaniListDView");
+        containerRegistry.RegisterDialog<BarcodePrintDView, BarcodePrintDViewModel>("BarcodePrintDView");
+        containerRegistry.RegisterDialog<BuyRequestItemsDView, BuyRequestItemsDViewModel>("BuyRequestItemsDView");
+        containerRegistry.RegisterDialog<CashAccessoryDView, CashAccessoryDViewModel>("CashAccessoryDView");
+        containerRegistry.RegisterDialog<CashierDailyReportDView, CashierDailyReportDViewModel>("CashierDailyReportDView");
+        containerRegistry.RegisterDialog<CashierDeskDView, CashierDeskDViewModel>("CashierDeskDView");
+        containerRegistry.RegisterDialog<CashierFactorListDView, CashierFactorListDViewModel>("CashierFactorListDView");
+        containerRegistry.RegisterDialog<CashierPosSettingsDView, CashierPosSettingsDViewModel>("CashierPosSettingsDView");
+        containerRegistry.RegisterDialog<CashierSelectPosDView, CashierSelectPosDViewModel>("CashierSelectPosDView");
+        containerRegistry.RegisterDialog<CompleteOrdersDView, CompleteOrdersDViewModel>("CompleteOrdersDView");
+        containerRegistry.RegisterDialog<ExternalFactorsDView, ExternalFactorsDViewModel>("ExternalFactorsDView");
+        containerRegistry.RegisterDialog<FactorFilterDView, FactorFilterDViewModel>("FactorFilterDView");
+        containerRegistry.RegisterDialog<FactorTransferDView, FactorTransferDViewModel>("FactorTransferDView");
+        containerRegistry.RegisterDialog<SelectDateDView, SelectDateDViewModel>("SelectDateDView");
+        containerRegistry.RegisterDialog<Velviria.Modules.Trade.Main.UserControls.Sell.ContractSalesman.PosDevicesDView>("PosDevicesDView");
+
+        RegisterTypesB(containerRegistry);
+    }
+
+    partial void RegisterTypesB(IContainerRegistry containerRegistry);
 }

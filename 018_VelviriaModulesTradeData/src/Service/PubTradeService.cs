@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace Velviria.Modules.Trade.Data.Service
 {
-    internal class PubTradeService : IPubTradeService
+    public class PubTradeService : IPubTradeService
     {
         public PubTradeService()
         {

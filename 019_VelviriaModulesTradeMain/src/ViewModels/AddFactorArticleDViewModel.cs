@@ -1514,7 +1514,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 set { SetProperty(ref selectedText, value); }
             }
 
-            public VarInput(TrVariables var, TrVariableValues selectedValue, string selectedText)
+            public VarInput(TrVariables var, TrVariableValues selectedValue = null, string selectedText = null)
             {
                 Var = var;
                 SelectedValue = selectedValue;

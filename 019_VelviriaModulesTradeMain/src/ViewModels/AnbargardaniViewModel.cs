@@ -3,7 +3,6 @@ using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Data;
 using Velviria.Modules.Trade.Data.Models.Dto;
 using Velviria.Modules.Trade.Data.Service.Contracts;
-using Velviria.Models.Attributes;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Microsoft.EntityFrameworkCore;

@@ -1,5 +1,6 @@
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using BackOfSellDto = Velviria.Modules.Trade.Data.Models.Dto.BackOfSellDto;
 using Velviria.Libs.Core.Helpers;
 using System.Windows;
 using Prism.Commands;

@@ -12,6 +12,7 @@ using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using BackOfSellDto = Velviria.Modules.Trade.Data.Models.Dto.BackOfSellDto;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Prism.Commands;
 using Prism.Mvvm;

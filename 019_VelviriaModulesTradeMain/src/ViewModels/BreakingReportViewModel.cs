@@ -4,7 +4,6 @@ using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
 using Velviria.Libs.Data.Shared.Services.User.Contracts;
 using Velviria.Models.Dtos;
-using Velviria.Models.Dtos.Common.Request;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Trade;
 using Velviria.Models.Entities;

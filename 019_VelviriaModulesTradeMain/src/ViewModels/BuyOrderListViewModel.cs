@@ -492,7 +492,7 @@ internal class BuyOrderListViewModel : ViewModelBase, INavigationAware
     /// </summary>
     private string GetBox(TrProducts product, decimal quantity)
     {
-        return (quantity / product.InBoxCount).StupidFormat();
+        return (quantity / (decimal)product.InBoxCount).StupidFormat();
     }
 
     private void OpenDoc()

@@ -4,7 +4,6 @@ using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
 using Velviria.Modules.Trade.Data.Repository.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;
-using Velviria.Modules.Trade.Main.Events.Sells;
 using Velviria.Modules.Trade.Main.Views.Sells;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;

@@ -8,7 +8,6 @@ using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
-using Velviria.Modules.Shared.Data.Service.Contracts;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Prism.Commands;
 using Prism.Regions;

@@ -8,6 +8,7 @@ using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Prism.Events;
 using Prism.Mvvm;

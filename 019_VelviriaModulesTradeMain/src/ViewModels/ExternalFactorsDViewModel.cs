@@ -42,7 +42,7 @@ internal class ExternalFactorsDViewModel : BindableBase, IDialogAware
     {
         // MaxTimeout of -1 removes the client-side timeout, so a request can wait on the server
         // indefinitely.
-        RestClientOptions options = new RestClientOptions("https://api.reval.me") { MaxTimeout = -1 };
+        RestClientOptions options = new RestClientOptions(System.Configuration.ConfigurationManager.AppSettings["ExternalShopAddress"] ?? "https://api.reval.me") { MaxTimeout = -1 };
         client = new(options);
 
         SubmitCommand = new(Submit);

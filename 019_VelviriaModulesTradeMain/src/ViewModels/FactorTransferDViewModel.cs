@@ -438,6 +438,9 @@ internal class FactorTransferDViewModel : BindableBase, IDialogAware
         var dbName = Company.DbName;
         var serverName = GetServerName(numVM);
         var connectionString = $"Data Source={serverName}; Initial Catalog = {dbName}; User=sa; Password = YOUR_PASSWORD;MultipleActiveResultSets=True;TrustServerCertificate=True";
+        // A run that is not a server (the launcher's IsServer setting) reaches the destination company on its own local server.
+        if (!bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["IsServer"], out var isServer) || !isServer)
+            connectionString = new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(System.Configuration.ConfigurationManager.AppSettings["LocalConnectionString"] ?? "") { InitialCatalog = dbName }.ConnectionString;
         DbContextOptionsBuilder options = new DbContextOptionsBuilder().UseSqlServer(connectionString);
         desContext = new(options.Options);
         List<AccountDto> desAccounts = new();

@@ -3,6 +3,7 @@ using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Models.Dto;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Prism.Commands;
 using System.Collections.ObjectModel;

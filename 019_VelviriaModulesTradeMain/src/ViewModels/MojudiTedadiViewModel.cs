@@ -13,7 +13,6 @@ using Velviria.Models.Base;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
-using Velviria.Models.Enums.Entities.EPrintLog;
 using Velviria.Models.Helpers.Extensions;
 using Velviria.Modules.Trade.Data.Models;
 using Velviria.Modules.Trade.Data.Service.Contracts;

@@ -19,6 +19,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using Syncfusion.UI.Xaml.ScrollAxis;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 
 namespace Velviria.Modules.Trade.Main.ViewModels;
 

@@ -156,7 +156,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 UntilDate = untildate,
                 PersonId = Person?.Id,
                 FloatGroupId = PersonGroup?.Id,
-                FactorReason = ((dynamic)FactorReason)?.Value
+                FactorReason = ((dynamic)FactorReason)?.Id
             });
             // All six series are cleared together, after the fetch, so the charts never mix the
             // previous filter's data with the new one; the drill-down series are cleared too

@@ -1,11 +1,6 @@
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Modules.Trade.Data.Service.Contracts;
-using Velviria.Modules.Trade.Main.Views.DataReportView;
-using Velviria.Modules.Trade.Main.Views.ProductDView;
-using Velviria.Modules.Trade.Main.Views.ProductPriceLevelDView;
-using Velviria.Modules.Trade.Main.Views.ProductSelectDView;
-using Velviria.Models.Dtos.ProductSelect;
 using Velviria.Models.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Prism.Commands;
@@ -22,6 +17,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using Velviria.Models.Dtos;
+using Velviria.Modules.Trade.Main.Views;
 
 namespace Velviria.Modules.Trade.Main.ViewModels
 {

@@ -6,15 +6,10 @@ using Syncfusion.Windows.Shared;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Models.Helpers;
-using Velviria.Models.Helpers.Model;
-using Velviria.Models.Entities.Transaction.WareTransaction.Op;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums;
 using Velviria.Models.Enums.Entities;
-using Velviria.Models.Enums.Lists;
-using Velviria.Models.Helpers.Entities.Report;
-using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using System.Windows;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 

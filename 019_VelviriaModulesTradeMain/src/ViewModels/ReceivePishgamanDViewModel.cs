@@ -13,16 +13,10 @@ using Prism.Regions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Core.Events;
 using Velviria.Models.Helpers;
-using Velviria.Models.Helpers.Model;
-using Velviria.Models.Entities.Transaction.WareTransaction.Op;
 using Velviria.Models.Dtos;
 using Velviria.Models.Entities;
-using Velviria.Models.Dtos.Main.Transactions;
 using Velviria.Models.Enums;
 using Velviria.Models.Enums.Entities;
-using Velviria.Models.Enums.Lists;
-using Velviria.Models.Helpers.Entities.Report;
-using Velviria.Modules.Shared.Data.Services.Currency.Contracts;
 using RestSharp;
 using File = System.IO.File;
 
@@ -103,7 +97,7 @@ internal class ReceivePishgamanDViewModel : BindableBase, IDialogAware
             return;
         }
         
-        var client = new RestClient("http://203.0.113.10:5892");
+        var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["PishgamanServerUrl"] ?? "http://127.0.0.1:5892");
         // Dates go out as year-month-day without zero padding, for example 2024-3-5.
         var request = new RestRequest($"invoice?from={fromTime.Value.Year}-{fromTime.Value.Month}-{fromTime.Value.Day}&until={untilTime.Value.Year}-{untilTime.Value.Month}-{untilTime.Value.Day}");
         

@@ -33,6 +33,7 @@ using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Inputs;
 using NumberToWordsLib;
 using Velviria.Libs.Data.Shared.Services.Sms.Contracts;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 
 namespace Velviria.Modules.Trade.Main.ViewModels
 {
@@ -712,7 +713,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         tmp = tmp.Distinct();
 
                         MarketerGroups.AddRange(tmp.GroupBy(a => new { a.MarketerGroup, a.Marketer })
-                            .Select(a => new MarketerGroupDto() { Marketer = a.Key.Marketer, MarketerGroup = a.Key.MarketerGroup })).Distinct();
+                            .Select(a => new MarketerGroupDto() { Marketer = a.Key.Marketer, MarketerGroup = a.Key.MarketerGroup }));
 
                         hasMarketer = true;
                         enableEdit = true;
@@ -1911,17 +1912,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     }
 
                     var invoiceItems = factor.Articles.Select(a => new SellOrderListViewModel.InvoiceItem(
-                        totalDiscountValue: a.TotalPrice - a.Discount,
-                        discountValue: a.Discount,
-                        finalPriceValue: a.FinalPrice,
-                        unitPriceValue: a.Price,
-                        productName: a.Product.Name,
-                        quantity: a.Quantity.ConvertDecimalToString(),
-                        taxValue: a.Tax + a.Avarez,
-                        totalPriceValue: a.TotalPrice,
-                        barcode: a.Product.Barcode,
-                        desc: a.Desc,
-                        unitName: a.Unit.Name)).ToList();
+                        a.TotalPrice - a.Discount,
+                        a.Discount,
+                        a.FinalPrice,
+                        a.Price,
+                        a.Product.Name,
+                        a.Quantity.ConvertDecimalToString(),
+                        a.Tax + a.Avarez,
+                        a.TotalPrice,
+                        a.Product.Barcode,
+                        a.Desc,
+                        a.Unit.Name)).ToList();
 
                     // Pads the item list with empty rows for the formal layout. Up to 11 rows are
                     // filled to 11. Above that, 18 − (count % 11) blanks are added. Example: 13

@@ -2,7 +2,6 @@ using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Core.Helpers;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Float.Contracts;
-using Velviria.Libs.DigiScale.Contracts;
 using Velviria.Modules.Trade.Data.Events;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Velviria.Modules.Trade.Main.Views;

@@ -13,7 +13,6 @@ using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
-using Velviria.Modules.Shared.Data.Service.Contracts;
 using Velviria.Modules.Trade.Data.Models.Dto;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Microsoft.Win32;

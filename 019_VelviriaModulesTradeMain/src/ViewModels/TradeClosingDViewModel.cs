@@ -13,6 +13,7 @@ using PersianDateTime;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
+using AvgPriceRequest = Velviria.Modules.Trade.Data.Models.Dto.AvgPriceRequest;
 
 namespace  Velviria.Modules.Trade.Main.ViewModels;
 

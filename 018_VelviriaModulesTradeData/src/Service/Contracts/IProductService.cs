@@ -147,7 +147,7 @@ public interface IProductService
     /// <summary>
     /// When the argument is null the product type is not filtered.
     /// </summary>
-    Task<IEnumerable<TrProducts>> GetSimpleProducts(ProductTypes? normal);
+    Task<IEnumerable<TrProducts>> GetSimpleProducts(ProductTypes? normal = null);
     /// <summary>
     /// Saves only the simple product record.
     /// </summary>

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class AddProductDView : System.Windows.Controls.UserControl
+{
+    public AddProductDView()
+    {
+        InitializeComponent();
+    }
+}

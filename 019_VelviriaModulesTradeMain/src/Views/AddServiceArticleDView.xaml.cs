@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class AddServiceArticleDView : System.Windows.Controls.UserControl
+{
+    public AddServiceArticleDView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class BackOfBuyListView : System.Windows.Controls.UserControl
+{
+    public BackOfBuyListView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class BackOfBuysView : System.Windows.Controls.UserControl
+{
+    public BackOfBuysView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class BarcodePrintDView : System.Windows.Controls.UserControl
+{
+    public BarcodePrintDView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class BuyHavaleListView : System.Windows.Controls.UserControl
+{
+    public BuyHavaleListView()
+    {
+        InitializeComponent();
+    }
+}

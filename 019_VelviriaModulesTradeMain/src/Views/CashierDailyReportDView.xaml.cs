@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class CashierDailyReportDView : System.Windows.Controls.UserControl
+{
+    public CashierDailyReportDView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class CashierDailyReportView : System.Windows.Controls.UserControl
+{
+    public CashierDailyReportView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class CashierDeskDView : System.Windows.Controls.UserControl
+{
+    public CashierDeskDView()
+    {
+        InitializeComponent();
+    }
+}

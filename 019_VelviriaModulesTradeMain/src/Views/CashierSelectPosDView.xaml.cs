@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class CashierSelectPosDView : System.Windows.Controls.UserControl
+{
+    public CashierSelectPosDView()
+    {
+        InitializeComponent();
+    }
+}

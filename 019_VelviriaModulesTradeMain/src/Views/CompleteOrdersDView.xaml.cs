@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class CompleteOrdersDView : System.Windows.Controls.UserControl
+{
+    public CompleteOrdersDView()
+    {
+        InitializeComponent();
+    }
+}

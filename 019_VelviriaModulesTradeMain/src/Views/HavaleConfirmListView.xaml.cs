@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class HavaleConfirmListView : System.Windows.Controls.UserControl
+{
+    public HavaleConfirmListView()
+    {
+        InitializeComponent();
+    }
+}

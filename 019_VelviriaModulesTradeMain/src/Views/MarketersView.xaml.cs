@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class MarketersView : System.Windows.Controls.UserControl
+{
+    public MarketersView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class PriceChangerDView : System.Windows.Controls.UserControl
+{
+    public PriceChangerDView()
+    {
+        InitializeComponent();
+    }
+}

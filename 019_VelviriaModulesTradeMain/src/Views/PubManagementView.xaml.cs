@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class PubManagementView : System.Windows.Controls.UserControl
+{
+    public PubManagementView()
+    {
+        InitializeComponent();
+    }
+}

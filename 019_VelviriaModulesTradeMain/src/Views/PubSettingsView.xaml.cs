@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class PubSettingsView : System.Windows.Controls.UserControl
+{
+    public PubSettingsView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class SelectDateDView : System.Windows.Controls.UserControl
+{
+    public SelectDateDView()
+    {
+        InitializeComponent();
+    }
+}

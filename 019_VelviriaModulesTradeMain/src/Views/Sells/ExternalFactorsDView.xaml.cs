@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views.Sells;
+
+public partial class ExternalFactorsDView : System.Windows.Controls.UserControl
+{
+    public ExternalFactorsDView()
+    {
+        InitializeComponent();
+    }
+}

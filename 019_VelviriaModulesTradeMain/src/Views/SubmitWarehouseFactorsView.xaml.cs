@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class SubmitWarehouseFactorsView : System.Windows.Controls.UserControl
+{
+    public SubmitWarehouseFactorsView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class TaxCheckStatusDView : System.Windows.Controls.UserControl
+{
+    public TaxCheckStatusDView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class WarehouseAccessDView : System.Windows.Controls.UserControl
+{
+    public WarehouseAccessDView()
+    {
+        InitializeComponent();
+    }
+}

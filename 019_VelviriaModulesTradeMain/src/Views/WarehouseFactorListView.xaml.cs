@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class WarehouseFactorListView : System.Windows.Controls.UserControl
+{
+    public WarehouseFactorListView()
+    {
+        InitializeComponent();
+    }
+}

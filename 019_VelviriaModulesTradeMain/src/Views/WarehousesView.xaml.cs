@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class WarehousesView : System.Windows.Controls.UserControl
+{
+    public WarehousesView()
+    {
+        InitializeComponent();
+    }
+}
