@@ -81,6 +81,7 @@ public class IAccountantModule : IModule
         containerRegistry.RegisterForNavigation<AccPLView>("AccPLView");
         containerRegistry.RegisterForNavigation<MatrixReportView>("MatrixReportView");
         containerRegistry.RegisterForNavigation<KolLedgerView>("KolLedgerView");
+        containerRegistry.RegisterForNavigation<AccReviewView>("AccReviewView");
 
         containerRegistry.RegisterDialog<TankhahCostDView, TankhahCostDViewModel>("TankhahCostDView");
         containerRegistry.RegisterDialog<MergeDocsDView, MergeDocsDViewModel>("MergeDocsDView");
@@ -100,6 +101,9 @@ public class IAccountantModule : IModule
         containerRegistry.RegisterDialog<DocMergeDView, DocMergeDViewModel>("DocMergeDView");
         containerRegistry.RegisterDialog<EditArticleDView, EditArticleDViewModel>("EditArticleDView");
         containerRegistry.RegisterDialog<FilterReviewDView, FilterReviewDViewModel>("FilterReviewDView");
+        containerRegistry.RegisterDialog<ReviewDView, ReviewDViewModel>("ReviewDView");
+        containerRegistry.RegisterDialog<ReviewFloatsDView, ReviewFloatsDViewModel>("ReviewFloatsDView");
+        containerRegistry.RegisterDialog<AddPersonDView, AddPersonDViewModel>("AddPersonDView");
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ internal class MatrixReportViewModel : ViewModelBase, INavigationAware
         };
         dialogService.ShowDialog("GridColumnSelectorDView", parameters, result =>
         {
-            if (result.Result == ButtonResult.OK)
+            if (result.Result == ButtonResult.Yes)
             {
                 ActiveColumns = result.Parameters.GetValue<Columns>("activeColumns");
                 // This raised name tells the view to reapply the column layout; ActiveColumns

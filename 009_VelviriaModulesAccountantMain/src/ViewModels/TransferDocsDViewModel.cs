@@ -524,6 +524,9 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             var serverName = GetServerName(sysNumVM);
 
             string connectionString = $"Data Source={serverName}; Initial Catalog = {dbName}; User=sa; Password = DB_PASSWORD_PLACEHOLDER;MultipleActiveResultSets=True;TrustServerCertificate=True";
+            // A run that is not a server (the launcher's IsServer setting) reaches the destination company on its own local server.
+            if (!bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["IsServer"], out var isServer) || !isServer)
+                connectionString = new Microsoft.Data.SqlClient.SqlConnectionStringBuilder(System.Configuration.ConfigurationManager.AppSettings["LocalConnectionString"] ?? "") { InitialCatalog = dbName }.ConnectionString;
             var builder = new DbContextOptionsBuilder();
             builder.UseSqlServer(connectionString);
 

@@ -105,11 +105,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 {"activeColumns", ActiveProductColumns! }
             };
 
-            // Only an OK result replaces the active columns; the raised name tells the view to
+            // Only a Yes result (the selector's confirm) replaces the active columns; the raised name tells the view to
             // reapply them.
             dialogService.ShowDialog("GridColumnSelectorDView", parameters, r =>
              {
-                 if (r.Result == ButtonResult.OK)
+                 if (r.Result == ButtonResult.Yes)
                  {
                      ActiveProductColumns = r.Parameters.GetValue<Columns>("activeColumns");
                      RaisePropertyChanged("ActiveProductColumnsChanged");
@@ -141,7 +141,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             dialogService.ShowDialog("GridColumnSelectorDView", parameters, r =>
             {
-                if (r.Result == ButtonResult.OK)
+                if (r.Result == ButtonResult.Yes)
                 {
                     ActiveCatColumns = r.Parameters.GetValue<Columns>("activeColumns");
                     RaisePropertyChanged("ActiveCatColumnsChanged");

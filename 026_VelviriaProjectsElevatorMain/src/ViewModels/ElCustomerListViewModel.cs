@@ -107,9 +107,9 @@ public class ElCustomerListViewModel : ViewModelBase, INavigationAware
         };
         dialogService.ShowDialog("AddPersonDView", parameters, r =>
         {
-            if (r.Result == ButtonResult.OK)
+            if (r.Result == ButtonResult.Yes)
             {
-                // Reloads the list only when the dialog closes with OK.
+                // Reloads the list only when the dialog saves (it closes with Yes).
                 this.RefreshCommand.Execute();
             }
         });

@@ -68,6 +68,9 @@ public interface IAccountRepository
     Task<IEnumerable<PersonDto>> GetPersonList();
     Task<IEnumerable<FloatPersons>> GetSimplePersons();
     Task<FloatPersons> GetPerson(int floatItemId);
+    int? GetLatestPersonUId();
+    Task<FloatPersons> InsertPerson(FloatPersons person);
+    Task<FloatPersons> EditPerson(FloatPersons person);
     void RemovePerson(FloatPersons person);
     Task<IEnumerable<FloatCostCenters>> GetCostCenters();
     int? GetLatestCostCenterUId();
