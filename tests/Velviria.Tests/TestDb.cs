@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -26,6 +27,16 @@ public sealed class TestDb : IDisposable
         register?.Invoke(services);
         scope = services.BuildServiceProvider().CreateScope();
         Context.Database.EnsureCreated();
+    }
+
+    /// <summary>An empty Dapper connection for the parts that take one: their T-SQL paths are not run over SQLite.</summary>
+    public static readonly DapperConnection NoDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
+
+    /// <summary>The empty Dapper connection and the shared services as Velviria.Libs.Data.Shared.DI.RegsiterData registers them.</summary>
+    public static void AddShared(IServiceCollection services)
+    {
+        services.AddSingleton(NoDapper);
+        Velviria.Libs.Data.Shared.DI.RegsiterData(services);
     }
 
     public IServiceProvider Services => scope.ServiceProvider;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Mapster;
 using MapsterMapper;
 using Microsoft.Extensions.DependencyInjection;
@@ -23,12 +22,10 @@ namespace Velviria.Tests.Argon;
 /// </summary>
 public sealed class ArgonDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
-
     static ArgonDb() => TypeAdapterConfig.GlobalSettings.Apply(new ArgonMappings());
 
     private readonly TestDb db = new(s => s
-        .AddSingleton(noDapper)
+        .AddSingleton(TestDb.NoDapper)
         .AddSingleton<IMapper>(new Mapper())
         .AddSingleton<ArgonClient>()
         .AddScoped<IArgonRepo, ArgonRepo>()

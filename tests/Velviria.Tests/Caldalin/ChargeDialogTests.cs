@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
@@ -21,8 +20,7 @@ public class ChargeDialogTests
         // Registered as the launcher (shared services) and ICaldalinModule (the Caldalin ones) do.
         using var db = new TestDb(s =>
         {
-            s.AddSingleton((DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection)));
-            Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+            TestDb.AddShared(s);
             s.AddScoped<ICaldalinRepository, CaldalinRepository>();
             s.AddScoped<ICaldalinService, CaldalinService>();
         });

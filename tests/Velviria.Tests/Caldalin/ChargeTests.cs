@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
@@ -19,8 +18,7 @@ public sealed class ChargeTests : IDisposable
 {
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton((DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection)));
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<ICaldalinRepository, CaldalinRepository>();
         s.AddScoped<ICaldalinService, CaldalinService>();
     });

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
@@ -17,11 +16,9 @@ namespace Velviria.Tests.Elevator;
 /// </summary>
 public sealed class ElevatorDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton(noDapper);
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<IElevatorRepo, ElevatorRepo>();
         s.AddScoped<IElevatorService, ElevatorService>();
     });

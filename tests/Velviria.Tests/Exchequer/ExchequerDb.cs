@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
@@ -18,11 +17,9 @@ namespace Velviria.Tests.Exchequer;
 /// </summary>
 public sealed class ExchequerDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton(noDapper);
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<IExchequerRepository, ExchequerRepository>();
         s.AddScoped<IExchequerService, ExchequerService>();
     });

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
@@ -17,11 +16,9 @@ namespace Velviria.Tests.Production;
 /// </summary>
 public sealed class ProductionDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
     public TestDb Db { get; } = new(s =>
     {
-        s.AddSingleton(noDapper);
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<IProductionRepository, ProductionRepository>();
         s.AddScoped<IProductionService, ProductionService>();
     });

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
@@ -13,11 +12,9 @@ namespace Velviria.Tests.Shared;
 /// </summary>
 public sealed class SharedDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton(noDapper);
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
     });
     private TrCats cat;
     private TrUnits unit;

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
@@ -15,8 +14,7 @@ namespace Velviria.Tests.Solratix;
 /// </summary>
 public sealed class SolratixDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
-    private readonly TestDb db = new(s => s.AddSingleton(noDapper).AddScoped<ISolratixRepo, SolratixRepo>());
+    private readonly TestDb db = new(s => s.AddSingleton(TestDb.NoDapper).AddScoped<ISolratixRepo, SolratixRepo>());
     private readonly List<DatabaseContext> contexts = [];
     public DatabaseContext Context => db.Context;
     public ISolratixRepo Repo { get; }
@@ -40,7 +38,7 @@ public sealed class SolratixDb : IDisposable
     }
 
     /// <summary>A repository over a fresh context, as another screen of the program would read.</summary>
-    public ISolratixRepo Fresh() => new SolratixRepo(NewContext(), noDapper);
+    public ISolratixRepo Fresh() => new SolratixRepo(NewContext(), TestDb.NoDapper);
 
     public async Task<AkServices> Service(string name, AkCategories category = AkCategories.Visit, decimal price = 100)
     {

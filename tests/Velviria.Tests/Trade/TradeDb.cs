@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
@@ -18,11 +17,9 @@ namespace Velviria.Tests.Trade;
 /// </summary>
 public sealed class TradeDb : IDisposable
 {
-    private static readonly DapperConnection noDapper = (DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection));
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton(noDapper);
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<ITradeRepository, TradeRepository>();
         s.AddScoped<IAvgPriceService, AvgPriceService>();
         s.AddScoped<IProductService, ProductService>();

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using OfficeOpenXml;
@@ -19,8 +18,7 @@ public sealed class ImportSellFactorsTests : IDisposable
 {
     private readonly TestDb db = new(s =>
     {
-        s.AddSingleton((DapperConnection)RuntimeHelpers.GetUninitializedObject(typeof(DapperConnection)));
-        Velviria.Libs.Data.Shared.DI.RegsiterData(s);
+        TestDb.AddShared(s);
         s.AddScoped<IZalviroRepo, ZalviroRepo>();
         s.AddScoped<IZalviroService, ZalviroService>();
     });
