@@ -1,54 +1,22 @@
-using System.ComponentModel;
 using System.Windows.Controls;
 using Syncfusion.UI.Xaml.Controls.DataPager;
+using Velviria.Models.Dtos;
 using Velviria.Modules.Trade.Main.ViewModels;
 
 namespace Velviria.Modules.Trade.Main.Views;
 
 public partial class BuyOrderListView : UserControl
 {
-    private readonly BuyOrderListViewModel viewModel;
-    private System.Collections.IEnumerable result;
+    private readonly PagedListBinder<BuyFactorDto> list;
 
     public BuyOrderListView()
     {
         InitializeComponent();
-        viewModel = DataContext as BuyOrderListViewModel;
-        viewModel.PropertyChanged += ViewModel_PropertyChanged;
+        var viewModel = DataContext as BuyOrderListViewModel;
+        list = new PagedListBinder<BuyFactorDto>(pager, viewModel, () => viewModel.GetBuyFactorsCount(), (skip, take) => viewModel.GetBuyFactors(skip, take));
     }
 
-    private void LoadInitData()
-    {
-        var totalCount = viewModel.GetBuyFactorsCount();
-        pager.PageCount = totalCount > pager.PageSize ? (int)Math.Ceiling((decimal)totalCount / pager.PageSize) : 1;
-        pager.PageIndex = 0;
-    }
+    private void pager_OnDemandLoading(object sender, OnDemandLoadingEventArgs e) => list.OnDemandLoading(e);
 
-    private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        if (e.PropertyName == "RefreshFactors")
-        {
-            LoadInitData();
-            var rows = viewModel.GetBuyFactors(0, pager.PageSize);
-            if (rows != null && rows.Any())
-            {
-                pager.LoadDynamicItems(0, rows);
-                pager.MoveToFirstPage();
-            }
-            else
-                pager.Source = Enumerable.Empty<object>();
-        }
-    }
-
-    private void pager_OnDemandLoading(object sender, OnDemandLoadingEventArgs e)
-    {
-        if (result != null)
-            pager.LoadDynamicItems(e.StartIndex, result);
-    }
-
-    private void pager_PageIndexChanged(object sender, PageIndexChangedEventArgs e)
-    {
-        result = viewModel.GetBuyFactors(e.NewPageIndex * pager.PageSize, pager.PageSize);
-        pager.MoveToPage(e.NewPageIndex);
-    }
+    private void pager_PageIndexChanged(object sender, PageIndexChangedEventArgs e) => list.PageIndexChanged(e);
 }

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Main.ViewModels;
@@ -14,76 +10,17 @@ namespace Velviria.Projects.Solratix.Main.Views
 	/// </summary>
 	public partial class PersonelCounterListView : UserControl
 	{
-		PersonelCounterListViewModel viewModel;
-		/// <summary>
-		/// Holds the page last fetched in PageIndexChanged; OnDemandLoading hands this cached page
-		/// to the pager.
-		/// </summary>
-		IEnumerable<PersonelCounterDto> result;
+		readonly PagedListBinder<PersonelCounterDto> list;
 
 		public PersonelCounterListView()
 		{
 			InitializeComponent();
-			viewModel = DataContext as PersonelCounterListViewModel;
-			viewModel.PropertyChanged += ViewModel_PropertyChanged;
-		}
-		private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
-		{
-
-			if (e.PropertyName == "RefreshFactors")
-			{
-				LoadInitData();
-				result = viewModel.GetPersonelCounters(0, pager.PageSize);
-
-				if (result != null && result.Any())
-				{
-					pager.LoadDynamicItems(0, result);
-					pager.MoveToFirstPage();
-
-				}
-				else
-				{
-					try
-					{
-						pager.LoadDynamicItems(0, Enumerable.Empty<PersonelCounterDto>());
-						pager.MoveToFirstPage();
-					}
-					catch { }
-				}
-
-			}
+			var viewModel = DataContext as PersonelCounterListViewModel;
+			list = new PagedListBinder<PersonelCounterDto>(pager, viewModel, () => viewModel.GetAllCountersCount(), (skip, take) => viewModel.GetPersonelCounters(skip, take));
 		}
 
-		private void LoadInitData()
-		{
-			// Page count is rounded up: 45 counters at 20 per page give 3 pages; 20 or fewer,
-			// including none, give 1.
-			var count = viewModel.GetAllCountersCount();
-			if (count > pager.PageSize)
-			{
-				decimal result = Math.Ceiling((decimal)count / (decimal)pager.PageSize);
-				pager.PageCount = (int)result;
-			}
-			else
-				pager.PageCount = 1;
+		private void pager_OnDemandLoading(object sender, OnDemandLoadingEventArgs e) => list.OnDemandLoading(e);
 
-			pager.PageIndex = 0;
-		}
-		private void pager_OnDemandLoading(object sender, OnDemandLoadingEventArgs e)
-		{
-			if (result != null)
-			{
-				this.pager.LoadDynamicItems(e.StartIndex, result);
-			}
-			else
-				this.pager.LoadDynamicItems(e.StartIndex, Enumerable.Empty<PersonelCounterDto>());
-		}
-
-		private void pager_PageIndexChanged(object sender, PageIndexChangedEventArgs e)
-		{
-			// Fetches the new page's rows by offset, so page 2 at size 20 starts at row 40.
-			result = viewModel.GetPersonelCounters(e.NewPageIndex * pager.PageSize, pager.PageSize);
-			pager.MoveToPage(e.NewPageIndex);
-		}
+		private void pager_PageIndexChanged(object sender, PageIndexChangedEventArgs e) => list.PageIndexChanged(e);
 	}
 }

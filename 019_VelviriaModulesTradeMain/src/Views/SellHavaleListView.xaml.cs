@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class SellHavaleListView : System.Windows.Controls.UserControl
+{
+    public SellHavaleListView()
+    {
+        InitializeComponent();
+    }
+}
