@@ -44,6 +44,9 @@ public partial class ITradeModule
         containerRegistry.RegisterDialog<ReceivePishgamanDView, ReceivePishgamanDViewModel>("ReceivePishgamanDView");
         containerRegistry.RegisterDialog<RequestStatusDView, RequestStatusDViewModel>("RequestStatusDView");
         containerRegistry.RegisterDialog<SellPrintTypeDView, SellPrintTypeDViewModel>("SellPrintTypeDView");
+        containerRegistry.RegisterDialog<SendFactorsToTaxDView, SendFactorsToTaxDViewModel>("SendFactorsToTaxDView");
+        containerRegistry.RegisterDialog<SendBackFactorsToTaxDView, SendFactorsToTaxDViewModel>("SendBackFactorsToTaxDView");
+        containerRegistry.RegisterDialog<SendServiceToTaxDView, SendServiceToTaxDViewModel>("SendServiceToTaxDView");
         containerRegistry.RegisterDialog<ShowBackListDView, ShowBackListDViewModel>("ShowBackListDView");
         containerRegistry.RegisterDialog<ShowBackOfSellsListDView, ShowBackOfSellsDViewModel>("ShowBackOfSellsListDView");
         containerRegistry.RegisterDialog<ShowNegativeMojudiDView, ShowNegativeMojudiDViewModel>("ShowNegativeMojudiDView");
