@@ -9,6 +9,7 @@ public partial class ITradeModule
 {
     partial void RegisterTypesB(IContainerRegistry containerRegistry)
     {
+        containerRegistry.RegisterForNavigation<AvgPriceCorrectionView>("AvgPriceCorrectionView");
         containerRegistry.RegisterForNavigation<NormalCashView>("NormalCashView");
         containerRegistry.RegisterForNavigation<PLProductsView>("PLProductsView");
         containerRegistry.RegisterForNavigation<PersonSellReportView>("PersonSellReport");

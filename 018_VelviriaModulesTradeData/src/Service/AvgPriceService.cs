@@ -296,7 +296,7 @@ public class AvgPriceService : IAvgPriceService
         {
             ProductIds = productIds,
             EndDate = until,
-            StartDate = until
+            StartDate = from
         };
 
         var articles = await GetAvgArticles(req);
