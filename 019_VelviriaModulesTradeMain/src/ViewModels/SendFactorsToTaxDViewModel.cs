@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Microsoft.Win32;
-using Prism.Commands;
-using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using TaxCollectData.Library.Dto.Content;
+using TaxCollectData.Library.Dto.Transfer;
 using Velviria.Libs.Core.Extensions;
 using Velviria.Libs.Data;
 using Velviria.Models.Entities;
@@ -21,129 +20,53 @@ namespace Velviria.Modules.Trade.Main.ViewModels;
 /// Sends sell factors (or, with isBack, their returns) to the tax authority and records the sent
 /// invoices as tax factor rows.
 /// </summary>
-internal class SendFactorsToTaxDViewModel : BindableBase, IDialogAware
+internal class SendFactorsToTaxDViewModel : SendToTaxDViewModelBase<TrSellFactors, TrTaxFactors>
 {
-    private readonly ITaxService taxService;
-    private readonly ISellService sellService;
-    private readonly IDialogService dialogService;
     private bool isBack;
     private List<TrBackOfSells> backOfSells = [];
     private TaxFactorStatuses status;
 
-    public ObservableCollection<TrSellFactors> Factors { get; set; } = [];
-
-    private string memberId;
-    public string MemberId
-    {
-        get => memberId;
-        set => SetProperty(ref memberId, value);
-    }
-
-    private bool isBusy;
-    public bool IsBusy
-    {
-        get => isBusy;
-        set => SetProperty(ref isBusy, value);
-    }
-
-    public DelegateCommand SendCommand { get; }
-
     public SendFactorsToTaxDViewModel(ITaxService taxService, ISellService sellService, IDialogService dialogService)
+        : base(taxService, sellService, dialogService)
     {
-        this.taxService = taxService;
-        this.sellService = sellService;
-        this.dialogService = dialogService;
-        SendCommand = new DelegateCommand(Send);
     }
 
-    public string Title => "ارسال صورتحساب به سامانه مودیان";
-    public event Action<IDialogResult> RequestClose;
-    public bool CanCloseDialog() => true;
-    public void OnDialogClosed() { }
+    public override string Title => "ارسال صورتحساب به سامانه مودیان";
 
-    public void OnDialogOpened(IDialogParameters parameters)
+    protected override void ReadParameters(IDialogParameters parameters)
     {
-        var factors = parameters.GetValue<List<TrSellFactors>>("factors") ?? [];
         isBack = parameters.ContainsKey("isBack") && parameters.GetValue<bool>("isBack");
         backOfSells = parameters.GetValue<List<TrBackOfSells>>("backOfSells") ?? [];
         status = parameters.ContainsKey("Status") ? parameters.GetValue<TaxFactorStatuses>("Status") : TaxFactorStatuses.New;
-        Factors.Clear();
-        foreach (var factor in sellService.ExplicitLoadTaxFactors(factors))
-            Factors.Add(factor);
     }
 
-    private async void Send()
+    protected override List<TrSellFactors> LoadFactors(List<TrSellFactors> factors) => sellService.ExplicitLoadTaxFactors(factors);
+
+    protected override InvoiceDto BuildInvoice(TrSellFactors factor, string ecoNumber, string memberId)
     {
-        if (string.IsNullOrWhiteSpace(MemberId))
-        {
-            dialogService.ShowMessageDialog("هشدار", "شناسه یکتای حافظه را وارد کنید");
-            return;
-        }
-        var privateKey = TaxKeys.GetPrivateKey();
-        if (string.IsNullOrEmpty(privateKey))
-        {
-            dialogService.ShowMessageDialog("هشدار", "کلید خصوصی سامانه مودیان تعریف نشده است");
-            return;
-        }
-        IsBusy = true;
-        try
-        {
-            var ecoNumber = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompEcoNumber")?.StringValue;
-            var invoices = new List<(TrSellFactors Factor, InvoiceDto Invoice)>();
-            foreach (var factor in Factors)
-            {
-                var backOfSell = isBack ? backOfSells.FirstOrDefault(a => a.SellFactorId == factor.Id) : null;
-                var input = new InvoiceInput(factor, factor.Customer?.Person?.PersonType ?? PersonTypes.Person, ecoNumber, MemberId.Trim(),
-                    isBack ? OldTxType.Back : OldTxType.Add);
-                invoices.Add((factor, taxService.GetSellInvoice(input, backOfSell)));
-            }
-
-            var taxApi = taxService.GetTaxApi(MemberId.Trim(), privateKey);
-            var responses = await taxService.SendInvoices(invoices.Select(a => a.Invoice).ToList(), taxApi);
-            if (responses.Count == 0)
-            {
-                dialogService.ShowMessageDialog("خطا", "ارسال صورتحساب ها ناموفق بود");
-                return;
-            }
-
-            // The authority answers one packet per invoice, in the order sent.
-            var taxFactors = new List<TrTaxFactors>();
-            var references = new Dictionary<int, string>();
-            for (var i = 0; i < invoices.Count && i < responses.Count; i++)
-            {
-                var (factor, invoice) = invoices[i];
-                var response = responses[i];
-                taxFactors.Add(new TrTaxFactors
-                {
-                    Row = (factor.TaxFactors?.Count ?? 0) + 1,
-                    SellFactorId = factor.Id,
-                    UserId = ConstValues.User.Id,
-                    SendDate = DateTime.Now,
-                    ReferenceId = response.ReferenceNumber,
-                    UId = response.Uid,
-                    Errors = response.ErrorDetail,
-                    IsSuccess = string.IsNullOrEmpty(response.ErrorDetail),
-                    TaxId = invoice.Header.Taxid,
-                    TaxFactorStatus = status
-                });
-                if (!string.IsNullOrEmpty(response.ReferenceNumber))
-                    references[factor.Id] = response.ReferenceNumber;
-            }
-            await sellService.InsertTaxFactors(taxFactors);
-
-            dialogService.ShowMessageDialog("پیام", "صورتحساب ها با موفقیت ارسال شدند");
-            dialogService.ShowDialog("TaxCheckStatusDView", new DialogParameters { { "references", references }, { "taxApi", taxApi } }, r => { });
-            RequestClose?.Invoke(new DialogResult(ButtonResult.OK));
-        }
-        catch (Exception ex)
-        {
-            dialogService.ShowMessageDialog("خطا", ex.Message);
-        }
-        finally
-        {
-            IsBusy = false;
-        }
+        var backOfSell = isBack ? backOfSells.FirstOrDefault(a => a.SellFactorId == factor.Id) : null;
+        var input = new InvoiceInput(factor, factor.Customer?.Person?.PersonType ?? PersonTypes.Person, ecoNumber, memberId,
+            isBack ? OldTxType.Back : OldTxType.Add);
+        return taxService.GetSellInvoice(input, backOfSell);
     }
+
+    protected override int GetFactorId(TrSellFactors factor) => factor.Id;
+
+    protected override TrTaxFactors CreateTaxFactor(TrSellFactors factor, InvoiceDto invoice, PacketResponse response) => new()
+    {
+        Row = (factor.TaxFactors?.Count ?? 0) + 1,
+        SellFactorId = factor.Id,
+        UserId = ConstValues.User.Id,
+        SendDate = DateTime.Now,
+        ReferenceId = response.ReferenceNumber,
+        UId = response.Uid,
+        Errors = response.ErrorDetail,
+        IsSuccess = string.IsNullOrEmpty(response.ErrorDetail),
+        TaxId = invoice.Header.Taxid,
+        TaxFactorStatus = status
+    };
+
+    protected override Task InsertTaxFactors(List<TrTaxFactors> taxFactors) => sellService.InsertTaxFactors(taxFactors);
 }
 
 /// <summary>
