@@ -30,6 +30,9 @@ public partial class ITradeModule
         containerRegistry.RegisterForNavigation<ServicesListView>("ServicesListView");
         containerRegistry.RegisterForNavigation<SubmitWarehouseFactorsView>("SubmitWarehouseFactorsView");
         containerRegistry.RegisterForNavigation<TaxManagementView>("TaxManagementView");
+        containerRegistry.RegisterForNavigation<TaxSellFactorsView>("TaxSellFactorsView");
+        containerRegistry.RegisterForNavigation<TaxServiceFactorsView>("TaxServiceFactorsView");
+        containerRegistry.RegisterForNavigation<TaxSettingsView>("TaxSettingsView");
         containerRegistry.RegisterForNavigation<UncompleteOrdersView>("UncompleteOrdersView");
         containerRegistry.RegisterForNavigation<UnitsView>("UnitsView");
         containerRegistry.RegisterForNavigation<WarehouseFactorListView>("WarehouseFactorListView");

@@ -80,4 +80,11 @@ internal static class TaxKeys
         var encoded = key?.GetValue("TaxPK")?.ToString();
         return string.IsNullOrEmpty(encoded) ? string.Empty : Encoding.UTF8.GetString(Convert.FromBase64String(encoded));
     }
+
+    /// <summary>Stores the key as GetPrivateKey reads it (TaxSettingsView).</summary>
+    public static void SetPrivateKey(string privateKey)
+    {
+        using var key = Registry.CurrentUser.CreateSubKey("SOFTWARE\\DaAccSettings");
+        key.SetValue("TaxPK", Convert.ToBase64String(Encoding.UTF8.GetBytes(privateKey)));
+    }
 }

@@ -7,6 +7,7 @@ using TaxCollectData.Library.Business;
 using TaxCollectData.Library.Dto.Content;
 using TaxCollectData.Library.Dto.Transfer;
 using Velviria.Libs.Data;
+using Velviria.Models.Dtos.Trade;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Models;
@@ -73,6 +74,27 @@ public class TaxInvoiceTests
         var (factor, tax) = await TaxableFactor(db);
 
         Assert.Throws<InvalidOperationException>(() => tax.GetSellInvoice(new InvoiceInput(factor, PersonTypes.Legal, EconomicCode, MemoryId, OldTxType.Add)));
+    }
+
+    [Fact]
+    public async Task The_tax_hub_finds_a_sent_formal_factor_by_its_reference_and_keeps_the_authoritys_status()
+    {
+        using var db = new TradeDb();
+        var (factor, tax) = await TaxableFactor(db);
+        await db.Sell(DateTime.Today, db.Main, (db.Product("ماست", 1), 1, 1000));
+        var sell = db.Get<ISellService>();
+        var api = tax.GetTaxApi(MemoryId, Key);
+        var packet = (await tax.SendInvoices([tax.GetSellInvoice(new InvoiceInput(factor, PersonTypes.Person, EconomicCode, MemoryId, OldTxType.Add))], api)).Single();
+        await sell.InsertTaxFactors([new TrTaxFactors { Row = 1, SellFactorId = factor.Id, UserId = db.User.Id, SendDate = DateTime.Now, ReferenceId = packet.ReferenceNumber, UId = packet.Uid, IsSuccess = true }]);
+
+        Assert.Equal(1, sell.GetTaxSellFactorsCount(new TaxFactorFindRequest()));
+        Assert.Empty(await sell.GetTaxSellFactors(new TaxFactorFindRequest { TaxReferenceId = "other" }));
+        var row = (await sell.GetTaxSellFactors(new TaxFactorFindRequest { TaxReferenceId = packet.ReferenceNumber })).Single();
+        var taxFactor = row.SellFactor.TaxFactors.Single();
+        taxFactor.TaxStatus = (await tax.GetInvoiceStatus([taxFactor.ReferenceId], api)).Single().Status;
+        await sell.UpdateTaxFactors([taxFactor]);
+
+        Assert.Equal("SUCCESS", (await sell.GetSellTaxFactor(factor.Id)).TaxStatus);
     }
 
     [Fact]

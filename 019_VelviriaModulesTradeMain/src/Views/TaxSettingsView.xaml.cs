@@ -1,0 +1,9 @@
+namespace Velviria.Modules.Trade.Main.Views;
+
+public partial class TaxSettingsView : System.Windows.Controls.UserControl
+{
+    public TaxSettingsView()
+    {
+        InitializeComponent();
+    }
+}
