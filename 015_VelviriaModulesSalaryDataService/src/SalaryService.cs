@@ -198,5 +198,15 @@ namespace Velviria.Modules.Salary.Data.Service
         {
             return await salaryRepository.UpdateWorkshop(editedWorkshop);
         }
+
+        public async Task<IEnumerable<SalPersonelTeraffics>> GetPersonelTeraffics(int personelId)
+        {
+            return await salaryRepository.GetPersonelTeraffics(personelId);
+        }
+
+        public async Task<SalPersonelTeraffics> InsertPersonelTeraffic(SalPersonelTeraffics teraffic)
+        {
+            return await salaryRepository.InsertPersonelTeraffic(teraffic);
+        }
     }
 }

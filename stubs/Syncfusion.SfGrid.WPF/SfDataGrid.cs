@@ -82,12 +82,15 @@ namespace Syncfusion.UI.Xaml.Grid
         public static readonly DependencyProperty ColumnSizerProperty = DependencyProperty.Register(nameof(ColumnSizer), typeof(GridLengthUnitType), typeof(GridColumn), new PropertyMetadata(GridLengthUnitType.None));
         public static readonly DependencyProperty IsHiddenProperty = DependencyProperty.Register(nameof(IsHidden), typeof(bool), typeof(GridColumn), new PropertyMetadata(false));
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(nameof(Width), typeof(double), typeof(GridColumn), new PropertyMetadata(double.NaN));
+        public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(GridColumn), new PropertyMetadata(false));
 
         public string MappingName { get => (string)GetValue(MappingNameProperty); set => SetValue(MappingNameProperty, value); }
         public string HeaderText { get => (string)GetValue(HeaderTextProperty) ?? MappingName; set => SetValue(HeaderTextProperty, value); }
         public GridLengthUnitType ColumnSizer { get => (GridLengthUnitType)GetValue(ColumnSizerProperty); set => SetValue(ColumnSizerProperty, value); }
         public bool IsHidden { get => (bool)GetValue(IsHiddenProperty); set => SetValue(IsHiddenProperty, value); }
         public double Width { get => (double)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
+        // A column may be edited on its own while the grid's AllowEditing stays false.
+        public bool AllowEditing { get => (bool)GetValue(AllowEditingProperty); set => SetValue(AllowEditingProperty, value); }
     }
 
     public class GridTextColumn : GridColumn { }

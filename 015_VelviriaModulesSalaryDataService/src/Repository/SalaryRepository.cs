@@ -161,6 +161,20 @@ namespace Velviria.Modules.Salary.Data.Repository
 
         public async Task<SalWorkshops> UpdateWorkshop(SalWorkshops workshop) => await Update(workshop);
 
+        // One personnel's attendance rows with their shift, oldest entry first. They are put in
+        // order after loading, as SQLite (the tests' stand-in) cannot order by a time of day.
+        public async Task<IEnumerable<SalPersonelTeraffics>> GetPersonelTeraffics(int personelId)
+        {
+            return (await context.Set<SalPersonelTeraffics>()
+                .Where(a => a.PersonelId == personelId)
+                .Include(a => a.Shift)
+                .ToListAsync())
+                .OrderBy(a => a.EntryDate).ThenBy(a => a.EntryTime)
+                .ToList();
+        }
+
+        public async Task<SalPersonelTeraffics> InsertPersonelTeraffic(SalPersonelTeraffics teraffic) => await Insert(teraffic);
+
         async Task<T> Insert<T>(T entity) where T : class
         {
             await context.Set<T>().AddAsync(entity);

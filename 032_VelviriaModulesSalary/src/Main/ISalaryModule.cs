@@ -45,7 +45,7 @@ public class ISalaryModule : IModule
         containerRegistry.RegisterForNavigation<PersonelListView>("PersonelListView");
         containerRegistry.RegisterDialog<AddWorkshopDView, AddWorkshopDViewModel>("AddWorkshopDView");
         containerRegistry.RegisterDialog<AddTaxRuleDView, AddTaxRuleDViewModel>("AddTaxRuleDView");
-        containerRegistry.RegisterDialog<PersonelTerafficDView>("PersonelTerafficDView");
+        containerRegistry.RegisterDialog<PersonelTerafficDView, PersonelTerafficDViewModel>("PersonelTerafficDView");
         containerRegistry.RegisterDialog<EditPersonelDView, EditPersonelDViewModel>("EditPersonelDView");
         containerRegistry.RegisterDialog<PersonelContractDView, PersonelContractDViewModel>("PersonelContractDView");
         containerRegistry.RegisterDialog<AddRulingDView, AddRulingDViewModel>("AddRulingDView");

@@ -24,6 +24,7 @@ public sealed class ElevatorDb : IDisposable
     });
     public DatabaseContext Context => db.Context;
     public IElevatorService Service => db.Get<IElevatorService>();
+    public T Get<T>() => db.Get<T>();
     public MainUsers User;
     public MainSaleMali SaleMali;
     public FloatGroups Customers;

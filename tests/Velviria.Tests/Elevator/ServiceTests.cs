@@ -1,7 +1,10 @@
 using Microsoft.EntityFrameworkCore;
+using Velviria.Libs.Data.Shared.Services.Account.Contracts;
+using Velviria.Libs.Data.Shared.Services.Trade.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Elevator;
 using Velviria.Models.Enums.Entities;
+using Velviria.Projects.Elevator.Data.Models.Dto;
 using Velviria.Projects.Elevator.Data.Models.Inputs;
 using Xunit;
 
@@ -138,5 +141,49 @@ public class ServiceTests
         Assert.Equal([second.Id], await Find(new ServiceFindRequest { From = from, Until = until, ServiceStatus = ElServiceStatuses.Init }));
         // A missing Until stands for the minimum date, so nothing after it is found.
         Assert.Empty(await Find(new ServiceFindRequest { From = from }));
+    }
+
+    [Fact]
+    public async Task Submitting_a_visit_stores_done_marks_bills_used_parts_and_drops_the_replaced_sell_factor()
+    {
+        using var db = new ElevatorDb();
+        var parts = db.Account("1401", "قطعات");
+        foreach (var (type, code) in new[] { (SelectedAccountTypes.FloatAccount, "1301"), (SelectedAccountTypes.OfferAccount, "6301"), (SelectedAccountTypes.SaleAccount, "6201") })
+            db.Context.Add(new AccSelectedAccounts { SelectedAccountType = type, Account = db.Account(code, code) });
+        var ali = db.Person("علی");
+        var reza = db.Person("رضا");
+        var visit = await db.Visit(await db.Serviceman("حسن"), new DateTime(2024, 5, 1), ElServiceStatuses.Init, (ali, false), (reza, false));
+        var aliArticle = visit.Articles.Single(a => a.CustomerId == ali.Id);
+        aliArticle.ArticleProducts = [new ElServiceArticleProducts { Quantity = 2, Price = 50, Warehouse = new TrWarehouses { Name = "انبار" },
+            Product = new TrProducts { Name = "تسمه", UId = 1, BaseUnit = new TrUnits { Name = "عدد" }, Cat = new TrCats { Name = "قطعات", RelatedAccountId = parts.Id } } }];
+        var oldFactor = new TrSellFactors { UId = 7, CustomerId = reza.FloatItemId, UserId = db.User.Id, SaleMaliId = db.SaleMali.Id, Date = visit.Date };
+        visit.Articles.Single(a => a.CustomerId == reza.Id).SellFactor = oldFactor;
+        await db.Context.SaveChangesAsync();
+
+        // As ElSubmitServiceViewModel submits it: ali done with his part billed, reza not done and unbilled.
+        var service = await db.Service.GetService(visit.Id);
+        var factors = service.Articles.ToDictionary(a => a.Id, a => a.SellFactorId);
+        var accounts = (await db.Get<ISharedAccountService>().GetAllSelectedAccounts()).ToList();
+        var cats = db.Get<ISharedTradeServices>().GetCats().ToList();
+        foreach (var article in service.Articles)
+        {
+            var item = new ServiceItemDto { Customer = article.Customer, IsDone = article.CustomerId == ali.Id, NewDesc = "بازدید",
+                Products = article.ArticleProducts.Select((a, i) => new ServiceItemProductDto(a, i + 1)).ToList() };
+            article.IsDone = item.IsDone;
+            article.Description = item.NewDesc;
+            article.SellFactorId = null;
+            article.SellFactor = item.Products.Any() ? db.Service.GenerateSellFactor(item, service.Date, accounts, cats) : null;
+        }
+        service.Status = ElServiceStatuses.Submitted;
+        await db.Service.UpdateService(service, factors);
+
+        using var read = db.NewContext();
+        var stored = await read.ElServices.Include(a => a.Articles).ThenInclude(a => a.SellFactor).ThenInclude(a => a.Articles).SingleAsync();
+        Assert.Equal(ElServiceStatuses.Submitted, stored.Status);
+        var aliStored = stored.Articles.Single(a => a.CustomerId == ali.Id);
+        Assert.Equal((true, "بازدید", 8, 2m, 50m), (aliStored.IsDone, aliStored.Description, aliStored.SellFactor.UId, aliStored.SellFactor.Articles.Single().Quantity, aliStored.SellFactor.Articles.Single().Price));
+        Assert.Equal((false, (int?)null), stored.Articles.Where(a => a.CustomerId == reza.Id).Select(a => (a.IsDone, a.SellFactorId)).Single());
+        Assert.True((await read.TrSellFactors.IgnoreQueryFilters().SingleAsync(a => a.Id == oldFactor.Id)).IsDeleted);
+        Assert.Equal([stored.Id], (await db.Service.GetServiceList(new ServiceFindRequest { From = visit.Date, Until = visit.Date, ServiceStatus = ElServiceStatuses.Submitted })).Select(a => a.Item.Id));
     }
 }

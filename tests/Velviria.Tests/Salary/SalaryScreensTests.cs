@@ -31,4 +31,26 @@ public class SalaryScreensTests
         Assert.Equal(["صبح", "عصر"], shift.Select(a => a.Name));
         Assert.Equal((WorkingDays.Monday | WorkingDays.Tuesday, WorkingDays.Thursday, new TimeSpan(22, 0, 0)), (shift[1].WorkingDays, shift[1].PartTimeDays, shift[1].UntilTime));
     }
+
+    [Fact]
+    public async Task Attendance_recorded_for_a_personnel_is_listed_for_that_personnel_only_in_entry_order()
+    {
+        using var s = new SalaryDb();
+        s.Personel("علی");
+        var reza = s.Personel("رضا");
+        var ali = (await s.Service.GetPersonels()).Single(a => a.FloatItem.Name == "علی").Personels.First();
+        var shift = (await s.Service.GetShifts()).Single().Shift;
+        SalPersonelTeraffics Row(int personelId, DateTime entry, int entryHour, DateTime exit, int exitHour) => new()
+        {
+            PersonelId = personelId, ShiftId = shift.Id, EntryDate = entry, EntryTime = new TimeSpan(entryHour, 0, 0), ExitDate = exit, ExitTime = new TimeSpan(exitHour, 0, 0)
+        };
+        // A night's exit after midnight carries the next day's date.
+        await s.Service.InsertPersonelTeraffic(Row(ali.Id, new DateTime(2024, 6, 2), 22, new DateTime(2024, 6, 3), 6));
+        await s.Service.InsertPersonelTeraffic(Row(ali.Id, new DateTime(2024, 6, 1), 8, new DateTime(2024, 6, 1), 16));
+        await s.Service.InsertPersonelTeraffic(Row(reza.Id, new DateTime(2024, 6, 1), 7, new DateTime(2024, 6, 1), 15));
+
+        var rows = (await s.Fresh().GetPersonelTeraffics(ali.Id)).ToList();
+        Assert.Equal([(1, 8, 1, 16), (2, 22, 3, 6)], rows.Select(a => (a.EntryDate.Day, a.EntryTime.Hours, a.ExitDate.Day, a.ExitTime.Hours)));
+        Assert.All(rows, a => Assert.Equal("صبح", a.Shift.Name));
+    }
 }

@@ -35,5 +35,7 @@ namespace Velviria.Modules.Salary.Data.Repository.Contracts
         Task<FloatPersons> UpdatePerson(FloatPersons person);
         Task<SalTaxRules> UpdateTaxRule(SalTaxRules taxRule);
         Task<SalWorkshops> UpdateWorkshop(SalWorkshops workshop);
+        Task<IEnumerable<SalPersonelTeraffics>> GetPersonelTeraffics(int personelId);
+        Task<SalPersonelTeraffics> InsertPersonelTeraffic(SalPersonelTeraffics teraffic);
     }
 }

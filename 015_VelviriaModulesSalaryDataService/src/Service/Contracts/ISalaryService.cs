@@ -35,5 +35,7 @@ namespace Velviria.Modules.Salary.Data.Service.Contracts
         Task<FloatPersons> UpdatePerson(FloatPersons person);
         Task<SalTaxRules> UpdateTaxRule(SalTaxRules editedTaxRule);
         Task<SalWorkshops> UpdateWorkshop(SalWorkshops editedWorkshop);
+        Task<IEnumerable<SalPersonelTeraffics>> GetPersonelTeraffics(int personelId);
+        Task<SalPersonelTeraffics> InsertPersonelTeraffic(SalPersonelTeraffics teraffic);
     }
 }
