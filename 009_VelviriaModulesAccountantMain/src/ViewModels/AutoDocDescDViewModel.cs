@@ -87,7 +87,7 @@ internal class AutoDocDescDViewModel : BindableBase, IDialogAware
         IsEdit = true;
         SubmitContent = "ویرایش شرح اتوماتیک";
         this.Desc = DocAutoDesc.Desc;
-        DocSection = ((dynamic)DocSection).Value;
+        DocSection = DocSections.First(a => (DocSections)((dynamic)a).Value == DocAutoDesc.DocSection);
     }
 
     void Submit()
