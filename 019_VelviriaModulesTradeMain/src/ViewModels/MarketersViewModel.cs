@@ -107,7 +107,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             parameters.Add("marketerGroups", MarketerGroups.ToList());
             dialogService.ShowDialog("AddMarketerDView", parameters, async (r) =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     // After a successful save, groups and marketers are reloaded in full, which
                     // also clears the group filter.
@@ -122,7 +122,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             parameters.Add("marketerGroups", MarketerGroups.ToList());
             dialogService.ShowDialog("AddMarketerDView", parameters, async (r) =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     await GetMarketers();
                 }
@@ -138,7 +138,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             parameters.Add("editedGroup", obj);
             dialogService.ShowDialog("AddMarketerGroupDView", parameters, (r) =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     TrMarketerGroups parameter = r.Parameters.GetValue<TrMarketerGroups>("editedGroup");
                     // The edited group coming back from the dialog replaces the original entry in
@@ -152,7 +152,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         {
             dialogService.ShowDialog("AddMarketerGroupDView", (r) =>
             {
-                if (r.Result == ButtonResult.Yes)
+                if (r.Result == ButtonResult.OK)
                 {
                     TrMarketerGroups parameter = r.Parameters.GetValue<TrMarketerGroups>("group");
                     // A newly created group is appended locally and not reloaded from the service.

@@ -95,7 +95,7 @@ internal class DoctorListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
 
         dialogService.ShowDialog("AddDoctorDView", p, r =>
         {
-            if (r.Result == ButtonResult.Yes)
+            if (r.Result == ButtonResult.OK)
             {
                 // The dialog returns the edited doctor, and the old list item is swapped for a new
                 // wrapper around it.
@@ -111,7 +111,7 @@ internal class DoctorListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
     {
         dialogService.ShowDialog("AddDoctorDView", r =>
         {
-            if (r.Result == ButtonResult.Yes)
+            if (r.Result == ButtonResult.OK)
             {
                 var doctor = r.Parameters.GetValue<Models.Entities.AkDoctors>("doctor");
                 // The dialog is opened without parameters, which puts it in add mode.

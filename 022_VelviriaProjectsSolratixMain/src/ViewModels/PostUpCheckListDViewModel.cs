@@ -192,9 +192,7 @@ internal class PostUpCheckListDViewModel : BindableBase, IDialogAware
 
         // Keep the returned entity so a second submit updates the same record.
         preCheckList = await repo.UpdateOrInsertPostupCheckList(preCheckList);
-        // Closes with a default result; callers cannot tell a save from a cancel by the result
-        // alone.
-        RequestClose.Invoke(new DialogResult());
+        RequestClose.Invoke(new DialogResult(ButtonResult.Yes));
     }
 
     public string Title => "چک لیست نهایی پست آپ";
