@@ -651,7 +651,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         }
 
         /// <summary>
-        /// The edit dialog gets the turn entity itself, not its id.
+        /// The dialog opens in edit mode for the turn id it is given.
         /// </summary>
         private void EditTurn()
         {
@@ -662,7 +662,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             }
             var p = new DialogParameters
             {
-                {"turn", Turn.Turn }
+                {"turnId", Turn.Turn.Id }
             };
             dialogService.ShowDialog("AddTurnDView", p, (r =>
             {
