@@ -38,9 +38,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            // The parameters sent back are empty, so the caller learns only that Yes was chosen,
-            // not which entry.
-            IDialogParameters p = new DialogParameters();
+            // The caller loads the returned sell factor by its number.
+            IDialogParameters p = new DialogParameters { { "factorUId", BackOfSell.BackOfSell.SellFactor.UId } };
             RequestClose?.Invoke(new DialogResult(ButtonResult.Yes, p));
         }
 
@@ -59,6 +58,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
         public async void OnDialogOpened(IDialogParameters parameters)
         {
+            var backOfSells = await sellService.GetBackOfSells(new SellFactorFindRequest());
+            BackOfSells.AddRange(backOfSells.Select(a => new BackOfSellDto { BackOfSell = a.BackOfSell }));
         }
     }
 }
