@@ -164,6 +164,32 @@ namespace Velviria.Modules.Trade.Main.ViewModels
     private bool removeZeroRemains;
     private bool isProductReport;
 
+    public MojudiTedadiViewModel(IDialogService dialogService, IWarehouseService warehouseService, IProductService productService, IMojudiService mojudiService, ISharedFloatService floatService)
+    {
+      this.dialogService = dialogService;
+      this.warehouseService = warehouseService;
+      this.productService = productService;
+      this.mojudiService = mojudiService;
+      this.floatService = floatService;
+      allProducts = new();
+      allVars = new();
+      Variables = new();
+      Persons = new();
+      Warehouses = new();
+      MainCats = new();
+      SubCats = new();
+      Products = new();
+      ProductResults = new();
+      GroupResults = new();
+      SelectedMainCats = new();
+      SelectedSubCats = new();
+      SelectedMainCats.CollectionChanged += SelectedCats_CollectionChanged;
+      SelectedSubCats.CollectionChanged += SelectedSubCats_CollectionChanged;
+      FilterCommand = new DelegateCommand(Filter);
+      PrintCommand = new DelegateCommand(Print);
+      SetProductSummariesCommand = new DelegateCommand<object>(SetProductSummaries);
+    }
+
     /// <summary>
     /// Converts quantities in place: dividing by ProductPackage for packages, multiplying to go
     /// back. Example: package 12, quantity 24 becomes 2 and back to 24.

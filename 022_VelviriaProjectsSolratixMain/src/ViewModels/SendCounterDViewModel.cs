@@ -106,6 +106,23 @@ internal class SendCounterDViewModel : BindableBase, IDialogAware
 
     #endregion
 
+    public SendCounterDViewModel(ISolratixRepo repo, IDialogService dialogService)
+    {
+        this.repo = repo;
+        this.dialogService = dialogService;
+        allServices = new();
+        Turns = new();
+        Sections = new();
+        Services = new();
+        Doctors = new();
+        PropertyChanged += SendCounterDViewModel_PropertyChanged;
+        SubmitCommand = new DelegateCommand(Submit);
+        SetSummariesCommand = new DelegateCommand<object>(SetSummaries);
+        SearchCommand = new DelegateCommand(Search);
+        SubmitAndPrintCommand = new DelegateCommand(SubmitAndPrint);
+        PrintCommand = new DelegateCommand(Print);
+    }
+
     #region Methods
 
     private void Print()
