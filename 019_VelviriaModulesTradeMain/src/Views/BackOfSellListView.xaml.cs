@@ -1,3 +1,4 @@
+using Velviria.Libs.Core.Helpers;
 using System.Windows.Controls;
 using Syncfusion.UI.Xaml.Controls.DataPager;
 using Velviria.Modules.Trade.Data.Models.Dto;

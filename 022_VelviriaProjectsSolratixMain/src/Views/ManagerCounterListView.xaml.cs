@@ -1,3 +1,4 @@
+using Velviria.Libs.Core.Helpers;
 using System.Windows.Controls;
 using Velviria.Projects.Solratix.Data.Dtos;
 using Velviria.Projects.Solratix.Main.ViewModels;

@@ -4,12 +4,12 @@ using System.ComponentModel;
 using System.Linq;
 using Syncfusion.UI.Xaml.Controls.DataPager;
 
-namespace Velviria.Projects.Solratix.Main.Views
+namespace Velviria.Libs.Core.Helpers
 {
-	// Paged-list code-behind shared by the list views: "RefreshFactors" on the view model reloads the
+	// Paged-list code-behind shared by the modules' list views: "RefreshFactors" on the view model reloads the
 	// page count and the first page; PageIndexChanged fetches a page by offset and OnDemandLoading
 	// hands that cached page to the pager.
-	internal class PagedListBinder<T>
+	public class PagedListBinder<T>
 	{
 		readonly SfDataPager pager;
 		readonly Func<int> getCount;
