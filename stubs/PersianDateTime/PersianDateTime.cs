@@ -1,7 +1,6 @@
 // Stand-in for the PersianDateTime package (not served here): a Persian (Shamsi) date on System.Globalization.PersianCalendar, parsed, formatted and converted for real.
 // The same file builds PersianToolkit.PersianDateTime (PERSIAN_TOOLKIT) and MD.PersianDateTime.PersianDateTime (MD_PERSIAN_DATETIME).
 using System.Globalization;
-using System.Text;
 
 #if PERSIAN_TOOLKIT
 namespace PersianToolkit;
@@ -14,13 +13,6 @@ namespace PersianDateTime;
 public class PersianDateTime
 {
     private static readonly PersianCalendar Calendar = new();
-
-    public static readonly string[] MonthNames =
-        { "فروردین", "اردیبهشت", "خرداد", "تیر", "مرداد", "شهریور", "مهر", "آبان", "آذر", "دی", "بهمن", "اسفند" };
-
-    // Indexed by DayOfWeek (Sunday = 0).
-    public static readonly string[] DayNames =
-        { "یکشنبه", "دوشنبه", "سه‌شنبه", "چهارشنبه", "پنجشنبه", "جمعه", "شنبه" };
 
     private readonly DateTime dateTime;
 
@@ -39,18 +31,13 @@ public class PersianDateTime
     public int Year => Calendar.GetYear(dateTime);
     public int Month => Calendar.GetMonth(dateTime);
     public int Day => Calendar.GetDayOfMonth(dateTime);
-    public int Hour => dateTime.Hour;
-    public int Minute => dateTime.Minute;
-    public int Second => dateTime.Second;
-    public string MonthName => MonthNames[Month - 1];
-    public string DayName => DayNames[(int)dateTime.DayOfWeek];
 
     public static int GetDaysInMonth(int year, int month) => Calendar.GetDaysInMonth(year, month);
 
     public DateTime ToDateTime() => dateTime;
 
-    // Accepts yyyy/MM/dd (also '-' or '.' separators, one- or two-digit month and day, Persian or
-    // Arabic digits, or 8 digits yyyyMMdd), optionally followed by a time HH:mm[:ss].
+    // Accepts yyyy/MM/dd (one- or two-digit month and day, Latin or Persian digits), optionally
+    // followed by a time HH:mm[:ss].
     public static PersianDateTime Parse(string text)
     {
         if (text == null) throw new ArgumentNullException(nameof(text));
@@ -62,19 +49,10 @@ public class PersianDateTime
         if (space > 0) { datePart = s[..space]; timePart = s[(space + 1)..].Trim(); }
 
         int y, m, d;
-        var parts = datePart.Split('/', '-', '.');
-        if (parts.Length == 3)
-        {
-            if (!int.TryParse(parts[0], out y) || !int.TryParse(parts[1], out m) || !int.TryParse(parts[2], out d))
-                throw new FormatException($"'{text}' is not a Persian date.");
-        }
-        else if (parts.Length == 1 && datePart.Length == 8 && datePart.All(char.IsDigit))
-        {
-            y = int.Parse(datePart[..4]); m = int.Parse(datePart.Substring(4, 2)); d = int.Parse(datePart.Substring(6, 2));
-        }
-        else throw new FormatException($"'{text}' is not a Persian date.");
+        var parts = datePart.Split('/');
+        if (parts.Length != 3 || !int.TryParse(parts[0], out y) || !int.TryParse(parts[1], out m) || !int.TryParse(parts[2], out d))
+            throw new FormatException($"'{text}' is not a Persian date.");
 
-        if (y < 100) y += 1300;
         if (m < 1 || m > 12 || y < 1 || y > 9378 || d < 1 || d > Calendar.GetDaysInMonth(y, m))
             throw new FormatException($"'{text}' is not a valid Persian date.");
 
@@ -91,50 +69,15 @@ public class PersianDateTime
 
     public override string ToString() => ToString("yyyy/MM/dd");
 
-    public string ToShortDateString() => ToString("yyyy/MM/dd");
-
-    // Custom format: yyyy yy MMMM MM M dddd dd d HH H hh h mm m ss s tt; text in quotes is literal.
-    public string ToString(string format)
-    {
-        if (string.IsNullOrEmpty(format)) return ToString();
-        var sb = new StringBuilder();
-        for (int i = 0; i < format.Length;)
-        {
-            char c = format[i];
-            int n = 1;
-            while (i + n < format.Length && format[i + n] == c) n++;
-            switch (c)
-            {
-                case 'y': sb.Append(n >= 3 ? Year.ToString("D4") : (Year % 100).ToString(n == 2 ? "D2" : "D")); break;
-                case 'M': sb.Append(n >= 3 ? MonthName : Month.ToString(n == 2 ? "D2" : "D")); break;
-                case 'd': sb.Append(n >= 3 ? DayName : Day.ToString(n == 2 ? "D2" : "D")); break;
-                case 'H': sb.Append(Hour.ToString(n >= 2 ? "D2" : "D")); break;
-                case 'h': sb.Append(((Hour + 11) % 12 + 1).ToString(n >= 2 ? "D2" : "D")); break;
-                case 'm': sb.Append(Minute.ToString(n >= 2 ? "D2" : "D")); break;
-                case 's': sb.Append(Second.ToString(n >= 2 ? "D2" : "D")); break;
-                case 't': sb.Append(Hour < 12 ? "ق.ظ" : "ب.ظ"); break;
-                case '\'':
-                case '"':
-                    var end = format.IndexOf(c, i + 1);
-                    if (end < 0) end = format.Length;
-                    sb.Append(format, i + 1, end - i - 1);
-                    n = end - i + 1;
-                    break;
-                default: sb.Append(c, n); break;
-            }
-            i += n;
-        }
-        return sb.ToString();
-    }
+    // Format: yyyy, MM and dd.
+    public string ToString(string format) =>
+        format.Replace("yyyy", Year.ToString("D4")).Replace("MM", Month.ToString("D2")).Replace("dd", Day.ToString("D2"));
 
     private static string ToLatinDigits(string s)
     {
         var chars = s.ToCharArray();
         for (int i = 0; i < chars.Length; i++)
-        {
             if (chars[i] >= '۰' && chars[i] <= '۹') chars[i] = (char)('0' + chars[i] - '۰');
-            else if (chars[i] >= '٠' && chars[i] <= '٩') chars[i] = (char)('0' + chars[i] - '٠');
-        }
         return new string(chars);
     }
 }
