@@ -1,3 +1,4 @@
+using System.ServiceModel;
 using Microsoft.Extensions.DependencyInjection;
 using Velviria.Libs.Data;
 using Velviria.Libs.Data.Shared.Services.Account.Contracts;
@@ -38,5 +39,20 @@ public class ChargeDialogTests
         Assert.Equal("بلوک A", group.Name);
         Assert.Equal(["1301", "6101"], accounts.Select(a => a.Account.Code).Order());
         Assert.Equal(["1301"], debit.Select(a => a.Account.Code));
+    }
+
+    [Fact]
+    public async Task A_residents_charge_sms_goes_to_the_providers_send_service_which_answers_with_a_message_id()
+    {
+        // As CaldalinChargeDViewModel.SendSms sends it, to the address of the MeliPayamakUrl setting.
+        var client = new MeliPayamak.SendSoapClient(MeliPayamak.SendSoapClient.EndpointConfiguration.SendSoap);
+        client.Endpoint.Address = new EndpointAddress(OutsideServersRun.Url + "post/Send.asmx");
+
+        var response = await client.SendByBaseNumberAsync(new MeliPayamak.SendByBaseNumberRequest
+        {
+            bodyId = 168277, username = "SMS_USERNAME", password = "SMS_PASSWORD", to = "09120000000", text = ["علی", "1,020,000"]
+        });
+
+        Assert.True(int.Parse(response.SendByBaseNumberResult) > 0);
     }
 }

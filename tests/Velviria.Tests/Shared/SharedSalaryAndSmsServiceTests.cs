@@ -1,3 +1,4 @@
+using Velviria.Libs.Data.Shared.Clients;
 using Velviria.Libs.Data.Shared.Services.Salary.Contracts;
 using Velviria.Libs.Data.Shared.Services.Sms.Contracts;
 using Velviria.Models.Dtos.Common.Response;
@@ -49,5 +50,21 @@ public class SharedSalaryAndSmsServiceTests
             (noRecipient.Message, switchedOff.Message, noCompany.Message));
         Assert.All(new ResponseStatus[] { noRecipient.Status, switchedOff.Status, noCompany.Status }, a => Assert.Equal(ResponseStatus.Error, a));
         Assert.False(noCompany.Payload);
+    }
+
+    [Fact]
+    public async Task An_sms_of_an_active_pattern_is_sent_by_the_sms_server_and_the_licence_check_there_refuses()
+    {
+        using var db = new SharedDb();
+        db.Save(new SmsSettings { Pattern = PatternTypes.SellFinalize, IsActive = true });
+        // As the SmsServerUrl setting points the client at the outside servers' stand-in.
+        db.Get<SmsClient>().EndPoint = new Uri(OutsideServersRun.Url + "graphql/");
+        var service = db.Get<ISharedSmsService>();
+
+        var sent = await service.SendSms(new PayamakInput("شرکت", PatternTypes.SellFinalize, [new(1, "علی"), new(3, "1,200")], "09120000000", db.Ali.Id));
+        var feature = await service.HasCompanyFeature("شرکت", FeatureTypes.Payment);
+
+        Assert.Equal((ResponseStatus.Success, "پیامک به 09120000000 فرستاده شد"), (sent.Status, sent.Payload.Message));
+        Assert.False(feature.Payload);
     }
 }

@@ -1,7 +1,13 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using RestSharp;
 using Velviria.Models.Dtos.Common.Response;
+using Velviria.Models.Dtos.Trade;
 using Velviria.Models.Entities;
+using Velviria.Models.Enums.Entities;
 using Velviria.Modules.Trade.Data.Service.Contracts;
 using Xunit;
+using ResponseStatus = Velviria.Models.Dtos.Common.Response.ResponseStatus;
 
 namespace Velviria.Tests.Trade;
 
@@ -129,5 +135,29 @@ public class TradeScreensATests
         Assert.Equal((false, null), (read.TrCashierChairs.Find(table1.Id).IsBusy, read.TrCashierChairs.Find(table1.Id).ReserverName));
         Assert.Equal(2, Assert.Single(read.TrCashierChairArticles.ToList()).Quantity);
         Assert.Equal(table2.Id, read.TrCashierChairArticles.Single().ChairId);
+    }
+
+    [Fact]
+    public async Task The_shops_orders_of_the_day_come_after_its_login_and_those_imported_before_are_left_out()
+    {
+        using var db = new TradeDb();
+        var sell = db.Get<ISellService>();
+        var day = new DateTime(2024, 6, 1);
+        sell.InsertSellFactors([new TrSellFactors { UId = sell.GetLatestSellFactorUId(), Date = day, CustomerId = db.Ali.Id, FloatGroupId = db.Group.Id,
+            UserId = db.User.Id, SaleMaliId = db.SaleMali.Id, Status = SellFactorStatuses.Temporary, ExternalFactor = new() { ExternalId = 1001 } }]);
+
+        // As ExternalFactorsDViewModel asks the shop at the ExternalShopAddress setting for warehouse 18's orders of the day.
+        var client = new RestClient(OutsideServersRun.Url);
+        var login = new RestRequest("/api/v2/jwt/", Method.Post) { AlwaysMultipartFormData = true };
+        login.AddParameter("username", "shop-user");
+        login.AddParameter("password", "PASSWORD_PLACEHOLDER");
+        var token = JObject.Parse((await client.ExecuteAsync(login)).Content)["data"]["access"].ToString();
+        var request = new RestRequest("/api/v2/shopping-orders/by-business-site-domain/integrations/?domain=shop-branch-a&slug=SLUG_PLACEHOLDER_A&from_date=2024-06-01&to_date=2024-06-01&page_size=200", Method.Get);
+        request.AddHeader("Authorization", "Bearer " + token);
+        var orders = JsonConvert.DeserializeObject<VitrinDto>((await client.ExecuteAsync(request)).Content);
+        var externals = await sell.GetExternalFactors(day);
+
+        Assert.Equal(["1001", "1002"], orders.Data.Select(a => a.OrderId));
+        Assert.Equal(["1002"], orders.Data.Where(a => !externals.Contains(int.Parse(a.OrderId))).Select(a => a.OrderId));
     }
 }
