@@ -18,7 +18,7 @@ using Velviria.Models.Dtos;
 namespace Velviria.Modules.Trade.Main.ViewModels
 {
     /// <summary>
-    /// Dialog that creates a new product or edits an existing one, and closes with ButtonResult.Yes
+    /// Dialog that creates a new product or edits an existing one, and closes with ButtonResult.OK
     /// and the saved product under the "product" key. The caller passes "cat", "products" (the
     /// known list used for duplicate checks), and for editing both "isEdit" and "product".
     /// </summary>
@@ -404,7 +404,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             parameters.Add("product", response.Payload);
 
             // The caller reads the saved entity from the "product" parameter.
-            RequestClose(new DialogResult(ButtonResult.Yes, parameters));
+            RequestClose(new DialogResult(ButtonResult.OK, parameters));
         }
 
         private void AddWarehouseItem()
