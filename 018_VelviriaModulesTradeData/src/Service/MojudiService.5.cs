@@ -102,8 +102,9 @@ namespace Velviria.Modules.Trade.Data.Service
             allItems.AddRange(anbargardani);
             // Everything dated before FromDate, apart from the Mojudi rows, is folded into one
             // carried-forward balance row so the ledger starts with the correct quantity. Rows
-            // without a date count as the default date and always fall here.
-            List<SimpleProductMojudiDto> mojudiFalseAsIsInSelectedTime = allItems.Where(a => a.Date.GetValueOrDefault().Date < request.FromDate.Value.Date && a.TransactionType != TransactionTypes.Mojudi).ToList();
+            // without a date count as the default date and fall here whenever FromDate is set. An
+            // empty FromDate counts as the default date too: nothing falls here, every row is kept.
+            List<SimpleProductMojudiDto> mojudiFalseAsIsInSelectedTime = allItems.Where(a => a.Date.GetValueOrDefault().Date < request.FromDate.GetValueOrDefault().Date && a.TransactionType != TransactionTypes.Mojudi).ToList();
             if (mojudiFalseAsIsInSelectedTime.Any())
             {
                 var input = mojudiFalseAsIsInSelectedTime.Where(a => a.IsInput).Sum(a => a.Quantity) - mojudiFalseAsIsInSelectedTime.Where(a => !a.IsInput).Sum(a => a.Quantity);
@@ -120,7 +121,7 @@ namespace Velviria.Modules.Trade.Data.Service
             // Mojudi rows are kept whatever their date. The order is date, then time, then
             // transaction type, so on equal timestamps the enum order decides which movement is
             // applied first and therefore the running average.
-            List<SimpleProductMojudiDto> sorting = allItems.Where(a => (a.TransactionType == TransactionTypes.Mojudi ? true : a.Date.GetValueOrDefault().Date >= request.FromDate.Value.Date)).OrderBy(a => a.Date.GetValueOrDefault().Date).ThenBy(a => a.Time).ThenBy(a => a.TransactionType).ToList();
+            List<SimpleProductMojudiDto> sorting = allItems.Where(a => (a.TransactionType == TransactionTypes.Mojudi ? true : a.Date.GetValueOrDefault().Date >= request.FromDate.GetValueOrDefault().Date)).OrderBy(a => a.Date.GetValueOrDefault().Date).ThenBy(a => a.Time).ThenBy(a => a.TransactionType).ToList();
             sorting.ForEach(a =>
             {
                 // Names are looked up only for positive ids; an id missing from the supplied lists

@@ -57,6 +57,20 @@ public class TradeReportTests
     }
 
     [Fact]
+    public async Task A_product_ledger_with_an_empty_from_date_runs_from_the_first_record()
+    {
+        using var db = new TradeDb();
+        var milk = db.Product("شیر", 1);
+        db.Buy(Day1, db.Main, (milk, 5, 120));
+        await db.Sell(Day2, db.Main, (milk, 3, 200));
+
+        // The stock quantity screen sends null for an empty From box.
+        var rows = await db.Get<IMojudiService>().GetSimpleProductMojudi(new MojudiFindRequest { ProductId = milk.Id }, [db.Main, db.Shop], [db.Ali]);
+
+        Assert.Equal(new[] { (true, 5d, 5d), (false, 3d, 2d) }, rows.Select(a => (a.IsInput, a.Quantity, a.Mojudi)));
+    }
+
+    [Fact]
     public async Task The_sales_breaking_report_lists_each_sold_line_and_an_unknown_kind_gives_null()
     {
         using var db = new TradeDb();
