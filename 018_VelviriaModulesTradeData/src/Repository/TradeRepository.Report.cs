@@ -348,6 +348,7 @@ public partial class TradeRepository
                         (req.FromDate == null || a.Date.Date >= req.FromDate.Value.Date) &&
                         (req.UntilDate == null || a.Date.Date <= req.UntilDate.Value.Date) &&
                         (req.WarehouseId == null || a.WarehouseId == req.WarehouseId) &&
+                        (req.WarehouseIds == null || req.WarehouseIds.Contains(a.WarehouseId)) &&
                         (req.UserId == null || a.UserId == req.UserId))
             .OrderByDescending(a => a.Date)
             .AsSplitQuery()

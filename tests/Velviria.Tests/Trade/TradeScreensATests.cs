@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
+using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Common.Response;
 using Velviria.Models.Dtos.Trade;
 using Velviria.Models.Entities;
@@ -11,7 +12,7 @@ using ResponseStatus = Velviria.Models.Dtos.Common.Response.ResponseStatus;
 
 namespace Velviria.Tests.Trade;
 
-// The services behind the trade screens A–M (warehouses, categories, marketers, buy requests, stock counts, cashier chairs),
+// The services behind the trade screens A–M (warehouses, categories, marketers, buy requests, stock counts, cashier chairs and daily reports),
 // resolved as ITradeModule registers them.
 [Collection("ConstValues")]
 public class TradeScreensATests
@@ -159,5 +160,18 @@ public class TradeScreensATests
 
         Assert.Equal(["1001", "1002"], orders.Data.Select(a => a.OrderId));
         Assert.Equal(["1002"], orders.Data.Where(a => !externals.Contains(int.Parse(a.OrderId))).Select(a => a.OrderId));
+    }
+
+    [Fact]
+    public async Task The_cashier_daily_report_lists_only_the_chosen_warehouses()
+    {
+        using var db = new TradeDb();
+        db.Context.AddRange(new TrCashierDailyReports { WarehouseId = db.Main.Id, UserId = db.User.Id, Date = Day1 },
+            new TrCashierDailyReports { WarehouseId = db.Shop.Id, UserId = db.User.Id, Date = Day1 });
+        db.Context.SaveChanges();
+
+        var reports = await db.Get<ISellService>().GetCashDailyReports(new SellFactorFindRequest { FromDate = Day1, UntilDate = Day2, WarehouseIds = [db.Shop.Id] });
+
+        Assert.Equal([db.Shop.Id], reports.Select(a => a.WarehouseId));
     }
 }
