@@ -1,3 +1,4 @@
+using Velviria.Libs.Data.Shared.Services.Trade.Contracts;
 using Velviria.Models.Entities;
 using Velviria.Models.Enums.Elevator;
 using Xunit;
@@ -51,5 +52,21 @@ public class ServiceScreenTests
         Assert.Equal(("Otis", "روغن کاری"), (found.ArticleDevices.Single().Device.Brand, found.ArticleDevices.Single().Description));
         var part = found.ArticleProducts.Single();
         Assert.Equal(("تسمه", "عدد", "انبار", 2m, 50m), (part.Product.Name, part.Product.BaseUnit.Name, part.Warehouse.Name, part.Quantity, part.Price));
+    }
+
+    [Fact]
+    public async Task The_item_details_dialog_offers_parts_with_their_unit()
+    {
+        using var db = new ElevatorDb();
+        // Stored through another context, as the dialog finds the parts on opening.
+        using (var other = db.NewContext())
+        {
+            other.Add(new TrProducts { Name = "تسمه", UId = 1, BaseUnit = new TrUnits { Name = "عدد" }, Cat = new TrCats { Name = "قطعات" } });
+            other.SaveChanges();
+        }
+
+        var part = Assert.Single(await db.Get<ISharedTradeServices>().GetSimpleProducts());
+
+        Assert.Equal("عدد", part.BaseUnit?.Name);
     }
 }

@@ -214,6 +214,7 @@ public class SharedTradeRepository : ISharedTradeRepository
         return await context.Set<TrProducts>()
             .Where(a => !a.IsDeleted && (productType == null || a.ProductType == productType))
             .Include(a => a.ProductPrices)
+            .Include(a => a.BaseUnit)
             .ToListAsync();
     }
 
