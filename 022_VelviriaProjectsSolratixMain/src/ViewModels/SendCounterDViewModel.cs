@@ -332,6 +332,9 @@ internal class SendCounterDViewModel : BindableBase, IDialogAware
         Services.AddRange(allServices);
         var doctors = await repo.GetFullDoctors();
         Doctors.AddRange(doctors);
+        // A list's send button hands its chosen turns under "turns"; they are shown as found.
+        if (parameters.TryGetValue<List<TurnDto>>("turns", out var turns))
+            Turns.AddRange(turns);
     }
 
     #endregion

@@ -55,6 +55,16 @@ public class CounterTests : IDisposable
     }
 
     [Fact]
+    public async Task Send_counter_dialog_finds_the_present_visit_turns_of_its_day()
+    {
+        var day = DateTime.Today.AddDays(-2);
+        await db.Turn(await db.Patient(), await db.Doctor(), await db.Service("Visit"), day, status: AkTurnStatuses.Present);
+        // The search SendCounterDViewModel makes (GetTurns is T-SQL; its count takes the same filters).
+        var find = new TurnFindRequest { FromTime = day, UntilTime = day, Status = AkTurnStatuses.Present, TurnMode = AkTurnModes.Normal, TurnType = AkTurnTypes.Treatment };
+        Assert.Equal(1, db.Repo.GetAllTurnsCount(find));
+    }
+
+    [Fact]
     public async Task Surgery_payments_go_to_one_counter_which_its_manager_accepts()
     {
         var doctor = await db.Doctor();
