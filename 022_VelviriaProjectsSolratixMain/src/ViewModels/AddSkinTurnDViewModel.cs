@@ -685,7 +685,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         }
 
         /// <summary>
-        /// Loads the lookup lists. If the parameters contain "turn", it also fills every field from
+        /// Loads the lookup lists. If the parameters contain "turnId", it also fills every field from
         /// the stored turn for editing.
         /// </summary>
         public async void OnDialogOpened(IDialogParameters parameters)
@@ -716,7 +716,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             // Only doctors who provide at least one SkinHair service are listed.
             Doctors.AddRange(allDoctors.Where(a => a.Services.Any(x => x.Section.Category == AkCategories.SkinHair)));
 
-            if (parameters.ContainsKey("turn"))
+            if (parameters.ContainsKey("turnId"))
             {
                 Subject = "ویرایش نوبت پوست و مو یا لیزر";
                 editedTurn = (await repo.GetTurn(parameters.GetValue<int>("turnId"))).Turn;
