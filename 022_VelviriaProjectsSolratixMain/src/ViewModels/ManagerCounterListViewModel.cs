@@ -289,12 +289,13 @@ internal class ManagerCounterListViewModel : ViewModelBase, INavigationAware
     }
 
     /// <summary>
-    /// Requires Refresh to have built the request first. It writes managerId into that shared
-    /// request.
+    /// Requires Refresh to have built the request first. It writes managerId and FromManagers
+    /// into that shared request, as the page request does.
     /// </summary>
     internal int GetAllCountersCount()
     {
         request.ManagerId = managerId;
+        request.FromManagers = true;
         return repo.GetAllCountersCount(request);
     }
 
