@@ -106,9 +106,9 @@ internal class PersonelEditCounterDViewModel : BindableBase, IDialogAware
 		// Turns would not be sent.
 		counter.Report.ReportItems = counter.Items.Select(a => a.ReportItem).ToList();
 		// The report returned by the repository replaces the local one before the dialog closes
-		// with OK.
+		// with Yes.
 		counter.Report = await repo.UpdateCounter(counter.Report);
-		RequestClose.Invoke(new DialogResult(ButtonResult.OK));
+		RequestClose.Invoke(new DialogResult(ButtonResult.Yes));
 
 	}
 
