@@ -1017,7 +1017,14 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private void AddTurn()
         {
-            dialogService.ShowDialog("AddPostUpDView", (r) =>
+            if (Turn == null) return;
+
+            DialogParameters p = new()
+            {
+                {"surgeryId",Turn.Turn.RefSurgeryId }
+            };
+
+            dialogService.ShowDialog("AddPostUpDView", p, (r) =>
             {
                 if (r.Result == ButtonResult.Yes)
                 {
