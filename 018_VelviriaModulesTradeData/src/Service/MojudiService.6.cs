@@ -77,7 +77,7 @@ public partial class MojudiService : IMojudiService
         Dictionary<int, double> firstMojudis = new();
         // Nets inputs against outputs for rows dated before FromDate, keyed by product. Example:
         // inputs 10 and 5 with output 4 give a carried balance of 11.
-        foreach (var groupedByProductId in allItems.Where(a => a.Date < request.FromDate).ToList().GroupBy(a => a.ProductId).Select(a => a.ToList()))
+        foreach (var groupedByProductId in allItems.Where(a => a.Date < request.FromDate.GetValueOrDefault()).ToList().GroupBy(a => a.ProductId).Select(a => a.ToList()))
         {
             var remain = groupedByProductId.Where(a => a.IsInput).Sum(a => a.Quantity) - groupedByProductId.Where(a => !a.IsInput).Sum(a => a.Quantity);
             firstMojudis.Add(groupedByProductId.FirstOrDefault().ProductId, remain);
@@ -85,7 +85,7 @@ public partial class MojudiService : IMojudiService
 
         // Within a product the balance is carried from row to row, so items must be sorted by Date
         // then Time before balances are computed.
-        foreach (var itemGrouped in allItems.Where(a => a.Date >= request.FromDate).GroupBy(a => a.ProductId).Select(a => a.Select(b => b.Adapt<ItemMojudtiDto>()).ToList()))
+        foreach (var itemGrouped in allItems.Where(a => a.Date >= request.FromDate.GetValueOrDefault()).GroupBy(a => a.ProductId).Select(a => a.Select(b => b.Adapt<ItemMojudtiDto>()).ToList()))
         {
             List<ProductItemMojudiDto> list = new();
             double firstMojudi = 0;

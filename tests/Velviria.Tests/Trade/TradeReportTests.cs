@@ -57,7 +57,7 @@ public class TradeReportTests
     }
 
     [Fact]
-    public async Task A_product_ledger_with_an_empty_from_date_runs_from_the_first_record()
+    public async Task The_product_ledger_and_the_grouped_report_with_an_empty_from_date_run_from_the_first_record()
     {
         using var db = new TradeDb();
         var milk = db.Product("شیر", 1);
@@ -68,6 +68,8 @@ public class TradeReportTests
         var rows = await db.Get<IMojudiService>().GetSimpleProductMojudi(new MojudiFindRequest { ProductId = milk.Id }, [db.Main, db.Shop], [db.Ali]);
 
         Assert.Equal(new[] { (true, 5d, 5d), (false, 3d, 2d) }, rows.Select(a => (a.IsInput, a.Quantity, a.Mojudi)));
+        var groups = await db.Get<IMojudiService>().GetGroupProductMojudi(new MojudiFindRequest(), [db.Main, db.Shop], [db.Ali]);
+        Assert.Equal(new[] { 5d, 2d }, Assert.Single(groups).Items.OrderBy(a => a.Row).Select(a => a.Mojudi));
     }
 
     [Fact]
