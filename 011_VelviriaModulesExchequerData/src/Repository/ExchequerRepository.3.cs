@@ -96,6 +96,9 @@ public partial class ExchequerRepository : Contracts.IExchequerRepository
 
     public async Task<ExPayments> InsertPayment(ExPayments payment)
     {
+        // A received cheque is a stored row: the article points at the tracked one, not a copy to add.
+        foreach (var article in payment.PaymentArticles.Where(a => a.ReceivedCheque != null))
+            article.ReceivedCheque = await context.ExCheques.Include(a => a.ChequeStatuses).FirstAsync(a => a.Id == article.ReceivedCheque.Id);
         await context.ExPayments.AddAsync(payment);
         await context.SaveChangesAsync();
         return payment;

@@ -105,6 +105,28 @@ public class ExchequerServiceTests
     }
 
     [Fact]
+    public async Task A_payment_spends_a_received_cheque_picked_from_the_dialogs_list()
+    {
+        using var db = new ExchequerDb();
+        await db.Receive(1, db.ChequeArticle(700, db.Ali, "111"));
+        var picked = Assert.Single(await db.Service.GetCheques(ChequeStatuses.ReceivedCheques)).Cheque;
+        var payment = await db.Service.InsertPayment(new ExPayments
+        {
+            UId = 1, Date = new DateTime(2024, 5, 10), SaleMaliId = ConstValues.SaleMali.Id, UserId = ConstValues.User.Id,
+            PaymentArticles = [new ExPaymentArticles
+            {
+                PaymentType = PaymentTypes.ReceivedCheques, Price = 700, FromAccount = db.ChequesInHand, ToAccount = db.Suppliers,
+                FloatGroup = db.Group, Person = db.Reza, ReceivedChequeId = picked.Id, ReceivedCheque = picked
+            }]
+        });
+
+        var service = db.Fresh();
+        Assert.Single(db.FreshContext().ExCheques);
+        Assert.Equal(picked.Id, Assert.Single(await service.GetCheques(ChequeStatuses.Spent)).Cheque.Id);
+        Assert.Equal(700, db.Accounts.GetDocFromReference(DocReferenceTypes.Payment, payment.Id).Children.Where(a => a.Type == ArticleNature.Debtor).Sum(a => a.Amount));
+    }
+
+    [Fact]
     public async Task A_status_change_books_a_voucher_and_adds_a_history_row_that_removing_takes_back()
     {
         using var db = new ExchequerDb();
