@@ -150,9 +150,19 @@ namespace Velviria.Modules.Salary.Data.Repository
         public async Task<FloatPersons> UpdatePerson(FloatPersons person)
         {
             // The person keeps only the payroll records it carries; records dropped from its list
-            // are removed.
+            // are removed, except one that a new record replaces: that record takes the new one's
+            // values and stays, so the contracts pointing at it keep it.
             var keep = person.Personels?.Where(a => a.Id > 0).Select(a => a.Id).ToList() ?? new List<int>();
             var dropped = await context.SalPersonels.Where(a => a.FloatPersonId == person.Id && !keep.Contains(a.Id)).ToListAsync();
+            var added = person.Personels?.FirstOrDefault(a => a.Id == 0);
+            if (added != null && dropped.Count > 0)
+            {
+                (added.Id, added.FloatPersonId) = (dropped[0].Id, person.Id);
+                person.Personels.Remove(added);
+                person.Personels.Add(dropped[0]);
+                context.Entry(dropped[0]).CurrentValues.SetValues(added);
+                dropped.RemoveAt(0);
+            }
             context.SalPersonels.RemoveRange(dropped);
             return await Update(person);
         }

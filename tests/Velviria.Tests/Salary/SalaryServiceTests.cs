@@ -65,21 +65,27 @@ public class SalaryServiceTests
     }
 
     [Fact]
-    public async Task Editing_a_person_leaves_exactly_the_new_payroll_record()
+    public async Task Editing_a_person_with_a_contract_updates_the_payroll_record_the_contract_points_at()
     {
         using var s = new SalaryDb();
         var old = s.Personel("علی");
+        s.Contract(old, "C1", June1, June30);
 
         var person = (await s.Service.GetPersonels()).Single();
         person.FloatItem.Name = "علی رضایی";
         person.Personels.Clear();
-        person.Personels.Add(new SalPersonels { SalRole = s.Role, WorkPlace = s.Place, Workshop = s.Shop, FatherName = "حسن", ChildsCount = 2 });
+        // As EditPersonelDViewModel sends it: a new record carrying both the keys and the rows.
+        person.Personels.Add(new SalPersonels
+        {
+            SalRoleId = s.Role.Id, SalRole = s.Role, WorkPlaceId = s.Place.Id, WorkPlace = s.Place, WorkshopId = s.Shop.Id, Workshop = s.Shop,
+            FatherName = "حسن", ChildsCount = 2
+        });
         await s.Service.UpdatePerson(person);
 
         var stored = s.Db.NewContext().FloatPersons.Include(a => a.FloatItem).Include(a => a.Personels).Single();
         Assert.Equal("علی رضایی", stored.FloatItem.Name);
         var personel = Assert.Single(stored.Personels);
-        Assert.NotEqual(old.Id, personel.Id);
+        Assert.Equal(old.Id, personel.Id);
         Assert.Equal(("حسن", 2), (personel.FatherName, personel.ChildsCount));
     }
 
