@@ -459,7 +459,7 @@ namespace Velviria.Models.Enums.Entities
         PersonSales,
         ChangeCostPermission,
         DeleteInvoice,
-        PoorSaleReport,
+        PoorSaleReport = PersonSales,
         DefineAccounts = AllCoding,
         DefineCostCenter = FloatCenters,
         DefineProject = FloatProjects,

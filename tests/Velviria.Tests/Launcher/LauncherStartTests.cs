@@ -70,6 +70,8 @@ public class LauncherStartTests
         var permissions = admin.Role?.RolePermissions?.Select(a => a.Permission).Select(a => a.PermissionEnum).ToList();
         Assert.Equal(db.NewContext().MainPermissions.Count(), permissions.Count);
         Assert.Contains(PermissionEnums.DefineAccounts, permissions);
+        // The menu's check for "گزارش فروش خالص" (PoorSellReportView).
+        Assert.Contains(PermissionEnums.PoorSaleReport, permissions);
     }
 
     [Fact]
