@@ -210,7 +210,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             IsNewAccount = parameters.GetValue<bool>("isNewAccount");
 
 
-            // Kol-level parents let the user choose status and debtor/creditor type; deeper levels
+            // Kol-level parents let the user choose status and balance-sheet type; deeper levels
             // inherit both from the parent.
             IsKolAccount = Parent.Nature == AccountNatures.Kol ? true : false;
             if (!IsNewAccount)
