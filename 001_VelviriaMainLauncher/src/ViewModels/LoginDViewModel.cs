@@ -28,7 +28,7 @@ namespace Velviria.Main.Launcher.ViewModels
         public ObservableCollection<MainUsers> Users { get; set; } = new ObservableCollection<MainUsers>();
 
         private MainUsers user;
-        public MainUsers User { get => user; set => SetProperty(ref user, value); }
+        public MainUsers User { get => user; set { SetProperty(ref user, value); SubmitCommand.RaiseCanExecuteChanged(); } }
 
         public MainSaleMali SaleMali { get; set; }
 
@@ -54,7 +54,7 @@ namespace Velviria.Main.Launcher.ViewModels
         private void SaveUserKey(int userId)
         {
             string directoryName = @"SOFTWARE\DaCashSettings";
-            RegistryKey rootKey = Registry.CurrentUser.OpenSubKey(directoryName);
+            RegistryKey rootKey = Registry.CurrentUser.OpenSubKey(directoryName, true);
             if (rootKey == null)
                 rootKey = Registry.CurrentUser.CreateSubKey(directoryName);
 
@@ -166,6 +166,8 @@ namespace Velviria.Main.Launcher.ViewModels
 
         private async void Worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            try
+            {
             var currentDirectory = Directory.GetCurrentDirectory();
 
             var (licenseVersion, currentLauncher) = await updaterService.GetCurrentLauncherVersion(currentDirectory);
@@ -203,6 +205,11 @@ namespace Velviria.Main.Launcher.ViewModels
                     }
                 }
 
+            }
+            }
+            catch (Exception)
+            {
+                // ignored
             }
         }
 
