@@ -484,7 +484,7 @@ namespace Velviria.Main.Launcher.ViewModels
                     if (hasNewVersion) HasNotification = true;
                     ConstValues.SaleMali = sm;
                     ConstValues.User = user;
-                    ConstValues.Permissions = user.Role?.RolePermissions?.Select(a => a.Permission).Select(a => a.PermissionEnum).ToList();
+                    ConstValues.Permissions = user.Role?.RolePermissions?.Select(a => a.Permission).Select(a => a.PermissionEnum).ToList() ?? new();
                     IsSuperAdmin = user.IsSuperAdmin;
                     GeneralInfo = $"شرکت {ConstValues.CompanyName} - سال مالی {ConstValues.SaleMali.Desc} - کاربر {ConstValues.User.Name} - نسخه نرم افزار: {GetCurrentVersion()}";
                     foreach (var mi in moduleManager.Modules)
