@@ -95,6 +95,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
     private string secondCustomMessage;
     private bool locked = true;
     private bool showProgress = true;
+    private bool syncingSelectAll;
 
     public string LogoImageLocation
     {
@@ -400,8 +401,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
         {
             SetProperty(ref shobeAccount, value);
             ShobePerson = null;
-            if (value is not null)
-                HasPersonFloatInShobe = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.People);
+            HasPersonFloatInShobe = value is not null && floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.People);
             if (HasPersonFloatInShobe && value is not null)
             {
                 ShobePersons.Clear();
@@ -640,16 +640,21 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
 
     private void TradePermissions_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
+        syncingSelectAll = true;
         SelectAllTradePermissions = TradePermissions.All(a => a.IsSelected);
+        syncingSelectAll = false;
     }
 
     private void AccountantPermissions_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
+        syncingSelectAll = true;
         SelectAllAccountingPermissions = AccountantPermissions.All(a => a.IsSelected);
+        syncingSelectAll = false;
     }
 
     private void SettingsDViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
+        if (syncingSelectAll) return;
         if (e.PropertyName == nameof(SelectAllAccountingPermissions))
         {
             AccountantPermissions.ForEach(a => a.IsSelected = SelectAllAccountingPermissions);
@@ -969,8 +974,8 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
     {
         TaxAccount = settings?.FirstOrDefault(a => a.Key == "TaxAccount")?.StringValue ?? string.Empty;
         CheckInventory = settings?.FirstOrDefault(a => a.Key == "CheckInventory")?.BoolValue ?? false;
-        Tax = settings?.FirstOrDefault(a => a.Key == "Tax")?.DecimalValue * 100 ?? default;
-        Avarez = settings?.FirstOrDefault(a => a.Key == "Avarez")?.DecimalValue * 100 ?? default;
+        Tax = settings?.FirstOrDefault(a => a.Key == "Tax" && (SaleMali == null || a.SaleMaliId == SaleMali.Id))?.DecimalValue * 100 ?? default;
+        Avarez = settings?.FirstOrDefault(a => a.Key == "Avarez" && (SaleMali == null || a.SaleMaliId == SaleMali.Id))?.DecimalValue * 100 ?? default;
         CompName = settings?.FirstOrDefault(a => a.Key == "CompName")?.StringValue;
         CompEcoNumber = settings?.FirstOrDefault(a => a.Key == "CompEcoNumber")?.StringValue;
         CompSabt = settings?.FirstOrDefault(a => a.Key == "CompSabt")?.StringValue;
