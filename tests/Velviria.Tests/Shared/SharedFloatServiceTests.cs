@@ -48,6 +48,18 @@ public class SharedFloatServiceTests
     }
 
     [Fact]
+    public void Float_items_asked_for_by_type_are_of_that_type_only()
+    {
+        using var db = new SharedDb();
+        var project = db.Save(new FloatItems { Name = "پروژه شمال", FloatType = FloatTypes.Project });
+
+        var service = db.Get<ISharedFloatService>();
+
+        Assert.Equal([project.Id], service.GetFloatItems(FloatTypes.Project).Select(a => a.Id));
+        Assert.Equal([db.Ali.Id, project.Id], service.GetFloatItems(null).Select(a => a.Id).OrderBy(a => a));
+    }
+
+    [Fact]
     public void The_cashier_falls_back_to_the_seeded_system_person()
     {
         using var db = new SharedDb();

@@ -76,7 +76,7 @@ public class SharedFloatRepository : ISharedFloatRepository
     }
     public IQueryable<FloatItems> GetFloatItems(FloatTypes? floatType)
     {
-        return context.FloatItems.Where(a => !a.IsDeleted);
+        return context.FloatItems.Where(a => !a.IsDeleted && (floatType == null || a.FloatType == floatType));
     }
 
     public async Task<IEnumerable<FloatPersons>> GetPersons()
