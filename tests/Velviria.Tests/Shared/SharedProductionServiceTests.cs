@@ -25,4 +25,18 @@ public class SharedProductionServiceTests
         await service.RemoveProductions([temp.Id]);
         Assert.Equal([1m, 2m], service.GetProductionMojudis(new MojudiFindRequest { ProductId = cake.Id }).OrderBy(a => a.UId).Select(a => a.Quantity));
     }
+
+    [Fact]
+    public async Task Production_stock_of_one_warehouse_leaves_out_the_others()
+    {
+        using var db = new SharedDb();
+        var cake = db.Product("کیک");
+        var shop = db.Save(new TrWarehouses { Name = "فروشگاه" });
+        var service = db.Get<ISharedProductionService>();
+        PrProduction Run(decimal quantity, TrWarehouses warehouse) => new() { Date = new DateTime(2024, 5, 1), ProductId = cake.Id, Quantity = quantity, UserId = db.User.Id, WarehouseId = warehouse.Id };
+
+        await service.InsertProductions([Run(4, db.Warehouse), Run(6, shop)], true);
+
+        Assert.Equal([6m], service.GetProductionMojudis(new MojudiFindRequest { ProductId = cake.Id, WarehouseId = shop.Id }).Select(a => a.Quantity));
+    }
 }

@@ -121,6 +121,7 @@ public class SharedProductionRepository : ISharedProductionRepository
                                                 (request.CatId == null || a.Product.CatId == request.CatId) && 
                                                 (request.FromDate == null || a.Date.Date>= request.FromDate.Value.Date) &&
                                                 (request.UntilDate == null || a.Date.Date<= request.UntilDate.Value.Date) &&
+                                                (request.WarehouseId == null || a.WarehouseId == request.WarehouseId) &&
                                                 !a.IsDeleted && 
                                                 !a.IsDeleted);
     }
