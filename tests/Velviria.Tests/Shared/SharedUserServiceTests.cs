@@ -58,6 +58,19 @@ public class SharedUserServiceTests
         Assert.Equal((db.Warehouse.Id, db.Ali.Id), (stored.WarehouseId, stored.FloatItemId));
     }
 
+    [Fact]
+    public void A_fiscal_year_edited_away_from_the_context_that_read_it_is_saved()
+    {
+        using var db = new SharedDb();
+        var service = new SharedUserService(new SharedUserRepository(db.NewContext()));
+
+        var edited = new MainSaleMali { Id = db.SaleMali.Id, UID = 1, Desc = "1403 اصلاحی", From = db.SaleMali.From, Until = new DateTime(2025, 3, 19) };
+        Assert.Equal(ResponseStatus.Success, service.UpdateSaleMali(edited).Status);
+
+        var stored = Assert.Single(db.NewContext().MainSaleMali);
+        Assert.Equal(("1403 اصلاحی", new DateTime(2025, 3, 19)), (stored.Desc, stored.Until));
+    }
+
     [Theory]
     [InlineData(" ", "2025-03-21", "2026-03-20", "نام سال مالی نمی تواند خالی باشد")]
     [InlineData("1404", "2026-03-21", "2025-03-20", "تاریخ شروع سال مالی نمی تواند بعد از تاریخ پایان آن باشد")]

@@ -134,8 +134,8 @@ namespace Velviria.Libs.Data.Shared.Repositories.User
 
         public MainSaleMali UpdateSaleMali(MainSaleMali saleMali)
         {
-            // Saves only changes this context already tracks; the argument is never attached, so
-            // an untracked saleMali is not written.
+            // Attaches saleMali and marks it modified, so a detached instance is written too.
+            context.MainSaleMali.Update(saleMali);
             context.SaveChanges();
             return saleMali;
         }

@@ -60,8 +60,8 @@ public class SharedUserService : ISharedUserService
     }
 
     /// <summary>
-    /// Saves the edits made to a fiscal year that this service's context already tracks (one read
-    /// through GetSaleMalis), after the same checks as an insert.
+    /// Saves the edits made to a fiscal year, whether or not this service's context tracks it (one
+    /// read through GetSaleMalis), after the same checks as an insert.
     /// </summary>
     public Response<MainSaleMali> UpdateSaleMali(MainSaleMali saleMali)
     {
