@@ -56,6 +56,20 @@ public class SharedAccountServiceTests
     }
 
     [Fact]
+    public async Task Every_goods_line_and_the_supplier_line_of_a_buy_voucher_keep_the_person()
+    {
+        using var db = new SharedDb();
+        var stock = db.Account("1401", "موجودی کالا");
+        var suppliers = db.Account("3101", "حساب های پرداختنی");
+        var factor = db.Buy(new DateTime(2024, 5, 1), (db.Product("شیر", stock), 2, 500), (db.Product("پنیر"), 1, 800));
+
+        var doc = await db.Get<ISharedAccountService>().AddBuyDoc(factor, suppliers, [new FloatDocArticles { FloatItemId = db.Ali.Id, FloatGroupId = db.Group.Id }]);
+
+        var stored = db.NewContext().AccDocArticles.Where(a => a.DocId == doc.Id).Select(a => new { a.AccountId, Floats = a.FloatDocArticles.Count }).ToList();
+        Assert.Equal([(stock.Id, 1), (stock.Id, 1), (suppliers.Id, 1)], stored.Select(a => (a.AccountId, a.Floats)).OrderBy(a => a.AccountId == suppliers.Id));
+    }
+
+    [Fact]
     public async Task A_sell_voucher_cannot_be_made_while_the_sell_account_is_not_chosen()
     {
         using var db = new SharedDb();

@@ -733,7 +733,11 @@ public class SharedAccountService : ISharedAccountService
             docArticles.Add(new AccDocArticles
             {
                 AccountId = GetCatAccountId(buyArticle.Product.CatId),
-                FloatDocArticles = floats.ToList(),
+                FloatDocArticles = floats.Select(a => new FloatDocArticles
+                {
+                    FloatGroupId = a.FloatGroupId,
+                    FloatItemId = a.FloatItemId
+                }).ToList(),
                 Amount = buyArticle.TotalPrice,
                 CreatedAt = DateTime.Now,
                 Desc =
@@ -813,7 +817,11 @@ public class SharedAccountService : ISharedAccountService
                      buyArticles.Sum(a => a.Discount) - buyFactor.Discount,
             CreatedAt = DateTime.Now,
             Desc = "خرید از " + customerName,
-            FloatDocArticles = floats.ToList(),
+            FloatDocArticles = floats.Select(a => new FloatDocArticles
+            {
+                FloatGroupId = a.FloatGroupId,
+                FloatItemId = a.FloatItemId
+            }).ToList(),
             Row = docArticles.Count + 1,
             Type = ArticleNature.Creditor,
             UserId = ConstValues.User.Id
