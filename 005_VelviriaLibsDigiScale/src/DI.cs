@@ -15,10 +15,10 @@ public static class DI
         // runs.
         optionsBuilder.UseSqlServer(connectionString);
 
-        // One context is built here and registered as an instance, so every resolve gets this same
-        // object, while the repository is scoped.
-        MizanNetContext context = new(optionsBuilder.Options);
-        containerRegistry.RegisterInstance(context);
+        // A new context is built for each scope, so every scope gets its own object, matching the
+        // scoped repository.
+        containerRegistry.RegisterInstance(optionsBuilder.Options);
+        containerRegistry.RegisterScoped<MizanNetContext>();
         
         containerRegistry.RegisterScoped<IDigiRepository, DigiRepository>();
 
