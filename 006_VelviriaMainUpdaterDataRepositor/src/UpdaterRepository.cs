@@ -17,14 +17,16 @@ namespace Velviria.Main.Updater.Data.Repository
         }
 
         public async Task<Launchers> GetLatestLauncher() {
-            // Version is a string, so newest means last in text order, not numeric order.
-            return await context.Set<Launchers>().AsNoTracking().OrderByDescending(a => a.Version).FirstOrDefaultAsync();
+            // Version is a string, so it is parsed to compare numerically; unparsable values sort last.
+            var launchers = await context.Set<Launchers>().AsNoTracking().ToListAsync();
+            return launchers.OrderByDescending(a => System.Version.TryParse(a.Version, out var v) ? v : new System.Version()).FirstOrDefault();
         }
         public async Task<Dictionary<string, ModuleVersions>> GetLatestModuleVersions(List<string> moduleNames)
         {
             // Names with no versions are left out of the result; two modules sharing one name
             // would throw on the duplicate key.
-            return await context.Set<ModuleVersions>().Where(a => moduleNames.Contains(a.Module.Name)).Include(a => a.Module).GroupBy(a => a.ModuleId).Select(a => a.OrderByDescending(x => x.Version).First()).AsNoTracking().ToDictionaryAsync(a => a.Module.Name, a => a);
+            var versions = await context.Set<ModuleVersions>().Where(a => moduleNames.Contains(a.Module.Name)).Include(a => a.Module).AsNoTracking().ToListAsync();
+            return versions.GroupBy(a => a.ModuleId).Select(a => a.OrderByDescending(x => System.Version.TryParse(x.Version, out var v) ? v : new System.Version()).First()).ToDictionary(a => a.Module.Name, a => a);
         }
         public async Task<Launchers> GetLauncher(string version)
         {

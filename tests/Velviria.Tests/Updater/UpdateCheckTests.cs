@@ -80,6 +80,24 @@ public sealed class UpdateCheckTests : IDisposable
         Assert.Null(launcher);
     }
 
+    [Fact]
+    public async Task The_latest_launcher_and_module_versions_are_compared_as_numbers()
+    {
+        using (var c = new UpdaterContext(options))
+        {
+            var production = c.Set<AppModules>().Single(a => a.Name == "Velviria.Modules.Production");
+            c.AddRange(
+                new Launchers { Version = "1.10.0.0" },
+                new ModuleVersions { Module = production, Version = "2.9.0.0" },
+                new ModuleVersions { Module = production, Version = "2.10.0.0" });
+            c.SaveChanges();
+        }
+        var service = Service();
+
+        Assert.Equal("1.10.0.0", (await service.GetLatestVersion()).Version);
+        Assert.Equal("2.10.0.0", (await service.GetLatestModuleVersions(["Velviria.Modules.Production"]))["Velviria.Modules.Production"].Version);
+    }
+
     public void Dispose()
     {
         connection.Dispose();
