@@ -98,7 +98,7 @@ namespace Velviria.Models.Dtos
             {
                 if (!IsInternal)
                     return (article.Price * unit.ConvertRatio).ToStringNumber(digit) ?? "";
-                HasDiffrentUnit = false;
+                HasDiffrentUnit = true;
                 return (article.Price * unit.ConvertRatio).ToStringNumber(digit) ?? "";
             }
             HasDiffrentUnit = false;

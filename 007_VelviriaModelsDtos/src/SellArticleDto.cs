@@ -76,7 +76,7 @@ namespace Velviria.Models.Dtos
             {
                 if (IsInternal)
                 {
-                    HasDiffrentUnit = false;
+                    HasDiffrentUnit = true;
                     // Price per stored unit times ConvertRatio gives the price per chosen unit.
                     return (article.Price * unit.ConvertRatio).ConvertDecimalToString() ?? "";
                 }

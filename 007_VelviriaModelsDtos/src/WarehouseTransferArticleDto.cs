@@ -34,7 +34,7 @@ namespace Velviria.Models.Dtos
             }
             if (IsInternal)
             {
-                HasDiffrentUnit = false;
+                HasDiffrentUnit = true;
                 // UserUnit must be non-null here, because the same-unit check above only passes
                 // this point when it differs from UnitId.
                 return (article.Price * userUnit!.ConvertRatio)
