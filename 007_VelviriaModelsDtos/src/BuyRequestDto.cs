@@ -12,9 +12,9 @@ namespace Velviria.Models.Dtos
         public decimal TotalPrice { get => BuyRequest.BuyRequestArticles?.Sum(a => a.TotalPrice) ?? 0m; set { } }
         public decimal FinalPrice { get => BuyRequest.BuyRequestArticles?.Sum(a => a.FinalPrice) ?? 0m; set { } }
         /// <summary>
-        /// Max on an empty, non-null list throws. Only a null list yields 0.
+        /// An empty or null list yields 0.
         /// </summary>
-        public int TotalCount => BuyRequest.BuyRequestArticles?.Max(a => a.Row) ?? 0;
+        public int TotalCount => BuyRequest.BuyRequestArticles?.Select(a => a.Row).DefaultIfEmpty().Max() ?? 0;
         public string Date => BuyRequest.Date.ConvertMiladiToShamsi();
         public string ExpireDate => BuyRequest.ExpireDate.ConvertMiladiToShamsi();
         public decimal TotalRequestQuantity => BuyRequest.BuyRequestArticles.Sum(a => a.Quantity);
