@@ -52,7 +52,7 @@ namespace Velviria.Models.Dtos
 
         private string GetIntroDesc(AccDocs doc)
         {
-            if (doc.Cat == DocCats.General)
+            if (doc == null || doc.Cat == DocCats.General)
                 return string.Empty;
             return doc.Desc;
         }
