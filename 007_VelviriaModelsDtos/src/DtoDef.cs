@@ -11,6 +11,7 @@ namespace Velviria.Models.Dtos
     {
         public DtoDef()
         {
+            lock (mIndexes)
             if (mIndexes.ContainsKey(GetType()))
             {
                 // The counter is static and shared by all instances of a type, while mRows is per
