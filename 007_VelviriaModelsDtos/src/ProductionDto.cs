@@ -19,9 +19,9 @@ namespace Velviria.Models.Dtos
 
         /// <summary>
         /// Zero when there are no articles, otherwise the highest Row number rather than the number
-        /// of articles; a null article list throws before the null-conditional is reached.
+        /// of articles; a null article list also gives zero.
         /// </summary>
-        public int TotalCount { get => Production.ProductionArticles.Count == 0 ? 0 : Production.ProductionArticles?.Max(a => a.Row) ?? 0; }
+        public int TotalCount { get => (Production.ProductionArticles?.Count ?? 0) == 0 ? 0 : Production.ProductionArticles?.Max(a => a.Row) ?? 0; }
 
         public string Date { get => Production.Date.ConvertMiladiToShamsi("yyyy/MM/dd"); }
 
