@@ -16,9 +16,9 @@ namespace Velviria.Models.Dtos.Trade
         /// </summary>
         public decimal FinalPrice { get => (BackOfBuy?.Articles?.Sum(a => a.FinalPrice) - BackOfBuy?.Discount) ?? 0; set { } }
         /// <summary>
-        /// Max throws on an empty, non-null article list.
+        /// Returns 0 when the article list is null or empty.
         /// </summary>
-        public int TotalCount { get => BackOfBuy?.Articles?.Max(a=>a.Row) ?? 0;  }
+        public int TotalCount { get => BackOfBuy?.Articles?.Max(a=>(int?)a.Row) ?? 0;  }
         public string? Date { get => BackOfBuy?.Date.ConvertMiladiToShamsi("yyyy/MM/dd"); }
         /// <summary>
         /// Unlike the other getters, this throws when BackOfBuy is null.
