@@ -18,10 +18,10 @@ namespace Velviria.Models.Dtos.Trade
         public decimal Price { get; set; }
         public decimal Discount { get; set; }
         /// <summary>
-        /// Returns 0 when Price or Discount is 0. A zero Quantity with a nonzero Price and Discount
-        /// still divides by zero. Discount 50 on 2 × 250 gives 10.
+        /// Returns 0 when Price or Discount is 0. A zero Quantity also
+        /// returns 0. Discount 50 on 2 × 250 gives 10.
         /// </summary>
-        public decimal DiscountPercent { get => Price == 0 || Discount ==0 ? 0: (Discount /(Quantity*Price) * 100); }
+        public decimal DiscountPercent { get => Price == 0 || Discount ==0 || Quantity == 0 ? 0: (Discount /(Quantity*Price) * 100); }
         public decimal Tax { get; set; }
         public decimal TotalPrice { get => Quantity * Price; }
         /// <summary>
