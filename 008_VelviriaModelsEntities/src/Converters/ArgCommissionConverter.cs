@@ -39,9 +39,12 @@ namespace Velviria.Models.Entities.Converters
 
 
 
-            // Runs after the manual mapping. Any JSON property that matches an entity member by
+            // Runs after the manual mapping. Any other JSON property that matches an entity member by
             // name is applied on top.
-            serializer.Populate(obj.CreateReader(), entity);
+            var rest = (JObject)obj.DeepClone();
+            rest.Remove("id");
+            rest.Remove("coin");
+            serializer.Populate(rest.CreateReader(), entity);
             return entity;
         }
 

@@ -26,8 +26,11 @@ namespace Velviria.Models.Entities.Converters
 
 
 
-            // Fills the remaining members from the same object after Serial has been set.
-            serializer.Populate(obj.CreateReader(), entity);
+            // Fills the remaining members from the same object after Serial has been set; "id"
+            // is left out, as it is the Serial and not the entity's own Id.
+            var rest = (JObject)obj.DeepClone();
+            rest.Remove("id");
+            serializer.Populate(rest.CreateReader(), entity);
             return entity;
         }
 

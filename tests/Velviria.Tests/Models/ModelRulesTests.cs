@@ -1,6 +1,8 @@
+using Newtonsoft.Json;
 using Velviria.Models.Dtos;
 using Velviria.Models.Dtos.Production;
 using Velviria.Models.Entities;
+using Velviria.Models.Enums.Argon;
 using Velviria.Models.Enums.Entities;
 using Velviria.Models.Helpers.Extensions;
 using Xunit;
@@ -53,5 +55,16 @@ public class ModelRulesTests
         Assert.Equal(316, article.FinalPrice);
         Assert.Equal(2, new ComponentDto { IsOriginal = true, Requirement = 12, BaseRequirement = 2, Quantity = 5 }.Extra);
         Assert.Equal(0, new ComponentDto { IsOriginal = false, Requirement = 12, BaseRequirement = 2, Quantity = 5 }.Extra);
+    }
+
+    [Fact]
+    public void An_exchange_commission_is_read_with_its_serial_coin_and_fill()
+    {
+        var json = """{"id":"0f8fad5b-d9cb-469f-a165-70867728950e","coin":{"name":"NobitexArgon"},"commission":41000,"fill":{"id":"7c9e6679-7425-40de-944b-e07fc1f90ae7","price":4100000}}""";
+
+        var commission = JsonConvert.DeserializeObject<ArgonCommissions>(json);
+
+        Assert.Equal((Guid.Parse("0f8fad5b-d9cb-469f-a165-70867728950e"), ArgonCoins.NobitexArgon, 41000m), (commission.Serial, commission.Coin, commission.Commission));
+        Assert.Equal((Guid.Parse("7c9e6679-7425-40de-944b-e07fc1f90ae7"), 4100000m), (commission.Fill.Serial, commission.Fill.Price));
     }
 }
