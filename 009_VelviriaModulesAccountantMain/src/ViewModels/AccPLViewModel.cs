@@ -121,20 +121,25 @@ internal class AccPLViewModel : ViewModelBase, INavigationAware
             this.dialogService.ShowMessageDialog("هشدار", "لطفا تا پایان انجام عملیات قبلی، منتظر بمانید");
             return;
         }
-        // IsLoading stays true if the service call throws, because no finally resets it, so every
-        // later Filter only shows the warning.
+        // IsLoading is reset in finally, so a throwing service call does not leave later Filter
+        // calls showing only the warning.
         IsLoading = true;
+        try
+        {
+            // Clearing before the await leaves the grid empty while the request runs, so the old rows
+            // never mix with the new range.
+            ResultAccounts.Clear();
+            ListResponse<AccountDto> response = await accountService.GetReviewAccountsForPLReport(From, Until);
+            ResultAccounts.AddRange(response.Payload);
 
-        // Clearing before the await leaves the grid empty while the request runs, so the old rows
-        // never mix with the new range.
-        ResultAccounts.Clear();
-        ListResponse<AccountDto> response = await accountService.GetReviewAccountsForPLReport(From, Until);
-        ResultAccounts.AddRange(response.Payload);
-
-        // Summary rows are computed in SetSummaries, so refreshing makes the grid ask for the new
-        // totals after AddRange.
-        ResultAccounts.Refresh();
-        IsLoading = false;
+            // Summary rows are computed in SetSummaries, so refreshing makes the grid ask for the new
+            // totals after AddRange.
+            ResultAccounts.Refresh();
+        }
+        finally
+        {
+            IsLoading = false;
+        }
     }
 
     public override bool IsRepeat => false;
@@ -149,13 +154,15 @@ internal class AccPLViewModel : ViewModelBase, INavigationAware
     }
 
     /// <summary>
-    /// Seasons and months are appended without clearing, so each navigation to this view adds the
-    /// lists again.
+    /// Seasons and months are cleared before being filled, so each navigation to this view reloads
+    /// the lists.
     /// </summary>
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
         IsLoading = true;
 
+        SeasonAccounts.Clear();
+        MonthAccounts.Clear();
         SeasonAccounts.AddRange((await accountService.GetReviewSeasons()).Payload);
         MonthAccounts.AddRange((await accountService.GetReviewMonths()).Payload);
 
