@@ -65,10 +65,11 @@ internal class AccTarazViewModel : ViewModelBase, INavigationAware
 
     private async void Filter()
     {
-        // Clearing before the await empties the grid while the query runs. As async void, any
+        // The grid is cleared only once the query has returned. As async void, any
         // exception from the service is not returned to the command.
+        var items = await docService.GetTarazReport(From, Until);
         Result.Clear();
-        Result.AddRange(await docService.GetTarazReport(From, Until));
+        Result.AddRange(items);
     }
 
     public bool IsNavigationTarget(NavigationContext navigationContext) => true;

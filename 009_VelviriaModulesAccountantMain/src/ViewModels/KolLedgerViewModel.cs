@@ -65,10 +65,10 @@ internal class KolLedgerViewModel: ViewModelBase,INavigationAware
             dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ بدرستی انتخاب نشده است");
             return;
         }
-        // Clearing happens only after both dates parse, so a rejected date leaves the previous
-        // rows on screen; the list stays empty while the fetch is awaited.
-        Result.Clear();
+        // Clearing happens only after the fetch returns, so a rejected date leaves the previous
+        // rows on screen and two quick submits do not both append their rows.
         var x = await accountService.GetKolLedger(from,until);
+        Result.Clear();
         Result.AddRange(x);
     }
 
