@@ -435,8 +435,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             CostCenterGroupDto = obj.Article.FloatDocArticles.Any(x => x.FloatItem.FloatType == Models.Enums.Entities.FloatTypes.CostCenter)
                 ? Persons.FirstOrDefault(a => a.FloatItem.Id == obj.Article.FloatDocArticles.FirstOrDefault(x => x.FloatItem.FloatType == Models.Enums.Entities.FloatTypes.CostCenter).FloatItemId)
                 : null;
-            BedAmount = obj.Article.Type == Models.Enums.Entities.ArticleNature.Bed ? 0 : obj.Article.Amount;
-            BesAmount = obj.Article.Type == Models.Enums.Entities.ArticleNature.Bes ? 0 : obj.Article.Amount;
+            BedAmount = obj.Article.Type == Models.Enums.Entities.ArticleNature.Bed ? obj.Article.Amount : 0;
+            BesAmount = obj.Article.Type == Models.Enums.Entities.ArticleNature.Bes ? obj.Article.Amount : 0;
         }
 
         private void DeleteArticle(DocArticleDto obj)
@@ -545,8 +545,11 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 if (Articles.Any(a => a.Article.AccountId == prevAccount.Account.Id))
                 {
                     var temp = Articles.ToList();
-                    temp[Articles.IndexOf(Articles.Single(a => a.Article.AccountId == prevAccount.Account.Id))].Article.Account = obj;
-                    temp[Articles.IndexOf(Articles.Single(a => a.Article.AccountId == prevAccount.Account.Id))].Article.AccountId = obj.Id;
+                    foreach (var item in temp.Where(a => a.Article.AccountId == prevAccount.Account.Id).ToList())
+                    {
+                        item.Article.Account = obj;
+                        item.Article.AccountId = obj.Id;
+                    }
                     Articles.Clear();
                     Articles.AddRange(temp);
                 }
