@@ -305,9 +305,9 @@ internal class AddPersonGroupDViewModel : ViewModelBase,IDialogAware
             }
         }
 
-        // Distinct removes duplicates when both a parent and one of its children are checked; it
-        // compares by reference, so equal Ids held in separate instances are kept twice.
-        return validAccs.Distinct();
+        // Duplicates are removed by account Id, covering a parent checked with one of its children
+        // and equal accounts held in separate instances.
+        return validAccs.GroupBy(a => a.Id).Select(g => g.First()).ToList();
     }
 
     public override bool IsRepeat => true;
