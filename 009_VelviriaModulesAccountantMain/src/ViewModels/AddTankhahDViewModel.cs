@@ -87,7 +87,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             {
                 SetProperty(ref paymentMethodAccount, value);
                 Persons.Clear();
-                CostCenters.Clear();
+                PCostCenters.Clear();
                 Projects.Clear();
                 PersonGroupDto = null;
                 ProjectGroupDto = null;
@@ -226,15 +226,15 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             set
             {
                 SetProperty(ref account, value);
+                CostCenters.Clear();
+                CostCenter = null;
                 // A null account leaves HasCostCenter at its previous value.
                 if (value is not null)
                     HasCostCenter = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.CostCenter);
                 if (value is not null && HasCostCenter)
                 {
 
-                    // CostCenters is appended to, not cleared, and is shared with the
-                    // payment-method account, so switching accounts here can mix items from
-                    // several accounts.
+                    // CostCenters holds only the cost centers of the current fund account.
                     CostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter && a.FloatGroup.GroupAccounts.Any(b => b.AccountId == value.Account.Id)));
                 }
             }
@@ -434,7 +434,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             }
             if (HaveCostCenterFloat)
             {
-                CostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter && a.FloatGroup.GroupAccounts.Any(b => b.AccountId == value.Account.Id)));
+                PCostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter && a.FloatGroup.GroupAccounts.Any(b => b.AccountId == value.Account.Id)));
             }
         }
         /// <summary>
