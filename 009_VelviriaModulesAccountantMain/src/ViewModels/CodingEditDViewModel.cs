@@ -261,9 +261,9 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             // The highest child code is found by string ordering, so it is only the numerically
             // largest when all sibling codes have the same length.
             var code = parent.Children?.OrderByDescending(a => a.Code)?.FirstOrDefault()?.Code ?? "0";
-            // Child codes hold the parent prefix plus the segment, so int.Parse throws once a full
-            // code exceeds int range, and on any non-digit code.
-            int lastCode = int.Parse(code);
+            // Child codes hold the parent prefix plus the segment, so long.Parse throws once a full
+            // code exceeds long range, and on any non-digit code.
+            long lastCode = long.Parse(code);
             if (lastCode == 0)
             {
                 // With no children the first segment is zero-padded to the level width, e.g.
