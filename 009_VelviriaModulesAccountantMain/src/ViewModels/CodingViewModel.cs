@@ -177,27 +177,29 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                         // The order is in-memory child check, then vouchers, then saved
                         // selections, then removal. Each failed check returns before RemoveCoding
                         // is called.
-                        var r1 = await accountRepository.IsDocExistsForCoding(MoeinAccount.Id);
+                        var moein = MoeinAccount;
+                        var kol = KolAccount;
+                        var r1 = await accountRepository.IsDocExistsForCoding(moein.Id);
                         if (r1)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ دارای سند است و نمی تواند حذف شود");
                             return;
                         }
 
-                        var r2 = await accountRepository.IsSelectedExistsForCoding(MoeinAccount.Id);
+                        var r2 = await accountRepository.IsSelectedExistsForCoding(moein.Id);
                         if (r2)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ در کدینگ های منتخب وجود دارد و نمی تواند حذف شود");
                             return;
                         }
 
-                        await accountRepository.RemoveCoding(MoeinAccount);
+                        await accountRepository.RemoveCoding(moein);
                         dialogService.ShowMessageDialog("پیغام", "کدینگ با موفقیت حذف شد");
 
-                        // MoeinAccount is read again after the awaits. If the selection changed
-                        // during them, a different item from the one removed would be dropped from
-                        // the list.
-                        MoeinAccounts.Remove(MoeinAccount);
+                        // The account captured before the awaits is the one dropped from the list
+                        // and from its parent's Children.
+                        MoeinAccounts.Remove(moein);
+                        kol?.Children?.Remove(moein);
                     }
                 });
         }
@@ -217,24 +219,27 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
                         // Tafsili is the lowest level, so there is no child check here, only the
                         // voucher and saved-selection checks.
-                        var r1 = await accountRepository.IsDocExistsForCoding(TafsiliAccount.Id);
+                        var tafsili = TafsiliAccount;
+                        var moein = MoeinAccount;
+                        var r1 = await accountRepository.IsDocExistsForCoding(tafsili.Id);
                         if (r1)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ دارای سند است و نمی تواند حذف شود");
                             return;
                         }
 
-                        var r2 = await accountRepository.IsSelectedExistsForCoding(TafsiliAccount.Id);
+                        var r2 = await accountRepository.IsSelectedExistsForCoding(tafsili.Id);
                         if (r2)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ در کدینگ های منتخب وجود دارد و نمی تواند حذف شود");
                             return;
                         }
 
-                        await accountRepository.RemoveCoding(TafsiliAccount);
+                        await accountRepository.RemoveCoding(tafsili);
                         dialogService.ShowMessageDialog("پیغام", "کدینگ با موفقیت حذف شد");
 
-                        TafsiliAccounts.Remove(TafsiliAccount);
+                        TafsiliAccounts.Remove(tafsili);
+                        moein?.Children?.Remove(tafsili);
                     }
                 });
         }
@@ -258,24 +263,27 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                             return;
                         }
 
-                        var r1 = await accountRepository.IsDocExistsForCoding(KolAccount.Id);
+                        var kol = KolAccount;
+                        var group = GroupAccount;
+                        var r1 = await accountRepository.IsDocExistsForCoding(kol.Id);
                         if (r1)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ دارای سند است و نمی تواند حذف شود");
                             return;
                         }
 
-                        var r2 = await accountRepository.IsSelectedExistsForCoding(KolAccount.Id);
+                        var r2 = await accountRepository.IsSelectedExistsForCoding(kol.Id);
                         if (r2)
                         {
                             dialogService.ShowMessageDialog("هشدار", "این کدینگ در کدینگ های منتخب وجود دارد و نمی تواند حذف شود");
                             return;
                         }
 
-                        await accountRepository.RemoveCoding(KolAccount);
+                        await accountRepository.RemoveCoding(kol);
                         dialogService.ShowMessageDialog("پیغام", "کدینگ با موفقیت حذف شد");
 
-                        KolAccounts.Remove(KolAccount);
+                        KolAccounts.Remove(kol);
+                        group?.Children?.Remove(kol);
                     }
                 });
         }
@@ -325,9 +333,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 if (r is not null && r.Parameters.ContainsKey("account"))
                 {
                     var updatedAccount = r.Parameters.GetValue<AccAccounts>("account");
-                    // The replacement goes into MoeinAccounts only. KolAccount.Children still
-                    // holds the old instance, so reselecting the Kol brings back the pre-edit
-                    // object.
+                    // The dialog edits and returns the very instance that KolAccount.Children
+                    // holds, so reselecting the Kol shows the edited object.
                     var acc = MoeinAccounts.IndexOf(MoeinAccounts.Single(a => a.Id == updatedAccount.Id));
                     MoeinAccounts[acc] = updatedAccount;
                     var cloned = MoeinAccounts.ToList();
