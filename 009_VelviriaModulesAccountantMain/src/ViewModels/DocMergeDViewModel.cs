@@ -109,5 +109,6 @@ internal class DocMergeDViewModel : ViewModelBase,IDialogAware
         // GetLatestDocUIdAsync may return null when the fiscal year has no vouchers yet; the
         // lifted "+ 1" stays null and "?? 1" makes the first number 1, e.g. latest 41 gives 42.
         FirstFreeDocNum = await accountRepository.GetLatestDocUIdAsync(SaleMali.Id) + 1 ?? 1;
+        DocNum = FirstFreeDocNum;
     }
 }
