@@ -25,6 +25,7 @@ internal class EditArticleDViewModel : ViewModelBase,IDialogAware
     private FloatItemGroupDto personGroupDto;
     private FloatItemGroupDto projectGroupDto;
     private FloatItemGroupDto costCenterGroupDto;
+    private int floatLoadVersion;
 
     public bool HavePersonFloat
     {
@@ -110,6 +111,7 @@ internal class EditArticleDViewModel : ViewModelBase,IDialogAware
             SetProperty(ref account, value);
             // The float item lists are cleared before loading so items offered for the previous
             // account never remain once the account changes.
+            floatLoadVersion++;
             Persons.Clear();
             CostCenters.Clear();
             Projects.Clear();
@@ -223,6 +225,7 @@ internal class EditArticleDViewModel : ViewModelBase,IDialogAware
 
     private async Task SetFloatItems(AccountDto value)
     {
+        var version = floatLoadVersion;
         if (value is not null)
         {
             // An account needs a float type when floatGroupAccounts links its Id to a group of
@@ -243,15 +246,21 @@ internal class EditArticleDViewModel : ViewModelBase,IDialogAware
         // does not need stay empty after the clear in the Account setter.
         if (HavePersonFloat)
         {
-            Persons.AddRange(await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.Person));
+            var persons = await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.Person);
+            if (version != floatLoadVersion) return;
+            Persons.AddRange(persons);
         }
         if (HaveProjectFloat)
         {
-            Projects.AddRange(await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.Project));
+            var projects = await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.Project);
+            if (version != floatLoadVersion) return;
+            Projects.AddRange(projects);
         }
         if (HaveCostCenterFloat)
         {
-            CostCenters.AddRange(await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.CostCenter));
+            var costCenters = await accountRepository.GetFloatItemGroups(value.Account.Id, FloatTypes.CostCenter);
+            if (version != floatLoadVersion) return;
+            CostCenters.AddRange(costCenters);
         }
         
     }
