@@ -160,12 +160,16 @@ internal class AccPLViewModel : ViewModelBase, INavigationAware
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
         IsLoading = true;
-
-        SeasonAccounts.Clear();
-        MonthAccounts.Clear();
-        SeasonAccounts.AddRange((await accountService.GetReviewSeasons()).Payload);
-        MonthAccounts.AddRange((await accountService.GetReviewMonths()).Payload);
-
-        IsLoading = false;
+        try
+        {
+            SeasonAccounts.Clear();
+            MonthAccounts.Clear();
+            SeasonAccounts.AddRange((await accountService.GetReviewSeasons()).Payload);
+            MonthAccounts.AddRange((await accountService.GetReviewMonths()).Payload);
+        }
+        finally
+        {
+            IsLoading = false;
+        }
     }
 }

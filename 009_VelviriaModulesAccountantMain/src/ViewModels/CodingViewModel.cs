@@ -460,20 +460,26 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
             if (isLoaded) return;
-            // isBusy blocks navigation away while the first load is in progress. If InitAccounts
-            // throws, isBusy stays true and leaving the screen remains blocked.
+            // isBusy blocks navigation away while the first load is in progress. It is reset in
+            // finally, so a throwing InitAccounts does not keep the screen blocked.
             isBusy = true;
-            await InitAccounts();
-            isLoaded = true;
-            isBusy = false;
+            try
+            {
+                await InitAccounts();
+                isLoaded = true;
+            }
+            finally
+            {
+                isBusy = false;
+            }
         }
 
         private async Task InitAccounts()
         {
             // Only the group level is reloaded. The selected Kol, Moein and Tafsili lists still
             // hold objects from before the reload until a group is selected again.
-            Accounts.Clear();
             var all = await accountRepository.GetAllAccounts(Models.Enums.Entities.AccountNatures.Group);
+            Accounts.Clear();
             Accounts.AddRange(all);
         }
 

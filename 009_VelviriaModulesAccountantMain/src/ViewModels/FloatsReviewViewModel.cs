@@ -357,10 +357,11 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
                 return;
 
             }
-            // Only persons with a mobile number get a text. Each send shows its own result dialog.
-            var persons = await floatService.GetFloatItemsByGroup(FloatGroup.Id, FloatTypes.Person);
+            // Only persons with a mobile number and a row in the shown report get a text. Each send
+            // shows its own result dialog.
+            var persons = await floatService.GetFloatItemsByGroup(floatGroupId, FloatTypes.Person);
             var tasks = new List<Task>();
-            persons.Where(a=>!string.IsNullOrEmpty(a.Person?.Mobile)).ToList().ForEach(a =>
+            persons.Where(a=>!string.IsNullOrEmpty(a.Person?.Mobile) && ResultGroups.Any(r => r.FloatItemId == a.Id)).ToList().ForEach(a =>
             {
                 tasks.Add(SensSms(a.Person));
             });
@@ -373,8 +374,8 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
     private async Task SensSms(FloatPersons person)
     {
         var mobile = person.Mobile;
-        // A single float uses the last running balance. A group send uses that person's row, so a
-        // person filtered out as zero gets an empty amount.
+        // A single float uses the last running balance. A group send uses that person's row in the
+        // shown report.
         var remain = IsFloatBased ? ResultArticles.LastOrDefault()?.RemainAmount : ResultGroups.FirstOrDefault(a => a.FloatItemId == person.FloatItemId)?.RemainAmount;
         var variables = new List<VariableInput>()
         {
@@ -667,11 +668,10 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
             result = result.OrderBy(a => a.RemainAmount).ToList();
         }
         
-        // This keeps only debit balances above zero. Credit balances, being negative, are dropped
-        // as well.
+        // This keeps only non-zero balances, both debit and credit.
         if (RemoveZeroRemains)
         {
-            result = result.Where(a => a.RemainAmount > 0).ToList();
+            result = result.Where(a => a.RemainAmount != 0).ToList();
         }
         ResultGroups.AddRange(result);
     }
@@ -725,9 +725,9 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
             WithPreAmount = FromBefore
         };
         GenerateRequest(ref request);
-        ResultArticles.Clear();
         var result = (await accountRepository.GetFloatReviewReport(request)).ToList();
         var result2 = CalculateItems(result);
+        ResultArticles.Clear();
         ResultArticles.AddRange(result2);
         ResultArticles.Refresh();
     }

@@ -121,8 +121,9 @@ internal class MatrixReportViewModel : ViewModelBase, INavigationAware
         }
 		// With no account chosen the code is null and the report covers every account.
 		var code = Account?.Account?.Code;
+		var items = await docService.GetMatrixReport(from, until, code);
 		Result.Clear();
-		Result.AddRange(await docService.GetMatrixReport(from, until, code));
+		Result.AddRange(items);
     }
 
 	#region navigation
