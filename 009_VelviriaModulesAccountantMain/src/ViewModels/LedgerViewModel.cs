@@ -276,8 +276,8 @@ internal class LedgerViewModel : ViewModelBase, INavigationAware
         }
 
         // The request is kept between runs. The person, cost-center and project filters set by
-        // FilterFloatsHandler survive here, while the date, number, separation and pre-amount
-        // fields are reapplied on every run.
+        // FilterFloatsHandler survive here, while the level, date, number, separation and
+        // pre-amount fields are reapplied on every run.
         request ??= new()
         {
             AccNature = nature,
@@ -297,6 +297,7 @@ internal class LedgerViewModel : ViewModelBase, INavigationAware
         request.UntilNum = FilterType != ReportFilterTypes.FromToDate ? UntilNum : null;
         request.Separated = SeparateArticles;
         request.WithPreAmount = WithPreAmount;
+        request.AccNature = nature;
 
         var accounts = await accountRepository.GetLedgerReport(request, Account.Account, SelectedCats.Select(a => (int)a.Value).ToList());
 
@@ -440,7 +441,7 @@ internal class LedgerViewModel : ViewModelBase, INavigationAware
     private bool withPreAmount;
     private LedgerDto resultArticle;
     private AccountDto account;
-    private IReadOnlyCollection<LedgerDto> resultArticles;
+    private IReadOnlyCollection<LedgerDto> resultArticles = Enumerable.Empty<LedgerDto>().ToList().AsReadOnly();
 
     /// <summary>
     /// Changing the level always clears the chosen account and the result, even for an unknown key.
