@@ -147,15 +147,16 @@ internal class MergeDocsDViewModel : BindableBase, IDialogAware
         var docs = await docService.GetDocs(request);
         Docs.Clear();
         // When every document found is already merged or is itself a merge result, nothing is
-        // listed and the earlier groups are kept.
+        // listed and the earlier groups are dropped.
         if (!docs.Any(a => !a.Doc.MergingDocId.HasValue && !a.Doc.IsCreateFromMerge))
         {
+            docsToMerge = null;
             IsBusy = false;
             dialogService.ShowMessageDialog(title: "هشدار", message: "در بازه زمانی مشخص شده هیچ سند ادغام نشده ای یافت نشد");
             return;
         }
         Docs.AddRange(docs);
-        var docsToDistinct = docs.Select(a => a.Doc).ToList();
+        var docsToDistinct = docs.Select(a => a.Doc).Where(a => !a.MergingDocId.HasValue && !a.IsCreateFromMerge).ToList();
         // Grouping uses the date part only, so documents with different times on the same day fall
         // into one group.
         docsToMerge = docsToDistinct.GroupBy(a => a.DocDate.Date).ToDictionary(a => a.Key, a => a.ToList());
