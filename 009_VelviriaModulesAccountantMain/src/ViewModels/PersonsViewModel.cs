@@ -214,6 +214,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
                     accountRepository.RemovePerson(person);
                     Persons.Remove(obj);
+                    allPersons?.Remove(obj);
                 }
             });
         }
@@ -245,6 +246,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                     var item = allPersons.First(a => a.Id == editedPerson.Id);
                     item.Address = editedPerson.Address;
                     item.Phone = editedPerson.Phone;
+                    item.Mobile = editedPerson.Mobile;
                     item.Province = editedPerson.Provience?.Name;
                     item.City = editedPerson.City?.Name;
                     // Group membership is replaced, so the person stays under the wrong group
