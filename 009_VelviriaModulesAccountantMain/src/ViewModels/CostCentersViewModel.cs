@@ -206,17 +206,17 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
         /// <summary>
         /// async void: an exception from the repository calls is not observed by the navigation
-        /// caller. Until the load finishes, allCostCenters is null and selecting a group would
-        /// throw.
+        /// caller. allCostCenters is set before the groups are listed, so no group can be selected
+        /// while it is still null.
         /// </summary>
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
             if (!isLoaded)
             {
                 Groups.Clear();
-                Groups.AddRange(await accountRepository.GetFloatGroupsAsync(FloatTypes.CostCenter));
-
                 allCostCenters = (await accountRepository.GetCostCenters()).ToList();
+
+                Groups.AddRange(await accountRepository.GetFloatGroupsAsync(FloatTypes.CostCenter));
 
                 isLoaded = true;
             }

@@ -30,8 +30,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels {
                 SetProperty(ref group, value);
                 Floats.Clear();
                 if (value != null) {
-                    // Rebuilt from allProjects, which is only set in OnNavigatedTo; a group chosen
-                    // before loading ends finds it null and throws. A project shows when any of
+                    // Rebuilt from allProjects, which is only set in OnNavigatedTo; groups are
+                    // listed only after it is set. A project shows when any of
                     // its ItemGroups has this group's Id.
                     Floats.AddRange(allProjects.Where(a =>
                         a.FloatItem.ItemGroups.Any(b => b.FloatGroupId == value.Id)));
@@ -106,6 +106,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels {
                 if (r.Result == ButtonResult.Yes) {
                     accountRepository.RemoveFloatProject(obj);
                     Floats.Remove(obj);
+                    allProjects.Remove(obj);
                 }
             });
         }
@@ -204,8 +205,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels {
             // this instance, so later visits keep the in-memory lists.
             if (!isLoaded) {
                 Groups.Clear();
-                Groups.AddRange(await accountRepository.GetFloatGroupsAsync(FloatTypes.Project));
                 allProjects = (await accountRepository.GetProjects()).ToList();
+                Groups.AddRange(await accountRepository.GetFloatGroupsAsync(FloatTypes.Project));
                 isLoaded    = true;
             }
         }
