@@ -132,7 +132,8 @@ internal class MatrixReportViewModel : ViewModelBase, INavigationAware
     public void OnNavigatedFrom(NavigationContext navigationContext) { }
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
-        // Each navigation appends to Accounts without clearing it first.
+        // Accounts is cleared first, so each navigation reloads the list once.
+        Accounts.Clear();
         Accounts.AddRange((await accountService.GetRawAccountsWithParent()).Payload);
     }
     #endregion navigation

@@ -315,6 +315,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             // Only leaf accounts (null or empty Children) are offered, ordered by account code.
             // This collection must be filled before the selections below, because their
             // NameWithParent is looked up here.
+            Accounts.Clear();
             Accounts.AddRange(cedRes.Payload.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
             var savedRes = await accountService.GetSelectedAccounts();
             // Each saved selection is rebuilt as a new AccountDto holding the saved Account and
