@@ -66,9 +66,11 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
-            // Items are appended without clearing first, so each navigation back to this view adds
-            // the funds again.
-            TankhahItems.AddRange(await accountService.GetTankhahItems());
+            // Items are cleared before appending, so each navigation back to this view reloads
+            // the funds once.
+            var items = await accountService.GetTankhahItems();
+            TankhahItems.Clear();
+            TankhahItems.AddRange(items);
         }
     }
 }
