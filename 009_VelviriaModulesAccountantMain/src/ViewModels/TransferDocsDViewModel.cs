@@ -160,6 +160,12 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 return;
             }
 
+            if (desContext == null)
+            {
+                dialogService.ShowMessageDialog("هشدار", "شرکت مقصد انتخاب نشده است");
+                return;
+            }
+
             // RefreshDocs already filters out transferred docs, so this only catches docs whose
             // flag changed after loading.
             if (Docs.Any(a => a.Doc.IsTransfered))
@@ -206,10 +212,19 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
             List<Velviria.Models.Entities.AccDocs> docs = new List<Velviria.Models.Entities.AccDocs>();
 
-            Docs.ForEach(a =>
+            try
             {
-                docs.Add(GenerateDoc(a.Doc, Codings.ToList(), ref uid));
-            });
+                Docs.ForEach(a =>
+                {
+                    docs.Add(GenerateDoc(a.Doc, Codings.ToList(), ref uid));
+                });
+            }
+            catch (Exception ex)
+            {
+                dialogService.ShowMessageDialog("هشدار", ex.Message);
+                IsBusy = false;
+                return;
+            }
 
             // GenerateDoc adds exactly one doc per source doc, so this check compares equal
             // counts. Note that it returns while IsBusy is still true.
@@ -444,8 +459,8 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
         /// <summary>
         /// Saves immediately and synchronously so the new FloatItemId exists before the article
-        /// mapping uses it. The person is not added to desPersons, so a later lookup for the same
-        /// UId inside another doc creates it again.
+        /// mapping uses it. The person is added to desPersons, so a later lookup for the same
+        /// UId finds it instead of creating it again.
         /// </summary>
         private FloatPersons AddNewPersonInDest(FloatPersons sourcePerson)
         {
@@ -483,6 +498,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             // while the docs are still being generated.
             this.desContext.Set<FloatPersons>().Add(person);
             this.desContext.SaveChanges();
+            this.desPersons.Add(person);
 
             return person;
         }
