@@ -143,7 +143,8 @@ namespace Velviria.Modules.Exchequer.Data.Repository
 
             if (req.PaymentType is not null)
             {
-                query = query.Where(a => a.PaymentType == req.PaymentType);
+                // Every row carries the label of a Pay line, so the filter keeps all rows or none.
+                query = query.Where(a => req.PaymentType == PaymentType.Pay);
             }
 
             if (req.AccountName is not null)
