@@ -190,23 +190,23 @@ public partial class ExchequerRepository : IExchequerRepository
         var tmp2 = await context.NewSpecCodesLevel5
             .Where(a => a.SaleMaliYearId == ConstValues.CurrentsaleMaliYearId).ToArrayAsync();
 
-        // Left join: when no level 5 code matches, a is null, and the filter and Id below still
-        // read it.
+        // Left join: when no level 5 code matches, a is null, and the values read from it below
+        // fall back to defaults.
         var list = (from v in tmp1
                     join na in tmp2 on v.NSpecCodesId equals na.Id
                     join a in context.SpecCodesLevel5.Where(a => a.SaleMaliYearId == ConstValues.CurrentsaleMaliYearId)
                         on na.SpecCodesLevel5!.Id equals a.Id into temp
                     from a in temp.DefaultIfEmpty()
-                    where acc.SpecCodesLevel5ID == null || a.SpecCodesLevel5ID == acc.SpecCodesLevel5ID
+                    where acc.SpecCodesLevel5ID == null || a?.SpecCodesLevel5ID == acc.SpecCodesLevel5ID
                     select new ExReportDto()
                     {
                         // This Id is the key the credit rows are matched against below.
-                        Id = $"{a.SpecCodesLevel5ID}_{na.Id}",
-                        Kol = a.Id,
+                        Id = $"{a?.SpecCodesLevel5ID}_{na.Id}",
+                        Kol = a == null ? default : a.Id,
                         Moein = na.SpecCodesLevel4!.Id,
                         Desc_Moein = na.SpecCodesLevel4.Name,
-                        Show_Level5 = $"{a.Id}-{na.Id:00}",
-                        Desc_Kol = a.Name,
+                        Show_Level5 = $"{a?.Id}-{na.Id:00}",
+                        Desc_Kol = a?.Name ?? string.Empty,
                         HMDate = Tools.IsMasked(v.HDate, req.MaskArgs),
                         Description = v.Description,
 
@@ -228,7 +228,7 @@ public partial class ExchequerRepository : IExchequerRepository
         // NSpecCodesLevel5 and the formatting happen client side.
         List<ExReportDto> list2 = (await query.OrderBy(a => a.GMDate).ToArrayAsync()).Select(a => new ExReportDto()
         {
-            Id = $"{a.SpecCodesLevel5Id})_{a.SpecID}",
+            Id = $"{a.SpecCodesLevel5Id}_{a.SpecID}",
             Kol = a.SpecCodesLevel5!.Id,
             Moein = a.SpecCodesLevel4!.Id,
             Desc_Moein = a.SpecCodesLevel4.Name,
