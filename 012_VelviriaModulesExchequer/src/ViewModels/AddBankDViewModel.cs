@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Numerics;
 using System.Text.RegularExpressions;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -174,7 +175,8 @@ internal class AddBankDViewModel : BindableBase, IDialogAware
     {
         // A name, a first cheque number and a positive page count are all required before pages
         // are generated.
-        if (string.IsNullOrEmpty(NotebookName) || string.IsNullOrEmpty(FirstPageNumber) || PagesCount <= 0)
+        if (string.IsNullOrEmpty(NotebookName) || string.IsNullOrEmpty(FirstPageNumber) || PagesCount <= 0
+            || !Regex.IsMatch(FirstPageNumber, @"\d+$"))
         {
             dialogService.ShowMessageDialog("هشدار", "لطفا مقادیر خواسته شده را تکمیل کنید", MessageDialogType.Ok);
             return;
@@ -208,7 +210,7 @@ internal class AddBankDViewModel : BindableBase, IDialogAware
         // gives AB0099, AB0100, AB0101. Once the value needs more digits the number simply grows,
         // so "99" becomes "100".
         var suffixCount = suffix.Count();
-        double firstVal = Convert.ToDouble(suffix);
+        BigInteger firstVal = BigInteger.Parse(suffix);
 
         for (int i = 0; i < pagesCount; i++)
         {
