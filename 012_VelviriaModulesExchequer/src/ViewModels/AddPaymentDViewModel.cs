@@ -505,6 +505,25 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 dialogService.ShowMessageDialog("هشدار", "لطقا مقادیر خواسته شده را تکمیل کنید");
                 return;
             }
+            if (isEdit) {
+                preArticle.FloatGroup = ReceivedChequePerson?.FloatGroup;
+                preArticle.Person = ReceivedChequePerson?.FloatItem;
+                preArticle.FloatGroupId = ReceivedChequePerson?.FloatGroup?.Id;
+                preArticle.PersonId = ReceivedChequePerson?.FloatItem?.Id;
+                preArticle.FromAccount = ReceivedChequeFromAccount.Account;
+                preArticle.FromAccountId = ReceivedChequeFromAccount.Account.Id;
+                preArticle.ToAccount = ReceivedChequeToAccount.Account;
+                preArticle.ToAccountId = ReceivedChequeToAccount.Account.Id;
+                preArticle.Price = ReceivedCheque.Cheque.Price;
+                preArticle.Reason = (PaymentReasons)ReceivedChequeBabatIndex;
+                preArticle.ReasonUId = ReceivedChequeFactorUId;
+                preArticle.Desc = ReceivedChequeDesc;
+                preArticle.ReceivedChequeId = ReceivedCheque.Cheque.Id;
+                preArticle.ReceivedCheque = ReceivedCheque.Cheque;
+                DialogParameters parameters = new() { { "article", preArticle } };
+                RequestClose(new DialogResult(ButtonResult.Yes, parameters));
+                return;
+            }
             var article = new ExPaymentArticles {
                 FloatGroup = ReceivedChequePerson?.FloatGroup,
                 FromAccount = ReceivedChequeFromAccount.Account,
@@ -649,12 +668,8 @@ namespace Velviria.Modules.Exchequer.ViewModels
             }
             DateTime chequeDate;
             try {
-                // Parse failure or a null date ends up in the catch block and shows the message. A
-                // parsed date given as fewer than 10 characters is replaced by today's date.
+                // Parse failure or a null date ends up in the catch block and shows the message.
                 chequeDate = PersianDateTime.Parse(ChequeDate)!.ToDateTime();
-                if (ChequeDate.Length < 10) {
-                    chequeDate = DateTime.Now.Date;
-                }
             }
             catch {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ سررسید چک مشخص نشده است یا قابل قبول نیست");
@@ -855,10 +870,9 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     ChequePrice = editedCheque.Price;
                     ChequeDesc = editedCheque.Desc;
                     CheckReason = editedCheque.Reason;
-                    // In isFP edit the date is shown with ToShortDateString, which depends on the
-                    // current culture. The other edit path uses a yyyy/MM/dd Shamsi string
-                    // instead.
-                    ChequeDate = editedCheque.ReceiptDate.ToShortDateString();
+                    // In isFP edit the date is shown as a yyyy/MM/dd Shamsi string, as on the
+                    // other edit path.
+                    ChequeDate = editedCheque.ReceiptDate.ConvertMiladiToShamsi("yyyy/MM/dd");
                 }
             }
         }
@@ -871,13 +885,13 @@ namespace Velviria.Modules.Exchequer.ViewModels
             ChequeFactorUId = CashFactorUId = HavaleFactorUId = preArticle.ReasonUId;
             CashPrice = ChequePrice = HavalePrice = preArticle.Price;
             // Persons is usually still empty here, because the target accounts are set further
-            // down. The person is looked up again after that for cheque and received-cheque
-            // articles.
+            // down. The person is looked up again after that for each payment type.
             CashPerson = ChequePerson = HavalePerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup.Id && a.FloatItem.Id == preArticle.Person.Id);
             ChequePaymentDesc = CashDesc = HavaleDesc = preArticle.Desc;
             if (preArticle.PaymentType == PaymentTypes.Cash) {
                 CashToAccount = Accounts.First(a => a.Account.Id == preArticle.ToAccount.Id);
                 CashFromAccount = Accounts.First(a => a.Account.Id == preArticle.FromAccount.Id);
+                CashPerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup?.Id && a.FloatItem.Id == preArticle.Person?.Id);
             }
             else if (preArticle.PaymentType == PaymentTypes.Cheque) {
                 ChequeFromAccount = Accounts.First(a => a.Account.Id == preArticle.FromAccount.Id);
@@ -902,6 +916,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 HavaleBank = Banks.First(a => a.Id == preArticle.BankId);
                 HavaleFromAccount = Accounts.First(a => a.Account.Id == preArticle.FromAccount.Id);
                 HavaleToAccount = Accounts.First(a => a.Account.Id == preArticle.ToAccount.Id);
+                HavalePerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup?.Id && a.FloatItem.Id == preArticle.Person?.Id);
                 HavalePeygiri = preArticle.PeygiriNum;
             }
             else if (preArticle.PaymentType == PaymentTypes.ReceivedCheques) {
@@ -915,9 +930,8 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
         private void DisableTabs(PaymentTypes paymentType)
         {
-            // Only the cash and cheque tabs are turned off before the tab for the payment type is
-            // turned back on.
-            IsCashEnabled = IsChequeEnabled = false;
+            // All four tabs are turned off before the tab for the payment type is turned back on.
+            IsCashEnabled = IsChequeEnabled = IsHavaleEnabled = IsFromReceiveEnabled = false;
             switch (paymentType) {
                 case PaymentTypes.Havale:
                     IsHavaleEnabled = true;
