@@ -606,12 +606,6 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 // ChequeDate is a Persian (Shamsi) date string. Parse throws on empty or invalid
                 // text, which the catch reports as a missing or unacceptable due date.
                 receiptDate = PersianDateTime.Parse(ChequeDate).ToDateTime(); 
-                // A string shorter than 10 characters, meaning anything other than a full
-                // yyyy/MM/dd, that still parses is replaced by today's date.
-                if( ChequeDate.Length < 10)
-                {
-                    receiptDate = DateTime.Now.Date;
-                }
             }
             catch
             {
@@ -847,9 +841,9 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     ChequeBank = editedCheque.BankName;
                     ChequePrice = editedCheque.Price;
                     ChequeDesc = editedCheque.Desc;
-                    // This date string uses the current culture's short format, unlike the Shamsi
-                    // yyyy/MM/dd used in InitValues, and SubmitCheque parses it as a Persian date.
-                    ChequeDate = editedCheque.ReceiptDate.ToShortDateString();
+                    // This date string uses the Shamsi yyyy/MM/dd format, as in InitValues,
+                    // because SubmitCheque parses it as a Persian date.
+                    ChequeDate = editedCheque.ReceiptDate.ConvertMiladiToShamsi("yyyy/MM/dd");
                 }
                 #endregion
             }
@@ -873,12 +867,14 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 HavaleBank = Banks.First(a => a.Id == preArticle.BankId);
                 HavaleFromAccount = Accounts.First(a => a.Account.Id == preArticle.FromAccount.Id);
                 HavaleToAccount = Accounts.First(a => a.Account.Id == preArticle.ToAccount.Id);
+                HavalePerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup.Id && a.FloatItem.Id == preArticle.Person.Id);
                 HavalePeygiri = preArticle.PeygiriNum;
             }
             else if(preArticle.ReceiveType == ReceiveTypes.Cash)
             {
                 CashToAccount = Accounts.First(a => a.Account.Id == preArticle.ToAccount.Id);
                 CashFromAccount = Accounts.First(a => a.Account.Id == preArticle.FromAccount.Id);
+                CashPerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup.Id && a.FloatItem.Id == preArticle.Person.Id);
             }
             else if(preArticle.ReceiveType == ReceiveTypes.Cheque)
             {
