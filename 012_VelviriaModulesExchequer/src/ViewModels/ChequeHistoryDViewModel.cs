@@ -34,7 +34,15 @@ namespace Velviria.Modules.Exchequer.ViewModels
         public ChequeDto Cheque
         {
             get => cheque;
-            set => SetProperty(ref cheque, value);
+            set
+            {
+                // A different cheque drops the history and selection loaded for the previous one.
+                if (SetProperty(ref cheque, value))
+                {
+                    Statuses.Clear();
+                    Status = null;
+                }
+            }
         }
 
         public ChequeStatusDto Status
