@@ -282,7 +282,7 @@ internal class ManageChequeDViewModel : BindableBase, IDialogAware
                 IsVagozarPersonEnabled = false;
                 Account = null;
                 IsVosul = true;
-                IsJaryan = IsVagozari = IsJaryan = false;
+                IsJaryan = IsVagozari = IsBack = false;
                 IsVosulBankEnabled= true;
                 IsAccountEnabled = true;
 
@@ -405,6 +405,7 @@ internal class ManageChequeDViewModel : BindableBase, IDialogAware
 
                         await exService.RemoveLatestChequeStatus(currentStatus.ChequeStatus);
                         currentStatus = item.ChequeStatuses
+                            .Where(a => a.ChequeStatus != currentStatus.ChequeStatus)
                             .OrderByDescending(a => a.ChequeStatus.Row).FirstOrDefault();
                         accountId = GetAccountId(currentStatus.ChequeStatus) ?? 0;
                     }
