@@ -98,6 +98,7 @@ internal class ManagerChequesViewModel : ViewModelBase, INavigationAware
     public DelegateCommand<object> SetBackSummariesCommand { get; set; }
 
     private List<ChequeDto> allCheques = new();
+    private int refreshVersion;
 
     public ManagerChequesViewModel(IExchequerService exchequerService, IDialogService dialogService)
     {
@@ -457,6 +458,7 @@ internal class ManagerChequesViewModel : ViewModelBase, INavigationAware
 
         // Everything is cleared before the await, so while the query runs the grids show empty
         // lists. Stale rows from the previous range are never mixed with new ones.
+        int version = ++refreshVersion;
         allCheques.Clear();
 
         ReceiveCheques.Clear();
@@ -464,12 +466,17 @@ internal class ManagerChequesViewModel : ViewModelBase, INavigationAware
         VagozarCheques.Clear();
         BackCheques.Clear();
 
-        allCheques.AddRange(await exchequerService.GetCheques(new ExFindRequest
+        var cheques = await exchequerService.GetCheques(new ExFindRequest
         {
             FromDate = from,
             UntilDate = until,
             IsFilterByReceiptDate = IsFilterByReceiptDate
-        }));
+        });
+        if (version != refreshVersion)
+        {
+            return;
+        }
+        allCheques.AddRange(cheques);
 
         if (allCheques.Count > 0)
         {
