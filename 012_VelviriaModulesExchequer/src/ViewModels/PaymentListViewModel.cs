@@ -87,7 +87,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
         private void PaymentOrder(PaymentDto? dto)
         {
-            DialogParameters parameters = new DialogParameters { { "payment", Payment }, { "isOrder", true } };
+            DialogParameters parameters = new DialogParameters { { "payment", dto }, { "isOrder", true } };
             dialogService.ShowDialog("CheckPrintDView", parameters, null);
         }
 
@@ -197,7 +197,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
         private async void Print(PaymentDto? obj)
         {
-            if (Payment == null) return;
+            if (obj == null) return;
 
             var reportFile = "Reports/Pardakht.mrt";
 
@@ -205,7 +205,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
             // Received cheques are fetched in one call up front. Each line item then looks its
             // cheque up by id, for its bank, number and date.
-            var fromReceiveCheques = await exchequerService.GetCheques(Payment.Articles
+            var fromReceiveCheques = await exchequerService.GetCheques(obj.Articles
                 .Where(a => a.PaymentArticle.ReceivedChequeId.HasValue)
                 .Select(x => x.PaymentArticle.ReceivedChequeId.Value)
                 .ToList()
@@ -216,7 +216,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
             // Articles are grouped by PersonId, and each payee gets its own receipt. For example,
             // three articles for two people give two sub-reports.
-            var allArticles = Payment.Payment.PaymentArticles.GroupBy(a => a.PersonId).Select(a => a.ToList()).ToList();
+            var allArticles = obj.Payment.PaymentArticles.GroupBy(a => a.PersonId).Select(a => a.ToList()).ToList();
             foreach (var articles in allArticles)
             {
                 var report = new StiReport();
@@ -224,13 +224,13 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 report.Load(reportFile);
 
                 report.Dictionary.Variables["CompanyName"].Value = ConstValues.CompanyName;
-                report.Dictionary.Variables["UId"].Value = Payment.Payment.UId.ToString();
-                report.Dictionary.Variables["Date"].Value = Payment.Date;
+                report.Dictionary.Variables["UId"].Value = obj.Payment.UId.ToString();
+                report.Dictionary.Variables["Date"].Value = obj.Date;
                 // All articles in a group share one person, so the first article names the payee.
                 report.Dictionary.Variables["CustomerName"].Value = articles.FirstOrDefault()?.Person?.Name;
                 // The amount in words is the sum for this payee only, not the whole payment.
                 report.Dictionary.Variables["PriceToWord"].Value = NumberToWordsLib.HumanReadableInteger.NumberToText(articles.Sum(a => a.Price), NumberToWordsLib.Language.Arabic) + " ریال";
-                report.Dictionary.Variables["Des"].Value = Payment.Payment.Desc;
+                report.Dictionary.Variables["Des"].Value = obj.Payment.Desc;
 
 
                 report.RegBusinessObject("Items", articles.Select(a => new PaymentArticleDto { PaymentArticle = a }).Select(a => new
