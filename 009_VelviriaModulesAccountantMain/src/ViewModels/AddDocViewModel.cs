@@ -800,9 +800,9 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
         private DateTime? getDate()
         {
-            // A missing fiscal-year bound reads as DateTime.MinValue. A null Until therefore
-            // rejects every date, and a null From lets any earlier date through.
-            if (DocDate.Date > ConstValues.SaleMali.Until.GetValueOrDefault().Date || DocDate.Date < ConstValues.SaleMali.From.GetValueOrDefault().Date)
+            // A missing fiscal-year bound reads as DateTime.MaxValue for Until and MinValue for
+            // From, so that side of the range check never rejects a date.
+            if (DocDate.Date > ConstValues.SaleMali.Until.GetValueOrDefault(DateTime.MaxValue).Date || DocDate.Date < ConstValues.SaleMali.From.GetValueOrDefault().Date)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 return null;

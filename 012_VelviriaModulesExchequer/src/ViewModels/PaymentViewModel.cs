@@ -168,13 +168,6 @@ namespace Velviria.Modules.Exchequer.ViewModels
             try
             {
                 date = PersianDateTime.Parse(Date).ToDateTime();
-                // A date string shorter than the full ten characters (yyyy/MM/dd) is replaced by
-                // today's date, but only after Parse has accepted it; a string Parse rejects still
-                // ends in the catch below.
-                if (Date.Length < 10)
-                {
-                    date = DateTime.Now.Date;
-                }
             }
             catch
             {
@@ -186,7 +179,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
             // A missing fiscal-year bound becomes DateTime.MinValue or MaxValue through
             // GetValueOrDefault, so that side of the range check never rejects a date.
             if (date.Date < ConstValues.SaleMali.From.GetValueOrDefault().Date ||
-                date.Date > ConstValues.SaleMali.Until.GetValueOrDefault().Date)
+                date.Date > ConstValues.SaleMali.Until.GetValueOrDefault(DateTime.MaxValue).Date)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 isBusy = false;

@@ -67,7 +67,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
 
         private DateTime? ParseDate()
         {
-            try { return Date.Length < 10 ? DateTime.Now.Date : PersianDateTime.Parse(Date).ToDateTime(); }
+            try { return PersianDateTime.Parse(Date).ToDateTime(); }
             catch { return null; }
         }
 
@@ -130,7 +130,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 dialogService.ShowMessageDialog("هشدار", "تاریخ مشخص نشده است یا قابل قبول نیست");
                 return;
             }
-            if (date.Value.Date < ConstValues.SaleMali.From.GetValueOrDefault().Date || date.Value.Date > ConstValues.SaleMali.Until.GetValueOrDefault().Date)
+            if (date.Value.Date < ConstValues.SaleMali.From.GetValueOrDefault().Date || date.Value.Date > ConstValues.SaleMali.Until.GetValueOrDefault(DateTime.MaxValue).Date)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 return;
