@@ -504,18 +504,14 @@ namespace Velviria.Modules.Exchequer.ViewModels
                 try
                 {
                     chequeDate = PersianDateTime.Parse(ChequeDate).ToDateTime();
-                    
-                    // When the entered text is shorter than ten characters, the parsed value is
-                    // discarded and today's date is used as the due date.
-                    if(ChequeDate.Length < 10) chequeDate = DateTime.Now.Date;
                 }
                 catch
                 {
                     dialogService.ShowMessageDialog("هشدار", "تاریخ سررسید چک مشخص نشده است یا قابل قبول نیست");
                     return null;
                 }
-                // Each cheque is built as a single row, numbered with the cheque number read when
-                // the dialog opened.
+                // Each cheque is built as a single row, numbered from the cheque number read when
+                // the dialog opened and advanced for every cheque added.
                 var cheque = new ExCheques
                 {
                     BankName = ChequeBank,
@@ -547,9 +543,9 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     FromAccount = ChequeFromAccount!.Account,
                     Desc = ChequeReceiveDesc
                 };
-                ChequeFactorUId++;
+                ChequeUId++;
                 ChequeNumber = ChequeBank = ChequeDate = ChequeDesc = string.Empty;
-                ChequeFactorUId = 0;
+                ChequeFactorUId = sellFactor.UId;
                 ChequePrice = 0;
                 return exReceive;
             }
