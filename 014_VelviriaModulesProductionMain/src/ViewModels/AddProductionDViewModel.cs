@@ -134,32 +134,33 @@ namespace Velviria.Modules.Production.Main.ViewModels
         /// </summary>
         internal async void ComponentUpdated(int v, TrProducts product)
         {
+            var row = ProductComponents[v];
             var avgPrices = await tradeService.GetAvgPrices(new() { ProductIds = new[] { product.Id } });
             var mojudis =
                 await tradeService.GetProductMojudis(new()
                 {
                     ProductIds = new List<int> { product.Id },
-                    WarehouseId = ProductComponents[v].Warehouse.Id
+                    WarehouseId = row.Warehouse.Id
                 });
             decimal avg = 0;
             if (avgPrices.ContainsKey(product.Id))
                 avg = Convert.ToDecimal(avgPrices[product.Id]);
-            // ProductComponents can change while the two awaits above run, so the index is checked
-            // again before use.
-            if (ProductComponents.Count > v)
+            // ProductComponents can change while the two awaits above run, so the row is checked
+            // to still be in the list before use.
+            if (ProductComponents.Contains(row))
             {
-                var item = ProductComponents[v];
+                var item = row;
                 if (item != null)
                 {
                     item.Component = product;
                     // AvgPrice holds the component's cost for one unit of the product: its average
                     // price times the units needed per product. For example, an average of 2.5
-                    // with UnitRequirement 4 gives 10. With a Requirement of 30, TotalAvgPrice is
-                    // 300.
+                    // with UnitRequirement 4 gives 10. With a Quantity of 3, TotalAvgPrice is
+                    // 30.
                     item.AvgPrice = avg * item.UnitRequirement;
                     // A component with no stock entry for the warehouse shows a stock of 0.
                     item.Mojudi = mojudis.ContainsKey(product.Id) ? mojudis[product.Id] : 0;
-                    item.TotalAvgPrice = item.AvgPrice * item.Requirement;
+                    item.TotalAvgPrice = item.AvgPrice * Quantity;
 
                     ProductComponents.NotifyItemUpdated(item, item);
                 }
@@ -506,10 +507,10 @@ namespace Velviria.Modules.Production.Main.ViewModels
                 if (e.PropertyName == nameof(Product))
                 {
                     // Changing the product rebuilds the formula list from the distinct formula
-                    // names and selects the first one. That selection raises Formula again.
+                    // names and selects the first one, if any. That selection raises Formula again.
                     Formulas.Clear();
-                    Formulas.AddRange(Product?.Product?.ProductComponents?.Select(a => a.Name).Distinct());
-                    Formula = Formulas.First();
+                    Formulas.AddRange(Product?.Product?.ProductComponents?.Select(a => a.Name).Distinct() ?? Enumerable.Empty<string>());
+                    Formula = Formulas.FirstOrDefault();
                 }
                 if (Product != null && Warehouse != null && !string.IsNullOrEmpty(Formula))
                 {
@@ -589,7 +590,7 @@ namespace Velviria.Modules.Production.Main.ViewModels
             var components = product.ProductComponents.Where(a => a.Name == formula).ToList();
 
             Dictionary<int, double> avgPrices = new();
-            Dictionary<int, decimal> mojudis = new();
+            Dictionary<(int?, int), decimal> mojudis = new();
             // Components are grouped by warehouse because each stock query takes a single
             // WarehouseId. Every request is capped at the selected Date.
             foreach (var group in components.GroupBy(a => a.WarehouseId).Select(a => a.ToList()))
@@ -609,11 +610,11 @@ namespace Velviria.Modules.Production.Main.ViewModels
                 var mojs = await tradeService.GetProductMojudis(productMojudiPriceRequest);
                 foreach (var item in avgs)
                 {
-                    avgPrices.Add(item.Key, item.Value);
+                    avgPrices[item.Key] = item.Value;
                 }
                 foreach (var item in mojs)
                 {
-                    mojudis.Add(item.Key, item.Value);
+                    mojudis.Add((productMojudiPriceRequest.WarehouseId, item.Key), item.Value);
                 }
             }
             List<ComponentDto> result = new List<ComponentDto>();
@@ -626,7 +627,7 @@ namespace Velviria.Modules.Production.Main.ViewModels
                 {
                     Component = a.Component,
                     AvgPrice = price,
-                    Mojudi = mojudis.ContainsKey(a.ComponentId) ? mojudis[a.ComponentId] : 0,
+                    Mojudi = mojudis.ContainsKey((a.WarehouseId, a.ComponentId)) ? mojudis[(a.WarehouseId, a.ComponentId)] : 0,
                     Requirement = Quantity * a.Quantity,
                     UnitRequirement = a.Quantity,
                     BaseRequirement = Quantity * a.Quantity,
