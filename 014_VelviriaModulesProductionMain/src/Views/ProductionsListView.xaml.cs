@@ -59,6 +59,11 @@ namespace Velviria.Modules.Production.Main.Views
                     pager.LoadDynamicItems(0, result);
                     pager.MoveToFirstPage();
                 }
+                else
+                {
+                    this.result = result;
+                    pager.LoadDynamicItems(0, result);
+                }
             }
         }
 
