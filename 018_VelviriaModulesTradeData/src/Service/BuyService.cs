@@ -166,7 +166,7 @@ public class BuyService : IBuyService
 
             if (formal)
             {
-                formalFactors.AddRange(factors.Where(a => a.IsFormal || a.FactorType == FactorTypes.Sell));
+                formalFactors.AddRange(factors.Where(a => a.IsFormal));
                 // OrderBy is stable, so invoices with the same date and time keep the order the
                 // repository returned them in.
                 formalFactors = formalFactors.OrderBy(a => a.Date).ThenBy(a => a.Time).ToList();
