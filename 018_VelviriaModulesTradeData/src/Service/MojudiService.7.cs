@@ -150,9 +150,8 @@ namespace Velviria.Modules.Trade.Data.Service
             // ProductItemMojudiDto. Later changes to these items leave d1 unchanged.
             List<ProductItemMojudiDto> s1 = d1.Where(a => a.IsInput).Select(a => a.Adapt<ProductItemMojudiDto>()).ToList();
 
-            List<ProductItemMojudiDto> s2 = d1.Where(a => !a.IsInput).Select(a => a.Adapt<ProductItemMojudiDto>()).ToList();
-            // Compound output rows are already in s2 from the line above. Adding them again here
-            // means each one appears twice in s2.
+            List<ProductItemMojudiDto> s2 = d1.Where(a => !a.IsInput && a.ProductType != ProductTypes.Compound).Select(a => a.Adapt<ProductItemMojudiDto>()).ToList();
+            // Compound output rows are left out of s2 on the line above and added once here.
             s2.AddRange(d1.Where(a => a.ProductType == ProductTypes.Compound && !a.IsInput).SelectMany(a => new List<ProductItemMojudiDto> { a.Adapt<ProductItemMojudiDto>() }).ToList());
 
 
@@ -303,22 +302,21 @@ namespace Velviria.Modules.Trade.Data.Service
             // ExcludeFormId. The first item's ProductType must differ from ExcludeProductType.
             if (result.Any(a => ((request.ProductId != null && a.Items.First().MojudiItem.ProductId == request.ProductId) || request.ProductId == null) && (((request.FormId == null || request.FormId != null && a.Items.First().MojudiItem.FormId != request.FormId) && request.ExcludeFormId == null) || (request.ExcludeFormId != null && request.ExcludeFormId != a.Items.First().MojudiItem.FormId)) && (request.ExcludeProductType == null || (request.ExcludeProductType != null && request.ExcludeProductType != a.Items.First().MojudiItem.ProductType))))
             {
-                // Product UIds are taken only from the first group in the result. Zoom factors are
-                // therefore found only for products that appear in that group.
-                IEnumerable<Product> v = await _repository.getAll<Product>(new ProductFindRequest() { WithOutUnit = true, UIds = result.First().Items.Where(a => a.MojudiItem.ProductUId != null)?.Select(a => a.MojudiItem.ProductUId)?.ToList() });
+                // Product UIds are taken from every group in the result, so zoom factors are
+                // found for all products that appear in it.
+                IEnumerable<Product> v = await _repository.getAll<Product>(new ProductFindRequest() { WithOutUnit = true, UIds = result.SelectMany(g => g.Items).Where(a => a.MojudiItem.ProductUId != null).Select(a => a.MojudiItem.ProductUId).Distinct().ToList() });
                 IEnumerable<IGrouping<string, Product>> o = v.GroupBy(a => a.UId);
 
                 List<SimpleProductMojudiDto> cs1 = new List<SimpleProductMojudiDto>();
 
                 // The same filter as the check above, applied to the first item of each group.
-                // Every selected item must have a Date, because the constructor below reads
-                // Date.Value.
+                // A selected item without a Date keeps no Date.
                 result.Where(a => ((request.ProductId != null && a.Items.First().MojudiItem.ProductId == request.ProductId) || request.ProductId == null) && (((request.FormId == null || request.FormId != null && a.Items.First().MojudiItem.FormId != request.FormId) && request.ExcludeFormId == null) || (request.ExcludeFormId != null && request.ExcludeFormId != a.Items.First().MojudiItem.FormId)) && (request.ExcludeProductType == null || (request.ExcludeProductType != null && request.ExcludeProductType != a.Items.First().MojudiItem.ProductType))).Select(a => a.Items.First().MojudiItem).ToList().ForEach(a =>
                 {
                     cs1.Add(new SimpleProductMojudiDto()
                     {
                         TransactionType = a.TransactionType,
-                        Date = new DateTime(a.Date.Value.Year, a.Date.Value.Month, a.Date.Value.Day),
+                        Date = a.Date != null ? new DateTime(a.Date.Value.Year, a.Date.Value.Month, a.Date.Value.Day) : null,
                         Time = a.Time,
                         FloatItemId = a.FloatItemId,
                         FloatName = a.FloatName,
@@ -479,9 +477,8 @@ namespace Velviria.Modules.Trade.Data.Service
             // themselves.
             List<SimpleProductMojudiDto> s1 = d.Where(a => a.IsInput).ToList();
 
-            List<SimpleProductMojudiDto> s2 = d.Where(a => !a.IsInput).ToList();
-            // Compound output rows are already in s2 from the line above. Adding them again here
-            // means each one appears twice.
+            List<SimpleProductMojudiDto> s2 = d.Where(a => !a.IsInput && a.ProductType != ProductTypes.Compound).ToList();
+            // Compound output rows are left out of s2 on the line above and added once here.
             s2.AddRange(d.Where(a => a.ProductType == ProductTypes.Compound && !a.IsInput).ToList());
 
 
