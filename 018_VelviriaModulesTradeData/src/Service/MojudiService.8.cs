@@ -134,9 +134,9 @@ namespace Velviria.Modules.Trade.Data.Service
                        
                         else if (element.TransactionType == TransactionTypes.BackOfSell)
                         {
-                             // A sales return is priced at the previous row's price, so a return
-                             // that is the first row of its product (i = 0) throws.
-                             element.Price = items1.ElementAt(i-1).Price;
+                             // A sales return is priced at the previous row's price; a return
+                             // that is the first row of its product (i = 0) keeps its own price.
+                             element.Price = i > 0 ? items1.ElementAt(i-1).Price : element.Price;
                                 totalBuyPrice += (element.Quantity * element.Price);
                         }else
                         {
