@@ -103,7 +103,11 @@ namespace Velviria.Modules.Trade.Data.Service
                 UntilDate = request.FromDate == null ? null : request.FromDate.Value.AddDays(-1),
                 WarehouseId = request.WarehouseId,
             };
-            var PreMojudis = GetProductMojudis(preRequest).ToList();
+            // When FromDate is null, the rows above already hold every transaction, so only the
+            // opening stock is taken.
+            var PreMojudis = request.FromDate != null ? GetProductMojudis(preRequest).ToList()
+                : tradeRepository.GetFpMojudisQueryable(preRequest).ToList().GroupBy(a => a.ProductId)
+                    .Select(a => new MojudiDto { ProductId = a.Key, RealMojudi = a.Sum(x => x.Quantity) }).ToList();
 
             var results = new List<MojudiDto>();
             results.AddRange(buyProductMojudis);
@@ -190,13 +194,23 @@ namespace Velviria.Modules.Trade.Data.Service
             // sells, productions, then components.
             results = results.OrderBy(a => a.Date.ConvertShamsiToMiladi()).ToList();
             // The opening balance covers everything up to the day before FromDate, so rows on
-            // FromDate are not counted twice. When FromDate is null, UntilDate is also null.
-            var mojudi = await GetProductMojudi(new MojudiFindRequest
-            {
-                ProductId = request.ProductId,
-                UntilDate = request.FromDate == null ? null : request.FromDate.Value.AddDays(-1),
-                WarehouseId = request.WarehouseId,
-            });
+            // FromDate are not counted twice. When FromDate is null, the rows already hold every
+            // transaction, so only the opening stock is taken.
+            var mojudi = request.FromDate != null || request.ProductId == null
+                ? await GetProductMojudi(new MojudiFindRequest
+                {
+                    ProductId = request.ProductId,
+                    UntilDate = request.FromDate == null ? null : request.FromDate.Value.AddDays(-1),
+                    WarehouseId = request.WarehouseId,
+                })
+                : new MojudiDto
+                {
+                    Mojudi = await tradeRepository.GetFpMojudisQueryable(new MojudiFindRequest
+                    {
+                        ProductId = request.ProductId,
+                        WarehouseId = request.WarehouseId,
+                    }).SumAsync(a => a.Quantity)
+                };
             for(var i = 0; i < results.Count; i++)
             {
                 var result = results[i];
@@ -205,7 +219,7 @@ namespace Velviria.Modules.Trade.Data.Service
                 // before FromDate. Every later row starts from the previous row's RealMojudi,
                 // which gives a running balance.
                 if(i == 0){
-                    results[i].PreQuantity = mojudi.Mojudi;
+                    results[i].PreQuantity = mojudi?.Mojudi ?? 0;
                 }
                 else {
                     // Mojudi builds up a running net movement that leaves out the opening stock.

@@ -73,6 +73,20 @@ public class TradeReportTests
     }
 
     [Fact]
+    public async Task The_product_detail_with_an_empty_from_date_starts_from_the_opening_stock()
+    {
+        using var db = new TradeDb();
+        var milk = db.Product("شیر", 1);
+        db.Opening(milk, db.Main, 10, 100);
+        db.Buy(Day1, db.Main, (milk, 5, 120));
+        await db.Sell(Day2, db.Main, (milk, 3, 200));
+
+        var rows = await db.Get<IMojudiService>().GetProductMojudiDetail(new MojudiFindRequest { ProductId = milk.Id });
+
+        Assert.Equal(new[] { (10m, 15m), (15m, 12m) }, rows.Select(a => (a.PreQuantity, a.RealMojudi)));
+    }
+
+    [Fact]
     public async Task The_sales_breaking_report_lists_each_sold_line_and_an_unknown_kind_gives_null()
     {
         using var db = new TradeDb();
