@@ -198,13 +198,14 @@ namespace Velviria.Modules.Trade.Data.Service
         }
 
         /// <summary>
-        /// This is a soft delete through the IsDeleted flag. The repository update is not awaited,
-        /// so this method returns before it completes and any failure there goes unobserved.
+        /// This is a soft delete through the IsDeleted flag. The repository update runs on the
+        /// thread pool and is waited on, so this method returns after it completes, any failure
+        /// there is rethrown, and a caller on the UI thread does not deadlock.
         /// </summary>
         public void RemoveProduct(ProductDto obj)
         {
             obj.Product.IsDeleted = true;
-            tradeRepository.UpdateProduct(obj.Product);
+            Task.Run(() => tradeRepository.UpdateProduct(obj.Product)).GetAwaiter().GetResult();
         }
 
         public IQueryable<TrProducts> GetAllProducts(ProductFindRequest productFindRequest)
