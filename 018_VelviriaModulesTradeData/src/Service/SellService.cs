@@ -819,7 +819,7 @@ namespace Velviria.Modules.Trade.Data.Service
             {
                 City = a.First().SellFactor.Customer.Person.City?.Name,
                 Customer = a.First().SellFactor.Customer.Name,
-                Discount = a.Sum(x => x.Discount) + a.Sum(x => x.SellFactor.Discount),
+                Discount = a.Sum(x => x.Discount) + a.GroupBy(x => x.SellFactor.Id).Sum(g => g.First().SellFactor.Discount),
                 Marketer = a.Key.MarketerName,
                 TotalSell = a.Sum(x => x.TotalPrice),
                 CustomerId = a.Key.CustomerId,

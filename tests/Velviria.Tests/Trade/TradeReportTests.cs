@@ -87,6 +87,20 @@ public class TradeReportTests
     }
 
     [Fact]
+    public async Task The_customer_sales_report_counts_a_factor_discount_once()
+    {
+        using var db = new TradeDb();
+        db.Context.Add(new AccSelectedAccounts { SelectedAccountType = SelectedAccountTypes.ReceivableDetail, Account = db.Account("1301", "حساب های دریافتنی") });
+        var factor = await db.Sell(Day1, db.Main, (db.Product("شیر", 1), 2, 150), (db.Product("پنیر", 2), 1, 400));
+        factor.Discount = 50;
+        db.Context.SaveChanges();
+
+        var row = Assert.Single(await db.Get<ISellService>().GetCustomerSellReport(new SellFactorFindRequest { FromDate = Day1, UntilDate = Day2 }));
+
+        Assert.Equal((700m, 50m), (row.TotalSell, row.Discount));
+    }
+
+    [Fact]
     public async Task The_sales_breaking_report_lists_each_sold_line_and_an_unknown_kind_gives_null()
     {
         using var db = new TradeDb();
