@@ -275,8 +275,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     if (this.side == PriceSides.Buy)
                     {
                         // Price source order: an explicit basePrice, then the list price for the
-                        // selected price type, then the current UnitPrice.
-                        productPrice = basePrice ?? Product.BuyPrices.FirstOrDefault(a => a.PriceTypeId == PriceType?.Id)?.Price ?? UnitPrice;
+                        // selected price type, then the current base-unit price (SingleUnitPrice,
+                        // or UnitPrice while that is not yet set).
+                        productPrice = basePrice ?? Product.BuyPrices.FirstOrDefault(a => a.PriceTypeId == PriceType?.Id)?.Price ?? (SingleUnitPrice > 0 ? SingleUnitPrice : UnitPrice);
 
                         productUnitPrice = productPrice;
                         if (Unit.Id != Product.Product.BaseUnit.Id)
@@ -288,7 +289,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     }
                     else
                     {
-                        productPrice = basePrice ?? Product.SellPrices.FirstOrDefault(a => a.PriceTypeId == PriceType?.Id)?.Price ?? UnitPrice;
+                        productPrice = basePrice ?? Product.SellPrices.FirstOrDefault(a => a.PriceTypeId == PriceType?.Id)?.Price ?? (SingleUnitPrice > 0 ? SingleUnitPrice : UnitPrice);
                         decimal newPrice = productPrice;
                         if (Unit.Id != Product.Product.BaseUnit.Id)
                         {
@@ -415,6 +416,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     // price from the previous product remains.
                     PriceType = null;
                     UnitPrice = 0;
+                    SingleUnitPrice = 0;
                     if (this.side == PriceSides.Buy)
                     {
                         PriceTypes.AddRange(value.BuyPrices.Select(a => a.PriceType));
@@ -533,10 +535,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         }
                         else
                         {
-                            // The rate is relative to the previous unit. Moving down to a child
-                            // uses the child's ConvertRatio; any other move divides by the
-                            // previous unit's ratio. For example, base to box of 12 gives 12, and
-                            // box back to another unit gives 1/12. The unit is stored before
+                            // The rate is the new unit's ratio. Moving down to a child uses the
+                            // child's ConvertRatio; any other move also uses the new unit's
+                            // ratio. For example, base to box of 12 gives 12, and box to another
+                            // unit of 6 gives 6. The unit is stored before
                             // ChangeRate so that the ChangeRate setter reprices the new unit.
                             if (unit != null && unit.Id != value.Id)
                             {
@@ -544,7 +546,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                                 if (value.ParentUnitId == unit.Id)
                                     rate = value.ConvertRatio;
                                 else
-                                    rate = 1 / unit.ConvertRatio;
+                                    rate = value.ConvertRatio;
                                 SetProperty(ref unit, value);
                                 this.ChangeRate = rate;
                             }
@@ -638,7 +640,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     // below rely on those collections being filled already.
                     Product = Products.FirstOrDefault(a => a.Product.Id == productId);
                     Quantity = 1;
-                    if (PriceTypes.Any() && Product.SellPrices != null && Product.SellPrices.Any())
+                    if (PriceTypes.Any() && Product?.SellPrices != null && Product.SellPrices.Any())
                     {
                         this.UnitPrice = Product.SellPrices.FirstOrDefault()?.Price ?? 0;
                         this.PriceType = PriceTypes.First();
@@ -1311,6 +1313,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 // Repricing is turned off while stored values are restored, so the saved price is
                 // not replaced by list prices. It is turned back on at the end.
                 this.enableChangeRate = false;
+                hasDefaultUnit = true;
                 IsUnitEnable = false;
                 if (eventSource != BuyArticleDto.EventSources.EditTransfer)
                 {
@@ -1328,12 +1331,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         // Stored quantity is in base units. For example, 36 with a ChangeRate of
                         // 12 gives 3 in the user's unit.
                         Quantity = editedBuyArticle.Quantity / ChangeRate;
-                        HasTax = editedBuyArticle.Tax > 0;
-                        UnitPrice = (editedBuyArticle.Price * ChangeRate);
-                        DiscountAmount = editedBuyArticle.Discount;
                         Subject = "ویرایش ردیف";
                         IsProductEnable = false;
                         this.Product = new ProductDto() { Product = editedBuyArticle.Product };
+                        HasTax = editedBuyArticle.Tax > 0;
+                        UnitPrice = (editedBuyArticle.Price * ChangeRate);
+                        DiscountAmount = editedBuyArticle.Discount;
                         HasExpireDate = editedBuyArticle.ExpireDate != null;
                         if (Product.Product.ProductVars.Any() && editedBuyArticle.Vars.Any())
                         {
