@@ -485,7 +485,7 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
                 TotalPrice = article.TotalPrice,
                 UnitId = article.UnitId,
                 Unit = article.Unit,
-                UserUnitId = article.UnitId,
+                UserUnitId = article.UserUnit?.Id ?? article.UnitId,
                 ShowPackage = article.ShowPackage
             });
         }
@@ -586,7 +586,7 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
             RowPrice = a.SellFactorArticle.FinalPrice,
             ProductUId = a.SellFactorArticle.Product.UId,
             Tax = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-            DiscountPercent = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
+            DiscountPercent = a.SellFactorArticle.TotalPrice == 0 ? 0 : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
         }));
         report.RenderWithWpf(true);
         report.ShowWithWpf();
@@ -662,8 +662,10 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
                         FinalPrice = a.FinalPrice,
                         Id = a.Id,
                         Row = a.Row,
-                        UserUnit = a.UserUnit ?? a.Unit,
-                        UserUnitId = a.UserUnit?.Id ?? a.UnitId
+                        UserUnit = a.UserUnit ?? units.Payload.FirstOrDefault(x => x.Id == a.UserUnitId) ?? a.Unit,
+                        UserUnitId = a.UserUnit?.Id ?? a.UnitId,
+                        Desc = a.Desc,
+                        ShowPackage = a.ShowPackage
                     }
                 }));
                 Warehouse = preFactor.Warehouse;
