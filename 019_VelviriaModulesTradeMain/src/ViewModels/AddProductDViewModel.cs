@@ -313,6 +313,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // Clears the previous message so that only the result of this attempt is shown.
             Status = string.Empty;
 
+            if (!string.IsNullOrEmpty(UIdStatus))
+            {
+                Status = UIdStatus;
+                return;
+            }
+
             Models.Dtos.Common.Response.Response<TrProducts> response;
 
             // Buy and sell prices are saved together as one list; PriceSide tells them apart.
