@@ -151,6 +151,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         // over quantity 3 gives 500,000 per unit.
                         UnitPrice = value / Quantity;
                         locker = false;
+                        SetDiscounts(false);
                     }
                     // The "n0" format drops decimals and groups thousands with the current
                     // culture's separator.
@@ -380,9 +381,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private void setFinalPrice()
         {
-            // Clears the user's description on every recalculation, which also happens during edit
-            // loading before Desc is restored.
-            Desc = string.Empty;
             FinalPrice = TotalPrice;
             FinalPrice -= DiscountAmount;
             if (HasTax)
