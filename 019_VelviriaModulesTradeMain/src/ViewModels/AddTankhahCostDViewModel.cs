@@ -235,15 +235,15 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             {
                 SetProperty(ref quantity, value);
                 TotalPrice = UnitPrice * Quantity;
-                setFinalPrice();
+                SetDiscounts(false);
             }
         }
 
         /// <summary>
         /// FinalPrice is TotalPrice minus the discount, plus the "Tax" and "Avarez" setting rates
         /// applied to that discounted amount. For example, with a total of 1000, a discount of 100
-        /// and rates that sum to 0.09, the result is 900 + 81 = 981. Single throws if either
-        /// setting key is missing or appears twice.
+        /// and rates that sum to 0.09, the result is 900 + 81 = 981. The rates are those of the
+        /// selected fiscal year; a year without a setting counts as 0.
         /// </summary>
         private void setFinalPrice()
         {
@@ -251,7 +251,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             FinalPrice = TotalPrice;
             FinalPrice -= DiscountAmount;
             if (HasTax)
-                FinalPrice += FinalPrice * (Velviria.Libs.Data.ConstValues.Settings.Single(a => a.Key == "Tax").DecimalValue + Velviria.Libs.Data.ConstValues.Settings.Single(a => a.Key == "Avarez").DecimalValue);
+                FinalPrice += FinalPrice * ((Velviria.Libs.Data.ConstValues.Settings.FirstOrDefault(a => a.Key == "Tax" && a.SaleMaliId == Velviria.Libs.Data.ConstValues.SaleMali.Id)?.DecimalValue ?? 0) + (Velviria.Libs.Data.ConstValues.Settings.FirstOrDefault(a => a.Key == "Avarez" && a.SaleMaliId == Velviria.Libs.Data.ConstValues.SaleMali.Id)?.DecimalValue ?? 0));
             // The description is rebuilt on every price change, and it is left empty until both a
             // quantity and a unit are set.
             if (Quantity > 0 && Unit != null)
@@ -336,6 +336,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             // setter calls SetUnitPrice, and that method reads Unit.
                             SetProperty(ref unit, value);
                             ChangeRate = ratio;
+                            return;
                         }
 
                         else
@@ -425,6 +426,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         public AccTankhah TankhahItem
         {
             get { return tankhahItem; }
+            set { SetProperty(ref tankhahItem, value); }
         }
         public DelegateCommand SubmitCommand { get; set; }
         public DelegateCommand SubmitBuyCommand { get; set; }
@@ -583,7 +585,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     return;
                 }
 
-            if (ConstValues.User.UserCashierSettings.TankhahCashAccountId == null)
+            if ((IsCash ? ConstValues.User.UserCashierSettings.TankhahCashAccountId : ConstValues.User.UserCashierSettings.TankhahCardAccountId) == null)
             {
                 dialogService.ShowMessageDialog("هشدار", "کدینگ بستانکار برای شما تعریف نشده است", 0, null, null, null);
                 return;
@@ -657,14 +659,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             TrBuyFactorArticles firstArticle = new()
             {
-                Avarez = HasTax ? (totalPrice - DiscountAmount) * Velviria.Libs.Data.ConstValues.Settings.Single(a => a.Key == "Avarez").DecimalValue : 0,
+                Avarez = HasTax ? (totalPrice - DiscountAmount) * (Velviria.Libs.Data.ConstValues.Settings.FirstOrDefault(a => a.Key == "Avarez" && a.SaleMaliId == Velviria.Libs.Data.ConstValues.SaleMali.Id)?.DecimalValue ?? 0) : 0,
                 Quantity = quantity,
                 Desc = Desc,
                 Discount = DiscountAmount,
                 FinalPrice = FinalPrice,
                 Price = UnitPrice / ChangeRate,
                 ProductId = Product.Product.Id,
-                Tax = HasTax ? (totalPrice - DiscountAmount) * Velviria.Libs.Data.ConstValues.Settings.Single(a => a.Key == "Tax").DecimalValue : 0,
+                Tax = HasTax ? (totalPrice - DiscountAmount) * (Velviria.Libs.Data.ConstValues.Settings.FirstOrDefault(a => a.Key == "Tax" && a.SaleMaliId == Velviria.Libs.Data.ConstValues.SaleMali.Id)?.DecimalValue ?? 0) : 0,
                 TotalPrice = totalPrice,
                 UnitId = Product.Product.BaseUnitId,
                 WarehouseId = warehouse?.Id ?? 0,
@@ -730,6 +732,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
+
+            if (!IsNotPaid && (IsCash ? ConstValues.User.UserCashierSettings.TankhahCashAccountId : ConstValues.User.UserCashierSettings.TankhahCardAccountId) == null)
+            {
+                dialogService.ShowMessageDialog("هشدار", "کدینگ بستانکار برای شما تعریف نشده است", 0, null, null, null);
+                return;
+            }
 
             var buyFactor = new TrBuyFactors
             {
