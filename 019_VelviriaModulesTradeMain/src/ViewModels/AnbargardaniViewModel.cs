@@ -28,6 +28,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         #region Fields
 
         private TrWarehouses warehouse;
+        private int searchedWarehouseId;
         private readonly IWarehouseService warehouseService;
         private readonly IAvgPriceService avgPriceService;
         private readonly IProductService productService;
@@ -135,7 +136,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     ProductId = a.Product.Id,
                     SaleMaliId = ConstValues.SaleMali.Id,
                     UserId = ConstValues.User.Id,
-                    WarehouseId = Warehouse.Id,
+                    WarehouseId = searchedWarehouseId,
                     Date = date.Date,
                     IsInput = a.Mojudi < a.AGQuantity
                 });
@@ -181,6 +182,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // The grid is cleared only after the date parses, so a bad date keeps the current
             // rows.
             MojudiItems.Clear();
+            searchedWarehouseId = Warehouse.Id;
 
             // This local list shadows the allProducts field that is loaded on navigation.
             var allProducts = await productService.GetSimpleProducts();
