@@ -219,7 +219,20 @@ internal class BackOfBuyListViewModel : ViewModelBase, INavigationAware
 		// Runs on a worker thread, so the collection must only be touched through the dispatcher;
 		// updating BuyFactors directly here would throw, because an ObservableCollection bound to
 		// the UI belongs to the UI thread.
-		List<BackOfBuyDto> buyFactors = buyService.GetAllBackOfBuys().ToList();
+		List<BackOfBuyDto> buyFactors;
+		try
+		{
+			buyFactors = buyService.GetAllBackOfBuys().ToList();
+		}
+		catch (System.Exception)
+		{
+			Application.Current.Dispatcher.Invoke(delegate
+			{
+				isLoaded = false;
+				dialogService.ShowMessageDialog("هشدار", "خطا در بارگذاری لیست برگشت از خرید");
+			});
+			return;
+		}
 		Application.Current.Dispatcher.Invoke(delegate
 		{
 			BuyFactors.Clear();
