@@ -431,6 +431,7 @@ internal class BackOfBuysViewModel : ViewModelBase, INavigationAware
             }).ToList();
 
             editedFactor.CustomerId = Person.FloatItem.Id;
+            editedFactor.Discount = DiscountAmount;
             editedFactor.Date = factorDate.Value;
             // The slip is reassigned to whoever edits it.
             editedFactor.UserId = ConstValues.User.Id;
@@ -635,6 +636,7 @@ internal class BackOfBuysViewModel : ViewModelBase, INavigationAware
                 // CollectionChanged handler that recalculates totals.
                 isEdit = true;
                 Desc = editedFactor.Desc;
+                DiscountAmount = editedFactor.Discount;
                 Title = $"ویرایش قبض {editedFactor.UId}";
                 // The person is matched by float item id alone, so if that id occurs under more
                 // than one group, the first match is chosen.
