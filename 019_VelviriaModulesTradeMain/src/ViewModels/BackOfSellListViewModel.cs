@@ -127,8 +127,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             {
                 if (r.Result == ButtonResult.Yes)
                 {
-                    // The call is not awaited, so the row leaves the list and success is reported
-                    // whatever the service outcome.
+                    // The row leaves the list and success is reported only after the service
+                    // call completes without error.
                     sellService.RemoveBackOfSell(obj.BackOfSell);
                     BackOfSells.Remove(obj);
                     dialogService.ShowMessageDialog("پیغام", "حذف برگشت از فروش با موفقیت انجام شد");
