@@ -175,11 +175,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 date = DateTime.Now.Date;
             }
 
-            // Same exclusive fiscal-year window as Submit. A date equal to either bound counts as
-            // outside.
+            // Same inclusive fiscal-year window as Submit. A date equal to either bound counts as
+            // inside.
             if (
-                (ConstValues.SaleMali.Until != null && date >= ConstValues.SaleMali.Until) ||
-                (ConstValues.SaleMali.From != null && date <= ConstValues.SaleMali.From)
+                (ConstValues.SaleMali.Until != null && date > ConstValues.SaleMali.Until) ||
+                (ConstValues.SaleMali.From != null && date < ConstValues.SaleMali.From)
             )
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
@@ -187,11 +187,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             }
             
             // The per-user check runs only when at least one warehouse is restricted. It then
-            // walks every row's warehouse, including unrestricted ones, so each of them also needs
-            // an access entry for the current user or the return stops.
+            // walks every restricted row's warehouse, so each of them needs an access entry for
+            // the current user or the return stops.
             if (sellFactor.SellFactor.Articles.Any(a => !a.Warehouse.HasAccessForAllUsers))
             {
-                foreach (var w in sellFactor.SellFactor.Articles.Select(a => a.Warehouse))
+                foreach (var w in sellFactor.SellFactor.Articles.Select(a => a.Warehouse).Where(w => !w.HasAccessForAllUsers))
                 {
                     if (!w.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
                     {
@@ -241,6 +241,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // The second argument marks this as a whole return, matching IsWholeBack above.
             await sellService.CreateBackOfSell(bos,true);
             dialogService.ShowMessageDialog("پیغام", "عملیات با موفقیت انجام شد");
+            sellFactor = null;
+            BackOfSell = null;
             FactorArticles.Clear();
             BackArticles.Clear();
             FactorUId = 0;
@@ -311,12 +313,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            // Both bounds are exclusive. A date equal to From or Until is rejected, so a return
-            // dated on the first or last day of the fiscal year fails. A null bound leaves that
-            // side open.
+            // Both bounds are inclusive. A date equal to From or Until is accepted. A null bound
+            // leaves that side open.
             if (
-                (ConstValues.SaleMali.Until != null && date >= ConstValues.SaleMali.Until) ||
-                (ConstValues.SaleMali.From != null && date <= ConstValues.SaleMali.From)
+                (ConstValues.SaleMali.Until != null && date > ConstValues.SaleMali.Until) ||
+                (ConstValues.SaleMali.From != null && date < ConstValues.SaleMali.From)
             )
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
@@ -326,12 +327,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // FinalPrice is rebuilt from the row amounts before saving. For example, TotalPrice
             // 1000, Discount 100, Tax 90 and Avarez 10 give 1000.
             BackArticles.ToList().ForEach(a => a.FinalPrice = a.TotalPrice - a.Discount + a.Tax + a.Avarez);
-            // Same rule as WholeBack. Once any row's warehouse is restricted, every row's
-            // warehouse must list the current user. The first warehouse without access stops the
-            // save, and nothing is written.
+            // Same rule as WholeBack. Once any row's warehouse is restricted, every restricted
+            // row's warehouse must list the current user. The first warehouse without access stops
+            // the save, and nothing is written.
             if (BackArticles.Any(a => !a.SellFactorArticle.Warehouse.HasAccessForAllUsers))
             {
-                foreach (var w in BackArticles.Select(a => a.SellFactorArticle.Warehouse))
+                foreach (var w in BackArticles.Select(a => a.SellFactorArticle.Warehouse).Where(w => !w.HasAccessForAllUsers))
                 {
                     if (!w.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
                     {
@@ -433,6 +434,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 }
             }, "چاپ و بعدی", "بعدی");
             // The screen is reset right after the save, whatever the user picks in the dialog.
+            sellFactor = null;
+            BackOfSell = null;
             FactorArticles.Clear();
             BackArticles.Clear();
             FactorUId = 0;
