@@ -487,6 +487,11 @@ internal class BreakingReportViewModel : ViewModelBase, INavigationAware
         }, TransactionTypeIndex);
         // The fresh rows arrive in base units, whatever the ShowPackage toggle currently shows.
         items = result.ToList();
+        if (showPackage)
+        {
+            ChangeUnit(true);
+            return;
+        }
         Result.Clear();
         Result.AddRange(items);
     }
