@@ -150,19 +150,20 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private IEnumerable<FloatItemGroupDto> allItemGroups;
         private IEnumerable<TrProducts> allProducts;
         /// <summary>
-        /// Loads lookup lists unless isLoaded is set. This fills allCats and MainCats, while
-        /// OnNavigatedTo fills Cats instead.
+        /// Loads lookup lists unless isLoaded is set. This fills allCats, MainCats and Cats.
         /// </summary>
         private async void InitValues()
         {
             if (!isLoaded)
             {
+                isLoaded = true;
                 allItemGroups = await floatService.GetFloatItemGroups(FloatTypes.Person);
                 allProducts = await productService.GetProducts();
                 PersonGroups.AddRange(allItemGroups.Select(a => a.FloatGroup).Distinct());
                 Persons.AddRange(allItemGroups.Select(a => a.FloatItem).Distinct());
                 Warehouses.AddRange((await warehouseService.GetWarehouses()).Payload);
                 allCats = productService.GetCats().ToList();
+                Cats.AddRange(allCats);
                 MainCats.AddRange(allCats.Where(a => a.ParentCatId == null).OrderBy(a=>a.Name));
                 Products.AddRange(allProducts);
                 Marketers.AddRange(await sellService.GetMarketers());
@@ -342,6 +343,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         {
             if (!isLoaded)
             {
+                isLoaded = true;
                 allItemGroups = await floatService.GetFloatItemGroups(FloatTypes.Person);
                 allProducts = await productService.GetProducts();
                 PersonGroups.AddRange(allItemGroups.Select(a => a.FloatGroup).Distinct());
