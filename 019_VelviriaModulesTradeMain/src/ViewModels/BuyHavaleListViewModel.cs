@@ -55,7 +55,7 @@ class BuyHavaleListViewModel : ViewModelBase, INavigationAware
         report.Dictionary.Variables["User"].Value = obj.BuyFactor.User.Name;
         // Each article is copied into a BuyArticleDto so the report can use the DTO's
         // UnitQuantity. The user-chosen unit name is preferred over the base unit name.
-        report.Dictionary.Variables["Title"].Value = "حواله فروش";
+        report.Dictionary.Variables["Title"].Value = "حواله خرید";
         report.RegBusinessObject("Items", obj.BuyFactor.BuyFactorArticles.Select(a => new BuyArticleDto
         {
             BuyFactorArticle = new()
