@@ -165,14 +165,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DateTime date;
             try
             {
-                // An unparsable or short date falls back to today instead of stopping, unlike
-                // Submit, which rejects a bad format.
+                // A short date falls back to today; as in Submit, a bad format stops the return.
                 date = PersianDateTime.Parse(Date).ToDateTime();
                 if (Date.Length < 10) date = DateTime.Now.Date;
             }
             catch
             {
-                date = DateTime.Now.Date;
+                dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ صحیح نیست");
+                return;
             }
 
             // Same inclusive fiscal-year window as Submit. A date equal to either bound counts as
@@ -301,9 +301,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DateTime date;
             try
             {
-                // A parse failure aborts the save here, while WholeBack falls back to today. In
-                // both, a parsed date shorter than 10 characters is replaced by today's date, so a
-                // partial date never reaches the fiscal-year check.
+                // A parse failure aborts the save, as in WholeBack. In both, a parsed date shorter
+                // than 10 characters is replaced by today's date, so a partial date never reaches
+                // the fiscal-year check.
                 date = PersianDateTime.Parse(Date).ToDateTime();
                 if (Date.Length < 10) date = DateTime.Now.Date;
             }

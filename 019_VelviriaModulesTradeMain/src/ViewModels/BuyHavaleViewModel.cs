@@ -75,6 +75,7 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
     private bool isLoaded;
     private BuyArticleDto article;
     private bool allowNewArticle = true;
+    private bool awaitingArticle;
     private TrBuyFactors editedFactor;
 
     public BuyArticleDto Article
@@ -336,7 +337,7 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
                 HaveProjectFloat = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.Project);
                 HaveCostCenterFloat = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.CostCenter);
             }
-            if (HavePersonFloat)
+            if (value != null && HavePersonFloat)
             {
                 Persons.Clear();
                 // Only person items whose float group is linked to this account are offered.
@@ -344,10 +345,10 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
                     .Where(a => a.FloatItem.FloatType == FloatTypes.Person &&
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
             }
-            if (HaveProjectFloat)
+            if (value != null && HaveProjectFloat)
                 Projects.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.Project &&
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
-            if (HaveCostCenterFloat)
+            if (value != null && HaveCostCenterFloat)
                 CostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter &&
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
         }
@@ -410,7 +411,7 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
         this.avgPriceService = avgPriceService;
         this.buyService = buyService;
         // Rows built in the add dialog come back through this event, not through the dialog
-        // callback. That is why the callback in AddArticle is empty.
+        // callback. That is why the callback in AddArticle only ends the wait for rows.
         eventAggregator.GetEvent<AddBuyArticleEvent>().Subscribe(HandleArticleAdded);
         // Any add, remove or reset of the rows recomputes all totals and the discount percent.
         Articles.CollectionChanged += Articles_CollectionChanged;
@@ -537,7 +538,7 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
     private void HandleArticleAdded(BuyArticleDto obj)
     {
         // Only articles built for this screen's add dialog are accepted.
-        if (obj.EventSource == BuyArticleDto.EventSources.InForm)
+        if (awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.InForm)
         {
             obj.IsInternal = true;
             Articles.Add(obj);
@@ -565,8 +566,10 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
         parameters.Add("hasTax", IsFormal);
         if (Articles.Any())
             parameters.Add("preArticles", Articles.Select(a => a.BuyFactorArticle).Cast<object>().ToList());
+        awaitingArticle = true;
         dialogService.ShowDialog("AddFactorArticleDView", parameters, r =>
         {
+            awaitingArticle = false;
         });
     }
 
@@ -595,18 +598,18 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
         DateTime? date;
         try
         {
-            // The entered date is read as a Persian date first. A short text is then read as an
-            // ordinary date. If neither parse works, today is used.
-            date = PersianDateTime.Parse(Date).ToDateTime();
+            // A short text is read as an ordinary date, and any other text as a Persian date. If
+            // the parse fails, the user is warned and nothing is saved.
             if (Date.Length < 10)
-            {
-                date = DateTime.Now.Date;
                 date = DateTime.Parse(Date);
-            }
+            else
+                date = PersianDateTime.Parse(Date).ToDateTime();
         }
         catch
         {
-            date = DateTime.Now.Date;
+            dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست");
+            isBusy = false;
+            return;
         }
         // Both bounds are exclusive, so a date equal to the fiscal year's From or Until value is
         // rejected.
