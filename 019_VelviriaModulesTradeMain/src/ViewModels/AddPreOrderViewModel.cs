@@ -447,8 +447,8 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
         DateTime date;
         try
         {
-            // A date that parses but is shorter than ten characters is replaced by today, as is
-            // one that fails to parse.
+            // A date that parses but is shorter than ten characters is replaced by today; one
+            // that fails to parse stops the save.
             date = PersianDateTime.Parse(Date).ToDateTime();
             if (Date.Length < 10)
             {
@@ -457,11 +457,12 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
         }
         catch
         {
-            date = DateTime.Now.Date;
+            dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ صحیح نیست");
+            return;
         }
-        // Both bounds are exclusive: a date equal to the fiscal year's start or end is rejected. A
+        // Both bounds are inclusive: a date equal to the fiscal year's start or end is accepted. A
         // missing bound is not checked.
-        if (ConstValues.SaleMali.Until is not null && date >= ConstValues.SaleMali.Until || ConstValues.SaleMali.From is not null && date <= ConstValues.SaleMali.From)
+        if (ConstValues.SaleMali.Until is not null && date > ConstValues.SaleMali.Until || ConstValues.SaleMali.From is not null && date < ConstValues.SaleMali.From)
         {
             dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
             return;

@@ -598,22 +598,23 @@ internal class BuyHavaleViewModel : ViewModelBase, INavigationAware
         DateTime? date;
         try
         {
-            // A short text is read as an ordinary date, and any other text as a Persian date. If
-            // the parse fails, the user is warned and nothing is saved.
-            if (Date.Length < 10)
-                date = DateTime.Parse(Date);
-            else
-                date = PersianDateTime.Parse(Date).ToDateTime();
+            // The text is read as a Persian date first, and one that does not parse as one as an
+            // ordinary date. If neither parse works, the user is warned and nothing is saved.
+            date = PersianDateTime.Parse(Date).ToDateTime();
         }
         catch
         {
-            dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست");
-            isBusy = false;
-            return;
+            if (!DateTime.TryParse(Date, out var plainDate))
+            {
+                dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست");
+                isBusy = false;
+                return;
+            }
+            date = plainDate;
         }
-        // Both bounds are exclusive, so a date equal to the fiscal year's From or Until value is
-        // rejected.
-        if (date >= ConstValues.SaleMali.Until || date <= ConstValues.SaleMali.From)
+        // Both bounds are inclusive, so a date equal to the fiscal year's From or Until value is
+        // accepted.
+        if (date > ConstValues.SaleMali.Until || date < ConstValues.SaleMali.From)
         {
             dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
             isBusy = false;

@@ -708,9 +708,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            // Both bounds are exclusive, so a date equal to SaleMali.From or SaleMali.Until is
-            // rejected.
-            if (date >= ConstValues.SaleMali.Until || date <= ConstValues.SaleMali.From)
+            // Both bounds are inclusive, so a date equal to SaleMali.From or SaleMali.Until is
+            // accepted.
+            if (date > ConstValues.SaleMali.Until || date < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 isBusy = false;
@@ -743,6 +743,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             editedFactor.Extra = Extra;
             editedFactor.FormalUId = IsFormal ? FormalUId : 0;
             editedFactor.Discount = DiscountAmount;
+            editedFactor.Desc = Desc;
             editedFactor.ExpireDate = Expirable ? expireDate : null;
             editedFactor.Status = SellFactorStatuses.Submited;
 
@@ -841,7 +842,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            if (date >= ConstValues.SaleMali.Until || date <= ConstValues.SaleMali.From)
+            if (date > ConstValues.SaleMali.Until || date < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 isBusy = false;
@@ -1157,10 +1158,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         /// <summary>
         /// Number of boxes, for example 25 units at 10 per box gives 2.5. An InBoxCount of zero
-        /// throws DivideByZeroException.
+        /// gives an empty string.
         /// </summary>
         private string GetBox(TrProducts product, decimal quantity)
         {
+            if (product.InBoxCount == 0)
+                return string.Empty;
             return (quantity / (decimal)product.InBoxCount).StupidFormat();
         }
 
@@ -1233,16 +1236,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 // the lines above.
                 Account = new AccountDto() { Account = account.Payload, NameWithParent = Accounts.FirstOrDefault(a => a.Account.Id == account.Payload.Id)?.NameWithParent };
 
-                if (Request != null)
-                {
-                    if (Request.PersonFloatId > 0)
-                    {
-                        Person = Persons?.FirstOrDefault(a => a?.FloatItem?.Id == Request?.PersonFloatId);
-                        if (Person != null)
-                            HavePersonFloat = false;
-                    }
-                }
-
                 Date = DateTime.Now.ToShortDateString();
 
                 // Request rows take their warehouse from the request itself, not from each request
@@ -1277,6 +1270,16 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     }));
                 }
 
+                if (Request != null)
+                {
+                    if (Request.PersonFloatId > 0)
+                    {
+                        Person = Persons?.FirstOrDefault(a => a?.FloatItem?.Id == Request?.PersonFloatId);
+                        if (Person != null)
+                            HavePersonFloat = false;
+                    }
+                }
+
                 if (navigationContext.Parameters.ContainsKey("factor"))
                 {
                     editedFactor = navigationContext.Parameters.GetValue<TrBuyFactors>("factor");
@@ -1295,6 +1298,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Cost = editedFactor.Cost;
                     Extra = editedFactor.Extra;
                     Desc = editedFactor.Desc;
+                    Expirable = editedFactor.ExpireDate.HasValue;
+                    if (Expirable)
+                        ExpireDate = editedFactor.ExpireDate.Value.ConvertMiladiToShamsi();
                     DiscountAmount = editedFactor.Discount;
                     var floatGroupId = await buyService.GetBuyFactorFloatGroupId(editedFactor.Id);
                     // The person is matched by float item and, when the invoice has a stored float
