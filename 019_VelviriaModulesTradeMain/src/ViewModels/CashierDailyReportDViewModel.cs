@@ -66,6 +66,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
 
         private bool locked;
+        private decimal appliedCashDebt;
+        private decimal openedPreCashAmount;
         private decimal cashToCard;
         public decimal CashToCard
         {
@@ -403,11 +405,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 default:
                     break;
             }
-            // Each raised change of CashDebt adds its new value onto Cash. Cash must therefore be
-            // assigned before CashDebt, or the assignment of Cash would overwrite the added
-            // amount.
+            // Each raised change of CashDebt adds the difference from the debt already applied
+            // onto Cash. Cash must therefore be assigned before CashDebt, or the assignment of
+            // Cash would overwrite the added amount.
             if (e.PropertyName == nameof(CashDebt))
-                Cash += CashDebt;
+            {
+                Cash += CashDebt - appliedCashDebt;
+                appliedCashDebt = CashDebt;
+            }
         }
 
         void DownloadExternalData()
@@ -510,7 +515,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 SumVitrin = SumVitrin,
                 PalladiumSell = PalladiumSell,
                 PreCashAmount = PreCashAmount,
-                RemainCashAmount = PreCashAmount + CardToCash + Cash + CashDebt - Costs - CashToCard,
+                RemainCashAmount = PreCashAmount + CardToCash + Cash - Costs - CashToCard,
                 SumVelviria = SumVelviria,
                 CardToCash = CardToCash,
                 CashToCard = CashToCard,
@@ -522,11 +527,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 ReturnedCustomerPrice = ReturnedCustomerPrice,
             };
             // For today, cash costs are recomputed from docs rather than taken from the editable
-            // Costs. Example: 1000 + 200 + 5000 + 300 − 800 − 400 = 5300.
+            // Costs. Example: 1000 + 200 + 5000 − 800 − 400 = 5000.
             if (d.Date == DateTime.Now.Date)
             {
                 decimal cashCosts = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price);
-                cashRep.RemainCashAmount = PreCashAmount + CardToCash + Cash + CashDebt - cashCosts - CashToCard;
+                cashRep.RemainCashAmount = PreCashAmount + CardToCash + Cash - cashCosts - CashToCard;
             }
             // The report date must be strictly later than the warehouse's latest closed report, so
             // the same day is rejected. Nothing has been saved at this point.
@@ -762,6 +767,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             // PreCashAmount and Cash come from DateTime.Now, independently of the Date field.
             PreCashAmount = sellService.GetPreCashierAmount(Warehouse.Id, DateTime.Now);
+            openedPreCashAmount = PreCashAmount;
             Cash = sellService.GetTotalSellByCash(Warehouse.Id, DateTime.Now);
 
         }
@@ -773,12 +779,15 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private async void GetValues()
         {
-            // A Date change that arrives while a load is running is dropped, not queued. Before
-            // OnDialogOpened sets Warehouse, nothing loads.
+            // A Date change that arrives while a load is running is picked up when that load
+            // ends. Before OnDialogOpened sets Warehouse, nothing loads.
             if (locked || Warehouse == null)
                 return;
             locked = true;
             IsLoaded = true;
+            var loadingDate = Date;
+            try
+            {
             DateTime? d = null;
             TrCashierDailyReports cashReport = null;
             // An unparseable date is swallowed here. d stays null and cashReport stays null, so
@@ -847,19 +856,21 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // For today the card-to-card total is read live from the service. For any other day
             // the stored value is used, or 0 if there is none.
             CardToCard = d.GetValueOrDefault().Date == DateTime.Now.Date ? sellService.GetCardToCardReport(Warehouse.Id, DateTime.Now) : cashReport?.CardToCard ?? 0;
-            // Cash is always recomputed from the sales for the date and never taken from the
-            // stored report.
-            Cash = sellService.GetTotalSellByCash(Warehouse.Id, d.GetValueOrDefault());
+            // Cash is always recomputed from the sales for the date, plus the debt already
+            // applied, and never taken from the stored report.
+            Cash = sellService.GetTotalSellByCash(Warehouse.Id, d.GetValueOrDefault()) + appliedCashDebt;
 
             // Only cash-source documents count here. Each price is cast to int, which truncates:
             // 1999.75 becomes 1999. A price outside the int range throws OverflowException.
             Costs = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price);
 
 
-            // Stored broken and expired lines are appended to the current lists. The lists are
-            // emptied only when no report exists for the date.
+            // Stored broken and expired lines replace the current lists. The lists are left
+            // empty when no report exists for the date.
             if (cashReport != null)
             {
+                Brokens.Clear();
+                Expires.Clear();
                 Brokens.AddRange(cashReport.DailyReportBrokens);
                 Expires.AddRange(cashReport.DailyReportExpires);
             }
@@ -891,7 +902,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             PalladiumSell = cashReport?.PalladiumSell ?? 0;
             // With no stored report, the amount read in OnDialogOpened is kept if it is positive.
             // A zero or negative amount becomes 0.
-            PreCashAmount = cashReport?.PreCashAmount ?? (PreCashAmount > 0 ? PreCashAmount : 0);
+            PreCashAmount = cashReport?.PreCashAmount ?? (openedPreCashAmount > 0 ? openedPreCashAmount : 0);
             remainCashAmount = cashReport?.RemainCashAmount ?? 0;
             SumVelviria = cashReport?.SumVelviria ?? velviria?.Item2 ?? 0;
             SumJet = cashReport?.SumJet ?? jet?.Item2 ?? 0;
@@ -904,8 +915,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DayDebts = cashReport?.DayDebts ?? 0;
             UserName = cashReport?.UserName;
             ReturnedCustomerPrice = cashReport?.ReturnedCustomerPrice ?? 0;
-            IsLoaded = false;
-            locked = false;
+            }
+            catch
+            {
+            }
+            finally
+            {
+                IsLoaded = false;
+                locked = false;
+            }
+            if (loadingDate != Date)
+                GetValues();
         }
 
     }
