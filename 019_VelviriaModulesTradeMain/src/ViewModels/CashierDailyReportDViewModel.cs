@@ -530,7 +530,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // Costs. Example: 1000 + 200 + 5000 − 800 − 400 = 5000.
             if (d.Date == DateTime.Now.Date)
             {
-                decimal cashCosts = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price);
+                decimal cashCosts = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
                 cashRep.RemainCashAmount = PreCashAmount + CardToCash + Cash - cashCosts - CashToCard;
             }
             // The report date must be strictly later than the warehouse's latest closed report, so
@@ -579,7 +579,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
                 new CostItem("افزایش طی روز صندوق",Price: cashReport.Cash,Source: ""),
                 new CostItem("صندوق به کارت",Price: cashReport.CashToCard * -1,Source: ""),
-                new CostItem("کاهش طی روز صندوق",Price: (int)costs.Where(a => a.Source == "صندوق").Sum(a =>(int) a.Price)*-1,Source: ""),
+                new CostItem("کاهش طی روز صندوق",Price: costs.Where(a => a.Source == "صندوق").Sum(a => a.Price)*-1,Source: ""),
            };
             // The card-to-cash row appears only for a positive amount. Zero and negative amounts
             // are left out.
@@ -600,11 +600,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
 
             report.Dictionary.Variables["SumOtherSell"].Value = (SumPos + CardToCard + Cash).ToString();
-            // Every cost is truncated to int before summing, so these totals can differ from the
+            // Every cost is truncated to long before summing, so these totals can differ from the
             // decimal prices by fractions.
-            report.Dictionary.Variables["TotalCashCost"].Value = (costs.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price)).ToString();
-            report.Dictionary.Variables["TotalCardCost"].Value = (costs.Where(a => a.Source == "کارت").Sum(a => (int)a.Price)).ToString();
-            report.Dictionary.Variables["TotalCost"].Value = (costs.Sum(a => (int)a.Price)).ToString();
+            report.Dictionary.Variables["TotalCashCost"].Value = (costs.Where(a => a.Source == "صندوق").Sum(a => (long)a.Price)).ToString();
+            report.Dictionary.Variables["TotalCardCost"].Value = (costs.Where(a => a.Source == "کارت").Sum(a => (long)a.Price)).ToString();
+            report.Dictionary.Variables["TotalCost"].Value = (costs.Sum(a => (long)a.Price)).ToString();
 
             #region SumTable
             var Items1 = new List<dynamic>
@@ -860,9 +860,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // applied, and never taken from the stored report.
             Cash = sellService.GetTotalSellByCash(Warehouse.Id, d.GetValueOrDefault()) + appliedCashDebt;
 
-            // Only cash-source documents count here. Each price is cast to int, which truncates:
-            // 1999.75 becomes 1999. A price outside the int range throws OverflowException.
-            Costs = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price);
+            // Only cash-source documents count here.
+            Costs = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
 
 
             // Stored broken and expired lines replace the current lists. The lists are left
@@ -916,8 +915,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             UserName = cashReport?.UserName;
             ReturnedCustomerPrice = cashReport?.ReturnedCustomerPrice ?? 0;
             }
-            catch
+            catch (Exception ex)
             {
+                dialogService.ShowMessageDialog("هشدار", ex.Message);
             }
             finally
             {

@@ -230,7 +230,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 int? docId;
                 if (!groupedReport.First().DocId.HasValue || groupedReport.First().DocId <= 0)
                 {
-                    docId = GenerateDoc(groupedReport, latestDocUId).Id;
+                    try
+                    {
+                        docId = GenerateDoc(groupedReport, latestDocUId).Id;
+                    }
+                    catch (Exception ex)
+                    {
+                        groupedReport.ForEach(a => a.PosDocId = posDocId);
+                        await sellService.UpdateCashDailyReports(groupedReports.SelectMany(a => a.ToList()));
+                        dialogService.ShowMessageDialog("هشدار", ex.Message);
+                        return;
+                    }
                     latestDocUId++;
                     counter++;
                 }
@@ -764,7 +774,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     new CostItem("موجودی اول روز صندوق", cashReport.PreCashAmount, ""),
                     new CostItem("افزایش طی روز صندوق", cashReport.Cash, ""),
                     new CostItem("صندوق به کارت", cashReport.CashToCard * -1, ""),
-                    new CostItem("کاهش طی روز صندوق", costItems.Where(a => a.Source == "صندوق").Sum(a => (int)a.Price) * -1, "")
+                    new CostItem("کاهش طی روز صندوق", costItems.Where(a => a.Source == "صندوق").Sum(a => a.Price) * -1, "")
                 };
 
                 // Card-to-cash appears on the cash sheet only when positive; the other lines
@@ -784,7 +794,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 report.Dictionary.Variables["SumOtherSell"].Value = (cashReport.SumPos + cashReport.CardToCard + cashReport.Cash).ToString();
                 report.Dictionary.Variables["TotalCashCost"].Value = costItems.Where(a => a.Source == "صندوق").Sum(a => (long)a.Price).ToString();
                 report.Dictionary.Variables["TotalCardCost"].Value = costItems.Where(a => a.Source == "کارت").Sum(a => (long)a.Price).ToString();
-                report.Dictionary.Variables["TotalCost"].Value = costItems.Sum(a => (int)a.Price).ToString();
+                report.Dictionary.Variables["TotalCost"].Value = costItems.Sum(a => (long)a.Price).ToString();
                 report.Dictionary.Variables["SumPosQnt"].Value = quantities.SumPosQnt.ToString();
                 report.Dictionary.Variables["SumCashQnt"].Value = quantities.SumCashQnt.ToString();
                 report.Dictionary.Variables["SumCardToCardQnt"].Value = quantities.SumCardToCardQnt.ToString();
