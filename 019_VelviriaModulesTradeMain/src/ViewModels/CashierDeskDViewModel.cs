@@ -113,6 +113,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogService.ShowMessageDialog("هشدار" , "هیچ میزی انتخاب نشده است");
                 return;
             }
+
+            if(!SelectedChair.Chair.IsBusy)
+            {
+                dialogService.ShowMessageDialog("هشدار" , "میز مبدا رزرو نشده است");
+                return;
+            }
             
             if(SelectedChairToMove == null)
             {
@@ -145,6 +151,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // Chairs is rebuilt from the server instead of patched, so every ChairDto gets a fresh
             // colour and none stays selected.
             var wChairs = await warehouseService.GetWarehouseChairs(Warehouse.Id);
+            SelectedChair = null;
             Chairs.Clear();
             Chairs.AddRange(wChairs.OrderBy(a => a.Num).Select(a => new ChairDto {Chair = a}));
         }
