@@ -237,8 +237,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             RePrintCommand = new DelegateCommand(RePrint);
             SetSummariesCommand = new DelegateCommand<object>(SetSummaries);
             RefreshBuyFactorsCommand = new DelegateCommand(RefreshBuyFactors);
-            // This overwrites the Persian default of date with a Gregorian date string.
-            Date = DateTime.Now.ToString("yyyy/MM/dd");
+            // This sets date to today's Persian date string.
+            Date = PersianDateTime.Now.ToString("yyyy/MM/dd");
         }
 
         /// <summary>
