@@ -136,6 +136,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     {
                         CustomerId = item.CustomerId,
                         Date = item.Date,
+                        FloatGroupId = item.FloatGroupId,
                         HasDoc = true,
                         Time = item.Time,
                         UserId = ConstValues.User.Id,
@@ -149,7 +150,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     // Lines are merged by product and warehouse. A pair not yet present is added
                     // as the same object taken from the source note.
                     if (found.WarehouseFactorArticles.Any(a => a.ProductId == article.ProductId && a.WarehouseId == article.WarehouseId))
-                        found.WarehouseFactorArticles.First(a => a.ProductId == article.ProductId && a.WarehouseId == article.WarehouseId).Quantity += item.WarehouseFactorArticles.First(a => a.ProductId == article.ProductId && a.WarehouseId == article.WarehouseId).Quantity;
+                        found.WarehouseFactorArticles.First(a => a.ProductId == article.ProductId && a.WarehouseId == article.WarehouseId).Quantity += article.Quantity;
                     else
                         found.WarehouseFactorArticles.Add(article);
                 }
@@ -219,7 +220,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     User = ConstValues.User,
                     Status = DocStatus.Checked,
                     IsAuto = true,
-                    DocReferences = addedDocs.Select(a => new AccDocReferences
+                    DocReferences = addedDocs.Where(a => a.Date.Date == havale.Date.Date && a.CustomerId == havale.CustomerId).Select(a => new AccDocReferences
                     {
                         DocReferenceType = DocReferenceTypes.WarehouseFactor,
                         WarehouseFactorId = a.Id
@@ -348,7 +349,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     // Components are merged by ComponentId. A component not yet present is added
                     // as the same object taken from the source run.
                     if (found.ProductionArticles.Any(a => a.ComponentId == article.ComponentId))
-                        found.ProductionArticles.First(a => a.ComponentId == article.ComponentId).Quantity += item.ProductionArticles.First(a => a.ComponentId == article.ComponentId).Quantity;
+                        found.ProductionArticles.First(a => a.ComponentId == article.ComponentId).Quantity += article.Quantity;
 
                     else
                         found.ProductionArticles.Add(article);
@@ -426,7 +427,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Status = DocStatus.Checked,
                     UserId = ConstValues.User.Id,
                     UId = uid,
-                    DocReferences = addedDocs.Select(a => new AccDocReferences
+                    DocReferences = addedDocs.Where(a => a.Date.Date == group.First().Date.Date && a.WarehouseId == group.First().WarehouseId).Select(a => new AccDocReferences
                     {
                         DocReferenceType = DocReferenceTypes.Production,
                         ProductionId = a.Id
@@ -626,14 +627,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 docItem.Doc.Children = articles;
 
                 docItem.Doc.UId = ++docUId;
-                docItem.Doc.DocReferences = new List<AccDocReferences>
-                {
-                    new AccDocReferences
+                docItem.Doc.DocReferences = sellFactors
+                    .Where(s => docItem.Doc.DocDate == s.Date.Date && docItem.FloatId == s.CustomerId)
+                    .Select(s => new AccDocReferences
                     {
-                        SellFactorId = docItem.SellFactorId,
+                        SellFactorId = s.Id,
                         DocReferenceType = DocReferenceTypes.SellFactor,
-                    }
-                };
+                    }).ToList();
                 accountService.AddDoc(docItem.Doc);
             }
             Logs.Add(new LogModel { Content = " بروز رسانی فاکتورهای فروش" });
