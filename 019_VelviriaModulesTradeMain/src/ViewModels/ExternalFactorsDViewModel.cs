@@ -101,6 +101,7 @@ internal class ExternalFactorsDViewModel : BindableBase, IDialogAware
         }
         catch (Exception ex)
         {
+            Logs.Add(ex.Message);
         }
 
         IsBusy = false;
