@@ -170,6 +170,7 @@ internal class BackOfBuysViewModel : ViewModelBase, INavigationAware
     private BuyArticleDto article;
     private TrBackOfBuys editedFactor;
     private bool isLoaded;
+    private bool awaitingArticle;
     private bool locker;
     #endregion
 
@@ -302,11 +303,11 @@ internal class BackOfBuysViewModel : ViewModelBase, INavigationAware
 
     /// <summary>
     /// The add-article dialog is shared with other screens; only events tagged with the BackOfBuys
-    /// source belong to this slip.
+    /// source, sent while this slip's own dialog is open, belong to this slip.
     /// </summary>
     private void HandleArticleAdded(BuyArticleDto obj)
     {
-        if (obj.EventSource == BuyArticleDto.EventSources.BackOfBuys)
+        if (awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.BackOfBuys)
         {
             obj.IsInternal = true;
             Articles.Add(obj);
@@ -328,7 +329,8 @@ internal class BackOfBuysViewModel : ViewModelBase, INavigationAware
         // UpdateRows keeps.
         p.Add("row", Articles.Count + 1);
         p.Add("side", PriceSides.Sell);
-        dialogService.ShowDialog("AddFactorArticleDView", p, r => { });
+        awaitingArticle = true;
+        dialogService.ShowDialog("AddFactorArticleDView", p, r => { awaitingArticle = false; });
     }
 
     private bool isBusy;

@@ -95,6 +95,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
 
         private bool allowNewArticle = true;
+        private bool awaitingArticle;
         public bool AllowNewArticle
         {
             get { return allowNewArticle; }
@@ -380,19 +381,19 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 // Items are added to Persons, Projects and CostCenters without clearing them
                 // first. Choosing several accounts in turn therefore accumulates entries from each
                 // of them.
-                if (HavePersonFloat)
+                if (value != null && HavePersonFloat)
                 {
                     Persons.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.Person && 
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
 
-                if (HaveProjectFloat)
+                if (value != null && HaveProjectFloat)
                 {
                     Projects.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.Project && 
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
 
-                if (HaveCostCenterFloat)
+                if (value != null && HaveCostCenterFloat)
                 {
                     CostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter &&
                     a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
@@ -601,7 +602,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private void HandleArticleAdded(BuyArticleDto obj)
         {
-            if(obj.EventSource == BuyArticleDto.EventSources.Internal)
+            if(awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.Internal)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -634,9 +635,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 { "isEditFactor", IsEdit }
             };
 
-            // The callback is empty because the new article comes back through AddBuyArticleEvent,
-            // which is handled in HandleArticleAdded.
-            dialogService.ShowDialog(nameof(AddFactorArticleDView), dialogParameters, r => { });
+            // The new article comes back through AddBuyArticleEvent, which is handled in
+            // HandleArticleAdded, so the callback only ends the wait for rows.
+            awaitingArticle = true;
+            dialogService.ShowDialog(nameof(AddFactorArticleDView), dialogParameters, r => { awaitingArticle = false; });
         }
 
         private async void Edit()

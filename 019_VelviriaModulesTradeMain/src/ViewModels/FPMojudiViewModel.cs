@@ -122,6 +122,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         List<TrWarehouseFPStatuses> TrWarehouseFPStatuses = [];
 
         TrWarehouses warehouse;
+        int? requestedWarehouseId;
+        bool awaitingArticle;
 
         public override bool IsRepeat => true;
         public bool IsNavigationTarget(NavigationContext navigationContext)
@@ -145,6 +147,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         async void GetMojudis(int? warehouseId = default)
         {
+            requestedWarehouseId = warehouseId;
             FPMojudis.Clear();
             // Finalization statuses are fetched before the rows load, so the lock checks reflect
             // the server state.
@@ -161,12 +164,24 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         private void RunBackgroundInitializations(int? warehouseId)
         {
-            var mojudis = warehouseService.GetFPMojudi(warehouseId);
+            IEnumerable<TrFPMojudi> mojudis;
+            try
+            {
+                mojudis = warehouseService.GetFPMojudi(warehouseId).Payload;
+            }
+            catch (Exception)
+            {
+                Application.Current.Dispatcher.Invoke(() => dialogService.ShowMessageDialog("هشدار", "خطا در بارگذاری موجودی اول دوره"));
+                return;
+            }
             // FPMojudis is bound to the view, so rows must be added on the UI thread through the
             // dispatcher.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                FPMojudis.AddRange(mojudis.Payload.Select(a => new FPMojudiDto
+                if (warehouseId != requestedWarehouseId)
+                    return;
+                FPMojudis.Clear();
+                FPMojudis.AddRange(mojudis.Select(a => new FPMojudiDto
                 {
                     FPMojudi = a
                 }));
@@ -219,7 +234,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            if (FPMojudis.Count == 0)
+            if (!FPMojudis.Any(a => a.FPMojudi.WarehouseId == Warehouse.Id))
             {
                 dialogService.ShowMessageDialog("هشدار", "موجودی اول دوره نمی تواند بدون ردیف باشد");
                 return;
@@ -310,7 +325,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             // Once a warehouse is finalized, its rows can no longer be removed, edited or added,
             // because the invoice was built from them.
-            if (TrWarehouseFPStatuses.Any(a => a.WarehouseId == Warehouse.Id && a.SaleMaliId == ConstValues.SaleMali.Id))
+            if (TrWarehouseFPStatuses.Any(a => a.WarehouseId == obj.FPMojudi.WarehouseId && a.SaleMaliId == ConstValues.SaleMali.Id))
             {
                 dialogService.ShowMessageDialog("هشدار", "موجودی اولیه این انبار نهایی شده است و امکان ویرایش وجود ندارد");
                 return;
@@ -334,7 +349,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             if (Warehouse == null)
                 return;
 
-            if (TrWarehouseFPStatuses.Any(a => a.WarehouseId == Warehouse.Id && a.SaleMaliId == ConstValues.SaleMali.Id))
+            if (TrWarehouseFPStatuses.Any(a => a.WarehouseId == obj.FPMojudi.WarehouseId && a.SaleMaliId == ConstValues.SaleMali.Id))
             {
                 dialogService.ShowMessageDialog("هشدار", "موجودی اولیه این انبار نهایی شده است و امکان ویرایش وجود ندارد");
                 return;
@@ -439,6 +454,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         private void HandleAddArticle(BuyArticleDto obj)
         {
+            if (!awaitingArticle)
+                return;
             var fpMojudi = new TrFPMojudi
             {
                 Price = obj.BuyFactorArticle.Price,
@@ -477,11 +494,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 { "mojudis", FPMojudis.Select(a => a.FPMojudi).ToList() },
                 {"eventSource", BuyArticleDto.EventSources.FPMojudi }
             };
-            // The callback is empty on purpose. Added rows arrive through AddBuyArticleEvent or
-            // AddFPMojudiEvent.
+            // Added rows arrive through AddBuyArticleEvent or AddFPMojudiEvent, so the callback
+            // only ends the wait for rows.
+            awaitingArticle = true;
             dialogService.ShowDialog("AddFactorArticleDView", currentParam, r =>
             {
-
+                awaitingArticle = false;
             });
         }
     }
