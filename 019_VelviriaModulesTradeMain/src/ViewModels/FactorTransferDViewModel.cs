@@ -144,7 +144,6 @@ internal class FactorTransferDViewModel : BindableBase, IDialogAware
                     // update source factor
                     fac.BuyFactor.IsTransfered = true;
                 }
-                await buyService.UpdateBuyFactors(buyFactors.Select(a => a.BuyFactor));
                 break;
             case FactorType.Sell:
                 foreach (var fac in sellFactors)
@@ -174,11 +173,14 @@ internal class FactorTransferDViewModel : BindableBase, IDialogAware
                     // update source factor
                     fac.SellFactor.IsTransfered = true;
                 }
-                await sellService.UpdateSellFactors(sellFactors.Select(a => a.SellFactor));
                 break;
         }
         desContext.Set<AccDocReferences>().AddRange(docRefs);
         await desContext.SaveChangesAsync();
+        if (_type is FactorType.Buy)
+            await buyService.UpdateBuyFactors(buyFactors.Select(a => a.BuyFactor));
+        else
+            await sellService.UpdateSellFactors(sellFactors.Select(a => a.SellFactor));
 
         if (ShouldBeMerged)
         {
@@ -451,6 +453,7 @@ internal class FactorTransferDViewModel : BindableBase, IDialogAware
             item.NameWithParent = codeNameWithParent + " - " + nameWithParent;
             desAccounts.Add(item);
         }
+        DesAccounts.Clear();
         DesAccounts.AddRange(desAccounts);
         Codings.ForEach(a => a.DesAccount = DesAccounts.FirstOrDefault(x => x.Account.Code == a.SourceAccount.Account.Code));
         IsBusy = false;
