@@ -190,9 +190,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
-            // The warehouses are appended on every navigation to this view, with no clearing
-            // beforehand.
-            Warehouses.AddRange((await warehouseService.GetWarehouses()).Payload);
+            // The warehouses are reloaded on every navigation to this view, replacing any loaded
+            // before.
+            var payload = (await warehouseService.GetWarehouses()).Payload;
+            Warehouses.Clear();
+            Warehouses.AddRange(payload);
         }
     }
 }
