@@ -466,17 +466,21 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 			{
 				var warehouses = warehouseService.GetWarehouses().Result.Payload;
 				this.allCats = productService.GetCats().ToList();
+				allProducts.Clear();
 				allProducts.AddRange(productService.GetProducts().Result);
+				Persons.Clear();
 				Persons.AddRange(floatService.GetFloatItems(FloatTypes.Person));
 				Application.Current.Dispatcher.Invoke(() =>
 				{
 					// The "all warehouses" entry has Id 0, which the queries treat as no warehouse
 					// filter.
+					Warehouses.Clear();
 					Warehouses.Add(new() { Name = "همه انبارها" });
 					Warehouses.AddRange(warehouses);
 
 					// Id -1 marks "all groups"; the selection handlers and GetGroupResults test
 					// for this value.
+					MainCats.Clear();
 					MainCats.Add(new() { Name = "همه گروه ها", Id = -1 });
 					// Only top-level categories (ParentCatId null) are offered as main groups.
 					MainCats.AddRange(allCats.Where(a => a.ParentCatId == null).OrderBy(a => a.Name));
