@@ -90,7 +90,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             return;
           }
           
-          Products.AddRange(allProducts.Where(a => a.Cat.ParentCatId == value.Id));
+          Products.AddRange(allProducts.Where(a => a.CatId == value.Id || a.Cat.ParentCatId == value.Id));
         }
       }
     }
@@ -104,7 +104,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         if (mainCat != null)
         {
           Products.Clear();
-          if (mainCat.Id == 0)
+          if (mainCat.Id == 0 || mainCat.Id == -1)
           {
             Products.AddRange(allProducts);
             SubCats.Clear();
@@ -112,6 +112,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
           }
           // A main category shows its own products and those of its direct child categories.
           Products.AddRange(allProducts.Where(a => a.CatId == value.Id || a.Cat.ParentCatId == value.Id));
+          SubCats.Clear();
           SubCats.AddRange(allCats.Where(a => a.ParentCatId == value.Id));
         }
       }
@@ -210,7 +211,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
           else
           {
-            a.Items.ForEach(x => x.MojudiItem.Quantity = x.MojudiItem.Quantity * x.ProductPackage);
+            if (a.Items.All(x => x.ProductPackage > 0))
+              a.Items.ForEach(x => x.MojudiItem.Quantity = x.MojudiItem.Quantity * x.ProductPackage);
           }
         });
 
@@ -233,7 +235,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
           else
           {
-            a.MojudiItem.Quantity = a.MojudiItem.Quantity * a.ProductPackage;
+            if (a.ProductPackage > 0)
+              a.MojudiItem.Quantity = a.MojudiItem.Quantity * a.ProductPackage;
           }
 
           if (a.IsInput)
@@ -480,9 +483,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
       var result = await mojudiService.GetGroupProductMojudi(request,
         Warehouses.ToList(), Persons.ToList());
 
-      // The category lookup uses First, so every returned ProductId must exist in allProducts or
-      // this throws.
-      result.ForEach(a => { a.ProductName = a.ProductId > 0 ? allProducts.FirstOrDefault(x => x.Id == a.ProductId)?.Name ?? "" : "";  a.CatName = allCats.FirstOrDefault(x => x.Id == allProducts.First(z => z.Id == a.ProductId).CatId)?.Name??""; });
+      // Rows whose ProductId is not found in allProducts get empty names.
+      result.ForEach(a => { a.ProductName = a.ProductId > 0 ? allProducts.FirstOrDefault(x => x.Id == a.ProductId)?.Name ?? "" : "";  a.CatName = allCats.FirstOrDefault(x => x.Id == allProducts.FirstOrDefault(z => z.Id == a.ProductId)?.CatId)?.Name??""; });
       if (RemoveZeroRemains)
       {
         result = result.Where(a => a.GroupMojudi != 0).ToList();
@@ -573,14 +575,19 @@ namespace Velviria.Modules.Trade.Main.ViewModels
       var warehouses = (await warehouseService.GetWarehouses()).Payload;
 
       allCats = productService.GetCats().ToList();
-      // These lists are appended to rather than replaced.
+      // These lists are emptied and refilled.
+      allProducts.Clear();
       allProducts.AddRange(await productService.GetProducts());
+      Persons.Clear();
       Persons.AddRange(floatService.GetFloatItems(FloatTypes.Tafzil));
+      allVars.Clear();
       allVars.AddRange(await productService.GetVars());
       // The "all" entries go first: the warehouse one has no Id set and the category one uses -1,
       // and the filters read both as no filter.
       Application.Current.Dispatcher.Invoke(() =>
       {
+        Warehouses.Clear();
+        MainCats.Clear();
         Warehouses.Add(new TrWarehouses(){Name = "همه انبارها"});
         Warehouses.AddRange(warehouses);
         MainCats.Add(new TrCats(){Name = "همه گروه ها",Id = -1});
