@@ -51,7 +51,7 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
     private List<TrCats> allCats = new List<TrCats>();
     private List<TrProducts> allProducts = new List<TrProducts>();
     public SellArticleDto Article { get => article; set => SetProperty(ref article, value); }
-    public TrWarehouses Warehouse { get => warehouse; set => SetProperty(ref warehouse, value); }
+    public TrWarehouses Warehouse { get => warehouse; set { if(SetProperty(ref warehouse, value) && loaded) LoadMojudis(); } }
     public FloatItems Person { get => person; set => SetProperty(ref person, value); }
     public string Date { get; set; } = PersianDateTime.Now.ToDateTime().ToShortDateString();
     public int UId { get => uId; set => SetProperty(ref uId, value); }
@@ -288,12 +288,7 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
         var item = Articles.FirstOrDefault(a => a.SellFactorArticle.ProductId == obj.SellFactorArticle.ProductId);
         if(item is not null)
         {
-            if(ProductMojudis.ContainsKey(obj.SellFactorArticle.ProductId))
-            {
-                // This step adds one unit back conceptually, but the code subtracts it from the
-                // stock map; the direction is exactly as the code does it.
-                ProductMojudis[obj.SellFactorArticle.ProductId] -= decimal.One;
-            }
+            // The stock map is not changed here, since adding to the cart does not reserve stock.
             // A line at quantity one is removed instead of going to zero, and the remaining rows
             // are renumbered.
             if(item.SellFactorArticle.Quantity == decimal.One)
@@ -348,10 +343,8 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
             {
                 foreach(var component in obj.ProductComponents)
                 {
-                    // For the first unit, each component only needs positive stock. The required
-                    // component quantity is not compared here, unlike the check for later units
-                    // below.
-                    if(!ProductMojudis.ContainsKey(component.ComponentId) || ProductMojudis[component.ComponentId] <= decimal.Zero)
+                    // For the first unit, each component must cover its per-unit quantity.
+                    if(!ProductMojudis.ContainsKey(component.ComponentId) || ProductMojudis[component.ComponentId] <= decimal.Zero || ProductMojudis[component.ComponentId] < component.Quantity)
                     {
                         dialogService.ShowMessageDialog("هشدار", "موجودی کالای جزء کافی نیست");
                         return;
@@ -469,14 +462,20 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
                 Warehouse = deffultWarehuse;
                 IsWarehouseEnabled = false;
             }
-            var prodIds = allProducts.Select(a => a.Id).ToList();
-            // Component ids are included so composite products can be checked. Duplicate ids are
-            // passed as they are.
-            prodIds.AddRange(allProducts.SelectMany(a => a.ProductComponents.Select(x => x.ComponentId)));
-            // Stock is fetched for the warehouse chosen at load time (or with a null warehouse
-            // id). Changing the warehouse later does not reload it.
-            var mojudis = await avgPriceService.GetProductMojudis(new AvgPriceRequest { ProductIds = prodIds, WarehouseId = Warehouse?.Id });
-            ProductMojudis = mojudis;
+            // Stock is fetched for the current warehouse and reloaded whenever it changes.
+            LoadMojudis();
         }
+    }
+
+    private async void LoadMojudis()
+    {
+        var warehouseId = Warehouse?.Id;
+        var prodIds = allProducts.Select(a => a.Id).ToList();
+        // Component ids are included so composite products can be checked. Duplicate ids are
+        // passed as they are.
+        prodIds.AddRange(allProducts.SelectMany(a => a.ProductComponents.Select(x => x.ComponentId)));
+        var mojudis = await avgPriceService.GetProductMojudis(new AvgPriceRequest { ProductIds = prodIds, WarehouseId = warehouseId });
+        if(Warehouse?.Id == warehouseId)
+            ProductMojudis = mojudis;
     }
 }
