@@ -65,7 +65,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 			{
 				SetProperty(ref subCat, value);
 				// Setting null leaves Products untouched. Id 0 shows every product; any other Id
-				// shows products whose category is a child of the chosen one.
+				// shows products of the chosen category and of its child categories.
 				if (value != null)
 				{
 					Products.Clear();
@@ -75,7 +75,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 					}
 					else
 					{
-						Products.AddRange(allProducts.Where(a => a.Cat.ParentCatId == value.Id));
+						Products.AddRange(allProducts.Where(a => a.CatId == value.Id || a.Cat.ParentCatId == value.Id));
 					}
 				}
 			}
@@ -92,7 +92,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 				if (mainCat != null)
 				{
 					Products.Clear();
-					if (mainCat.Id == 0)
+					if (mainCat.Id == 0 || mainCat.Id == -1)
 					{
 						Products.AddRange(allProducts);
 						SubCats.Clear();
@@ -102,6 +102,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 						// Lists products in the main group itself and in any of its direct
 						// subgroups.
 						Products.AddRange(allProducts.Where(a => a.CatId == value?.Id || a.Cat.ParentCatId == value?.Id));
+						SubCats.Clear();
 						SubCats.AddRange(allCats.Where(a => a.ParentCatId == value?.Id));
 					}
 				}
@@ -459,19 +460,20 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
 		public void OnNavigatedTo(NavigationContext navigationContext)
 		{
-			// Loading runs on a background thread so the screen stays responsive. Only Warehouses
-			// and MainCats are bound through the dispatcher; allCats, allProducts and Persons are
-			// filled on this thread.
+			// Loading runs on a background thread so the screen stays responsive. The bound
+			// Persons, Warehouses and MainCats are filled through the dispatcher; allCats and
+			// allProducts are filled on this thread.
 			Thread thread = new(() =>
 			{
 				var warehouses = warehouseService.GetWarehouses().Result.Payload;
 				this.allCats = productService.GetCats().ToList();
 				allProducts.Clear();
 				allProducts.AddRange(productService.GetProducts().Result);
-				Persons.Clear();
-				Persons.AddRange(floatService.GetFloatItems(FloatTypes.Person));
+				var persons = floatService.GetFloatItems(FloatTypes.Person).ToList();
 				Application.Current.Dispatcher.Invoke(() =>
 				{
+					Persons.Clear();
+					Persons.AddRange(persons);
 					// The "all warehouses" entry has Id 0, which the queries treat as no warehouse
 					// filter.
 					Warehouses.Clear();

@@ -430,7 +430,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     allProducts = products.ToList();
                     allCats = allProducts.Select(a => a.Cat).Distinct().ToList();
                     var warehouses = await warehouseService.GetWarehouses();
-                    Persons.AddRange(await floatService.GetFloatItemGroups(FloatTypes.Person));
+                    var persons = await floatService.GetFloatItemGroups(FloatTypes.Person);
                     sellAccount = accountService.GetSelectedAccount(SelectedAccountTypes.Sell).Payload;
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
@@ -439,6 +439,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         RootCats.AddRange(allCats.Where(a => a.ParentCat != null && a.ParentCat.IncludeInCashier));
                         ExtraProducts.AddRange(allProducts.Where(a => a.Cat.IsExtra || (a.Cat.ParentCat != null && a.Cat.ParentCat.IsExtra)));
                         Warehouses.AddRange(warehouses.Payload);
+                        Persons.AddRange(persons);
                         // A person or warehouse fixed in the user's cashier settings is
                         // preselected and its selector disabled. Setting Person also loads the
                         // next cash number.
@@ -741,8 +742,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             if (locked)
             {
                 dialogService.ShowMessageDialog("هشدار", "لطفا تا ثبت فاکتور منتظر بمانید");
+                return;
             }
             locked = true;
+            // The lock is released however the submit ends, so a failed save does not refuse
+            // every later submit.
+            try
+            {
             if (Articles.Count <= 0)
                 return;
             if (Warehouse == null)
@@ -862,6 +868,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.UserUnitId = a.Product.BaseUnitId;
                         a.WarehouseId = Warehouse.Id;
                         a.TotalPrice = a.Quantity * a.Price;
+                        var unitAmounts = CalculatePrice(a.Price);
+                        a.Tax = unitAmounts.Tax * a.Quantity;
+                        a.Avarez = unitAmounts.Avarez * a.Quantity;
                         // Line amounts are rebuilt from quantity and price, so an edited price or
                         // quantity in the grid is honoured. For example, 2 x 50000 with tax 6000,
                         // avarez 3000 and no discount gives 109000.
@@ -940,7 +949,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         };
                         warehouseFactor = await sellService.InsertSimpleWarehouseFactor(warehouseFactor);
                     }
-                    if (pos != null)
+                    if (pos != null && GetCheckoutType() == CheckoutTypes.Credit && !IsQuest && !IsPersonel)
                     {
                         try
                         {
@@ -977,6 +986,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     chair = null;
                     locked = false;
                 }
+            }
+            }
+            finally
+            {
+                locked = false;
             }
         }
 
