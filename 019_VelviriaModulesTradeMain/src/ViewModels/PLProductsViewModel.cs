@@ -365,13 +365,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         /// <summary>
         /// Loads root groups and the product list each time the view is shown; only root groups
-        /// that have children are offered, and they are added to MainCats without clearing it
-        /// first.
+        /// that have children are offered, and they replace the earlier contents of MainCats.
         /// </summary>
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
             allCats = productService.GetRootCats();
             products = await productService.GetSimpleProducts();
+            MainCats.Clear();
             MainCats.AddRange(allCats.Where(a => a.Children != null && a.Children.Count > 0));
         }
 
