@@ -228,7 +228,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels {
         }
 
         private async void Filter() {
-
+            try {
             // Dates are typed as Persian calendar strings and converted to DateTime for the
             // service; a null group entry is sent as Id 0.
             var filterInfo = new SellFactorFindRequest {
@@ -249,6 +249,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels {
             // Rebuilds the chart from the new rows and clears any drill-down left over from the
             // previous result.
             SetReportValues();
+            }
+            catch (Exception ex) {
+                // Keeps the chart in step with the grid, then reports the error to the user.
+                SetReportValues();
+                dialogService.ShowMessageDialog("هشدار", ex.Message);
+            }
         }
 
         private void SetReportValues() {
