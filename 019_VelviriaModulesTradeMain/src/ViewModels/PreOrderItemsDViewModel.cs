@@ -81,7 +81,7 @@ internal class PreOrderItemsDViewModel : BindableBase, IDialogAware
                 Product = value.Product;
                 Unit = value.Unit;
                 HasTax = value.Tax > 0;
-                // Setting this also recalculates DiscountPercent from the TotalPrice at that
+                // Setting this also recalculates DiscountPercent from Quantity × Price at that
                 // moment, before Quantity is set.
                 DiscountAmount = value.Discount;
                 Quantity = value.Remain;
@@ -160,20 +160,20 @@ internal class PreOrderItemsDViewModel : BindableBase, IDialogAware
     #endregion IDialogAware Implementation
 
     /// <summary>
-    /// This preview deducts 9% when HasTax is set, while SubmitRow adds 9% on top. For example, 2 ×
-    /// 100 with tax and no discount shows 182 here but stores 218.
+    /// This preview adds 9% when HasTax is set, as SubmitRow does. For example, 2 ×
+    /// 100 with tax and no discount shows 218 here and stores 218.
     /// </summary>
     private void setFinalPrice()
     {
         TotalPrice = Quantity * Price;
         if (HasTax)
-            TotalPrice -= TotalPrice * (decimal).09;
+            TotalPrice += TotalPrice * (decimal).09;
         TotalPrice -= DiscountAmount;
     }
 
     /// <summary>
     /// fromAmount: true means the amount changed and the percent follows; otherwise the percent
-    /// drives the amount. With TotalPrice 200, an amount of 20 gives 10%. A zero total forces the
+    /// drives the amount. With Quantity × Price 200, an amount of 20 gives 10%. A zero total forces the
     /// other field to 0.
     /// </summary>
     private void SetDiscounts(bool fromAmount)
@@ -181,10 +181,11 @@ internal class PreOrderItemsDViewModel : BindableBase, IDialogAware
         if (locker == false)
         {
             locker = true;
+            var baseTotal = Quantity * Price;
             if (fromAmount)
-                DiscountPercent = TotalPrice == 0 ? 0 : DiscountAmount / TotalPrice * 100;
+                DiscountPercent = baseTotal == 0 ? 0 : DiscountAmount / baseTotal * 100;
             else
-                DiscountAmount = TotalPrice == 0 ? 0 : TotalPrice * (DiscountPercent / 100);
+                DiscountAmount = baseTotal == 0 ? 0 : baseTotal * (DiscountPercent / 100);
             setFinalPrice();
             locker = false;
         }
