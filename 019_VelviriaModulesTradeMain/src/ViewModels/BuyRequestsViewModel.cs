@@ -217,7 +217,16 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
         private void RunBackgroundInitializations()
         {
-            var allReqs = buyService.GetBuyRequests().ToList();
+            List<BuyRequestDto> allReqs;
+            try
+            {
+                allReqs = buyService.GetBuyRequests().ToList();
+            }
+            catch (Exception)
+            {
+                Application.Current.Dispatcher.Invoke(() => dialogService.ShowMessageDialog("هشدار", "خطا در بارگذاری درخواست های خرید"));
+                return;
+            }
             Application.Current.Dispatcher.Invoke(() =>
             {
                 allUncompleteRequests.Clear();

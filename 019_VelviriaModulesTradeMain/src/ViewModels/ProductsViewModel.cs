@@ -198,12 +198,18 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     await productService.RemoveCat(obj);
                     if (obj.ParentCatId > 0)
                     {
-                        // Looks up the parent among the root groups, so this branch expects the
-                        // parent itself to be a root group.
-                        Cats[Cats.IndexOf(obj.ParentCat)].Children.Remove(obj);
+                        // Removes the group from its parent's children, whether the parent is a
+                        // root group or a subgroup.
+                        obj.ParentCat.Children.Remove(obj);
                         // Tells the tree the parent's children changed, since removing from
                         // Children alone does not change Cats.
-                        Cats.NotifyItemUpdated(obj.ParentCat);
+                        if (Cats.Contains(obj.ParentCat))
+                            Cats.NotifyItemUpdated(obj.ParentCat);
+                        else
+                        {
+                            Cats.Clear();
+                            Cats.AddRange(allCats.Where(x => x.ParentCatId == null));
+                        }
                     }
                     else
                     {
@@ -238,8 +244,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 {
                     if (r.Result == ButtonResult.Yes)
                     {
-                        // Not awaited, so the product leaves the local lists straight away
-                        // whatever the service returns.
+                        // RemoveProduct waits for the save, so the product leaves the local lists
+                        // only after it is stored; a failed save throws before they change.
                         productService.RemoveProduct(obj);
                         allProducts.Remove(obj.Product);
                         Products.Remove(obj);
@@ -475,9 +481,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         void InitializeCats()
         {
-            var cats = productService.GetCats();
-            allCats = cats.ToList();
-            allProducts = productService.GetProducts().Result.ToList();
+            try
+            {
+                var cats = productService.GetCats();
+                allCats = cats.ToList();
+                allProducts = productService.GetProducts().Result.ToList();
+            }
+            catch (Exception)
+            {
+                Application.Current.Dispatcher.Invoke(() => dialogService.ShowMessageDialog("هشدار", "خطا در بارگذاری کالاها"));
+                return;
+            }
             Application.Current.Dispatcher.Invoke(() =>
             {
                 // Only root groups go into Cats; subgroups appear through their parent's Children.
