@@ -103,10 +103,20 @@ internal class ReceivePishgamanDViewModel : BindableBase, IDialogAware
         
         // The response is not inspected; the success message follows whenever the call returns
         // without throwing.
-        await client.PostAsync(request);
-        
-        dialogService.ShowMessageDialog("پیغام", "عملیات با موفقیت انجام شد");
-        IsBusy = false;
+        try
+        {
+            await client.PostAsync(request);
+            
+            dialogService.ShowMessageDialog("پیغام", "عملیات با موفقیت انجام شد");
+        }
+        catch (Exception ex)
+        {
+            dialogService.ShowMessageDialog("هشدار", ex.Message);
+        }
+        finally
+        {
+            IsBusy = false;
+        }
     }
 
     public string Title => "دریافت فاکتورهای پیام گستر";
