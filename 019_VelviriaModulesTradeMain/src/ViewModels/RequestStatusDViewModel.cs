@@ -45,7 +45,17 @@ internal class RequestStatusDViewModel : BindableBase, IDialogAware
     {
         var requestId = parameters.GetValue<int>("requestId");
         // The lookup runs on a separate thread so the dialog opens without waiting for it.
-        var initThread = new System.Threading.Thread(() => { RunBackgroundInitializations(requestId); });
+        var initThread = new System.Threading.Thread(() =>
+        {
+            try
+            {
+                RunBackgroundInitializations(requestId);
+            }
+            catch (Exception)
+            {
+                // The list stays empty when the results cannot be loaded.
+            }
+        });
         initThread.Start();
     }
     
