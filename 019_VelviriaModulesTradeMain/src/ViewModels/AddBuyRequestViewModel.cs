@@ -304,22 +304,24 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogService.ShowMessageDialog("هشدار", "امکان ثبت این درخواست با توجه به اعتبار نقش شما وجود ندارد");
                 return;
             }
-            // If the date text fails to parse as a Persian date, or is shorter than 10 characters,
-            // today's date is used instead.
+            // The date text is read as a Persian date; one that does not parse as one is tried as a
+            // plain date, and refused if that fails too.
             DateTime d;
             try
             {
                 d = PersianDateTime.Parse(Date).ToDateTime();
-                if (Date.Length < 10)
-                    d = DateTime.Now.Date;
             }
             catch
             {
-                d = DateTime.Now.Date;
+                if (!DateTime.TryParse(Date, out d))
+                {
+                    dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست");
+                    return;
+                }
             }
-            // Both bounds are exclusive, so a date exactly on the fiscal year's From or Until date
-            // is rejected.
-            if(d >= ConstValues.SaleMali.Until || d <= ConstValues.SaleMali.From)
+            // Both bounds are inclusive, so a date exactly on the fiscal year's From or Until date
+            // is accepted.
+            if(d > ConstValues.SaleMali.Until || d < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 return;

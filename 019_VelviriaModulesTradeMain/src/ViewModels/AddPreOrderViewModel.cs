@@ -447,13 +447,8 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
         DateTime date;
         try
         {
-            // A date that parses but is shorter than ten characters is replaced by today; one
-            // that fails to parse stops the save.
+            // A date that fails to parse stops the save.
             date = PersianDateTime.Parse(Date).ToDateTime();
-            if (Date.Length < 10)
-            {
-                date = DateTime.Now.Date;
-            }
         }
         catch
         {

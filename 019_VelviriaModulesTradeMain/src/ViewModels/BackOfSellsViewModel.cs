@@ -165,9 +165,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DateTime date;
             try
             {
-                // A short date falls back to today; as in Submit, a bad format stops the return.
+                // As in Submit, a bad format stops the return.
                 date = PersianDateTime.Parse(Date).ToDateTime();
-                if (Date.Length < 10) date = DateTime.Now.Date;
             }
             catch
             {
@@ -301,11 +300,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DateTime date;
             try
             {
-                // A parse failure aborts the save, as in WholeBack. In both, a parsed date shorter
-                // than 10 characters is replaced by today's date, so a partial date never reaches
-                // the fiscal-year check.
+                // A parse failure aborts the save, as in WholeBack.
                 date = PersianDateTime.Parse(Date).ToDateTime();
-                if (Date.Length < 10) date = DateTime.Now.Date;
             }
             catch
             {

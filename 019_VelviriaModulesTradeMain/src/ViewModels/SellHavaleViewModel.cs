@@ -621,16 +621,15 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             try
             {
                 dateTime = PersianDateTime.Parse(Date).ToDateTime();
-
-                if (Date.Length < 10)
-                {
-                    dateTime = DateTime.Now.Date;
-                    dateTime = DateTime.Parse(Date);
-                }
             }
             catch
             {
-                dateTime = DateTime.Now.Date;
+                if (!DateTime.TryParse(Date, out dateTime))
+                {
+                    dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست", MessageButtons.OK);
+                    isBusy = false;
+                    return;
+                }
             }
 
             if (dateTime >= ConstValues.SaleMali.Until || dateTime <= ConstValues.SaleMali.From)
