@@ -317,7 +317,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 report.RegBusinessObject("Items", result.SellFactor?.Articles?.OrderBy(static a => a.Row).Select(static a => new
                 {
                     a.Product.Name,
-                    Quantity = a.Quantity / (decimal)a.Product.InBoxCount,
+                    Quantity = a.Product.InBoxCount > 0 ? a.Quantity / (decimal)a.Product.InBoxCount : 0m,
                     a.Product.UId,
                     Unit = a.Unit.Name,
                     a.Desc,
@@ -811,7 +811,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.SellFactorArticle.Product.UId,
                         TaxAvarez = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
                         DiscountPercent = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
-                        Chars = $"{productSpecs[a.SellFactorArticle.ProductId].ConvertDecimalToString()} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}"
+                        Chars = $"{(productSpecs.ContainsKey(a.SellFactorArticle.ProductId) ? productSpecs[a.SellFactorArticle.ProductId].ConvertDecimalToString() : string.Empty)} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}"
                     }));
                     reports.Add(report);
                 }
