@@ -930,13 +930,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             SetAmounts();
         }
         private bool isLoaded;
+        private bool isAddingArticle;
         /// <summary>
         /// Handles rows published by the article dialog. Only rows from a sell document are taken,
         /// so buy screens that share the event are ignored.
         /// </summary>
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.SellDoc)
+            if (obj.EventSource == BuyArticleDto.EventSources.SellDoc && isAddingArticle)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -950,8 +951,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         public override bool IsRepeat => false;
 
         /// <summary>
-        /// New rows arrive through AddSellArticleEvent, not through this dialog's result, so the
-        /// callback is empty. Adding is blocked until OnNavigatedTo has finished loading and while
+        /// New rows arrive through AddSellArticleEvent, not through this dialog's result, and are
+        /// taken only while this instance's dialog is open. Adding is blocked until OnNavigatedTo has finished loading and while
         /// the invoice comes from a pre-order.
         /// </summary>
         private void AddArticle()
@@ -990,8 +991,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogParams.Add("preArticles", Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
+            isAddingArticle = true;
             dialogService.ShowDialog("AddFactorArticleDView", dialogParams, r =>
             {
+                isAddingArticle = false;
             });
         }
 
@@ -1104,9 +1107,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ صحیح نیست");
                 return;
             }
-            // Both bounds are exclusive, so a date equal to SaleMali.From or SaleMali.Until is
-            // rejected as outside the fiscal year.
-            if (Date >= ConstValues.SaleMali.Until || Date <= ConstValues.SaleMali.From)
+            // Both bounds are inclusive, so a date equal to SaleMali.From or SaleMali.Until is
+            // accepted.
+            if (Date > ConstValues.SaleMali.Until || Date < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 return;
@@ -1160,7 +1163,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             editedFactor.Status = SellFactorStatuses.WaitForRegister;
             editedFactor.FormalUId = IsFormal ? FormalUId : 0;
             editedFactor.IsCash = IsFormal ? IsCash : null;
-            if (IsMarketerEnabled)
+            if (hasMarketer)
             {
                 editedFactor.SellFactorMarketer = new TrSellFactorMarketers()
                 {
@@ -1315,9 +1318,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ صحیح نیست");
                 return;
             }
-            // Same exclusive bounds as in Edit. A date exactly on either end of the fiscal year is
-            // refused.
-            if (Date >= ConstValues.SaleMali.Until || Date <= ConstValues.SaleMali.From)
+            // Same inclusive bounds as in Edit. A date exactly on either end of the fiscal year is
+            // accepted.
+            if (Date > ConstValues.SaleMali.Until || Date < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 return;
@@ -1398,9 +1401,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 IsCash = IsFormal ? IsCash : null
             };
 
-            // Submit decides with hasMarketer, but Edit decides with IsMarketerEnabled. The Person
-            // setter sets IsMarketerEnabled to false when exactly one marketer group exists, so in
-            // that case Edit writes no marketer record.
+            // Submit and Edit both decide with hasMarketer, which stays true when exactly one
+            // marketer group exists even though the Person setter then sets IsMarketerEnabled to
+            // false.
             if (hasMarketer)
             {
                 factor.SellFactorMarketer = new TrSellFactorMarketers()
@@ -1841,7 +1844,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             Id = a.SellFactorArticle.Product.UId,
                             Tax = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
                             FinalDiscount = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
-                            Character = $"{productSpecs[a.SellFactorArticle.ProductId]} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}",
+                            Character = $"{(productSpecs.ContainsKey(a.SellFactorArticle.ProductId) ? productSpecs[a.SellFactorArticle.ProductId].ToString() : string.Empty)} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}",
                         }));
 
                     report.RenderWithWpf();
