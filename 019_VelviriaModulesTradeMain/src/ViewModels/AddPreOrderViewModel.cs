@@ -554,7 +554,7 @@ internal class AddPreOrderViewModel : ViewModelBase, INavigationAware
         {
             // Only set when the report template defines this variable, so templates without it
             // still load.
-            report.Dictionary.Variables["TotalDiscountPercent"].Value = (DiscountAmount / Articles.Sum(a => a.FinalPrice)).ToString();
+            report.Dictionary.Variables["TotalDiscountPercent"].Value = (Articles.Sum(a => a.FinalPrice) == 0 ? 0 : DiscountAmount / Articles.Sum(a => a.FinalPrice)).ToString();
         }
         // The customer's balance is printed only when this setting exists and is true; a missing
         // setting counts as false.

@@ -781,8 +781,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                     {
                         // Ratio of the invoice-level discount to the sum of line final prices,
-                        // e.g. 50,000 / 1,000,000 = 0.05. A zero sum divides by zero and throws.
-                        report.Dictionary.Variables["TotalDiscountPercent"].Value = (spec.Discount / spec.Articles.Sum(static a => a.FinalPrice)).ToString();
+                        // e.g. 50,000 / 1,000,000 = 0.05. A zero sum gives 0.
+                        report.Dictionary.Variables["TotalDiscountPercent"].Value = (spec.Articles.Sum(static a => a.FinalPrice) == 0 ? 0 : spec.Discount / spec.Articles.Sum(static a => a.FinalPrice)).ToString();
                     }
                     if ((ConstValues.Settings.FirstOrDefault(static a => a.Key == "EnableRemainingInInformalSellFactor")?.BoolValue ?? false))
                     {
@@ -810,7 +810,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.SellFactorArticle.FinalPrice,
                         a.SellFactorArticle.Product.UId,
                         TaxAvarez = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-                        DiscountPercent = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
+                        DiscountPercent = a.SellFactorArticle.TotalPrice == 0 ? 0 : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
                         Chars = $"{(productSpecs.ContainsKey(a.SellFactorArticle.ProductId) ? productSpecs[a.SellFactorArticle.ProductId].ConvertDecimalToString() : string.Empty)} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}"
                     }));
                     reports.Add(report);
@@ -882,7 +882,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     report.Dictionary.Variables["ExpireDate"].Value = factor.SellFactor.ExpireDate?.ConvertMiladiToShamsi();
                     if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                     {
-                        report.Dictionary.Variables["TotalDiscountPercent"].Value = (factor.SellFactor.Discount / factor.SellFactor.Articles.Sum(static a => a.FinalPrice)).ToString();
+                        report.Dictionary.Variables["TotalDiscountPercent"].Value = (factor.SellFactor.Articles.Sum(static a => a.FinalPrice) == 0 ? 0 : factor.SellFactor.Discount / factor.SellFactor.Articles.Sum(static a => a.FinalPrice)).ToString();
                     }
                     if ((ConstValues.Settings.FirstOrDefault(static a => a.Key == "EnableRemainingInInformalSellFactor")?.BoolValue ?? false))
                     {
@@ -910,7 +910,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.SellFactorArticle.FinalPrice,
                         a.SellFactorArticle.Product.UId,
                         TaxAvarez = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-                        DiscountPercent = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
+                        DiscountPercent = a.SellFactorArticle.TotalPrice == 0 ? 0 : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
                     }));
                     reports.Add(report);
                 }
@@ -1033,22 +1033,22 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         /// <summary>
         /// Spreads the invoice discount by line weight, so discount × totalPrice / total. A 90,000
-        /// discount on a 300,000 line out of 900,000 gives 30,000. A zero total throws.
+        /// discount on a 300,000 line out of 900,000 gives 30,000. A zero total gives 0.
         /// </summary>
         private decimal GetDiscountExtra(decimal discount, decimal totalPrice, decimal total)
         {
-            var percent = discount / total;
+            var percent = total == 0 ? 0 : discount / total;
             var result = totalPrice * percent;
             return result;
         }
 
         /// <summary>
         /// Returns a percentage from 0 to 100, not a fraction. A discount of 150,000 on 1,000,000
-        /// gives 15. A zero totalPrice throws.
+        /// gives 15. A zero totalPrice gives 0.
         /// </summary>
         private decimal GetDiscountPercent(decimal totalPrice, decimal discount)
         {
-            var result = (discount / totalPrice) * 100;
+            var result = totalPrice == 0 ? 0 : (discount / totalPrice) * 100;
             return result;
         }
 

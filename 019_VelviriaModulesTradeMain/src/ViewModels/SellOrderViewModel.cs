@@ -1670,7 +1670,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 ((StiVariable)report.Dictionary.Variables["ExpireDate"]).Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
                 if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
+                    ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
                 }
                 if (report.Dictionary.Variables.Contains("TotalQuantity"))
                 {
@@ -1739,7 +1739,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         FinalPrice = a.SellFactorArticle.FinalPrice,
                         Id = a.SellFactorArticle.Product.UId,
                         Tax = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-                        FinalDiscount = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
+                        FinalDiscount = a.SellFactorArticle.TotalPrice == 0 ? 0 : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
                     }));
                 report.RenderWithWpf(true);
                 report.ShowWithWpf();
@@ -1814,7 +1814,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     ((StiVariable)report.Dictionary.Variables["SumQuantityValue"]).Value = totalQuantityValue;
                     if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
+                        ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
                     }
                     if ((ConstValues.Settings.FirstOrDefault(a => a.Key == "EnableRemainingInInformalSellFactor")?.BoolValue ?? false))
                     {
@@ -1843,7 +1843,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             FinalPrice = a.SellFactorArticle.FinalPrice,
                             Id = a.SellFactorArticle.Product.UId,
                             Tax = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-                            FinalDiscount = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
+                            FinalDiscount = a.SellFactorArticle.TotalPrice == 0 ? 0 : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice,
                             Character = $"{(productSpecs.ContainsKey(a.SellFactorArticle.ProductId) ? productSpecs[a.SellFactorArticle.ProductId].ToString() : string.Empty)} {productChars.FirstOrDefault(x => x.ProductId == a.SellFactorArticle.ProductId)?.Char?.Name}",
                         }));
 
@@ -2095,20 +2095,20 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// <summary>
         /// Spreads the invoice discount across rows in proportion to row TotalPrice. Example: a
         /// discount of 100,000 over a total of 2,000,000 gives a row of 500,000 a share of 25,000.
-        /// A total of zero throws.
+        /// A total of zero gives 0.
         /// </summary>
         private decimal GetDiscountExtra(decimal discount, decimal totalPrice, decimal total)
         {
-            var portion = discount / total;
+            var portion = total == 0 ? 0 : discount / total;
             return totalPrice * portion;
         }
 
         /// <summary>
-        /// Row discount as a percent of TotalPrice. A TotalPrice of zero throws.
+        /// Row discount as a percent of TotalPrice. A TotalPrice of zero gives 0.
         /// </summary>
         private decimal GetDiscountPercent(decimal totalPrice, decimal discount)
         {
-            return (discount / totalPrice) * 100m;
+            return totalPrice == 0 ? 0 : (discount / totalPrice) * 100m;
         }
         /// <summary>
         /// Quantity in boxes. Example: 30 units with 12 per box gives 2.5. A product with no box

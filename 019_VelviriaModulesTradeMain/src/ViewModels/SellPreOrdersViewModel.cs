@@ -154,10 +154,12 @@ class SellPreOrdersViewModel : ViewModelBase, INavigationAware
             {
                 if (r.Result == ButtonResult.Yes)
                 {
-                    // Removal is awaited before the row leaves the list. allUncompletePreOrders
-                    // keeps the entry, so switching filters brings it back until the next refresh.
+                    // Removal is awaited before the row leaves the lists. allUncompletePreOrders
+                    // drops the entry too, so switching filters does not bring it back.
                     await sellService.RemovePreOrder(obj.PreOrder);
                     UncompleteRequests.Remove(obj);
+                    allUncompletePreOrders.Remove(obj);
+                    CompleteRequests.Remove(obj);
                 }
             });
     }
@@ -202,8 +204,9 @@ class SellPreOrdersViewModel : ViewModelBase, INavigationAware
         if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
         {
             // Ratio of the invoice discount to the sum of article final prices. For example, 50 /
-            // 1000 gives 0.05. If that sum is zero, the decimal division throws.
-            report.Dictionary.Variables["TotalDiscountPercent"].Value = (preFactor.PreOrder.Discount / preFactor.PreOrder.PreOrderArticles.Sum(a => a.FinalPrice)).ToString();
+            // 1000 gives 0.05. If that sum is zero, the ratio is 0.
+            var articlesFinalPrice = preFactor.PreOrder.PreOrderArticles.Sum(a => a.FinalPrice);
+            report.Dictionary.Variables["TotalDiscountPercent"].Value = (articlesFinalPrice == 0 ? decimal.Zero : preFactor.PreOrder.Discount / articlesFinalPrice).ToString();
         }
 
         // Balance lines are added only when this setting exists with BoolValue true; a missing
@@ -260,7 +263,7 @@ class SellPreOrdersViewModel : ViewModelBase, INavigationAware
             FinalPrice = a.SellFactorArticle.FinalPrice,
             UId = a.SellFactorArticle.Product.UId,
             Tax = a.SellFactorArticle.Tax + a.SellFactorArticle.Avarez,
-            Percent = a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
+            Percent = a.SellFactorArticle.TotalPrice == 0 ? decimal.Zero : a.SellFactorArticle.Discount / a.SellFactorArticle.TotalPrice
         }).ToList();
 
         report.RegBusinessObject("Items", details);
@@ -285,11 +288,11 @@ class SellPreOrdersViewModel : ViewModelBase, INavigationAware
     }
 
     /// <summary>
-    /// Only marks the screen as loaded, so the next navigation here skips reloading.
+    /// Only marks the screen as not loaded, so the next navigation here reloads.
     /// </summary>
     private void HandleUpdateBuyRequest(int obj)
     {
-        loaded = true;
+        loaded = false;
     }
 
     private void SetRequestTypes(object obj)
