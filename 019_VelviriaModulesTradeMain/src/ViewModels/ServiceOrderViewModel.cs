@@ -259,7 +259,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 // Runs before SetProperty, so Account still holds the previous value here. The
                 // person list is rebuilt only when the account actually changes and it carries a
                 // person float group.
-                if (HavePersonFloat && value != Account)
+                if (HavePersonFloat && value is not null && value != Account)
                 {
                     Persons.Clear();
                     // Keeps only person float items whose group is linked to the chosen account.
@@ -449,10 +449,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            // Both ends of the fiscal-year range are exclusive, so a date equal to SaleMali.From
-            // or SaleMali.Until is rejected.
+            // The start of the fiscal-year range is inclusive and the end is exclusive, so a date
+            // equal to SaleMali.Until is rejected.
             if (tempDate >= SaleMali.Until ||
-                tempDate <= SaleMali.From)
+                tempDate < SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست",
                     MessageDialogButtons.Ok);
@@ -555,7 +555,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             }
 
             if (tempDate >= SaleMali.Until ||
-                tempDate <= SaleMali.From)
+                tempDate < SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست",
                     MessageDialogButtons.Ok);
@@ -674,7 +674,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 report.Dictionary.Variables["Date"].Value = Date;
                 report.Dictionary.Variables["UId"].Value = UId.ToString();
                 report.Dictionary.Variables["Person"].Value = Person.FloatItem.Name;
-                report.Dictionary.Variables["Tax"].Value = TotalTax.ToString();
+                report.Dictionary.Variables["Tax"].Value = string.Format("{0:n0}", Taxes) + " ریال";
                 report.Dictionary.Variables["FinalPrice"].Value = FinalPrice.ToString();
                 report.Dictionary.Variables["Address"].Value = personInfo.Address;
                 report.Dictionary.Variables["Phone"].Value = personInfo.Phone;
@@ -850,6 +850,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     UId = editedFactor.UId;
                     Date = editedFactor.Date.ConvertMiladiToShamsi();
                     IsFormal = editedFactor.IsFormal;
+                    IsCash = editedFactor.IsCash ?? true;
                     Articles.AddRange(editedFactor.ServiceFactorArticles.OrderBy(a => a.Row)
                         .Select(a => new ServiceOrderArticleDto()
                         {
