@@ -6,6 +6,7 @@ using Velviria.Models.Enums.Entities;
 using Prism.Commands;
 using Prism.Regions;
 using Prism.Services.Dialogs;
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -30,8 +31,8 @@ internal class SubmitWarehouseFactorsViewModel : ViewModelBase, INavigationAware
     private bool isBusy;
 
     /// <summary>
-    /// Runs as async void, so an exception from UpdateFactors escapes to the dispatcher and isBusy
-    /// stays true, which blocks every later approval.
+    /// Runs as async void, so an exception from UpdateFactors is caught here to clear isBusy and
+    /// keep later approvals possible.
     /// </summary>
     private async void ApproveWarehouse()
     {
@@ -51,10 +52,21 @@ internal class SubmitWarehouseFactorsViewModel : ViewModelBase, INavigationAware
             return;
         }
         var selectedItems = SelectedFactors.Cast<SellFactorDto>().ToList();
-        // Statuses are changed on the shown items before saving, so a failed save still leaves
-        // them marked Approved in memory.
+        // Statuses are changed on the shown items before saving, and put back if the save fails.
+        var previousStatuses = selectedItems.Select(a => a.SellFactor.Status).ToList();
         selectedItems.ForEach(a => a.SellFactor.Status = SellFactorStatuses.Approved);
-        await sellService.UpdateFactors(selectedItems);
+        try
+        {
+            await sellService.UpdateFactors(selectedItems);
+        }
+        catch(Exception ex)
+        {
+            for(var i = 0; i < selectedItems.Count; i++)
+                selectedItems[i].SellFactor.Status = previousStatuses[i];
+            dIalogService.ShowMessageDialog("هشدار", ex.Message);
+            isBusy = false;
+            return;
+        }
         dIalogService.ShowMessageDialog("پیغام", "عملیات با موفقیت انجام شد");
         // Approved rows are dropped from the list instead of being reloaded, so the list matches
         // the NeedApproved query without another round trip.
