@@ -93,13 +93,13 @@ internal class TradeClosingDViewModel : BindableBase, IDialogAware
     }
 
     /// <summary>
-    /// As an async void command handler, it lets exceptions raised after the first await go to the
-    /// dispatcher instead of a caller.
+    /// As an async void command handler, it catches exceptions raised after the first await and
+    /// shows them in a dialog, since there is no caller to receive them.
     /// </summary>
     public async void Submit()
     {
-        // IsBusy is cleared on the validation exits and at the end of a successful run. If a later
-        // awaited step throws, it stays set, and the records already inserted are not rolled back.
+        // IsBusy is cleared on the validation exits, at the end of a successful run, and when a later
+        // awaited step throws. The records already inserted are not rolled back.
         IsBusy = true;
         Logs.Clear();
         Logs.Add("شروع عملیات");
@@ -134,6 +134,8 @@ internal class TradeClosingDViewModel : BindableBase, IDialogAware
 
         // Stock is read per warehouse up to the closing date. Cost is read once across all
         // warehouses, so a product carries the same unit cost in every warehouse.
+        try
+        {
         var warehouses = (await warehouseService.GetWarehouses()).Payload.ToList();
         Logs.Add($"تعداد {warehouses.Count} انبار یافت شد");
         Dictionary<TrWarehouses, Dictionary<int, decimal>> warehouseMojudis = new Dictionary<TrWarehouses, Dictionary<int, decimal>>();
@@ -193,6 +195,13 @@ internal class TradeClosingDViewModel : BindableBase, IDialogAware
         await sellService.InsertDocReferences(docReferences);
         Logs.Add("عملیات با موفقیت انجام شد");
         IsBusy = false;
+        }
+        catch (Exception ex)
+        {
+            Logs.Add(ex.Message);
+            dialogService.ShowMessageDialog("هشدار", ex.Message);
+            IsBusy = false;
+        }
     }
 
     AccDocs GetOpenDoc(TrBuyFactors factor)
