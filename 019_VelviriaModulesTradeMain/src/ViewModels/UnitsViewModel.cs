@@ -40,8 +40,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     TaxCode=String.Empty;
                     DecimalDigits = 0;
                     ParentUnit = null;
-                    // Rate is a plain property without change notification, so resetting it does
-                    // not refresh a bound control.
+                    // Rate raises change notification, so resetting it also refreshes a bound
+                    // control.
                     Rate = 0;
                 }
             }
@@ -54,10 +54,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
         public ObservableCollection<TrUnits> Units { get; set; } = new ObservableCollection<TrUnits>();
         /// <summary>
-        /// Conversion rate to ParentUnit; it has no change notification, so the view sees a new
-        /// value only when it reads the property again.
+        /// Conversion rate to ParentUnit; it raises change notification, so the view sees a new
+        /// value as soon as it is set.
         /// </summary>
-        public decimal Rate { get; set; }
+        public decimal Rate
+        {
+            get => rate;
+            set => SetProperty(ref rate, value);
+        }
 
         public bool HasParentUnit
         {
@@ -92,6 +96,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private string name;
         private string taxCode;
         private int decimalDigits;
+        private decimal rate;
         private TrUnits parentUnit;
         private readonly IProductService productService;
         private readonly IDialogService dialogService;
@@ -127,9 +132,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             this.TaxCode = this.editedUnit.TaxCode;
             this.DecimalDigits = this.editedUnit.DecimalDigits;
             // The parent is looked up in Units so the selected item is the same instance the list
-            // shows; this relies on editedUnit.ParentUnit being loaded whenever ParentUnitId has a
-            // value.
-            this.ParentUnit = this.editedUnit.ParentUnitId.HasValue ? this.Units.FirstOrDefault(a=>a.Id==this.editedUnit.ParentUnit.Id) : null;
+            // shows; it is matched by ParentUnitId, so editedUnit.ParentUnit need not be loaded.
+            this.ParentUnit = this.editedUnit.ParentUnitId.HasValue ? this.Units.FirstOrDefault(a=>a.Id==this.editedUnit.ParentUnitId.Value) : null;
             this.Rate = this.editedUnit.ConvertRatio;
         }
 
