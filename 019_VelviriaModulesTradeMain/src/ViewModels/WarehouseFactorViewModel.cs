@@ -162,11 +162,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             {
                 SetProperty(ref account, value);
 
-                // Choosing an account recomputes which floats it requires. Matching items are
-                // appended to Persons, Projects and CostCenters, and those lists are never cleared
-                // here, so switching accounts accumulates items from earlier accounts.
+                // Choosing an account recomputes which floats it requires. Persons, Projects and
+                // CostCenters are cleared and refilled with the matching items, so switching
+                // accounts replaces items from earlier accounts.
                 if (value != null)
                 {
+                    Persons.Clear();
+                    Projects.Clear();
+                    CostCenters.Clear();
                     HavePersonFloat = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.Person);
                     HaveProjectFloat = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.Project);
                     HaveCostCenterFloat = floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.CostCenter);
@@ -389,16 +392,22 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 isBusy = false;
                 return;
             }
+            if (HaveProjectFloat && Project == null)
+            {
+                dialogService.ShowMessageDialog("هشدار", "پروژه در این کدینگ نمی تواند خالی باشد");
+                isBusy = false;
+                return;
+            }
 
             // The per-user check only runs when at least one row's warehouse is not open to all
-            // users. Once it runs it loops over every row's warehouse, including the open ones,
+            // users. Once it runs it loops over every row's warehouse, skipping the open ones,
             // and the first warehouse without an access entry for the current user stops the
             // submit and names that warehouse.
             if (Articles.Any(a => !a.SellFactorArticle.Warehouse.HasAccessForAllUsers))
             {
                 foreach (var warehouse in Articles.Select(a => a.SellFactorArticle.Warehouse))
                 {
-                    if (!warehouse.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
+                    if (!warehouse.HasAccessForAllUsers && !warehouse.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
                     {
                         dialogService.ShowMessageDialog("هشدار", $"شما دسترسی کار با انبار {warehouse.Name} را ندارید");
                         isBusy = false;
@@ -418,23 +427,27 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 isBusy = false;
                 return;
             }
-            // Both fiscal-year bounds are exclusive. A date equal to From or equal to Until is
-            // rejected. A null bound is not checked.
-            if ((ConstValues.SaleMali.Until != null && date >= ConstValues.SaleMali.Until) || (ConstValues.SaleMali.From != null && date <= ConstValues.SaleMali.From))
+            // Both fiscal-year bounds are inclusive. A date equal to From or equal to Until is
+            // accepted. A null bound is not checked.
+            if ((ConstValues.SaleMali.Until != null && date > ConstValues.SaleMali.Until) || (ConstValues.SaleMali.From != null && date < ConstValues.SaleMali.From))
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 isBusy = false;
                 return;
             }
 
-            // Float lines are built only for the floats the selected account requires. Person and
-            // CostCenter were already checked for null above when their flag is set, so
+            // Float lines are built only for the floats the selected account requires. Person,
+            // Project and CostCenter were already checked for null above when their flag is set, so
             // dereferencing them here relies on that order.
             List<FloatDocArticles> floats = new List<FloatDocArticles>();
 
             if (HavePersonFloat)
             {
                 floats.Add(new FloatDocArticles() { FloatGroupId = Person.FloatGroup.Id, FloatItemId = Person.FloatItem.Id });
+            }
+            if (HaveProjectFloat)
+            {
+                floats.Add(new FloatDocArticles() { FloatGroupId = Project.FloatGroup.Id, FloatItemId = Project.FloatItem.Id });
             }
             if (HaveCostCenterFloat)
             {
@@ -473,11 +486,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 editedFactor.Date = date;
                 editedFactor.UserId = ConstValues.User.Id;
                 editedFactor.Serial = Serial;
+                editedFactor.Desc = Desc;
                 var r = await accountService.UpdateWarehouseDoc(editedFactor, Account.Account, floats);
 
                 if (r.Status != ResponseStatus.OK)
                 {
                     dialogService.ShowMessageDialog("هشدار", r.Message);
+                    isBusy = false;
                     return;
                 }
 
@@ -619,6 +634,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     editedFactor = navigationContext.Parameters.GetValue<TrWarehouseFactors>("factor");
                     UId = editedFactor.UId;
                     Serial = editedFactor.Serial;
+                    Desc = editedFactor.Desc;
                     Date = editedFactor.Date.ConvertMiladiToShamsi();
                     Person = floatItemGroupDtos.FirstOrDefault(a => a.FloatItem.Id == editedFactor.CustomerId);
                     // Adding these rows fires CollectionChanged, so the total shown reflects the
