@@ -75,6 +75,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private bool isFormal;
         private bool isEdit;
         private bool isLoaded;
+        private bool isAddingArticle;
         private SellArticleDto article;
         private string totalPriceValue;
         private string taxesValue;
@@ -357,7 +358,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 }
 
 
-                if (HavePersonFloat)
+                if (value != null && HavePersonFloat)
                 {
                     Persons.Clear();
                     Persons.AddRange(floatItemGroupDtos.Where(a =>
@@ -365,14 +366,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
 
-                if (HaveProjectFloat)
+                if (value != null && HaveProjectFloat)
                 {
                     Projects.AddRange(floatItemGroupDtos.Where(a =>
                         a.FloatItem.FloatType == FloatTypes.Project &&
                         a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
 
-                if (HaveCostCenterFloat)
+                if (value != null && HaveCostCenterFloat)
                 {
                     CostCenters.AddRange(floatItemGroupDtos.Where(a =>
                         a.FloatItem.FloatType == FloatTypes.CostCenter &&
@@ -549,7 +550,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.SellFactorView)
+            if (obj.EventSource == BuyArticleDto.EventSources.SellFactorView && isAddingArticle)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -587,8 +588,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
+            isAddingArticle = true;
             dialogService.ShowDialog("AddFactorArticleDView", parameters, r =>
             {
+                isAddingArticle = false;
             });
         }
 
@@ -632,7 +635,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 }
             }
 
-            if (dateTime >= ConstValues.SaleMali.Until || dateTime <= ConstValues.SaleMali.From)
+            if (dateTime > ConstValues.SaleMali.Until || dateTime < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست",
                     MessageButtons.OK);
@@ -702,7 +705,16 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     SaleMaliId = ConstValues.SaleMali.Id
                 };
 
-                sellFactor = await sellService.InsertSellFactor(sellFactor);
+                try
+                {
+                    sellFactor = await sellService.InsertSellFactor(sellFactor);
+                }
+                catch (Exception ex)
+                {
+                    dialogService.ShowMessageDialog("هشدار", ex.Message, MessageButtons.OK);
+                    isBusy = false;
+                    return;
+                }
 
 
                 dialogService.ShowMessageDialog("پشغام", "حواله فروش با موفقیت ثبت شد", MessageButtons.YesNo, r =>

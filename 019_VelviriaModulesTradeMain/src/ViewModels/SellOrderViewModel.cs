@@ -631,17 +631,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     HaveCostCenterFloat = floatGroupAccounts.Any(a =>
                         a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.CostCenter);
                 }
-                if (HavePersonFloat)
+                if (value != null && HavePersonFloat)
                 {
                     Persons.Clear();
                     Persons.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.Person && a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
-                if (HaveProjectFloat)
+                if (value != null && HaveProjectFloat)
                 {
                     Projects.Clear();
                     Projects.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.Project && a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));
                 }
-                if (HaveCostCenterFloat)
+                if (value != null && HaveCostCenterFloat)
                 {
                     CostCenters.Clear();
                     CostCenters.AddRange(floatItemGroupDtos.Where(a => a.FloatItem.FloatType == FloatTypes.CostCenter && a.FloatGroup.GroupAccounts.Any(c => c.AccountId == value.Account.Id)));

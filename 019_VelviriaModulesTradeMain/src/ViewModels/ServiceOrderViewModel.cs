@@ -449,9 +449,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            // The start of the fiscal-year range is inclusive and the end is exclusive, so a date
-            // equal to SaleMali.Until is rejected.
-            if (tempDate >= SaleMali.Until ||
+            // Both ends of the fiscal-year range are inclusive, so a date equal to SaleMali.From
+            // or SaleMali.Until is accepted.
+            if (tempDate > SaleMali.Until ||
                 tempDate < SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست",
@@ -554,7 +554,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return;
             }
 
-            if (tempDate >= SaleMali.Until ||
+            if (tempDate > SaleMali.Until ||
                 tempDate < SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست",

@@ -58,6 +58,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private IEnumerable<FloatPersons> persons;
         private bool isEdit;
         private bool isLoaded;
+        private bool isAddingArticle;
         private SellArticleDto article;
         private TrWarehouseFactors editedFactor;
         private bool isBusy;
@@ -319,12 +320,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         }
 
         /// <summary>
-        /// Rows added through this event are marked internal. Events from other sources are
-        /// ignored.
+        /// Rows added through this event are marked internal. Events from other sources, or that
+        /// arrive while this instance's add dialog is not open, are ignored.
         /// </summary>
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.BtnToAdd)
+            if (obj.EventSource == BuyArticleDto.EventSources.BtnToAdd && isAddingArticle)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -353,9 +354,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 p.Add("preArticles", Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
+            isAddingArticle = true;
             dialogService.ShowDialog(nameof(Views.AddFactorArticleDView), p, (r) =>
             {
-
+                isAddingArticle = false;
             });
         }
 
@@ -516,7 +518,16 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 };
                 // The slip must be inserted before its accounting document is created, because
                 // AddWarehouseFactorDoc receives the saved instance.
-                swf = await sellService.InsertWarehouseFactor(swf);
+                try
+                {
+                    swf = await sellService.InsertWarehouseFactor(swf);
+                }
+                catch (Exception ex)
+                {
+                    dialogService.ShowMessageDialog("هشدار", ex.Message);
+                    isBusy = false;
+                    return;
+                }
                 var accDoc = await accountService.AddWarehouseFactorDoc(swf, Account.Account, floats);
 
                 bool isPrint = false;

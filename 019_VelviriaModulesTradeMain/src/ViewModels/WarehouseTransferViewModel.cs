@@ -256,22 +256,22 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             DateTime dateTime;
             try
             {
-                // Date holds a Persian (Shamsi) date string. A string shorter than 10 characters
-                // is parsed again as a Gregorian date. If any parse throws, today's date is used.
+                // Date holds a Persian (Shamsi) date string. A text that does not parse as one is
+                // tried as a plain date, and refused if that fails too.
                 dateTime = PersianDateTime.Parse(Date).ToDateTime();
-                if (Date.Length < 10)
-                {
-                    dateTime = DateTime.Now.Date;
-                    dateTime = DateTime.Parse(Date);
-                }
             }
             catch
             {
-                dateTime = DateTime.Now.Date;
+                if (!DateTime.TryParse(Date, out dateTime))
+                {
+                    dialogService.ShowMessageDialog("هشدار", "تاریخ وارد شده معتبر نیست");
+                    isBusy = false;
+                    return;
+                }
             }
 
-            // Both bounds are exclusive: a date equal to From or Until is rejected.
-            if (dateTime >= ConstValues.SaleMali.Until || dateTime <= ConstValues.SaleMali.From)
+            // Both bounds are inclusive: a date equal to From or Until is accepted.
+            if (dateTime > ConstValues.SaleMali.Until || dateTime < ConstValues.SaleMali.From)
             {
                 dialogService.ShowMessageDialog("هشدار", "تاریخ انتخاب شده در محدوده سال مالی نیست");
                 isBusy = false;
@@ -318,9 +318,19 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 // Average prices are looked up up to the transfer date. The same result goes to
                 // AddWarehouseTransfer and to the printed slip.
                 var productIds = factor.TransferArticles.Select(a => a.ProductId);
-                var avgPrices = await avgPriceService.GetAvgPrices(new Data.Models.Dto.AvgPriceRequest { EndDate = factor.Date, ProductIds = productIds });
+                Dictionary<int, double> avgPrices;
+                try
+                {
+                    avgPrices = await avgPriceService.GetAvgPrices(new Data.Models.Dto.AvgPriceRequest { EndDate = factor.Date, ProductIds = productIds });
 
-                factor = await sellService.AddWarehouseTransfer(factor, avgPrices);
+                    factor = await sellService.AddWarehouseTransfer(factor, avgPrices);
+                }
+                catch (Exception)
+                {
+                    dialogService.ShowMessageDialog("هشدار", "خطا در ثبت حواله انبار");
+                    isBusy = false;
+                    return;
+                }
                 var isPrint = false;
                 dialogService.ShowMessageDialog("پیغام", "حواله انبار با موفقیت ثبت شد", ButtonDialog.YesNo, r =>
                 {
