@@ -12,9 +12,8 @@ public partial class SolratixRepo : ISolratixRepo
 {
 	public async Task<List<TurnDto>> GetTurns(TurnFindRequest req)
 	{
-		// Paging runs over joined rows, not over turns: ROW_NUMBER, OFFSET and FETCH count every
-		// service/note combination, so a page of Take rows can hold fewer distinct turns, and one
-		// turn can be split across two pages.
+		// Paging runs over turns, not over joined rows: DENSE_RANK gives every service/note row of
+		// a turn the same number, so a page holds up to Take whole turns with all their rows.
 		var sql = @"WITH DistinctTurns AS (
     SELECT 
         t.Id AS TurnId,
@@ -39,7 +38,7 @@ public partial class SolratixRepo : ISolratixRepo
         u.Name AS UserName,
         td.Id AS TurnDescId, 
         td.[Desc],
-        ROW_NUMBER() OVER (ORDER BY t.CreatedAt DESC) AS RowNum
+        DENSE_RANK() OVER (ORDER BY t.CreatedAt DESC, t.Id DESC) AS RowNum
     FROM AkTurns t
     LEFT JOIN AkPatients p ON p.Id = t.PatientId
     LEFT JOIN MainUsers u ON t.UserId = u.Id
@@ -77,9 +76,8 @@ SELECT
     UserId AS Id, UserName AS Name,
     TurnDescId AS Id, [Desc]
 FROM DistinctTurns
-ORDER BY CreatedAt DESC
-OFFSET @Skip ROWS
-FETCH NEXT @Take ROWS ONLY;
+WHERE RowNum > @Skip AND RowNum <= @Skip + @Take
+ORDER BY RowNum;
 
 
 ";
@@ -136,9 +134,12 @@ FETCH NEXT @Take ROWS ONLY;
 							turnDescs[t.Id] = descs;
 						}
 
-						// Notes are not deduplicated here; a note repeats once per service row, so
-						// a turn with 2 services lists each note twice.
-						descs.Add(td);
+						// A note repeats once per service row, so it is added only when its Id is
+						// not yet in the list.
+						if (!descs.Any(x => x.Id == td.Id))
+						{
+							descs.Add(td);
+						}
 					}
 
 					// Every row of a turn gets the same shared list instance, so the copy kept
