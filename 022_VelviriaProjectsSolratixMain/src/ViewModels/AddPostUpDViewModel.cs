@@ -42,6 +42,8 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
         private bool isBusy = false;
 
+        private bool isSubmitting = false;
+
         private readonly ISolratixRepo repo;
 
         private readonly IDialogService dialogService;
@@ -85,6 +87,8 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private async void Submit()
         {
+            if (isSubmitting)
+                return;
             if (Service == null)
             {
                 dialogService.ShowMessageDialog("هشدار", "خدمت انتخاب نشده است");
@@ -104,9 +108,11 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             }
             // Only the date part is sent, so any other follow-up on that calendar day blocks this
             // one, whatever its time.
+            isSubmitting = true;
             var validHolder = await repo.HasPostupInDate(surgery.Surgery.PatientId, dt.Date, surgery.Surgery.DoctorId);
             if (validHolder)
             {
+                isSubmitting = false;
                 dialogService.ShowMessageDialog("هشدار", "این بهجو در این روز یک نوبت ثبت شده دیگر نیز دارد و امکان ثبت نوبت جدید وجود ندارد");
                 return;
             }
