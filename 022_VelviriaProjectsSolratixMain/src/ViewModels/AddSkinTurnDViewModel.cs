@@ -531,9 +531,10 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                         // PatientMobile is a long, so the leading zero is lost. It is put back
                         // here to match the stored string form: a typed 9xxxxxxxxx (10 digits) is
                         // queried as "09xxxxxxxxx".
-                        editedPatient = await GetPatient(false, $"0{PatientMobile}", cts);
-                        if (editedPatient is not null)
+                        var foundPatient = await GetPatient(false, $"0{PatientMobile}", cts);
+                        if (foundPatient is not null)
                         {
+                            editedPatient = foundPatient;
                             SetPatientValues(editedPatient);
                             IsNewPatient = false;
                         }
@@ -720,6 +721,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             {
                 Subject = "ویرایش نوبت پوست و مو یا لیزر";
                 editedTurn = (await repo.GetTurn(parameters.GetValue<int>("turnId"))).Turn;
+                // The day notes are read from Date, so it holds the turn's day before the Doctor
+                // and TurnDate changes below evaluate them.
+                date = editedTurn.Date.ToShortDateString();
                 // The loaded patient is wrapped so that Submit updates it instead of inserting a
                 // new one.
                 editedPatient = new PatientDto { Patient = editedTurn.Patient };
