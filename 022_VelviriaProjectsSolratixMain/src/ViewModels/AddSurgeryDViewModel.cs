@@ -464,12 +464,13 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
                 if (isBusy)
                 {
                     cts.Cancel();
-                    return;
                 }
-
-                isBusy = true;
-                await EvaluateDayLogs(cts);
-                isBusy = false;
+                else
+                {
+                    isBusy = true;
+                    await EvaluateDayLogs(cts);
+                    isBusy = false;
+                }
             }
             
             switch (e.PropertyName)
