@@ -209,6 +209,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
         private DateTime turnDate = DateTime.Now;
         private bool isBusy;
+        private bool isSubmitting;
         private string patientDesc;
         private string subject;
         private bool isNotIrani;
@@ -253,6 +254,8 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private async void Submit()
         {
+            if (isSubmitting)
+                return;
             if (string.IsNullOrEmpty(PatientName) || string.IsNullOrEmpty(PatientLastName))
             {
                 dialogService.ShowMessageDialog("هشدار", "نام یا نام خانوادگی بهجو مشخص نشده است");
@@ -305,6 +308,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 return;
             }
 
+            isSubmitting = true;
             AkPatients patient;
             // An existing patient keeps its stored mobile and national code. Only the fields below
             // are overwritten.
@@ -364,11 +368,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 // the patient has already been inserted or updated.
                 if (await repo.HasPatientSkinTurnInDate(patient.Id, TurnDate))
                 {
+                    isSubmitting = false;
                     dialogService.ShowMessageDialog("هشدار", $"این بهجو در این روز یک نوبت پوست و مو یا لیزر ثبت شده دیگر نیز دارد و امکان ثبت نوبت جدید وجود ندارد");
                     return;
                 }
                 if (patient.IsBlocked)
                 {
+                    isSubmitting = false;
                     dialogService.ShowMessageDialog("هشدار", $"این بهجو مسدود شده است");
                     return;
                 }

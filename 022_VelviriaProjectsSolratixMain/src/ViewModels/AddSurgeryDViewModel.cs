@@ -186,6 +186,7 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
     private string desc;
     private AkServices? service;
     private bool isBusy;
+    private bool isSubmitting;
     private bool isCardToCard;
     private bool isLoaded;
     private decimal amount = decimal.Zero;
@@ -281,7 +282,9 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
 
     private async void Submit()
     {
-        
+        if (isSubmitting)
+            return;
+
         // Validation order matters: the service list, then doctor and clinic, then the date are
         // checked before any repository call, so an incomplete form never reaches the database.
         if (!SurgeryServices.Any())
@@ -307,6 +310,7 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
             return;
         }
 
+        isSubmitting = true;
         var personel = await repo.GetPersonel(ConstValues.User.Id);
         var personelId = personel.Id;
 
@@ -316,6 +320,7 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
         // lookup, so a rejection here still costs that repository call.
         if (await repo.HasPatientSurgeryInDate(turn.Turn.PatientId, dt))
         {
+            isSubmitting = false;
             dialogService.ShowMessageDialog( "هشدار","این بهجو در این روز یک نوبت ثبت شده دیگر نیز دارد و امکان ثبت نوبت جدید وجود ندارد");
             return;
         }

@@ -30,6 +30,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         readonly ISolratixRepo repo;
         private PatientDto editedPatient;
         private bool isBusy;
+        private bool isSubmitting;
         private bool isLoaded;
         private AkTurnTypes turnType;
         private bool locked;
@@ -255,6 +256,8 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private async void Submit()
         {
+            if (isSubmitting)
+                return;
 
             if (string.IsNullOrEmpty(PatientName) || string.IsNullOrEmpty(PatientLastName))
             {
@@ -329,6 +332,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 return;
             }
 
+            isSubmitting = true;
             // When a patient was found, the existing entity is updated. Its mobile and national
             // code are not written back.
             var patient = editedPatient is not null ? editedPatient.Patient : new AkPatients();
@@ -404,11 +408,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 // refused.
                 if (await repo.HasPatientTurnInDate(patient.Id, date, Service.SectionId, Doctor.Doctor.Id))
                 {
+                    isSubmitting = false;
                     dialogService.ShowMessageDialog("هشدار", "این بهجو در این روز یک نوبت ثبت شده دیگر نیز دارد و امکان ثبت نوبت جدید وجود ندارد");
                     return;
                 }
                 if (patient.IsBlocked)
                 {
+                    isSubmitting = false;
                     dialogService.ShowMessageDialog($"هشدار", $"این بهجو مسدود شده است");
                     return;
                 }
@@ -635,9 +641,10 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                             // The mobile is held as a number, so its leading zero is lost; it is
                             // put back before the lookup, so 9121234567 is searched as
                             // "09121234567".
-                            editedPatient = await GetPatient(false, $"0{PatientMobile}", cts);
-                            if (editedPatient is not null)
+                            var foundPatient = await GetPatient(false, $"0{PatientMobile}", cts);
+                            if (foundPatient is not null)
                             {
+                                editedPatient = foundPatient;
                                 SetPatientValues(editedPatient);
 
                                 IsNewPatient = false;
