@@ -84,6 +84,7 @@ internal class ClinicListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
     private readonly IDialogService dialogService;
     private readonly IEventAggregator eventAggregator;
     private bool isLoaded;
+    private Data.Dtos.ClinicDto editingClinic;
 
     public ClinicListViewModel(ISolratixRepo repo, 
         IDialogService dialogService,
@@ -99,7 +100,7 @@ internal class ClinicListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
     }
 
     /// <summary>
-    /// Cancel resets the text fields and UId but leaves the weekday ticks as they were.
+    /// Cancel resets the text fields, UId and the weekday ticks.
     /// </summary>
     private async void Cancel()
     {
@@ -107,6 +108,8 @@ internal class ClinicListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
         Subject = "تعریف کلینیک جدید";
         InitialPrice = decimal.Zero;
         UId = await repo.GetLatestClinicUId();
+        WeekDays.ForEach(a => a.IsSelected = false);
+        WeekDays.Refresh();
         IsEdit = false;
     }
 
@@ -121,17 +124,14 @@ internal class ClinicListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
         Name = Clinic.Clinic.Name;
         InitialPrice = Clinic.Clinic.InitialPrice;
         UId = Clinic.Clinic.UId;
+        editingClinic = Clinic;
 
-        // Only sets flags and never clears them, so days ticked earlier stay ticked unless Submit
-        // has reset them.
+        // Ticks each day to match the clinic's flags.
         foreach (WeekDayModel day in WeekDays)
         {
             // HasFlag on a combined member such as a none or zero value is always true, so such a
             // member would be ticked for every clinic.
-            if (Clinic.Clinic.WorkingDays.HasFlag(day.WorkingDay))
-            {
-                day.IsSelected = true;
-            }
+            day.IsSelected = Clinic.Clinic.WorkingDays.HasFlag(day.WorkingDay);
         }
         WeekDays.Refresh();
 
@@ -169,12 +169,12 @@ internal class ClinicListViewModel : Libs.Core.Helpers.ViewModelBase, INavigatio
         }
         else
         {
-            // Edits the selected clinic entity in place before saving, so the grid row shows the
+            // Edits the clinic taken by EditGroup in place before saving, so its grid row shows the
             // new values even if the update call throws.
-            Clinic.Clinic.Name = Name;
-            Clinic.Clinic.InitialPrice = InitialPrice;
-            Clinic.Clinic.WorkingDays = days.ConvertListToFlaggedEnum();
-            await repo.UpdateClinic(Clinic.Clinic);
+            editingClinic.Clinic.Name = Name;
+            editingClinic.Clinic.InitialPrice = InitialPrice;
+            editingClinic.Clinic.WorkingDays = days.ConvertListToFlaggedEnum();
+            await repo.UpdateClinic(editingClinic.Clinic);
         }
 
         // After saving, the form returns to "new clinic" mode with the next UId fetched from the

@@ -36,6 +36,7 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
     private readonly ISharedTradeServices tradeService;
     private bool isEdit = false;
     private ServiceDto service;
+    private ServiceDto editingService;
     private int uid;
     private string sectionName;
     private decimal basePrice = 0;
@@ -339,6 +340,7 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
         // Service is taken from the Services list rather than the argument, so the selection is
         // the list's instance; First throws if it is not there.
         Service = Services.First(a => a.Service.Id == service.Service.Id);
+        editingService = Service;
         Name = service.Service.Name;
         // SectionName comes from the selected Section, so a section must be selected before
         // editing a service.
@@ -409,12 +411,12 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
         else
         {
             // UId is not changed when a service is edited.
-            Service.Service.Name = Name;
-            Service.Service.Section = section.Section;
-            Service.Service.BasePrice = BasePrice;
-            Service.Service.ServiceComponents = ServiceComponents.Select(a => a.Component).ToList();
+            editingService.Service.Name = Name;
+            editingService.Service.Section = section.Section;
+            editingService.Service.BasePrice = BasePrice;
+            editingService.Service.ServiceComponents = ServiceComponents.Select(a => a.Component).ToList();
 
-            await repo.UpdateService(Service.Service);
+            await repo.UpdateService(editingService.Service);
         }
 
         Name = null;
