@@ -174,7 +174,9 @@ namespace Velviria.Modules.Exchequer.ViewModels
             Statuses.Clear();
             if (Cheque == null)
                 return;
-            Statuses.AddRange(await exchequerService.GetChequeStatuses(Cheque.Cheque.Id));
+            var statuses = await exchequerService.GetChequeStatuses(Cheque.Cheque.Id);
+            Statuses.Clear();
+            Statuses.AddRange(statuses);
         }
 
         public string Title => "تاریخچه چک";

@@ -144,11 +144,11 @@ internal class PaidChequesViewModel : ViewModelBase, INavigationAware
     /// </summary>
     private async void Refresh()
     {
-        PaidCheques.Clear();
-        VosuledCheques.Clear();
         allCheques = (await exService.GetCheques()).ToList();
         // Only cheques we issued belong on this screen; received cheques are filtered out.
         allCheques = allCheques.Where(a => a.Cheque.IsOurs).ToList();
+        PaidCheques.Clear();
+        VosuledCheques.Clear();
         // Cheques with null status history are skipped so ChequeStatus is only read where a
         // history exists.
         PaidCheques.AddRange(allCheques.Where(a => a.ChequeStatuses is not null && a.ChequeStatus is Models.Enums.Entities.ChequeStatuses.Enteghal));

@@ -77,10 +77,10 @@ namespace Velviria.Modules.Production.Main.ViewModels
         /// </summary>
         private async void Refresh()
         {
-            // Clearing before the await empties the grid at once; two quick refreshes can both
-            // clear before either adds, so the list may hold rows twice.
-            MultiDimProducts.Clear();
+            // Clearing after the await, right before adding, keeps two quick refreshes from
+            // both clearing before either adds, so no row is listed twice.
             var p = await productionService.GetMultiDimProducts();
+            MultiDimProducts.Clear();
             MultiDimProducts.AddRange(p);
         }
 

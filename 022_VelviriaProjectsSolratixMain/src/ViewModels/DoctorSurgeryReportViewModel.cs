@@ -89,7 +89,6 @@ internal class DoctorSurgeryReportViewModel : Libs.Core.Helpers.ViewModelBase, I
             Doctor == null)
             return;
 
-        Result.Clear();
         var result = await repo.GetDoctorSurgeryReport(new()
         {
             FromTime = Date,
@@ -106,6 +105,7 @@ internal class DoctorSurgeryReportViewModel : Libs.Core.Helpers.ViewModelBase, I
             a.HasImage = hasImage;
         });
 
+        Result.Clear();
         Result.AddRange(result);
     }
 
@@ -147,9 +147,12 @@ internal class DoctorSurgeryReportViewModel : Libs.Core.Helpers.ViewModelBase, I
 
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
-        // Runs on every navigation with no load guard, so returning to the view adds the clinics
-        // and doctors again.
-        Clinics.AddRange(await repo.GetClinics());
-        Doctors.AddRange(await repo.GetFullDoctors());
+        // Runs on every navigation and replaces the clinics and doctors with a fresh load.
+        var clinics = await repo.GetClinics();
+        Clinics.Clear();
+        Clinics.AddRange(clinics);
+        var doctors = await repo.GetFullDoctors();
+        Doctors.Clear();
+        Doctors.AddRange(doctors);
     }
 }
