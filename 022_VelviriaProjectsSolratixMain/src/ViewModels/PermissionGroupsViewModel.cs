@@ -196,14 +196,15 @@ internal class PermissionGroupsViewModel : ViewModelBase, INavigationAware
         }
         else
         {
-            // The change is made on the selected instance itself, so the list row shows the new
-            // name and rights even before the repository call returns.
-            Group.PermissionGroup.Permissions = val;
-            Group.PermissionGroup.Name = GroupName;
+            // The change is made on the listed group with the Id of the copy taken when editing
+            // began, so a later change of selection does not redirect it to another group.
+            var target = Groups.FirstOrDefault(a => a.PermissionGroup.Id == editedGroup.PermissionGroup.Id) ?? editedGroup;
+            target.PermissionGroup.Permissions = val;
+            target.PermissionGroup.Name = GroupName;
 
             // The entity the repository returns replaces the local one, so later edits and deletes
             // use the stored state.
-            Group.PermissionGroup = await repo.UpdatePermissionGroup(Group.PermissionGroup);
+            target.PermissionGroup = await repo.UpdatePermissionGroup(target.PermissionGroup);
 
             Groups.Refresh();
         }
