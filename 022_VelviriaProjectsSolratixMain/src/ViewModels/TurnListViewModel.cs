@@ -507,10 +507,11 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             {
                 return;
             }
-            // Recomputed on every other change, so it stays true only while the most recent change
-            // was a patient pick. GetFilteredPersons reads it to leave the Patients list untouched
-            // right after a pick.
-            isPatientFiltered = e.PropertyName is "PatientFindItem";
+            // Recomputed on every other change except those Refresh itself raises, so it stays
+            // true only while the most recent change was a patient pick. GetFilteredPersons reads
+            // it to leave the Patients list untouched right after a pick.
+            if (e.PropertyName is not ("TotalCount" or "TotalPages" or "SelectionMode" or "IsCounterEnabled"))
+                isPatientFiltered = e.PropertyName is "PatientFindItem";
             if (new List<string> { "ServiceName", "DoctorName", "UserName", "PatientInfo", "PatientFindItem" }.Contains(e.PropertyName!))
             {
                 RefreshCommand.Execute();
