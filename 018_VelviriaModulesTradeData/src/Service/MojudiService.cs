@@ -203,14 +203,7 @@ namespace Velviria.Modules.Trade.Data.Service
                     UntilDate = request.FromDate == null ? null : request.FromDate.Value.AddDays(-1),
                     WarehouseId = request.WarehouseId,
                 })
-                : new MojudiDto
-                {
-                    Mojudi = await tradeRepository.GetFpMojudisQueryable(new MojudiFindRequest
-                    {
-                        ProductId = request.ProductId,
-                        WarehouseId = request.WarehouseId,
-                    }).SumAsync(a => a.Quantity)
-                };
+                : new MojudiDto { Mojudi = await tradeRepository.GetFpMojudi(request.ProductId.Value, request.WarehouseId) };
             for(var i = 0; i < results.Count; i++)
             {
                 var result = results[i];
