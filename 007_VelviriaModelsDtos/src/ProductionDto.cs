@@ -21,7 +21,7 @@ namespace Velviria.Models.Dtos
         /// Zero when there are no articles, otherwise the highest Row number rather than the number
         /// of articles; a null article list also gives zero.
         /// </summary>
-        public int TotalCount { get => (Production.ProductionArticles?.Count ?? 0) == 0 ? 0 : Production.ProductionArticles?.Max(a => a.Row) ?? 0; }
+        public int TotalCount { get => Production.ProductionArticles?.Max(a => (int?)a.Row) ?? 0; }
 
         public string Date { get => Production.Date.ConvertMiladiToShamsi("yyyy/MM/dd"); }
 
