@@ -402,7 +402,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
             SetProperty(ref shobeAccount, value);
             ShobePerson = null;
             HasPersonFloatInShobe = value is not null && floatGroupAccounts.Any(a => a.AccountId == value.Account.Id && a.FloatGroup.FloatType == FloatTypes.People);
-            if (HasPersonFloatInShobe && value is not null)
+            if (HasPersonFloatInShobe)
             {
                 ShobePersons.Clear();
                 ShobePersons.AddRange(floatItemGroupDtos.Where(a =>
