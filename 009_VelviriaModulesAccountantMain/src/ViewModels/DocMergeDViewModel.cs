@@ -54,9 +54,6 @@ internal class DocMergeDViewModel : ViewModelBase,IDialogAware
     public DocMergeDViewModel(IAccountRepository accountRepository)
     {
         SubmitCommand = new DelegateCommand(Submit);
-        // FirstFreeDocNum is still zero here because it is only loaded once the dialog opens, so
-        // DocNum starts at zero unless it is set later.
-        DocNum = FirstFreeDocNum;
         this.accountRepository =accountRepository;
     }
 
