@@ -307,7 +307,7 @@ internal class AddPersonGroupDViewModel : ViewModelBase,IDialogAware
 
         // Duplicates are removed by account Id, covering a parent checked with one of its children
         // and equal accounts held in separate instances.
-        return validAccs.GroupBy(a => a.Id).Select(g => g.First()).ToList();
+        return validAccs.DistinctBy(a => a.Id).ToList();
     }
 
     public override bool IsRepeat => true;
