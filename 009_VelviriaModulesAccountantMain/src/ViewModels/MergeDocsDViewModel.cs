@@ -146,9 +146,10 @@ internal class MergeDocsDViewModel : BindableBase, IDialogAware
         IsBusy = true;
         var docs = await docService.GetDocs(request);
         Docs.Clear();
+        var docsToDistinct = docs.Select(a => a.Doc).Where(a => !a.MergingDocId.HasValue && !a.IsCreateFromMerge).ToList();
         // When every document found is already merged or is itself a merge result, nothing is
         // listed and the earlier groups are dropped.
-        if (!docs.Any(a => !a.Doc.MergingDocId.HasValue && !a.Doc.IsCreateFromMerge))
+        if (docsToDistinct.Count == 0)
         {
             docsToMerge = null;
             IsBusy = false;
@@ -156,7 +157,6 @@ internal class MergeDocsDViewModel : BindableBase, IDialogAware
             return;
         }
         Docs.AddRange(docs);
-        var docsToDistinct = docs.Select(a => a.Doc).Where(a => !a.MergingDocId.HasValue && !a.IsCreateFromMerge).ToList();
         // Grouping uses the date part only, so documents with different times on the same day fall
         // into one group.
         docsToMerge = docsToDistinct.GroupBy(a => a.DocDate.Date).ToDictionary(a => a.Key, a => a.ToList());
