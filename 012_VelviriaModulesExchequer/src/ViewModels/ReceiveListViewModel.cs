@@ -149,7 +149,6 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     // if it throws, the row stays and no success message is shown.
                     await exchequerService.RemoveReceive(obj.Receive);
                     Receives.Remove(obj);
-                    receives.Remove(obj);
                     RefreshCommand.Execute();
                     dialogService.ShowMessageDialog("پیغام", "دریافت با موفقیت حذف شد");
                 }
