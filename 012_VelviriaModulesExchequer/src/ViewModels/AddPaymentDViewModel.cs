@@ -884,9 +884,8 @@ namespace Velviria.Modules.Exchequer.ViewModels
             CashBabatIndex = ChequeBabatIndex = HavaleBabatIndex = (int)preArticle.Reason;
             ChequeFactorUId = CashFactorUId = HavaleFactorUId = preArticle.ReasonUId;
             CashPrice = ChequePrice = HavalePrice = preArticle.Price;
-            // Persons is usually still empty here, because the target accounts are set further
-            // down. The person is looked up again after that for each payment type.
-            CashPerson = ChequePerson = HavalePerson = Persons.FirstOrDefault(a => a.FloatGroup.Id == preArticle.FloatGroup.Id && a.FloatItem.Id == preArticle.Person.Id);
+            // The person is looked up in each payment type's branch below, once its target account
+            // has refilled Persons.
             ChequePaymentDesc = CashDesc = HavaleDesc = preArticle.Desc;
             if (preArticle.PaymentType == PaymentTypes.Cash) {
                 CashToAccount = Accounts.First(a => a.Account.Id == preArticle.ToAccount.Id);
