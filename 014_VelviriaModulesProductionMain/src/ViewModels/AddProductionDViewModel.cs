@@ -134,22 +134,21 @@ namespace Velviria.Modules.Production.Main.ViewModels
         /// </summary>
         internal async void ComponentUpdated(int v, TrProducts product)
         {
-            var row = ProductComponents[v];
+            var item = ProductComponents[v];
             var avgPrices = await tradeService.GetAvgPrices(new() { ProductIds = new[] { product.Id } });
             var mojudis =
                 await tradeService.GetProductMojudis(new()
                 {
                     ProductIds = new List<int> { product.Id },
-                    WarehouseId = row.Warehouse.Id
+                    WarehouseId = item.Warehouse.Id
                 });
             decimal avg = 0;
             if (avgPrices.ContainsKey(product.Id))
                 avg = Convert.ToDecimal(avgPrices[product.Id]);
             // ProductComponents can change while the two awaits above run, so the row is checked
             // to still be in the list before use.
-            if (ProductComponents.Contains(row))
+            if (ProductComponents.Contains(item))
             {
-                var item = row;
                 if (item != null)
                 {
                     item.Component = product;
