@@ -535,20 +535,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         }
                         else
                         {
-                            // The rate is the new unit's ratio. Moving down to a child uses the
-                            // child's ConvertRatio; any other move also uses the new unit's
-                            // ratio. For example, base to box of 12 gives 12, and box to another
-                            // unit of 6 gives 6. The unit is stored before
-                            // ChangeRate so that the ChangeRate setter reprices the new unit.
+                            // The rate is the new unit's ratio, whichever unit it comes from.
+                            // For example, base to box of 12 gives 12, and box to another unit of
+                            // 6 gives 6. The unit is stored before ChangeRate so that the
+                            // ChangeRate setter reprices the new unit.
                             if (unit != null && unit.Id != value.Id)
                             {
-                                decimal rate = 0;
-                                if (value.ParentUnitId == unit.Id)
-                                    rate = value.ConvertRatio;
-                                else
-                                    rate = value.ConvertRatio;
                                 SetProperty(ref unit, value);
-                                this.ChangeRate = rate;
+                                this.ChangeRate = value.ConvertRatio;
                             }
                             else
                             {
