@@ -337,22 +337,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         }
         /// <summary>
-        /// Same loading as InitValues, also skipped when isLoaded is set.
+        /// Loads nothing: the constructor's InitValues has already loaded the lookup lists.
         /// </summary>
-        public async void OnNavigatedTo(NavigationContext navigationContext)
+        public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            if (!isLoaded)
-            {
-                isLoaded = true;
-                allItemGroups = await floatService.GetFloatItemGroups(FloatTypes.Person);
-                allProducts = await productService.GetProducts();
-                PersonGroups.AddRange(allItemGroups.Select(a => a.FloatGroup).Distinct());
-                Persons.AddRange(allItemGroups.Select(a => a.FloatItem).Distinct());
-                Warehouses.AddRange((await warehouseService.GetWarehouses()).Payload);
-                Cats.AddRange(productService.GetCats());
-                Products.AddRange(allProducts);
-                Marketers.AddRange(await sellService.GetMarketers());
-            }
         }
     }
 }
