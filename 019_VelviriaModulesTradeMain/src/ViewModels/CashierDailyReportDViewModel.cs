@@ -530,7 +530,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // Costs. Example: 1000 + 200 + 5000 − 800 − 400 = 5000.
             if (d.Date == DateTime.Now.Date)
             {
-                decimal cashCosts = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
+                decimal cashCosts = docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
                 cashRep.RemainCashAmount = PreCashAmount + CardToCash + Cash - cashCosts - CashToCard;
             }
             // The report date must be strictly later than the warehouse's latest closed report, so
@@ -861,22 +861,17 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             Cash = sellService.GetTotalSellByCash(Warehouse.Id, d.GetValueOrDefault()) + appliedCashDebt;
 
             // Only cash-source documents count here.
-            Costs = (decimal)docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
+            Costs = docs.Where(a => a.Source == "صندوق").Sum(a => (decimal)a.Price);
 
 
             // Stored broken and expired lines replace the current lists. The lists are left
             // empty when no report exists for the date.
+            Brokens.Clear();
+            Expires.Clear();
             if (cashReport != null)
             {
-                Brokens.Clear();
-                Expires.Clear();
                 Brokens.AddRange(cashReport.DailyReportBrokens);
                 Expires.AddRange(cashReport.DailyReportExpires);
-            }
-            else
-            {
-                Brokens.Clear();
-                Expires.Clear();
             }
             // Precedence for each field is the stored report first, then the live service figure,
             // then 0.
