@@ -754,13 +754,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             if (Warehouse == null)
             {
                 dialogService.ShowMessageDialog("هشدار", "انبار انتخاب نشده است");
-                locked = false;
                 return;
             }
             if (Person == null)
             {
                 dialogService.ShowMessageDialog("هشدار", "شخص انتخاب نشده است");
-                locked = false;
                 return;
             }
             // Holding an order on a table saves its lines to the chair and marks it busy; no sell
@@ -786,7 +784,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 type = "normal";
                 Subject = "ثبت فاکتور";
                 chair = null;
-                locked = false;
             }
             else
             {
@@ -823,7 +820,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Articles.Clear();
                     CashNumber = sellService.GetLatestCashNumber(Person.FloatItem.Id);
                     isEdit = false;
-                    locked = false;
                 }
                 else
                 {
@@ -855,7 +851,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         });
                         if (!done)
                         {
-                            locked = false;
                             return;
                         }
                     }
@@ -984,7 +979,6 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     IsQuest = IsPersonel = false;
                     IsVelviria = true;
                     chair = null;
-                    locked = false;
                 }
             }
             }
