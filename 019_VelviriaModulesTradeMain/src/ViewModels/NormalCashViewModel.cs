@@ -462,8 +462,10 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
                 Warehouse = deffultWarehuse;
                 IsWarehouseEnabled = false;
             }
-            // Stock is fetched for the current warehouse and reloaded whenever it changes.
-            LoadMojudis();
+            // Stock is fetched for the current warehouse and reloaded whenever it changes, so
+            // setting the default warehouse above has already fetched it.
+            if(deffultWarehuse is null)
+                LoadMojudis();
         }
     }
 
