@@ -75,7 +75,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private bool isFormal;
         private bool isEdit;
         private bool isLoaded;
-        private bool isAddingArticle;
+        private bool awaitingArticle;
         private SellArticleDto article;
         private string totalPriceValue;
         private string taxesValue;
@@ -550,7 +550,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.SellFactorView && isAddingArticle)
+            if (awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.SellFactorView)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -588,10 +588,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
-            isAddingArticle = true;
+            awaitingArticle = true;
             dialogService.ShowDialog("AddFactorArticleDView", parameters, r =>
             {
-                isAddingArticle = false;
+                awaitingArticle = false;
             });
         }
 

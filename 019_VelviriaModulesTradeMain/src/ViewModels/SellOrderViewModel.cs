@@ -930,14 +930,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             SetAmounts();
         }
         private bool isLoaded;
-        private bool isAddingArticle;
+        private bool awaitingArticle;
         /// <summary>
         /// Handles rows published by the article dialog. Only rows from a sell document are taken,
         /// so buy screens that share the event are ignored.
         /// </summary>
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.SellDoc && isAddingArticle)
+            if (awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.SellDoc)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -991,10 +991,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 dialogParams.Add("preArticles", Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
-            isAddingArticle = true;
+            awaitingArticle = true;
             dialogService.ShowDialog("AddFactorArticleDView", dialogParams, r =>
             {
-                isAddingArticle = false;
+                awaitingArticle = false;
             });
         }
 

@@ -58,7 +58,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private IEnumerable<FloatPersons> persons;
         private bool isEdit;
         private bool isLoaded;
-        private bool isAddingArticle;
+        private bool awaitingArticle;
         private SellArticleDto article;
         private TrWarehouseFactors editedFactor;
         private bool isBusy;
@@ -325,7 +325,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private void HandleArticleAdded(SellArticleDto obj)
         {
-            if (obj.EventSource == BuyArticleDto.EventSources.BtnToAdd && isAddingArticle)
+            if (awaitingArticle && obj.EventSource == BuyArticleDto.EventSources.BtnToAdd)
             {
                 obj.IsInternal = true;
                 Articles.Add(obj);
@@ -354,10 +354,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 p.Add("preArticles", Articles.Select(a => a.SellFactorArticle).Cast<object>().ToList());
             }
 
-            isAddingArticle = true;
+            awaitingArticle = true;
             dialogService.ShowDialog(nameof(Views.AddFactorArticleDView), p, (r) =>
             {
-                isAddingArticle = false;
+                awaitingArticle = false;
             });
         }
 
