@@ -508,8 +508,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             Children = new List<AccDocArticles>()
                         },
                         FloatId = sellFactor.CustomerId,
-                        FloatGroupId = sellFactor.FloatGroupId,
-                        SellFactorId = sellFactor.Id
+                        FloatGroupId = sellFactor.FloatGroupId
                     };
                     docs.Add(foundDoc);
                 }
