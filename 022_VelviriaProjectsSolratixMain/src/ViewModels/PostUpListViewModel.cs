@@ -1018,20 +1018,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private void AddTurn()
         {
-            if (Turn == null) return;
-
-            DialogParameters p = new()
-            {
-                {"surgeryId",Turn.Turn.RefSurgeryId }
-            };
-
-            dialogService.ShowDialog("AddPostUpDView", p, (r) =>
-            {
-                if (r.Result == ButtonResult.Yes)
-                {
-                    RefreshCommand.Execute();
-                }
-            });
+            TurnDoubleClicked(Turn);
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)
