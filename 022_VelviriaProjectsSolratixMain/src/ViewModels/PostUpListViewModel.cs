@@ -780,12 +780,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             if (e.PropertyName == "IsBusy") return;
             // Raised at the end of Refresh. Handling it here would cause endless refreshes.
             if (e.PropertyName == "RefreshFactors") return;
+            // Also set by Refresh itself; they must not reset isPatientFiltered below.
+            if (e.PropertyName == nameof(TotalCount) || e.PropertyName == nameof(TotalPages) || e.PropertyName == nameof(SelectionMode) || e.PropertyName == nameof(IsCounterEnabled)) return;
 
-            // Recorded on every property change except those raised by Refresh itself. The patient
-            // dropdown is narrowed in GetFilteredPersons only when the change that led to the
-            // refresh was not the patient pick itself, so the picked patient stays in the list.
-            if (e.PropertyName != nameof(TotalCount) && e.PropertyName != nameof(TotalPages) && e.PropertyName != nameof(SelectionMode) && e.PropertyName != nameof(IsCounterEnabled))
-                isPatientFiltered = e.PropertyName == nameof(PatientFindItem);
+            // Recorded on every property change. The patient dropdown is narrowed in
+            // GetFilteredPersons only when the change that led to the refresh was not the patient
+            // pick itself, so the picked patient stays in the list.
+            isPatientFiltered = e.PropertyName == nameof(PatientFindItem);
             if (new List<string> { nameof(ServiceName), nameof(DoctorName), nameof(UserName), nameof(PatientInfo), nameof(PatientFindItem) }.Contains(e.PropertyName))
             {
                 RefreshCommand.Execute();

@@ -629,19 +629,18 @@ internal class SurgeryListViewModel : ViewModelBase, INavigationAware
 
     private void SurgeryListViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        // These two names are skipped so that busy toggling and the reload signal never start a
-        // refresh themselves, which would loop back into this handler.
-        if (e.PropertyName == "IsBusy" || e.PropertyName == "RefreshFactors")
+        // These names are skipped so that busy toggling and the reload signal never start a
+        // refresh themselves, which would loop back into this handler, and so that the counts
+        // Refresh itself sets do not reset isPatientFiltered.
+        if (e.PropertyName == "IsBusy" || e.PropertyName == "RefreshFactors" || e.PropertyName == nameof(TotalCount) || e.PropertyName == nameof(TotalPages))
         {
             return;
         }
 
-        // Set on every property change except the counts Refresh itself raises, not just patient
-        // changes, so the flag is true only when the last change was the patient pick. While
-        // true, GetFilteredPersons keeps the patient list as it is, so the chosen item is not
-        // removed from its own source.
-        if (e.PropertyName != nameof(TotalCount) && e.PropertyName != nameof(TotalPages))
-            isPatientFiltered = e.PropertyName == nameof(PatientFindItem);
+        // Set on every property change, not just patient changes, so the flag is true only when
+        // the last change was the patient pick. While true, GetFilteredPersons keeps the patient
+        // list as it is, so the chosen item is not removed from its own source.
+        isPatientFiltered = e.PropertyName == nameof(PatientFindItem);
 
         // Changing any of these text filters re-queries at once, with no separate search button.
         if (new List<string?>

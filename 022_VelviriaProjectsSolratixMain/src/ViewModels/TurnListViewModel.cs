@@ -500,18 +500,18 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
         private void TurnListViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // IsBusy and RefreshFactors are raised during every refresh and fetch. Returning early
-            // keeps them from clearing isPatientFiltered and from calling Refresh again, which
-            // would loop.
-            if (e.PropertyName is "IsBusy" or "RefreshFactors")
+            // IsBusy and RefreshFactors are raised during every refresh and fetch, and Refresh
+            // itself sets TotalCount, TotalPages, SelectionMode and IsCounterEnabled. Returning
+            // early keeps them from clearing isPatientFiltered and from calling Refresh again,
+            // which would loop.
+            if (e.PropertyName is "IsBusy" or "RefreshFactors" or "TotalCount" or "TotalPages" or "SelectionMode" or "IsCounterEnabled")
             {
                 return;
             }
-            // Recomputed on every other change except those Refresh itself raises, so it stays
-            // true only while the most recent change was a patient pick. GetFilteredPersons reads
-            // it to leave the Patients list untouched right after a pick.
-            if (e.PropertyName is not ("TotalCount" or "TotalPages" or "SelectionMode" or "IsCounterEnabled"))
-                isPatientFiltered = e.PropertyName is "PatientFindItem";
+            // Recomputed on every other change, so it stays true only while the most recent change
+            // was a patient pick. GetFilteredPersons reads it to leave the Patients list untouched
+            // right after a pick.
+            isPatientFiltered = e.PropertyName is "PatientFindItem";
             if (new List<string> { "ServiceName", "DoctorName", "UserName", "PatientInfo", "PatientFindItem" }.Contains(e.PropertyName!))
             {
                 RefreshCommand.Execute();
