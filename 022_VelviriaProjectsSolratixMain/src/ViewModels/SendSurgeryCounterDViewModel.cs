@@ -34,6 +34,8 @@ internal class SendSurgeryCounterDViewModel : BindableBase, IDialogAware
 
 	private PreTaskModel counterType;
 
+	private PreSurgeryTaskTypes searchedTaskType;
+
 	private readonly ISolratixRepo repo;
 	private readonly IDialogService dialogService;
 
@@ -130,7 +132,7 @@ internal class SendSurgeryCounterDViewModel : BindableBase, IDialogAware
 
 		var counter = new AkSurgeryCounters
 		{
-			CounterType = CounterType.TaskType,
+			CounterType = searchedTaskType,
 			Counter = await repo.GetPersonel(ConstValues.User.Id),
 			CounterStatus = AkReportStatuses.None,
 			Date = PreSurgeryTasks.First().PreSurgeryTask.PaymentDate.GetValueOrDefault(),
@@ -198,6 +200,7 @@ internal class SendSurgeryCounterDViewModel : BindableBase, IDialogAware
 			return;
 		}
 
+		searchedTaskType = CounterType.TaskType;
 		var findRequest = new PreSurgeryFindRequest
 		{
 			Date = date,
