@@ -217,12 +217,11 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
     }
     private void RemoveSection(SectionDto section)
     {
-        // The check reads the selected Section, while the delete acts on the section passed in as
-        // the parameter.
-        if (Section == null)
+        // The check and the delete both act on the section passed in as the parameter.
+        if (section == null)
             return;
 
-        if(Section.Services != null && Section.Services.Any())
+        if(section.Services != null && section.Services.Any())
         {
             dialogService.ShowMessageDialog("هشدار", "بخش های دارای سرویس نمی توانند حذف شوند");
             return;
@@ -288,7 +287,10 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
             {
                 // Service is read when the dialog answers, not when the command ran.
                 await repo.RemoveService(Service.Service);
+                if (Section?.Services != null)
+                    Section.Services = Section.Services.Where(a => a != Service).ToList();
                 Services.Remove(Service);
+                Service = null;
             }
         }, yesNoButtonType: true);
     }
@@ -326,6 +328,7 @@ class ServicesListViewModel : ViewModelBase, INavigationAware
         // UId is set back to the repository's latest value so the next new service starts from it.
         UId = await repo.GetLatestServiceUId();
         Category = null;
+        ServiceComponents.Clear();
 
         IsEdit = false;
     }
