@@ -231,13 +231,15 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
         private void RemoveReceive(SurgeryReceiveDto dto)
         {
-            if (Receive == null) return;
+            if (dto == null) return;
 
             dialogService.ShowMessageDialog("هشدار", "آیا از حذف این دریافت اطمینان دارید؟", ButtonTypes.YesNo, r =>
              {
                  if (r.Result == ButtonResult.Yes)
                  {
-                     Receives.Remove(receive);
+                     Receives.Remove(dto);
+                     if (isEditReceive && dto.Row == editedRow)
+                         isEditReceive = false;
                      Receives.Refresh();
                  }
              });
@@ -321,6 +323,15 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 return;
             }
 
+            var depositSpan = TimeSpan.Zero;
+
+            if (IsCardToCard && !TimeSpan.TryParse(DepositTime, out depositSpan))
+            {
+                dialogService.ShowMessageDialog("هشدار", "فرمت ساعت صحیح نمی باشد");
+
+                return;
+            }
+
             // Deposit time and card number are kept only for card-to-card payments. For other
             // methods they are null.
             var receiveDto = new AkSurgeryReceives
@@ -331,7 +342,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 UserId = ConstValues.User.Id,
                 User = ConstValues.User,
                 CheckoutType = CheckoutType.CheckoutType,
-                DepositDate = IsCardToCard ? DateTimeExtension.ToDateTime(TimeSpan.Parse(DepositTime)) : null,
+                DepositDate = IsCardToCard ? DateTimeExtension.ToDateTime(depositSpan) : null,
                 CardNumber = IsCardToCard ? CardNumber : null
             };
 
@@ -361,9 +372,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             }
             else
             {
-                // Row numbers follow the list count, starting at 1. EditReceive looks rows up by
-                // this number.
-                var receive = new SurgeryReceiveDto { Receive = receiveDto, Row = Receives.Count + 1 };
+                // Row numbers continue after the highest Row in the list, starting at 1.
+                // EditReceive looks rows up by this number.
+                var receive = new SurgeryReceiveDto { Receive = receiveDto, Row = Receives.Any() ? Receives.Max(a => a.Row) + 1 : 1 };
 
                 Receives.Add(receive);
             }
@@ -514,8 +525,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             if (turn.Turn.Receives.Any())
             {
                 // Stored reasons are mapped back to payment types with GetReceiveType.
-                Receives.AddRange(turn.Turn.Receives.Select(a => new SurgeryReceiveDto
+                Receives.AddRange(turn.Turn.Receives.Select((a, i) => new SurgeryReceiveDto
                 {
+                    Row = i + 1,
                     Receive = new AkSurgeryReceives
                     {
                         Amount = a.Amount,
