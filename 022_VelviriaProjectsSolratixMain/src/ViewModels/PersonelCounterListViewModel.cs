@@ -262,13 +262,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 return;
             }
 
-            // When permission is missing the tab is closed, but execution goes on and still loads
-            // the managers and the personel id.
+            // When permission is missing the tab is closed and nothing is loaded.
             if (!PermissionChecker.HasPermission(typeof(PersonelCounterListView)))
             {
                 dialogService.ShowMessageDialog("هشدار", "شما به این بخش دسترسی ندارید");
 
                 eventAggregator.GetEvent<CloseActiveTabEvent>().Publish(nameof(PersonelCounterListView));
+                return;
             }
 
             // Only personel flagged as managers are offered as approver filters; the filter sends

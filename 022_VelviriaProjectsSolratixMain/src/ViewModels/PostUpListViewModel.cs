@@ -1041,12 +1041,12 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             // entries.
             if (isLoaded) return;
 
-            // A user without permission is warned and the tab is closed. The loading below still
-            // runs after that.
+            // A user without permission is warned and the tab is closed; nothing is loaded.
             if (!PermissionChecker.HasPermission(typeof(PostUpListView)))
             {
                 dialogService.ShowMessageDialog("هشدار", "شما به این بخش دسترسی ندارید");
                 eventAggregator.GetEvent<CloseActiveTabEvent>().Publish(nameof(PostUpListView));
+                return;
             }
 
 

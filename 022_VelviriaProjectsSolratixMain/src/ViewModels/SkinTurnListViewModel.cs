@@ -579,6 +579,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             {
                 dialogService.ShowMessageDialog("هشدار", "شما به این بخش دسترسی ندارید");
                 eventAggregator.GetEvent<CloseActiveTabEvent>().Publish(nameof(SkinTurnListView));
+                return;
             }
 
             Clinics.AddRange(await repo.GetClinics());

@@ -901,12 +901,13 @@ internal class SurgeryListViewModel : ViewModelBase, INavigationAware
             return;
         }
 
-        // When permission is missing, this shows the warning and asks for the tab to be closed,
-        // but loading still goes on below.
+        // When permission is missing, this shows the warning and asks for the tab to be closed;
+        // nothing is loaded.
         if (!PermissionChecker.HasPermission(typeof(SurgeryListView)))
         {
             dialogService.ShowMessageDialog("هشدار", "شما به این بخش دسترسی ندارید");
             eventAggregator.GetEvent<CloseActiveTabEvent>().Publish(nameof(SurgeryListView));
+            return;
         }
 
         Clinics.AddRange(await repo.GetClinics());

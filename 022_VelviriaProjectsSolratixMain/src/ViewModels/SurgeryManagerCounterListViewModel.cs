@@ -214,12 +214,12 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             // Loads the staff list once; later navigations to the same instance keep it.
             if (isLoaded) return;
             var managerPersonel = await repo.GetPersonel(ConstValues.User!.Id);
-            // A non-manager gets a warning and the tab is closed, but loading still goes on below
-            // and managerId is set.
+            // A non-manager gets a warning and the tab is closed; nothing is loaded.
             if (!managerPersonel.IsManager)
             {
                 dialogService.ShowMessageDialog("هشدار", "شما به این بخش دسترسی ندارید");
                 eventAggregator.GetEvent<CloseActiveTabEvent>().Publish("ManagerCounterListView");
+                return;
             }
             Personels.AddRange(await repo.GetPersonel());
             managerId = managerPersonel.Id;
