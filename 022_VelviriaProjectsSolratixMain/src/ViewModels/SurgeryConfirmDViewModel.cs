@@ -164,20 +164,22 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         }
 
         /// <summary>
-        /// Recomputes the money summary. With no receives it returns early and leaves the previous
-        /// totals untouched.
+        /// Recomputes the money summary. With no receives the received total is zero and the cost
+        /// is still computed.
         /// </summary>
         void SetAccountantValues()
         {
             if (surgery.Receives == null || !surgery.Receives.Any())
             {
-                return;
+                TotalReceives = 0;
             }
-
-            // Discounts reduce the received total instead of adding to it. Example: payments 500
-            // and 300 with a discount of 100 give 700.
-            TotalReceives = surgery.Receives.Where(a => a.Receive.ReceiveType != Models.Enums.Solratix.SurgeryReceiveTypes.Discount).Sum(a => a.Receive.Amount)
-                - surgery.Receives.Where(a => a.Receive.ReceiveType == Models.Enums.Solratix.SurgeryReceiveTypes.Discount).Sum(a => a.Receive.Amount);
+            else
+            {
+                // Discounts reduce the received total instead of adding to it. Example: payments 500
+                // and 300 with a discount of 100 give 700.
+                TotalReceives = surgery.Receives.Where(a => a.Receive.ReceiveType != Models.Enums.Solratix.SurgeryReceiveTypes.Discount).Sum(a => a.Receive.Amount)
+                    - surgery.Receives.Where(a => a.Receive.ReceiveType == Models.Enums.Solratix.SurgeryReceiveTypes.Discount).Sum(a => a.Receive.Amount);
+            }
             // Failed services are left out of the cost, so unchecking a service lowers the amount
             // owed.
             SurgeryCost = SurgeryServices.Where(a => a.SurgeryService.Status != Models.Enums.Solratix.SurgeryServiceStatus.Failed).Sum(a => a.SurgeryService.Price);
