@@ -415,6 +415,12 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// </summary>
         private void RemovePreTask(PreTaskDto preTask)
         {
+            if (!PermissionChecker.HasPermission(AkPermissions.EditCheckList))
+            {
+                dialogService.ShowMessageDialog("هشدار", "شما مجوز انجام این عملیات را ندارید");
+                return;
+            }
+
             if (preTask == null)
                 return;
 
@@ -517,9 +523,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                         pledgeReceive.Receive.Date = dt;
                         pledgeReceive.Receive.Amount = PreTaskAmount;
                         pledgeReceive.Receive.ReceiveType = PreTaskReceiveType.ReceiveType;
-                        // The receive's deposit time is built from the current moment plus the
-                        // entered time span.
-                        pledgeReceive.Receive.DepositDate = DateTime.Now.Add(PreTaskCardToCardTime.GetValueOrDefault());
+                        // The receive's deposit time is built from today's date plus the
+                        // entered time of day.
+                        pledgeReceive.Receive.DepositDate = DateTime.Today.Add(PreTaskCardToCardTime.GetValueOrDefault());
                         pledgeReceive.Receive.CardNumber = PreTaskCardNumber;
                         var r = await repo.UpdateSurgeryReceive(pledgeReceive.Receive);
                         pledgeReceive.Receive = r;
@@ -583,9 +589,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 };
                 var preTask = await repo.InsertPreSurgeryTask(task);
 
-                // The mirror receive is created when the pre-task's receive type is Pledge. Its
+                // The mirror receive is created when the pre-task's task type is Pledge. Its
                 // amount, card and dates are copied from the saved task.
-                if (preTask.ReceiveType == SurgeryReceiveTypes.Pledge)
+                if (preTask.TaskType == PreSurgeryTaskTypes.Pledge)
                 {
                     var receive = new AkSurgeryReceives
                     {
@@ -593,7 +599,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                         CardNumber = task.CardNumber,
                         CheckoutType = task.CheckoutType,
                         Date = task.PaymentDate.GetValueOrDefault(),
-                        DepositDate = DateTime.Now.Add(PreTaskCardToCardTime.GetValueOrDefault()),
+                        DepositDate = DateTime.Today.Add(PreTaskCardToCardTime.GetValueOrDefault()),
                         ReceiveType = SurgeryReceiveTypes.Pledge,
                         SurgeryId = task.SurgeryId,
                         UserId = ConstValues.User.Id
@@ -690,7 +696,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
             // Payment counts as complete when net paid is at least the sum of service prices. With
             // no services the sum is 0, so any non-negative net paid marks it complete.
-            surgery.Surgery.IsCompletePayment = paid >= surgery.Services.Sum(x => x.Price);
+            surgery.Surgery.IsCompletePayment = paid >= SurgeryServices.Sum(x => x.Price);
 
             surgery.Surgery = await repo.UpdateSurgery(surgery.Surgery);
         }
