@@ -223,6 +223,8 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                     // Removing an item raises a collection change, which spreads the remaining
                     // payments over the services again.
                     Receives.Remove(receive);
+                    if (isEditReceive && receive.Row == editedRow)
+                        isEditReceive = false;
                     Receives.Refresh();
                 }
             }
@@ -303,22 +305,23 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             }
             else
             {
-                // Row is one more than the current count. After a removal this can repeat an
-                // existing Row, and editing then matches the first item with that Row.
-                var item = new SurgeryReceiveDto() { Receive = receive, Row = Receives.Count + 1 };
+                // Row is one more than the highest current Row, so it does not repeat an
+                // existing Row after a removal.
+                var item = new SurgeryReceiveDto() { Receive = receive, Row = (Receives.Any() ? Receives.Max(a => a.Row) : 0) + 1 };
 
                 Receives.Add(item);
             }
 
             Receives.Refresh();
 
-            // The entry fields are cleared after every add or edit so the next entry starts empty.
+            // The entry fields are cleared after every add or edit so the next entry starts empty;
+            // the deposit time goes back to its default.
             // The date is reset only after an edit.
             ReceiveAmount = decimal.Zero;
             CheckoutType = null;
             ReceiveType = null;
             CardNumber = string.Empty;
-            DepositTime = string.Empty;
+            DepositTime = "08:00";
         }
 
         private void SetServicesSummaries(object obj)
