@@ -280,7 +280,7 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
         // FromDate is cleared first, and its change handler copies it into UntilDate, so both end
         // up null.
         FromDate = UntilDate = null;
-        TurnStatuses = null!;
+        SelectedStatuses.Clear();
         PatientFindItem = null;
         RefreshCommand.Execute();
         isLock = false;
@@ -328,7 +328,15 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
                 Enum.GetValues<SurgeryStatuses>().Select(a => (int)a).ToList(),
             PatientId = PatientFindItem?.PatientId,
         };
-        await GetResult();
+        try
+        {
+            await GetResult();
+        }
+        catch (Exception ex)
+        {
+            IsBusy = false;
+            dialogService.ShowMessageDialog("هشدار", ex.Message);
+        }
     }
 
     #endregion
@@ -377,7 +385,7 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
         IsBusy = true;
         var res = await repo.GetSurgeries(new TurnFindRequest
         {
-            ClinicName = request.ClinicName,
+            ClinicId = request.ClinicId,
             DoctorName = request.DoctorName,
             FromTime = request.FromTime,
             PatientId = request.PatientId,

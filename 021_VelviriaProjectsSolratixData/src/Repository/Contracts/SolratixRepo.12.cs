@@ -75,6 +75,7 @@ public partial class SolratixRepo : ISolratixRepo
         && (req.FromTime == null || s.Date >= req.FromTime)
         && (req.UntilTime == null || s.Date <= req.UntilTime)
         && (req.PatientId == null || s.PatientId == req.PatientId)
+        && (req.ClinicId == null || s.ClinicId == req.ClinicId)
         && (string.IsNullOrEmpty(req.Desc) || s.Desc.Contains(req.Desc))
         && (req.SurgeryStatus == null || s.Status == req.SurgeryStatus)
         && req.Statuses.Contains((int)s.Status));

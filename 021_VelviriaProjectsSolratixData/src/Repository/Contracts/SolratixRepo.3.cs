@@ -65,6 +65,7 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
         AND (@FromTime IS NULL OR s.Date >= @FromTime)
         AND (@UntilTime IS NULL OR s.Date <= @UntilTime)
         AND (@PatientId IS NULL OR s.PatientId = @PatientId)
+        AND (@ClinicId IS NULL OR s.ClinicId = @ClinicId)
         AND (@Desc IS NULL OR @Desc = '' OR s.[Desc] LIKE '%' + @Desc + '%')
         AND (@SurgeryStatus IS NULL OR s.Status = @SurgeryStatus)
         AND (s.Status IN @Statuses)
