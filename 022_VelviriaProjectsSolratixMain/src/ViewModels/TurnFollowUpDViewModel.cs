@@ -123,7 +123,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                     UserId = ConstValues.User.Id,
                     TurnStatus = AkTurnStatuses.None,
                     Subject = preTurn.Subject,
-                    Descs = preTurn.Descs,
+                    Descs = preTurn.Descs?.Select(x =>
+                      new AkTurnDescs()
+                      {
+                          Date = x.Date,
+                          Desc = x.Desc,
+                          UserId = x.UserId
+                      }).ToList(),
                     RefSurgeryId = preTurn?.RefSurgeryId
                 };
                 // The new appointment is inserted before the old one is updated. If UpdateTurn
