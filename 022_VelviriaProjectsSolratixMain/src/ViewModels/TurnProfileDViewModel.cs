@@ -313,8 +313,10 @@ internal class TurnProfileDViewModel: BindableBase, IDialogAware
             });
         }
 
-        // Descs holds at most the newly typed note. An empty box sends an empty list.
-        turn.Turn.Descs = descs;
+        // Descs holds at most the newly typed note. An empty box sends an empty list; an unchanged
+        // box keeps the stored notes.
+        if (TurnDesc != turn.AllDescs)
+            turn.Turn.Descs = descs;
         // The turn returned by the repository replaces the local one, so later saves build on it.
         turn.Turn = await repo.UpdateTurn(turn.Turn);
         // After saving, the box is reloaded from turn.AllDescs instead of keeping the typed text.
@@ -435,7 +437,7 @@ internal class TurnProfileDViewModel: BindableBase, IDialogAware
 
     private void RemoveService(SkinServiceDto service)
     {
-        if (TurnService == null)
+        if (service == null)
         {
             return;
         }
@@ -447,7 +449,7 @@ internal class TurnProfileDViewModel: BindableBase, IDialogAware
                 return;
             }
 
-            TurnServices.Remove(TurnService);
+            TurnServices.Remove(service);
         });
 
     }
