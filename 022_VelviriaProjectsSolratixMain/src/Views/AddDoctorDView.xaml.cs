@@ -26,7 +26,7 @@ namespace Velviria.Projects.Solratix.Main.Views
         {
             // Parsing uses the current culture. Only the time part is kept, so any date at 14:30
             // gives 14:30:00.
-            if (viewModel != null && DateTime.TryParse(e.NewValue.ToString(), out DateTime fromVal))
+            if (viewModel != null && DateTime.TryParse(e.NewValue?.ToString(), out DateTime fromVal))
             {
                 viewModel.From = fromVal.TimeOfDay;
             }
@@ -34,7 +34,7 @@ namespace Velviria.Projects.Solratix.Main.Views
 
         private void SfTimePicker_ValueChanged_1(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (viewModel != null && DateTime.TryParse(e.NewValue.ToString(), out DateTime untilVal))
+            if (viewModel != null && DateTime.TryParse(e.NewValue?.ToString(), out DateTime untilVal))
             {
                 viewModel.Until = untilVal.TimeOfDay;
             }
