@@ -34,14 +34,17 @@ namespace Velviria.Projects.Solratix.Main.Views
 			InitializeComponent();
 			viewModel = DataContext as SurgeryListViewModel;
 			viewModel.PropertyChanged += ViewModel_PropertyChanged;
-			viewModel.AllColumns = datagrid.Columns;
 			// The snapshot is taken before GetDefaultColumns clears the grid's columns, so later
 			// switches can still pick from the full set.
 			allCols = datagrid.Columns.ToImmutableList();
-			viewModel.ActiveColumns = datagrid.Columns;
+			Columns declaredCols = new();
+			foreach (var col in allCols)
+				declaredCols.Add(col);
+			viewModel.AllColumns = declaredCols;
 			datagrid.QueryRowHeight += Datagrid_QueryRowHeight;
 			// Starts in the default column set; the toggle's Unchecked handler returns to it.
 			GetDefaultColumns();
+			viewModel.ActiveColumns = datagrid.Columns;
 		}
 
 		private void Datagrid_QueryRowHeight(object sender, QueryRowHeightEventArgs e) {
