@@ -121,13 +121,14 @@ public partial class ArgonRepo : IArgonRepo
         .ToListAsync();
 
     /// <summary>
-    /// Skip and Take are applied before Count, so this returns the size of one page, not the total.
-    /// With 50 matching rows, Skip 40 and Take 20 give 10. The date range is not applied here.
+    /// Skip and Take are not applied, so this returns the total across all pages, not the size of one page.
+    /// With 50 matching rows, Skip 40 and Take 20 give 50. The date range is applied as in GetReceives.
     /// </summary>
     public int GetReceivesCount(FindRequest request) =>
-        context.ExReceives.Where(a => !a.IsDeleted && a.SaleMaliId == ConstValues.SaleMali.Id)
-            .Skip(request.Skip.GetValueOrDefault())
-            .Take(request.Take.GetValueOrDefault(int.MaxValue))
+        context.ExReceives.Where(a => !a.IsDeleted
+            && a.SaleMaliId == ConstValues.SaleMali.Id
+            && (!request.From.HasValue || a.Date.Date >= request.From.GetValueOrDefault().Date)
+            && (!request.Until.HasValue || a.Date.Date <= request.Until.GetValueOrDefault().Date))
             .Count();
 
     /// <summary>

@@ -103,8 +103,18 @@ public class ArgonListTests
         Assert.Equal([("11", 5_000_000m, "علی"), ("12", 7_000_000m, "سارا")], payment.Articles.Select(a => (a.PaymentArticle.PeygiriNum, a.PaymentArticle.Price, a.PaymentArticle.Person.Name)));
         Assert.Equal(2, receives.Count());
         Assert.Equal("علی", receives.First().Articles.Single().ReceiveArticle.Person.Name);
-        // The count ignores the date range and counts one page: three receipts, skip 1, take 5.
+        // The count is every receipt in the date range, whatever the page asked for.
         Assert.Equal(2, repo.GetReceivesCount(new FindRequest { From = day.Date, Until = day.Date, Skip = 1, Take = 5 }));
+    }
+
+    [Fact]
+    public void The_receipts_count_is_the_total_of_the_range_over_all_pages()
+    {
+        using var db = new ArgonDb();
+        foreach (var date in new[] { day, day, day, day.AddDays(3) })
+            db.Save(new ExReceives { Date = date, User = db.User, SaleMali = db.SaleMali });
+
+        Assert.Equal(3, db.Get<IArgonRepo>().GetReceivesCount(new FindRequest { From = day.Date, Until = day.Date, Skip = 2, Take = 2 }));
     }
 
     [Fact]
