@@ -143,8 +143,8 @@ namespace Velviria.Projects.Argon.Main.ViewModels
             // the next page loads.
             factors.Clear();
             res.ForEach(a =>
-                a.Articles.OrderBy(e => e.Article.Type));
-            res.ForEach(a => a.Doc.Children.OrderBy(e => e.Type));
+                a.Articles = a.Articles.OrderBy(e => e.Article.Type).ToList());
+            res.ForEach(a => a.Doc.Children = a.Doc.Children.OrderBy(e => e.Type).ToList());
             factors.AddRange(res);
             return factors;
         }
