@@ -61,12 +61,16 @@ namespace Velviria.Projects.Argon.Main.Views
             {
                 LoadInitData();
                 IEnumerable<BuyFactorDto> result = viewModel.GetBuyFactors(0, pager.PageSize);
-                // When the first page is empty, nothing is loaded and the pager is left where it
-                // was.
+                // When the first page is empty, it is still loaded so that no old rows remain
+                // displayed.
                 if (result.Any())
                 {
                     pager.LoadDynamicItems(0, result);
                     pager.MoveToFirstPage();
+                }
+                else
+                {
+                    pager.LoadDynamicItems(0, result);
                 }
             }
         }

@@ -41,6 +41,8 @@ namespace Velviria.Projects.Argon.Main.Views
                     pager.LoadDynamicItems(0, first);
                     pager.MoveToFirstPage();
                 }
+                else
+                    pager.LoadDynamicItems(0, first);
             }
         }
 
