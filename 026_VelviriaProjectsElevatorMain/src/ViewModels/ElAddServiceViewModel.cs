@@ -382,7 +382,7 @@ namespace Velviria.Projects.Elevator.Main.ViewModels
                 }).ToList();
 
                 var personIds = items.Select(a => a.Customer.Id).ToList();
-                var contractIds = personContractDates.Where(a => personIds.Contains(a.Key)).SelectMany(a => a.Value.Where(e => e.From <= Date && e.Until >= Date)).Select(a => a.ContractId).ToList();
+                var contractIds = personContractDates.Where(a => personIds.Contains(a.Key)).SelectMany(a => a.Value.Where(e => e.From <= editedService.Date && e.Until >= editedService.Date)).Select(a => a.ContractId).ToList();
                 // The latest earlier visits are looked up as of the edited service's own date, not
                 // the current value of Date.
                 var latestArticles = await service.GetLatestServiceArticles(personIds, editedService.Date);
