@@ -234,8 +234,10 @@ public class ElCustomerListViewModel : ViewModelBase, INavigationAware
 
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
-        // Appends to Groups on every navigation to this view.
-        Groups.AddRange(await this.service.GetPersonGroups());
+        // Reloads Groups on every navigation to this view.
+        var loadedGroups = await this.service.GetPersonGroups();
+        Groups.Clear();
+        Groups.AddRange(loadedGroups);
     }
 
     /// <summary>
