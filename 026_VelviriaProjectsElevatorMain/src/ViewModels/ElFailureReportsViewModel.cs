@@ -121,17 +121,18 @@ internal sealed class ElFailureReportsViewModel : ViewModelBase, INavigationAwar
 
     /// <summary>
     /// Runs on every navigation to this view, and IsNavigationTarget always returns true, so the
-    /// same instance is reused and Persons and Servicemen are appended to again without being
-    /// cleared.
+    /// same instance is reused; Persons and Servicemen are cleared and refilled each time.
     /// </summary>
     public async void OnNavigatedTo(NavigationContext navigationContext)
     {
         var persons = await this.service.GetPersons();
+        Persons.Clear();
         Persons.AddRange(persons.Select(a => new PersonDto { Person = a }));
 
         var servicemen = await this.service.GetSimpleServicemen();
         // A null servicemen result adds nothing instead of throwing; the persons result has no
         // such guard.
+        Servicemen.Clear();
         Servicemen.AddRange(servicemen?.Select(a => new ServicemanDto(a)) ?? Enumerable.Empty<ServicemanDto>());
     }
 

@@ -134,12 +134,13 @@ namespace Velviria.Projects.Elevator.Main.ViewModels
         }
 
         /// <summary>
-        /// Lookup lists are appended on each navigation to this instance, so visiting the view
-        /// again adds the servicemen and customers a second time. A null persons reply adds
-        /// nothing.
+        /// Lookup lists are cleared and refilled on each navigation to this instance. A null
+        /// persons reply adds nothing.
         /// </summary>
         public async void OnNavigatedTo( NavigationContext navigationContext )
         {
+            Servicemen.Clear();
+            Customers.Clear();
             Servicemen.AddRange( await service.GetSimpleServicemen() );
             Customers.AddRange( ( await service.GetPersons() )?.Select( a => new CustomerDto( a ) ) ?? Enumerable.Empty<CustomerDto>() );
         }
