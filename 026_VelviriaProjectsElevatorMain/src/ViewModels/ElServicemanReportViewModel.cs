@@ -67,12 +67,13 @@ namespace Velviria.Projects.Elevator.Main.ViewModels
         }
 
         /// <summary>
-        /// The servicemen list is appended to on every navigation to this instance, without being
-        /// cleared first.
+        /// The servicemen list is cleared and reloaded on every navigation to this instance.
         /// </summary>
         public async void OnNavigatedTo( NavigationContext navigationContext )
         {
-            Servicemen.AddRange( await elService.GetSimpleServicemen() );
+            var servicemen = await elService.GetSimpleServicemen();
+            Servicemen.Clear();
+            Servicemen.AddRange( servicemen );
         }
     }
 }
