@@ -66,6 +66,7 @@ namespace Velviria.Projects.Elevator.Main.ViewModels
             Servicemen.Add(new NumericDto<ElServiceman>(serviceman, Servicemen.Count + 1));
             // Clearing the selection means the same person cannot be submitted twice in a row
             // without picking again.
+            Persons.Remove(Person);
             Person = null;
         }
 
