@@ -473,9 +473,9 @@ namespace Velviria.Projects.Zalviro.Data.Service
             var customerDates = dbSerialsPairs.ToDictionary(a => persons[a.Key], a => a.Value);
 
             // Rows whose customer already has a factor on the row's date are skipped, and the rest
-            // are grouped per national code. An unreadable date becomes DateTime.MinValue and is
+            // are grouped per national code and date. An unreadable date becomes DateTime.MinValue and is
             // compared as such.
-            IEnumerable<List<ExcelFactorDto>> groups = excelItems.Where(a => !customerDates.ContainsKey((a.Person.NationalCode)) || !customerDates[a.Person.NationalCode].Contains(GetDateFromString(a.Date))).GroupBy(a => a.Person.NationalCode).Select(a => a.ToList()).ToList();
+            IEnumerable<List<ExcelFactorDto>> groups = excelItems.Where(a => !customerDates.ContainsKey((a.Person.NationalCode)) || !customerDates[a.Person.NationalCode].Contains(GetDateFromString(a.Date))).GroupBy(a => new { a.Person.NationalCode, Date = GetDateFromString(a.Date) }).Select(a => a.ToList()).ToList();
             foreach (var group in groups)
             {
                 // The group's first row supplies the person and the date for the whole group.

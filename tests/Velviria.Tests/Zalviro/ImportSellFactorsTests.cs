@@ -121,6 +121,19 @@ public sealed class ImportSellFactorsTests : IDisposable
     }
 
     [Fact]
+    public async Task A_customer_with_rows_on_two_days_gets_one_factor_per_day()
+    {
+        Sheet(
+            Row("1", "14030212", "0", "0012345678", "علی رضایی", "قطعه", "P-100", "تسمه", "2", "1627", "1000", "", "2000", "190", "2190"),
+            Row("2", "14030213", "0", "0012345678", "علی رضایی", "قطعه", "P-100", "تسمه", "1", "1627", "1000", "", "1000", "90", "1090"));
+
+        var factors = await Generate();
+
+        Assert.Equal([(new DateTime(2024, 5, 1), 2000m), (new DateTime(2024, 5, 2), 1000m)],
+            factors.OrderBy(a => a.Date).Select(a => (a.Date, a.Articles.Sum(x => x.TotalPrice))));
+    }
+
+    [Fact]
     public async Task Importing_the_same_sheet_again_adds_nothing_for_a_customer_who_already_has_a_factor_that_day()
     {
         Sheet(Row("1", "14030212", "0", "0012345678", "علی رضایی", "قطعه", "P-100", "تسمه", "2", "1627", "1000", "", "2000", "190", "2190"));
