@@ -147,6 +147,14 @@ namespace Velviria.Projects.Caldalin.Main.ViewModels
             // This uses the same group filter as Load, so the document lines cover the same
             // residents as the previewed total.
             var persons = caldalinPersons.Where(a => a.Person.FloatItem.ItemGroups.Any(x => x.FloatGroupId == FloatGroup.Id)).ToList();
+            TotalMeters = persons.Sum(x => x.Meter);
+            TotalPrice = TotalMeters * Price;
+            if (TotalMeters <= 0 || TotalPrice <= 0)
+            {
+                IsBusy = false;
+                dialogService.ShowMessageDialog("هشدار", "لطفا اطلاعات خواسته شده را وارد کنید");
+                return;
+            }
             // The document must be posted before the charge is built, because the charge stores
             // the posted document's Id.
             var doc = GenerateDoc(dt, persons);
