@@ -75,11 +75,13 @@ namespace Velviria.Projects.Caldalin.Main.ViewModels
         }
 
         /// <summary>
-        /// Each navigation to the view adds the saved charges fetched from the service to Charges.
+        /// Each navigation to the view replaces Charges with the saved charges fetched from the service.
         /// </summary>
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
-            Charges.AddRange(await caldalinService.GetCharges());
+            var charges = await caldalinService.GetCharges();
+            Charges.Clear();
+            Charges.AddRange(charges);
         }
     }
 }
