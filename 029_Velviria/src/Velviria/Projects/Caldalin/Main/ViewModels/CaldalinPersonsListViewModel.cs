@@ -38,11 +38,13 @@ namespace Velviria.Projects.Caldalin.Main.ViewModels
         }
 
         /// <summary>
-        /// Each navigation adds the service's persons to Persons.
+        /// Each navigation replaces the contents of Persons with the service's persons.
         /// </summary>
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
-            Persons.AddRange(await service.GetPersons());
+            var persons = await service.GetPersons();
+            Persons.Clear();
+            Persons.AddRange(persons);
         }
     }
 }
