@@ -440,9 +440,8 @@ namespace Velviria.Modules.Salary.Main.ViewModels
                 ? null
                 : Nationalities.FirstOrDefault(a => a.Value == personel.Nationality);
             EducationDesc = personel?.EducationDesc;
-            // First, not FirstOrDefault: a payroll record whose role is not in SalRoles throws
-            // here instead of showing an empty role.
-            SalRole = personel == null ? null : SalRoles.First(a => a.Role.Id == personel.SalRoleId);
+            // A payroll record whose role is not in SalRoles shows an empty role.
+            SalRole = personel == null ? null : SalRoles.FirstOrDefault(a => a.Role.Id == personel.SalRoleId);
             InsuranceMonths = personel?.InitialInsuranceMonths ?? 0;
             // The name is shown only when the WorkPlace navigation is loaded, but it is looked up
             // by WorkPlaceId. Submit matches on this name to find the workplace again.
@@ -459,7 +458,7 @@ namespace Velviria.Modules.Salary.Main.ViewModels
             InsuranceType = personel?.InsuranceType.HasValue != true
                 ? null
                 : InsuranceTypes.FirstOrDefault(a => a.Value == personel.InsuranceType);
-            UploadImageSubject = person.PhotoUrl?.Substring(person.PhotoUrl?.LastIndexOf('\\') ?? 1);
+            UploadImageSubject = person.PhotoUrl;
             Workshop = personel == null ? null : Workshops.FirstOrDefault(a => a.Workshop.Id == personel.WorkshopId);
             // A cost center is matched on both the float item ID and the group ID, because the
             // same item can appear under more than one group.
