@@ -258,15 +258,16 @@ namespace Velviria.Modules.Salary.ViewModels
             else
             {
                 DateTime? date = null;
-                // An unparseable or empty date string is swallowed here, so date stays null and
-                // the ruling is saved with no submission date. ValidateForm only rejects a null
-                // string, not a malformed one.
+                // An unparseable or empty date string shows a warning and stops the submit.
+                // ValidateForm only rejects a null string, not a malformed one.
                 try
                 {
                     date = PersianDateTime.Parse(RuznameSubmitDate).ToDateTime();
                 }
                 catch
                 {
+                    dialogService.ShowMessageDialog("هشدار", "لطفا اطلاعات مورد نظر را تکمیل کنید");
+                    return;
                 }
 
                 // PaymentMethod is dynamic and holds one of the anonymous items from

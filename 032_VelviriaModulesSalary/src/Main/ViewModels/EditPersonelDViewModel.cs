@@ -287,8 +287,8 @@ namespace Velviria.Modules.Salary.Main.ViewModels
                 return;
             }
 
-            // An empty or unparseable birth date is swallowed and saved as null, which clears any
-            // stored birth date instead of rejecting the input.
+            // An empty birth date is saved as null; an unparseable one shows a warning and stops
+            // the save.
             DateTime? birthday = null;
             try
             {
@@ -296,7 +296,11 @@ namespace Velviria.Modules.Salary.Main.ViewModels
             }
             catch
             {
-                // ignored
+                if (!string.IsNullOrWhiteSpace(BirthDate))
+                {
+                    dialogService.ShowMessageDialog("هشدار", "فرمت تاریخ تولد صحیح نمی باشد");
+                    return;
+                }
             }
 
             // The person object is changed in place before the save call, so these values stay on
