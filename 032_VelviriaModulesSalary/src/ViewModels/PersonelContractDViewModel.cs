@@ -543,7 +543,12 @@ namespace Velviria.Modules.Salary.ViewModels
             person = parameters.GetValue<FloatPersons>("person");
             // The dialog cannot work without a personnel record. Only the first record of the
             // person is used.
-            personel = person.Personels.FirstOrDefault() ?? throw new Exception("اطلاعات پرسنلی وارد نشده است");
+            personel = person.Personels.FirstOrDefault();
+            if (personel == null)
+            {
+                dialogService.ShowMessageDialog("هشدار", "اطلاعات پرسنلی وارد نشده است");
+                return;
+            }
             // Rulings and Shifts are filled before the contracts list. Editing a contract looks up
             // its ruling and shift in these two collections.
             Rulings.AddRange(await salaryService.GetRulings());
