@@ -191,7 +191,7 @@ internal class PersonelPaySlipDViewModel : BindableBase, IDialogAware
         set
         {
             SetProperty(ref workingDays, value);
-            SetSalaryValues(value, personelPaySlip.Contract.SalDef);
+            SetSalaryValues(value, paySlip?.SalDef ?? personelPaySlip.Contract.SalDef);
         }
     }
 
@@ -247,49 +247,49 @@ internal class PersonelPaySlipDViewModel : BindableBase, IDialogAware
     public decimal Sanavat
     {
         get { return sanavat; }
-        set { SetProperty(ref sanavat, value); }
+        set { SetProperty(ref sanavat, value); CalculateExtras(); }
     }
     public decimal ChildRight
     {
         get { return childRight; }
-        set { SetProperty(ref childRight, value); }
+        set { SetProperty(ref childRight, value); CalculateExtras(); }
     }
     public decimal Attraction
     {
         get { return attraction; }
-        set { SetProperty(ref attraction, value); }
+        set { SetProperty(ref attraction, value); CalculateExtras(); }
     }
     public decimal Bon
     {
         get { return bon; }
-        set { SetProperty(ref bon, value); }
+        set { SetProperty(ref bon, value); CalculateExtras(); }
     }
     public decimal Transportation
     {
         get { return transportation; }
-        set { SetProperty(ref transportation, value); }
+        set { SetProperty(ref transportation, value); CalculateExtras(); }
     }
     public decimal Grocery
     {
         get { return grocery; }
-        set { SetProperty(ref grocery, value); }
+        set { SetProperty(ref grocery, value); CalculateExtras(); }
     }
     public decimal SarparastiRight
     {
         get { return sarparastiRight; }
-        set { SetProperty(ref sarparastiRight, value); }
+        set { SetProperty(ref sarparastiRight, value); CalculateExtras(); }
     }
 
     public decimal Housing
     {
         get { return housing; }
-        set { SetProperty(ref housing, value); }
+        set { SetProperty(ref housing, value); CalculateExtras(); }
     }
 
     public decimal OtherAdvantages
     {
         get { return otherAdvantages; }
-        set { SetProperty(ref otherAdvantages, value); }
+        set { SetProperty(ref otherAdvantages, value); CalculateExtras(); }
     }
 
     public decimal Reward
@@ -427,6 +427,8 @@ internal class PersonelPaySlipDViewModel : BindableBase, IDialogAware
             paySlip.Reward = Reward;
             paySlip.ShortageHoursTicks = ShortageHours.Ticks;
             paySlip.WorkingDays = WorkingDays;
+            paySlip.TaxPercent = taxPercent;
+            paySlip.TaxTotal = PaySumTax;
         }
 
         // The service's return value replaces the field, so a second submit from the same dialog
