@@ -7,9 +7,9 @@ using Velviria.Modules.Exchequer.Data.Models.Dtos;
 
 namespace Velviria.Modules.Exchequer.Data.Repository;
 
-// The serials, lists and reports the service asks for that the other pieces lack: ExchequerRepository.2.cs
+// The serials, lists and reports the service asks for that the other pieces lack: ExchequerRepository.PaymentStatuses.cs
 // holds another schema's version of them and stays out of the build. The serials use the private
-// helpers of ExchequerRepository.3.cs.
+// helpers of ExchequerRepository.Writes.cs.
 public partial class ExchequerRepository
 {
     public async Task<int> GetLatestBankUId() => await GetBankUId();
