@@ -1,6 +1,0 @@
-namespace Velviria.Projects.Solratix.Data.Repository.Contracts
-{
-    public partial class SolratixRepo : ISolratixRepo
-    {
-    }
-}
