@@ -20,10 +20,10 @@ if (args is not null && args.Any())
 
     if (clientInfo is not null && invoices is not null)
     {
-        var dar = new Send(clientInfo.MemoryId, clientInfo.PrivateKey, invoices);
+        var sender = new Send(clientInfo.MemoryId, clientInfo.PrivateKey, invoices);
         // The JSON is URL-escaped before printing so the caller receives it as a single line to
         // unescape.
-        Console.WriteLine(Uri.EscapeDataString(JsonConvert.SerializeObject(await dar.RunAsync())));
+        Console.WriteLine(Uri.EscapeDataString(JsonConvert.SerializeObject(await sender.RunAsync())));
     }
 }
 else

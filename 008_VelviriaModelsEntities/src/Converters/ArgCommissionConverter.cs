@@ -27,9 +27,9 @@ namespace Velviria.Models.Entities.Converters
 
             if (obj["coin"] != null && obj["coin"]["name"] != null)
             {
-                var ret = obj["coin"]["name"].ToString();
+                var coinName = obj["coin"]["name"].ToString();
                 // A name that is not a valid coin leaves Coin unchanged instead of throwing.
-                if (Enum.TryParse(ret, out ArgonCoins simpleCoin))
+                if (Enum.TryParse(coinName, out ArgonCoins simpleCoin))
                 {
                     entity.Coin = simpleCoin;
                 }

@@ -25,7 +25,7 @@ public class ModuleRepository : IModuleRepository
     /// </summary>
     private IEnumerable<MainModuleMenus> updateMenuModuleIds(IEnumerable<MainModuleMenus> menus, int moduleId)
     {
-        List<MainModuleMenus> _temp = new();
+        List<MainModuleMenus> updatedMenus = new();
         foreach (var menu in menus)
         {
             if (menu.Children != null && menu.Children.Count > 0)
@@ -33,9 +33,9 @@ public class ModuleRepository : IModuleRepository
                 updateMenuModuleIds(menu.Children, moduleId);
             }
             menu.ModuleId = moduleId;
-            _temp.Add(menu);
+            updatedMenus.Add(menu);
         }
-        return _temp;
+        return updatedMenus;
     }
 
     public IEnumerable<MainModuleMenus> GetMenus()

@@ -31,9 +31,9 @@ public class SharedSalaryRepo : ISharedSalaryRepo
     {
         // Rows are loaded first so RemoveRange can track them; an unknown person gives an empty
         // list and the save changes nothing.
-        List<SalPersonels> personles = await context.Set<SalPersonels>().Where(a => a.FloatPersonId == personId).ToListAsync();
+        List<SalPersonels> personels = await context.Set<SalPersonels>().Where(a => a.FloatPersonId == personId).ToListAsync();
 
-        context.Set<SalPersonels>().RemoveRange(personles);
+        context.Set<SalPersonels>().RemoveRange(personels);
 
         await context.SaveChangesAsync();
 

@@ -59,13 +59,13 @@ namespace Velviria.Libs.Data.Shared.Services.Float
         /// Balance is debits minus credits: debits 500 and 120 with a credit of 200 give 420. A
         /// negative result means credits exceed debits.
         /// </summary>
-        decimal GetFloatItemRemain(List<FloatDocArticles> itemx)
+        decimal GetFloatItemRemain(List<FloatDocArticles> articles)
         {
             // Articles of any other nature are ignored, and an empty list yields zero.
             var amount = default(decimal);
-            amount += itemx.Where(a => a.DocArticle.Type == ArticleNature.Bedehkar)
+            amount += articles.Where(a => a.DocArticle.Type == ArticleNature.Bedehkar)
                              .Sum(a => a.DocArticle.Amount);
-            amount -= itemx.Where(a => a.DocArticle.Type == ArticleNature.Bestankar)
+            amount -= articles.Where(a => a.DocArticle.Type == ArticleNature.Bestankar)
                             .Sum(a => a.DocArticle.Amount);
             return amount;
         }

@@ -672,7 +672,7 @@ namespace Velviria.Libs.Data
             // be read, the exception ends seeding here.
             if (!context.SalRoles.Any())
             {
-                var uitems = new List<SalRoles>();
+                var salRoles = new List<SalRoles>();
                 using (var p = new ExcelPackage(new FileInfo(Path.Combine("Assets", "CodeMashaghel.xlsx"))))
                 {
                     var ws = p.Workbook.Worksheets[0];
@@ -712,7 +712,7 @@ namespace Velviria.Libs.Data
                             j = i;
                             if (item != null)
                             {
-                                uitems.Add(item);
+                                salRoles.Add(item);
                             }
                             item = new ();
                         }
@@ -721,12 +721,12 @@ namespace Velviria.Libs.Data
                     // lost without this final add.
                     if (item != null)
                     {
-                        uitems.Add(item);
+                        salRoles.Add(item);
                     }
                 }
                 // All roles are saved together, so a failure leaves the table empty and the seed
                 // runs again on the next start.
-                context.Set<SalRoles>().AddRange(uitems);
+                context.Set<SalRoles>().AddRange(salRoles);
                 context.SaveChanges();
             }
             #endregion SalRole
