@@ -19,9 +19,9 @@ public class SharedFloatRepository : ISharedFloatRepository
         this.context = context;
     }
 
-    public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons)
+    public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes floatType)
     {
-        return context.Set<FloatGroups>().Where(a => a.FloatType == persons).Include(a => a.GroupAccounts).AsSplitQuery().ToList();
+        return context.Set<FloatGroups>().Where(a => a.FloatType == floatType).Include(a => a.GroupAccounts).AsSplitQuery().ToList();
     }
 
     public IQueryable<FloatGroups> GetFloatGroups(FloatTypes floatType)

@@ -26,12 +26,12 @@ public class SharedProductionRepository : ISharedProductionRepository
     /// </summary>
     public int GetLatestProductionUId()
     {
-        var lastInvoice = context.PrProductions
+        var lastProduction = context.PrProductions
             .Where(a=>a.SaleMaliId == ConstValues.SaleMali.Id)
             .OrderByDescending(a => a.UId)
             .FirstOrDefault();
 
-        return lastInvoice == null ? 1 : lastInvoice.UId + 1;
+        return lastProduction == null ? 1 : lastProduction.UId + 1;
     }
 
     /// <summary>
@@ -70,20 +70,20 @@ public class SharedProductionRepository : ISharedProductionRepository
     /// Returns the same instances that were passed in, now holding any keys the database generated
     /// on save.
     /// </summary>
-    public async Task<IEnumerable<PrProduction>> InsertProductions(List<PrProduction> result)
+    public async Task<IEnumerable<PrProduction>> InsertProductions(List<PrProduction> productions)
     {
-        await context.PrProductions.AddRangeAsync(result);
+        await context.PrProductions.AddRangeAsync(productions);
         await context.SaveChangesAsync();
-        return result;
+        return productions;
     }
 
     /// <summary>
     /// Rows are removed outright instead of being flagged IsDeleted. Ids with no match are skipped,
     /// and an empty list removes nothing.
     /// </summary>
-    public async Task RemoveProductions(IEnumerable<int> enumerable)
+    public async Task RemoveProductions(IEnumerable<int> productionIds)
     {
-        var productions = await context.PrProductions.Where(a => enumerable.Contains(a.Id)).ToListAsync();
+        var productions = await context.PrProductions.Where(a => productionIds.Contains(a.Id)).ToListAsync();
 
         context.PrProductions.RemoveRange(productions);
         await context.SaveChangesAsync();

@@ -250,9 +250,9 @@ public class SharedAccountService : ISharedAccountService
         UpdateDoc(doc);
     }
 
-    public AccDocs? GetServiceDoc(int sellFactorId)
+    public AccDocs? GetServiceDoc(int serviceFactorId)
     {
-        return repo.GetDocFromReference(DocReferenceTypes.ServiceFactor, sellFactorId);
+        return repo.GetDocFromReference(DocReferenceTypes.ServiceFactor, serviceFactorId);
     }
 
     private async Task<ICollection<AccDocArticles>> ConvertServiceFactorArticlesToDocArticles(
@@ -427,7 +427,7 @@ public class SharedAccountService : ISharedAccountService
         AccAccounts warehouseAccount,
         IEnumerable<FloatDocArticles> floats)
     {
-        var sellArticles = warehouseFactor.WarehouseFactorArticles.ToList();
+        var warehouseArticles = warehouseFactor.WarehouseFactorArticles.ToList();
         var docArticles = new List<AccDocArticles>();
         var cats = tradeService.GetCats();
         var customerName = warehouseFactor?.Customer?.Name;
@@ -437,17 +437,17 @@ public class SharedAccountService : ISharedAccountService
             customerName = person?.Name;
         }
 
-        foreach (var sellArticle in sellArticles)
+        foreach (var warehouseArticle in warehouseArticles)
         {
             // The warehouse account is debited, and the product's category account is credited at
             // Price × Quantity. For example, 3 × 40 gives 120 on both sides.
             docArticles.Add(new AccDocArticles
             {
                 Account = warehouseAccount,
-                Amount = sellArticle.Price * sellArticle.Quantity,
+                Amount = warehouseArticle.Price * warehouseArticle.Quantity,
                 CreatedAt = DateTime.Now,
                 Desc =
-                    $"حواله انبار {sellArticle.Quantity} {sellArticle.Product.Name} به {customerName}",
+                    $"حواله انبار {warehouseArticle.Quantity} {warehouseArticle.Product.Name} به {customerName}",
                 Row = docArticles.Count + 1,
                 UserId = ConstValues.User.Id,
                 Type = ArticleNature.Debtor,
@@ -459,11 +459,11 @@ public class SharedAccountService : ISharedAccountService
             });
             docArticles.Add(new AccDocArticles
             {
-                AccountId = GetCatAccountId(sellArticle.Product.CatId),
-                Amount = sellArticle.Price * sellArticle.Quantity,
+                AccountId = GetCatAccountId(warehouseArticle.Product.CatId),
+                Amount = warehouseArticle.Price * warehouseArticle.Quantity,
                 CreatedAt = DateTime.Now,
                 Desc =
-                    $"حواله انبار  {sellArticle.Quantity} {sellArticle.Product.Name} به {customerName}",
+                    $"حواله انبار  {warehouseArticle.Quantity} {warehouseArticle.Product.Name} به {customerName}",
                 Row = docArticles.Count + 1,
                 UserId = ConstValues.User.Id,
                 Type = ArticleNature.Creditor
@@ -680,9 +680,9 @@ public class SharedAccountService : ISharedAccountService
 
     #region Buy
 
-    public AccDocs? GetBackOfBuyDoc(int factorUId)
+    public AccDocs? GetBackOfBuyDoc(int backOfBuyId)
     {
-        return repo.GetDocFromReference(DocReferenceTypes.BackfOfBuy, factorUId);
+        return repo.GetDocFromReference(DocReferenceTypes.BackfOfBuy, backOfBuyId);
     }
 
     public Response<AccDocs> RemoveBuyDoc(TrBuyFactors buyFactor)

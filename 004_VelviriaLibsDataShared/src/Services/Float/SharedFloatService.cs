@@ -33,9 +33,9 @@ namespace Velviria.Libs.Data.Shared.Services.Float
         {
             return await repo.GetFloatItemGroupDtos(floatType);
         }
-        public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons = FloatTypes.Person)
+        public IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes floatType = FloatTypes.Person)
         {
-            return repo.GetFloatGroupsWithAccounts(persons);
+            return repo.GetFloatGroupsWithAccounts(floatType);
         }
         /// <summary>
         /// Returns one entry per float item that has at least one article matching the request;

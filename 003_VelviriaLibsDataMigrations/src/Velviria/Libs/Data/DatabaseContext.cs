@@ -519,7 +519,7 @@ namespace Velviria.Libs.Data
             // Dependent types whose rows are owned by their parent rows, such as article lines,
             // junction rows and sub-items. Their required keys cascade in the loop below. Add a
             // type here only if deleting its parent should remove its rows as well.
-            var restrictEntityNames = new List<Type>()
+            var cascadeEntityTypes = new List<Type>()
             {
                 typeof(TrBuyFactorArticles),
                 typeof(TrBuyRequestResults),
@@ -598,7 +598,7 @@ namespace Velviria.Libs.Data
                 // mapped to a CLR class its Name is the full type name, so this compares against
                 // FullName and not Name. A type listed twice only matches twice and has no further
                 // effect.
-                if (restrictEntityNames.Any(a => a.FullName == relationship.DeclaringEntityType.Name))
+                if (cascadeEntityTypes.Any(a => a.FullName == relationship.DeclaringEntityType.Name))
                 {
                     relationship.DeleteBehavior = DeleteBehavior.Cascade;
                     // A cascade on an optional key is replaced at once, so only required keys of

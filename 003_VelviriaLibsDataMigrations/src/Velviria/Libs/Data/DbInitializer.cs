@@ -591,7 +591,7 @@ namespace Velviria.Libs.Data
                     // Index 0 is the first worksheet; other sheets are ignored.
                     var worksheet = package.Workbook.Worksheets[0];
                     var isHeader = true;
-                    var uid = 0;
+                    var cellIndex = 0;
                     var ostanUId = 0;
                     var cityUId = 0;
                     var ostanName = (string)null;
@@ -603,12 +603,12 @@ namespace Velviria.Libs.Data
                         // enumeration order, as province id, province name, city id and city name.
                         // If the enumeration leaves out a blank cell, every later field shifts by
                         // one column.
-                        if (isHeader && uid < 4)
+                        if (isHeader && cellIndex < 4)
                         {
-                            uid++;
-                            if (uid == 4)
+                            cellIndex++;
+                            if (cellIndex == 4)
                             {
-                                uid = 0;
+                                cellIndex = 0;
                                 isHeader=false;
                             }
                             continue;
@@ -616,7 +616,7 @@ namespace Velviria.Libs.Data
 
                         // The same counter that skipped the header now gives the position within
                         // the group of four; it wraps back to 0 after the city name.
-                        switch (uid)
+                        switch (cellIndex)
                         {
                             case 0:
                                 // int.Parse throws on empty or non-numeric text, which aborts the
@@ -633,8 +633,8 @@ namespace Velviria.Libs.Data
                                 input.Add(new { ostanUId = ostanUId, ostanName = ostanName, cityUId = cityUId, cityName = cityName });
                                 break;
                         }
-                        uid++;
-                        if (uid == 4) uid = 0;
+                        cellIndex++;
+                        if (cellIndex == 4) cellIndex = 0;
                     }
                 }
                 // Provinces are grouped by both id and name. If one id appears with two spellings,

@@ -6,7 +6,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Float.Contracts;
 
 public interface ISharedFloatRepository
 {
-    IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons);
+    IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes floatType);
     IQueryable<FloatGroups> GetFloatGroups(FloatTypes floatType);
     Task<IEnumerable<FloatDocArticles>> GetFloatRemains(FloatRequest req);
     Task<IEnumerable<FloatItemGroupDto>> GetFloatItemGroupDtos(FloatTypes? floatType = null);

@@ -8,8 +8,8 @@ public interface ISharedProductionRepository
     int GetLatestProductionUId();
     void InsertProductionsSync(List<PrProduction> productions);
     Task<ILookup<int, decimal>> GetProductionMojudis(AvgPriceRequest request);
-    Task<IEnumerable<PrProduction>> InsertProductions(List<PrProduction> result);
-    Task RemoveProductions(IEnumerable<int> enumerable);
+    Task<IEnumerable<PrProduction>> InsertProductions(List<PrProduction> productions);
+    Task RemoveProductions(IEnumerable<int> productionIds);
     Task<ILookup<int, decimal>> GetSimpleComponentMojudis(AvgPriceRequest request);
     IQueryable<PrProduction> GetProductionsQueryable(MojudiFindRequest request);
     IQueryable<PrProductionArticles> GetProductionArticlessQueryable(MojudiFindRequest request);

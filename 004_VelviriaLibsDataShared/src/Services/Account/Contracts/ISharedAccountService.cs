@@ -16,7 +16,7 @@ public interface ISharedAccountService
     Task<ListResponseBase<AccountDto>> GetRawAccountsWithParent(bool withCode = true);
     Task<IEnumerable<AccTankhah>> GetTankhahItems();
     void RemoveServiceSellDoc(TrServiceFactors serviceFactor);
-    AccDocs? GetServiceDoc(int sellFactorId);
+    AccDocs? GetServiceDoc(int serviceFactorId);
     AccDocs? GetWarehouseDoc(int warehouseFactorId);
     Task<Response<AccDocs>> UpdateWarehouseDoc(TrWarehouseFactors warehouseFactor, AccAccounts warehouseAccount, IEnumerable<FloatDocArticles> floats);
     Task<AccDocs> AddWarehouseFactorDoc(TrWarehouseFactors warehouseFactor, AccAccounts warehouseAccount, IEnumerable<FloatDocArticles> floats);
@@ -34,7 +34,7 @@ public interface ISharedAccountService
     AccDocs? GetSellDoc(int sellFactorId);
     AccDocs AddDoc(AccDocs doc);
     Task<IEnumerable<AccSelectedAccounts>> GetAllSelectedAccounts();
-    AccDocs? GetBackOfBuyDoc(int factorUId);
+    AccDocs? GetBackOfBuyDoc(int backOfBuyId);
     Response<AccDocs> RemoveBuyDoc(TrBuyFactors buyFactor);
     AccDocs? GetBuyDoc(int buyFactorId);
     Task<Response<AccDocs>> UpdateBuyDoc(TrBuyFactors buyFactor, AccAccounts buyAccount, IEnumerable<FloatDocArticles> floats);

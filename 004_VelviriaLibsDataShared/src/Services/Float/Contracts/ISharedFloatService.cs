@@ -10,7 +10,7 @@ public interface ISharedFloatService
     Task<FloatPersons> InsertPerson(FloatPersons person, int floatGroupId);
     FloatPersons GetSystemPerson();
     Task<IEnumerable<FloatItemGroupDto>> GetFloatItemGroups(FloatTypes floatType);
-    IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes persons = FloatTypes.Person);
+    IEnumerable<FloatGroups> GetFloatGroupsWithAccounts(FloatTypes floatType = FloatTypes.Person);
     Task<Dictionary<int, decimal>> GetFloatRemains(FloatRequest floatRequest);
     IQueryable<FloatItems> GetFloatItems(FloatTypes? floatType);
     IQueryable<FloatGroups> GetFloatGroups(FloatTypes floatType);
