@@ -75,8 +75,7 @@ public class SellFactorDto
             var totalAvarez = SellFactor.Articles?.Sum(a => a.Avarez);
             // Unlike the price totals, this stays null when the article list is null, so callers
             // must handle a missing value.
-            var data = totalTax + totalAvarez;
-            return data;
+            return totalTax + totalAvarez;
         }
     }
     public decimal? TotalDiscount
@@ -85,8 +84,7 @@ public class SellFactorDto
         {
             var totalDiscount = SellFactor.Articles?.Sum(a => a.Discount);
             var discount = SellFactor.Discount;
-            var data = totalDiscount + discount;
-            return data;
+            return totalDiscount + discount;
         }
     }
 

@@ -1083,12 +1083,10 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
         permissions.AddRange(ProductionPermissions.Where(a => a.IsSelected).Select(a => a.Permission));
         permissions.AddRange(ExchequerPermissions.Where(a => a.IsSelected).Select(a => a.Permission));
 
-        var a = permissions.Select(a => new MainRolePermissions()
+        return permissions.Select(a => new MainRolePermissions()
         {
             Permission = a
         }).ToList();
-
-        return a;
     }
 
     private void SetPermissionCategories(IEnumerable<PermissionDto> permissions)

@@ -55,10 +55,9 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
             // All item groups are read once and split by group in memory. Items that are deleted
             // are left out of every group.
             var allGroupItems = await this.context.Set<Velviria.Models.Entities.FloatItemGroups>().Include(a => a.FloatItem).Where(a => !a.FloatItem.IsDeleted).ToListAsync();
-            var groupItems = allGroupItems;
             // This replaces each group's ItemGroups with the filtered list. Group accounts that
             // share a group get the same items.
-            groupAccounts.ForEach(a => a.FloatGroup.ItemGroups = groupItems.Where(x => x.FloatGroupId == a.FloatGroupId).ToList());
+            groupAccounts.ForEach(a => a.FloatGroup.ItemGroups = allGroupItems.Where(x => x.FloatGroupId == a.FloatGroupId).ToList());
             return groupAccounts;
         }
 
@@ -67,7 +66,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
             // Merged vouchers are hidden, since their articles appear under the voucher built from
             // the merge. For those built from a merge, the articles come from MergingArticles
             // instead of Children, so both collections are loaded.
-            var result = await this.context.AccDocs
+            return await this.context.AccDocs
             .Where(a => (a.MergingDocId == null || a.MergingDocId == 0)
             && a.SaleMaliId == ConstValues.SaleMali.Id
             && !a.IsDeleted
@@ -100,7 +99,6 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
                                                                                 : a.Children.Select(x => new DocArticleDto() { Article = x }).ToList() })
             .AsSplitQuery()
             .ToListAsync();
-            return result;
         }
 
         public async Task<List<AccountDto>> GetRawAccountsWithParent(bool withCode = true)
@@ -143,8 +141,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
 
         public async Task<IEnumerable<FloatGroupAccounts>> GetFloatGroupAccounts()
         {
-            var result = await  context.FloatGroupAccounts.Include(a => a.FloatGroup).Where(a => !a.FloatGroup.IsDeleted).ToListAsync();
-            return result;
+            return await  context.FloatGroupAccounts.Include(a => a.FloatGroup).Where(a => !a.FloatGroup.IsDeleted).ToListAsync();
         }
 
         /// <summary>
@@ -215,7 +212,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
         {
             // Only articles of vouchers whose date falls within From and Until are returned. A
             // null bound becomes the default date.
-            var result = await context.Set<AccDocArticles>().Where(a => a.Doc.DocDate.Date >= req.From.GetValueOrDefault().Date
+            return await context.Set<AccDocArticles>().Where(a => a.Doc.DocDate.Date >= req.From.GetValueOrDefault().Date
             && a.Doc.DocDate.Date <= req.Until.GetValueOrDefault().Date 
             && (req.PersonGroupId == null || a.FloatDocArticles.Any(x => x.FloatGroupId == req.PersonGroupId)))
             .AsNoTracking()
@@ -223,15 +220,13 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
             .Include(a => a.Doc)
             .AsSplitQuery()
             .ToListAsync();
-            return result;
         }
 
         public AccAccounts? GetSelectedAccount(SelectedAccountTypes accountType)
         {
             // When several rows share the type, the first one the database returns is used.
             // Returns null when none is set.
-            var account = context.AccSelectedAccounts.Include(a => a.Account).Where(a => a.SelectedAccountType == accountType).FirstOrDefault()?.Account;
-            return account;
+            return context.AccSelectedAccounts.Include(a => a.Account).Where(a => a.SelectedAccountType == accountType).FirstOrDefault()?.Account;
         }
 
         public async Task<IEnumerable<AccSelectedAccounts>> GetSelectedAccounts()
@@ -301,7 +296,7 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
             }
             // The voucher comes with its articles and their person links, so callers can read or
             // change them without another load.
-            var result = context.AccDocReferences
+            return context.AccDocReferences
                 .Include(a => a.Doc)
                 .ThenInclude(a => a.Children)
                 .ThenInclude(a => a.FloatDocArticles)
@@ -317,7 +312,6 @@ namespace Velviria.Libs.Data.Shared.Repositories.Account
                 && (serviceFactorId == null || a.ServiceFactorId == serviceFactorId))
                 .Select(a => a.Doc)
                 .FirstOrDefault();
-            return result;
         }
 
         public async Task<Velviria.Models.Entities.FloatItems?> GetPerson(int customerId)

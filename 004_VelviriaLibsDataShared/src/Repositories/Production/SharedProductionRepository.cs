@@ -61,9 +61,7 @@ public class SharedProductionRepository : ISharedProductionRepository
         
         // A product can have many records, so each key holds all its quantities for the caller to
         // add up. Reading a product with no records gives an empty sequence, not an error.
-        var material = list.ToLookup(a => a.ProductId,a => a.Quantity);
-
-        return material;
+        return list.ToLookup(a => a.ProductId,a => a.Quantity);
     }
 
     /// <summary>
@@ -104,9 +102,8 @@ public class SharedProductionRepository : ISharedProductionRepository
                  (request.WarehouseId == null || a.WarehouseId == request.WarehouseId)  )
             .Select(a => new {a.ComponentId, a.Quantity})).ToListAsync();
         
-        var material = list.ToLookup(a => a.ComponentId,a => a.Quantity);
-
-        return material;    }
+        return list.ToLookup(a => a.ComponentId,a => a.Quantity);
+    }
 
     /// <summary>
     /// This stays a query and runs only when enumerated, so callers can add filters or projections

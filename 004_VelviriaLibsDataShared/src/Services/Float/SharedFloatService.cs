@@ -47,8 +47,7 @@ namespace Velviria.Libs.Data.Shared.Services.Float
             var floatDocArticles = await repo.GetFloatRemains(floatRequest);
             // Grouping by FloatItemId keeps each item's articles together, so every balance is
             // computed over that item alone.
-            Dictionary<int, decimal> grouped = floatDocArticles.GroupBy(a => a.FloatItemId).ToDictionary(a => a.Key, a => GetFloatItemRemain(a.ToList()));
-            return grouped;
+            return floatDocArticles.GroupBy(a => a.FloatItemId).ToDictionary(a => a.Key, a => GetFloatItemRemain(a.ToList()));
         }
         public IQueryable<FloatItems> GetFloatItems(FloatTypes? floatType)
         {

@@ -98,8 +98,7 @@ namespace Velviria.Libs.Data.Shared.Services.Trade
 
             // A product appearing in several sources is merged here, so the dictionary has one net
             // quantity per product.
-            var reee = allItems.GroupBy(a => a.productId).ToDictionary(g => g.Key, v => v.Sum(x => x.quantity));
-            return reee;
+            return allItems.GroupBy(a => a.productId).ToDictionary(g => g.Key, v => v.Sum(x => x.quantity));
         }
 
         public async Task<IEnumerable<ProductAvgPriceDto>> GetAvgArticles(AvgPriceRequest req)

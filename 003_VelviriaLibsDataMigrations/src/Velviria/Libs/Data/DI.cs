@@ -33,9 +33,7 @@ namespace Velviria.Libs.Data
             // the application's lifetime.
             services.AddSingleton(provider =>
             {
-                DapperConnection dbConnection = new DapperConnection(connectionString);
-
-                return dbConnection;
+                return new DapperConnection(connectionString);
             });
 
             services.AddSingleton<DbInitializer>();

@@ -474,8 +474,7 @@ namespace Velviria.Libs.Data
                     ((EntityDef)entry.Entity).CreatedAt = DateTime.Now;
                 }
             }
-            var result = base.SaveChanges();
-            return result;
+            return base.SaveChanges();
         }
 
         /// <summary>
@@ -501,8 +500,7 @@ namespace Velviria.Libs.Data
             }
             // The task is returned directly without await, so an exception from the save surfaces
             // to the caller when it awaits the task.
-            var val = base.SaveChangesAsync(cancellationToken);
-            return val;
+            return base.SaveChangesAsync(cancellationToken);
         }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
