@@ -175,7 +175,7 @@ public partial class ExchequerRepository : IExchequerRepository
 
         // Debits are summed per SpecID and groups whose total is zero or less are dropped; date,
         // description and codes come from the first row of each group.
-        var tmp1 = await query.GroupBy(b => b.SpecID).Where(a => a.Sum(b => b.Debtor) > 0).Select(a => new
+        var debitGroups = await query.GroupBy(b => b.SpecID).Where(a => a.Sum(b => b.Debtor) > 0).Select(a => new
         {
             SpecID = $"{a.Key}",
             a.First().GMDate,
@@ -187,13 +187,13 @@ public partial class ExchequerRepository : IExchequerRepository
             Amount = a.Sum(b => b.Debtor),
         }).ToArrayAsync();
 
-        var tmp2 = await context.NewSpecCodesLevel5
+        var newSpecCodes = await context.NewSpecCodesLevel5
             .Where(a => a.SaleMaliYearId == ConstValues.CurrentsaleMaliYearId).ToArrayAsync();
 
         // Left join: when no level 5 code matches, a is null, and the values read from it below
         // fall back to defaults.
-        var list = (from v in tmp1
-                    join na in tmp2 on v.NSpecCodesId equals na.Id
+        var list = (from v in debitGroups
+                    join na in newSpecCodes on v.NSpecCodesId equals na.Id
                     join a in context.SpecCodesLevel5.Where(a => a.SaleMaliYearId == ConstValues.CurrentsaleMaliYearId)
                         on na.SpecCodesLevel5!.Id equals a.Id into temp
                     from a in temp.DefaultIfEmpty()
@@ -213,7 +213,7 @@ public partial class ExchequerRepository : IExchequerRepository
                         Debtor = v.Amount,
                         IsExpense = true
                     }).OrderBy(a => a.Show_Level5);
-        var tmpList = list.ToList();
+        var expenses = list.ToList();
 
         query = context.LedGLTr.Where(a =>
             a.SaleMaliId == ConstValues.SaleMali.Id &&
@@ -248,7 +248,7 @@ public partial class ExchequerRepository : IExchequerRepository
             var frId = fr.Id[..^3];
             // Find returns the first match only, so one expense row absorbs at most the first
             // credit that reaches it; later credits with the same prefix overwrite it again.
-            var fr1 = tmpList.Find(a => a.Id.StartsWith(frId));
+            var fr1 = expenses.Find(a => a.Id.StartsWith(frId));
             if (fr1 is not null)
             {
                 list2.Remove(fr);
@@ -265,7 +265,7 @@ public partial class ExchequerRepository : IExchequerRepository
         }
         // Result is the expense rows first, sorted by Show_Level5, then the unmatched credits in
         // date order.
-        var FindExpensesresult = tmpList.Concat(list2);
+        var FindExpensesresult = expenses.Concat(list2);
         return FindExpensesresult.ToList();
     }
     #endregion ========== Private Methods  ===================================================
