@@ -265,8 +265,7 @@ public partial class ExchequerRepository : IExchequerRepository
         }
         // Result is the expense rows first, sorted by Show_Level5, then the unmatched credits in
         // date order.
-        var FindExpensesresult = expenses.Concat(list2);
-        return FindExpensesresult.ToList();
+        return expenses.Concat(list2).ToList();
     }
     #endregion ========== Private Methods  ===================================================
 }

@@ -26,10 +26,8 @@ namespace Velviria.Modules.Exchequer.Data.Repository
 
             // Grouping runs in memory after ToListAsync; each key is a PersonId and each value the
             // total Price of that person's articles.
-            var articleList = workingArticles.GroupBy(a => a.PersonId)
+            return workingArticles.GroupBy(a => a.PersonId)
                 .ToDictionary(a => a.Key, a => a.Sum(x => x.Price));
-
-            return articleList;
         } 
         #endregion
 
