@@ -69,7 +69,7 @@ namespace Velviria.Modules.Exchequer.Data.Service
 			{
 				Cat = DocCats.Exchequer,
 				Children = articles,
-				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, ((ExCheques)newChequeStatus.Cheque).IsOurs) : newChequeStatus.Desc,
+				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, newChequeStatus.Cheque.IsOurs) : newChequeStatus.Desc,
 				DocDate = isFP ? ConstValues.SaleMali.From!.GetValueOrDefault() : newChequeStatus.Date,
 				DocReferences = new List<AccDocReferences>
 				{
@@ -211,8 +211,8 @@ namespace Velviria.Modules.Exchequer.Data.Service
 			var doc1 = new AccDocArticles
 			{
 				AccountId = accountId,
-				Amount = ((ExCheques)newChequeStatus.Cheque).Price,
-				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, ((ExCheques)newChequeStatus.Cheque).IsOurs) : newChequeStatus.Desc,
+				Amount = newChequeStatus.Cheque.Price,
+				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, newChequeStatus.Cheque.IsOurs) : newChequeStatus.Desc,
 				FloatDocArticles = noFloats ? null : floats,
 				Row = 1,
 				Type = ArticleNature.Debtor,
@@ -222,8 +222,8 @@ namespace Velviria.Modules.Exchequer.Data.Service
 			var doc2 = new AccDocArticles
 			{
 				AccountId = preAccountId,
-				Amount = ((ExCheques)newChequeStatus.Cheque).Price,
-				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, ((ExCheques)newChequeStatus.Cheque).IsOurs) : newChequeStatus.Desc,
+				Amount = newChequeStatus.Cheque.Price,
+				Desc = string.IsNullOrEmpty(newChequeStatus.Desc) ? GetStatusDesc(newChequeStatus, newChequeStatus.Cheque.IsOurs) : newChequeStatus.Desc,
 				Row = 2,
 				Type = ArticleNature.Walfare,
 				UserId = ConstValues.User.Id,
@@ -746,7 +746,7 @@ namespace Velviria.Modules.Exchequer.Data.Service
 				}
 			}
 			
-			accountService.RemoveReceiveDoc((int)receive.Id!);
+			accountService.RemoveReceiveDoc(receive.Id);
 			receive.IsDeleted = true;
 			await exchequerRepository.UpdateReceive(new ReceiveDto
 			{
@@ -779,7 +779,7 @@ namespace Velviria.Modules.Exchequer.Data.Service
 			{
 				await RemoveCheque(item);
 			}
-			accountService.RemovePaymentDoc((int)payment.Id!);
+			accountService.RemovePaymentDoc(payment.Id);
 			payment.IsDeleted = true;
 			await exchequerRepository.UpdatePayment(payment);
 		}
