@@ -702,7 +702,7 @@ namespace Velviria.Modules.Exchequer.Data.Service
 			}
 			await AddChequeStatuses(chequeStatuses);
 
-			var chequeStatuses1 = new List<ExChequeStatuses>();
+			var spentStatuses = new List<ExChequeStatuses>();
 			// Received cheques passed on in a payment get a Spent status with no voucher of its
 			// own. The row number is one past the number of loaded statuses, so ChequeStatuses
 			// must be loaded.
@@ -720,9 +720,9 @@ namespace Velviria.Modules.Exchequer.Data.Service
 					UserId = ConstValues.User.Id,
 					AccountId = item.ToAccountId
 				};
-				chequeStatuses1.Add(chequeStatus);
+				spentStatuses.Add(chequeStatus);
 			}
-			await exchequerRepository.AddChequeStatuses(chequeStatuses1);
+			await exchequerRepository.AddChequeStatuses(spentStatuses);
 
 			return payment;
 		}
@@ -830,17 +830,17 @@ namespace Velviria.Modules.Exchequer.Data.Service
 		public async Task RemoveLatestChequeStatuses(List<int> chequeIds)
 		{
 			var latestStatuses = await exchequerRepository.GetLatestChequesStatuses(chequeIds);
-			var lastIndex = new List<ExChequeStatuses>();
+			var spentStatuses = new List<ExChequeStatuses>();
 			foreach (var item in latestStatuses)
 			{
 				if (item is not null && item.ChequeStatus == ChequeStatuses.Spent)
 				{
-					lastIndex.Add(item);
+					spentStatuses.Add(item);
 				}
 			}
-			if (!lastIndex.Any())
+			if (!spentStatuses.Any())
 				return;
-			await exchequerRepository.RemoveChequesStatuses(lastIndex);
+			await exchequerRepository.RemoveChequesStatuses(spentStatuses);
 		}
 
 		public async Task<IEnumerable<ChequeDto>> GetCheques(ChequeStatuses status)
