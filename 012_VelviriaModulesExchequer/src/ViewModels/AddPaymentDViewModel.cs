@@ -787,8 +787,8 @@ namespace Velviria.Modules.Exchequer.ViewModels
         {
             // Only leaf accounts, those with no children, can be picked. They are sorted by
             // account code.
-            var test = (await accountService.GetRawAccountsWithParent(true)).Result;
-            Accounts.AddRange(test.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
+            var accounts = (await accountService.GetRawAccountsWithParent(true)).Result;
+            Accounts.AddRange(accounts.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
             Banks.AddRange(await exService.GetBanks());
             var allSelectedAccounts = await accountService.GetAllSelectedAccounts();
             // Numbers from the service and the caller's pending numbers together form the
