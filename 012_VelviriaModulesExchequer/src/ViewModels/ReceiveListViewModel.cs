@@ -190,7 +190,7 @@ namespace Velviria.Modules.Exchequer.ViewModels
                     BankName = GetBankName(a),
                     ChequeNumber = a.ReceiveArticle.ReceiveType == ReceiveTypes.Cheaque ? a.ReceiveArticle.Cheque.Number : "",
                     ChequePrice = a.ReceiveArticle.Price.ToString(),
-                    ReceiveType = (string)a.ReceiveType,
+                    ReceiveType = a.ReceiveType,
                     Description = $"{a.Babat} {a.ReceiveArticle.ReasonUId}",
                     ChqueDate = a.ChqueDate
                 }));
