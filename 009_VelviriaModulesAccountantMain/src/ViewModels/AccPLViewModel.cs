@@ -67,14 +67,14 @@ internal class AccPLViewModel : ViewModelBase, INavigationAware
         string path = "Reports/PLReport.mrt";
         StiReport report = new();
         report.Load(path);
-        ((StiExpression)report.Dictionary.Variables["Date"]).Value = ((object)PersianDateTime.Now).ToString();
-        ((StiExpression)report.Dictionary.Variables["User"]).Value = (object)ConstValues.User.Name;
-        ((StiExpression)report.Dictionary.Variables["FromDate"]).Value = (object)From.GetValueOrDefault().ConvertMiladiToShamsi();
-        ((StiExpression)report.Dictionary.Variables["UntilDate"]).Value = (object)Until.GetValueOrDefault().ConvertMiladiToShamsi();
-        ((StiExpression)report.Dictionary.Variables["FinalRemain"]).Value = (object)ResultAccounts.Last().FinalRemain;
+        ((StiExpression)report.Dictionary.Variables["Date"]).Value = PersianDateTime.Now.ToString();
+        ((StiExpression)report.Dictionary.Variables["User"]).Value = ConstValues.User.Name;
+        ((StiExpression)report.Dictionary.Variables["FromDate"]).Value = From.GetValueOrDefault().ConvertMiladiToShamsi();
+        ((StiExpression)report.Dictionary.Variables["UntilDate"]).Value = Until.GetValueOrDefault().ConvertMiladiToShamsi();
+        ((StiExpression)report.Dictionary.Variables["FinalRemain"]).Value = ResultAccounts.Last().FinalRemain;
         // The report file binds its data band to the name Items and these property names, so
         // renaming either breaks the layout.
-        report.RegBusinessObject("Items", (object)ResultAccounts.Select(a => new { Desc = a.Account.Desc, TotalBedAmount = a.TotalBedAmount, TotalBesAmount = a.TotalBesAmount, SubtractBedAmount = a.SubtractBedAmount, SubtractBesAmount = a.SubtractBesAmount, FinalRemain = a.FinalRemain }));
+        report.RegBusinessObject("Items", ResultAccounts.Select(a => new { Desc = a.Account.Desc, TotalBedAmount = a.TotalBedAmount, TotalBesAmount = a.TotalBesAmount, SubtractBedAmount = a.SubtractBedAmount, SubtractBesAmount = a.SubtractBesAmount, FinalRemain = a.FinalRemain }));
         report.ShowWithWpf();
     }
         

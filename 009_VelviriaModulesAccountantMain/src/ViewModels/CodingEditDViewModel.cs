@@ -164,7 +164,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 };
                 // The id returned by the insert is needed before moving the parent's entries to
                 // this account.
-                account.Id = (int)accountRepository.InsertAccount(account);
+                account.Id = accountRepository.InsertAccount(account);
                 if (parentContainsDocrticles)
                 {
                     // Runs after the insert so the entries have an existing account to move to.

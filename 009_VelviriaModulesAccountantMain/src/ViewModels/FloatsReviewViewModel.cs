@@ -980,7 +980,7 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
         Proviences.AddRange(await userService.GetAllProviences());
         // When coming from the account review screen, a group report opens for all groups of the
         // passed float type and account.
-        if ((bool)navigationContext.Parameters.ContainsKey("requestFrom") && navigationContext.Parameters["requestFrom"].ToString() == "AccReview")
+        if (navigationContext.Parameters.ContainsKey("requestFrom") && navigationContext.Parameters["requestFrom"].ToString() == "AccReview")
         {
             AllCodings = false;
             IsFloatBased = false;
