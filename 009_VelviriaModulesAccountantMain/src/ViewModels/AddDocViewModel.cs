@@ -988,26 +988,26 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             var mydoc = new List<DocDto>();
             mydoc.Add(new DocDto { Doc = doc, Articles = doc.Children.Select(a => new DocArticleDto { Article = a }).ToList() });
             var path = "Reports/DocReport.mrt";
-            var StiRenderArchiveFile = new StiReport();
+            var report = new StiReport();
             // The template path is relative, so it is resolved against the process working
             // directory.
-            StiRenderArchiveFile.Load(path);
-            StiRenderArchiveFile.Dictionary.Variables["DocUId"].Value = doc.UId.ToString();
-            StiRenderArchiveFile.Dictionary.Variables["DocDesc"].Value = doc.Desc;
+            report.Load(path);
+            report.Dictionary.Variables["DocUId"].Value = doc.UId.ToString();
+            report.Dictionary.Variables["DocDesc"].Value = doc.Desc;
             // The date is printed in the Persian (Shamsi) calendar.
-            StiRenderArchiveFile.Dictionary.Variables["DocDate"].Value = doc.DocDate.ConvertMiladiToShamsi().ToString();
-            StiRenderArchiveFile.Dictionary.Variables["FirstSignature"].Value =
+            report.Dictionary.Variables["DocDate"].Value = doc.DocDate.ConvertMiladiToShamsi().ToString();
+            report.Dictionary.Variables["FirstSignature"].Value =
                 ConstValues.Settings.FirstOrDefault(a => a.Key is "DocFirstSignature")?.StringValue;
 
-            StiRenderArchiveFile.Dictionary.Variables["SecondSignature"].Value =
+            report.Dictionary.Variables["SecondSignature"].Value =
                     ConstValues.Settings.FirstOrDefault(a => a.Key is "DocSecondSignature")?.StringValue;
 
-            StiRenderArchiveFile.Dictionary.Variables["ThirdSignature"].Value =
+            report.Dictionary.Variables["ThirdSignature"].Value =
                     ConstValues.Settings.FirstOrDefault(a => a.Key is "DocThirdSignature")?.StringValue;
 
             // The amount in words is the total of the debit lines; on a balanced voucher this
             // equals the credit total.
-            StiRenderArchiveFile.Dictionary.Variables["TotalPricePersian"].Value = HumanReadableInteger.NumberToText(
+            report.Dictionary.Variables["TotalPricePersian"].Value = HumanReadableInteger.NumberToText(
                 doc.Children.Where(a => a.Type == ArticleNature.Bed).Sum(a => a.Amount),
                 Language.Persian);
 
@@ -1085,9 +1085,9 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                     item.Type == ArticleNature.Bed ? 0 : item.Amount, item.Desc, floats));
             }
 
-            StiRenderArchiveFile.RegBusinessObject("Items", bigItems);
+            report.RegBusinessObject("Items", bigItems);
 
-            StiRenderArchiveFile.ShowWithWpf();
+            report.ShowWithWpf();
         }
 
         /// <summary>
