@@ -1016,33 +1016,33 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
             // Lines are printed in groups based on their account nature. Lines with Definition and
             // KolLevel accounts are grouped under their parent account, and GroupLevel lines are
             // listed on their own at the end.
-            var defLevelBeds = doc.Children.Where(a => a.Account.Nature == AccountNatures.Definition).OrderBy(a => a.Type).ToList();
-            var defLevelBess = doc.Children.Where(a => a.Account.Nature == AccountNatures.KolLevel).OrderBy(a => a.Type).ToList();
+            var definitionLines = doc.Children.Where(a => a.Account.Nature == AccountNatures.Definition).OrderBy(a => a.Type).ToList();
+            var kolLevelLines = doc.Children.Where(a => a.Account.Nature == AccountNatures.KolLevel).OrderBy(a => a.Type).ToList();
 
-            var definitionLevelAccounts = defLevelBeds.DistinctBy(a => a.Account.ParentId).Select(a => a.Account.Parent).OrderBy(a => a.Code).ToList();
-            var definitionLevelAccountsBess = defLevelBess.DistinctBy(a => a.Account.ParentId).Select(a => a.Account.Parent).OrderBy(a => a.Code).ToList();
+            var definitionLevelAccounts = definitionLines.DistinctBy(a => a.Account.ParentId).Select(a => a.Account.Parent).OrderBy(a => a.Code).ToList();
+            var kolLevelAccounts = kolLevelLines.DistinctBy(a => a.Account.ParentId).Select(a => a.Account.Parent).OrderBy(a => a.Code).ToList();
 
             foreach (var acc in definitionLevelAccounts)
             {
                 // For each parent, a header row carries the debit total and each line under it
                 // shows its amount in the Component column. The credit side follows the same
                 // pattern.
-                var accBedAmount = defLevelBeds.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed).Sum(a => a.Amount);
+                var accBedAmount = definitionLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed).Sum(a => a.Amount);
                 if (accBedAmount > 0)
                 {
                     bigItems.Add(new ArticleRecord(acc.Code, acc.Desc, 0, accBedAmount, 0, string.Empty, string.Empty));
-                    foreach (var art in defLevelBeds.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed))
+                    foreach (var art in definitionLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed))
                     {
                         var floats = string.Join(" , ", art.FloatDocArticles.Select(a => a.FloatItem.Name));
                         bigItems.Add(new ArticleRecord(art.Account.Code, art.Account.Desc, art.Amount, 0, 0, art.Desc, floats));
                     }
                 }
 
-                var accBesAmount = defLevelBeds.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes).Sum(a => a.Amount);
+                var accBesAmount = definitionLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes).Sum(a => a.Amount);
                 if (accBesAmount > 0)
                 {
                     bigItems.Add(new ArticleRecord(acc.Code, acc.Desc, 0, 0, accBesAmount, string.Empty, string.Empty));
-                    foreach (var art in defLevelBeds.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes))
+                    foreach (var art in definitionLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes))
                     {
                         var floats = string.Join(" , ", art.FloatDocArticles.Select(a => a.FloatItem.Name));
                         bigItems.Add(new ArticleRecord(art.Account.Code, art.Account.Desc, art.Amount, 0, 0, art.Desc, floats));
@@ -1050,24 +1050,24 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 }
             }
 
-            foreach (var acc in definitionLevelAccountsBess)
+            foreach (var acc in kolLevelAccounts)
             {
-                var accBedAmount = defLevelBess.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed).Sum(a => a.Amount);
+                var accBedAmount = kolLevelLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed).Sum(a => a.Amount);
                 if (accBedAmount > 0)
                 {
                     bigItems.Add(new ArticleRecord(acc.Code, acc.Desc, 0, accBedAmount, 0, string.Empty, string.Empty));
-                    foreach (var art in defLevelBess.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed))
+                    foreach (var art in kolLevelLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bed))
                     {
                         var floats = string.Join(" , ", art.FloatDocArticles.Select(a => a.FloatItem.Name));
                         bigItems.Add(new ArticleRecord(art.Account.Code, art.Account.Desc, art.Amount, 0, 0, art.Desc, floats));
                     }
                 }
 
-                var accBesAmount = defLevelBess.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes).Sum(a => a.Amount);
+                var accBesAmount = kolLevelLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes).Sum(a => a.Amount);
                 if (accBesAmount > 0)
                 {
                     bigItems.Add(new ArticleRecord(acc.Code, acc.Desc, 0, 0, accBesAmount, string.Empty, string.Empty));
-                    foreach (var art in defLevelBess.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes))
+                    foreach (var art in kolLevelLines.Where(a => a.Account.ParentId == acc.Id && a.Type == ArticleNature.Bes))
                     {
                         var floats = string.Join(" , ", art.FloatDocArticles.Select(a => a.FloatItem.Name));
                         bigItems.Add(new ArticleRecord(art.Account.Code, art.Account.Desc, art.Amount, 0, 0, art.Desc, floats));
