@@ -574,18 +574,18 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
             var sourceDocAccounts = Docs.Select(a => a.Doc).SelectMany(a => a.Children).Select(a => a.Account).DistinctBy(a => a.Id).ToList();
 
-            var accdest = Accounts.Select(a => a.Account).Where(a => sourceDocAccounts.Contains(a)).ToList();
+            var usedSourceAccounts = Accounts.Select(a => a.Account).Where(a => sourceDocAccounts.Contains(a)).ToList();
 
             var sourceDocAccountCodes = sourceDocAccounts.Select(a => a.Code).ToList();
-            var accdes = DesAccounts.Select(a => a.Account).Where(a => sourceDocAccountCodes.Contains(a.Code)).ToList();
+            var usedDesAccounts = DesAccounts.Select(a => a.Account).Where(a => sourceDocAccountCodes.Contains(a.Code)).ToList();
 
             // Adds a coding row only for accounts used in the docs that have no same-code account
             // in the destination and are not the selected account, which already has its row.
             // These rows start with no destination, so the user must pick one.
-            foreach (var code in accdest.Where(a => a.Id != Account.Account.Id).Select(a => a.Code).Except(accdes.Select(x => x.Code)))
+            foreach (var code in usedSourceAccounts.Where(a => a.Id != Account.Account.Id).Select(a => a.Code).Except(usedDesAccounts.Select(x => x.Code)))
             {
 
-                var account = accdest.First(a => a.Code == code);
+                var account = usedSourceAccounts.First(a => a.Code == code);
                 var desAccount = new AccountDto { Account = account };
                 var parentName = GetNameWithParents(desAccount.Account);
                 var code2 = desAccount.Account.Code ?? "";
