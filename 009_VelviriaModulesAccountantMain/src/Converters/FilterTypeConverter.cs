@@ -12,8 +12,8 @@ namespace Velviria.Modules.Accountant.Main.Converters
         {
             // If either the bound value or the parameter is not a ReportFilterTypes, the panel
             // stays collapsed.
-            if (value is ReportFilterTypes activeType && parameter is ReportFilterTypes targetType1)
-                return activeType == targetType1 ? Visibility.Visible : Visibility.Collapsed;
+            if (value is ReportFilterTypes activeType && parameter is ReportFilterTypes panelType)
+                return activeType == panelType ? Visibility.Visible : Visibility.Collapsed;
 
             return Visibility.Collapsed;
         }

@@ -467,9 +467,9 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
                     item.RemainBedAmount > 0 ? item.RemainBedAmount : item.RemainBesAmount, null);
                 if (item.DocCat == DocCats.AccDoc && factors.Any(x=>x.DocId == item.DocId) && ShowDetails)
                 {
-                    var factorItems = factors.First(x=>x.DocId == item.DocId).SellFactor.Articles.Select(_if =>
-                        new FloatPrintItemsModel(_if.Discount, _if.FinalPrice, _if.Price, _if.Product.Name,
-                            _if.Quantity, _if.Tax+_if.Avarez, _if.TotalPrice, _if.Product.BaseUnit.Name)).ToList();
+                    var factorItems = factors.First(x=>x.DocId == item.DocId).SellFactor.Articles.Select(article =>
+                        new FloatPrintItemsModel(article.Discount, article.FinalPrice, article.Price, article.Product.Name,
+                            article.Quantity, article.Tax+article.Avarez, article.TotalPrice, article.Product.BaseUnit.Name)).ToList();
                     finalItem = finalItem with { FactorItems = factorItems };
                 }
                 

@@ -311,12 +311,12 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
         /// </summary>
         public async void OnNavigatedTo(NavigationContext navigationContext)
         {
-            var cedRes = await accountService.GetRawAccountsWithParent(true);
+            var accountsRes = await accountService.GetRawAccountsWithParent(true);
             // Only leaf accounts (null or empty Children) are offered, ordered by account code.
             // This collection must be filled before the selections below, because their
             // NameWithParent is looked up here.
             Accounts.Clear();
-            Accounts.AddRange(cedRes.Payload.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
+            Accounts.AddRange(accountsRes.Payload.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
             var savedRes = await accountService.GetSelectedAccounts();
             // Each saved selection is rebuilt as a new AccountDto holding the saved Account and
             // its full path. When no row exists for a type, both Account and NameWithParent end up

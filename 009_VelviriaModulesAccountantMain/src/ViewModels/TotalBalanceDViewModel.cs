@@ -48,18 +48,18 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
 
             // Debit-balance accounts come first and credit-balance ones after, each sorted by
             // account code. An account with both totals above zero appears twice.
-            var tolBed1 = balance
+            var bedRows = balance
                    .Where(a => a.TotalBed > 0)
                    .OrderBy(a => a.AccountCode)
                    .ToList();
-            var tolBes2 = balance
+            var besRows = balance
                 .Where(a => a.TotalBes > 0)
                    .OrderBy(a => a.AccountCode)
                    .ToList();
 
             var tol = new List<TotalBalanceDto>();
-            tol.AddRange(tolBed1);
-            tol.AddRange(tolBes2);
+            tol.AddRange(bedRows);
+            tol.AddRange(besRows);
             // Rows whose debit and credit totals are both 1 or less are dropped from the report.
             tol = tol.Where(a => a.TotalBed > 1 || a.TotalBes > 1).ToList();
 
