@@ -175,7 +175,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private IEnumerable<ChartModel> DrawCatChart(int catId)
         {
-            var characters = new List<ChartModel>();
+            var points = new List<ChartModel>();
             var prs = products!.Where(x => x.CatId == catId);
             // Each entry of articles holds the rows of one product, so the first row's product id
             // identifies the whole list; rows are then regrouped by day, ignoring time of day.
@@ -184,24 +184,24 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             foreach (var item in list)
             {
                 var sells = item.Where(a => a.TransactionType == TransactionTypes.Sell);
-                var f = sells.Sum(x => x.Quantity * x.AvgPrice);
-                var fd = sells.Sum(x => x.Discount);
-                var s = item.Where(a => a.TransactionType == TransactionTypes.Buy).Sum(x => x.Discount);
-                var ss = item.Where(a => a.TransactionType == TransactionTypes.BackOfSell).Sum(x => x.Quantity *
+                var sellTotal = sells.Sum(x => x.Quantity * x.AvgPrice);
+                var sellDiscount = sells.Sum(x => x.Discount);
+                var buyDiscount = item.Where(a => a.TransactionType == TransactionTypes.Buy).Sum(x => x.Discount);
+                var backOfSellTotal = item.Where(a => a.TransactionType == TransactionTypes.BackOfSell).Sum(x => x.Quantity *
                     x.AvgPrice);
-                var a1 = 0m;
-                foreach (var item2 in sells)
+                var costTotal = 0m;
+                foreach (var sell in sells)
                 {
-                    var price = GetAvgPrice(item2.ProductId, item2.Date.GetValueOrDefault());
-                    a1 += item2.Quantity * price;
+                    var price = GetAvgPrice(sell.ProductId, sell.Date.GetValueOrDefault());
+                    costTotal += sell.Quantity * price;
                 }
-                characters.Add(new ChartModel(item.First().Date!.GetValueOrDefault().ConvertMiladiToShamsi(),
-                    f - fd - ss + s - a1));
+                points.Add(new ChartModel(item.First().Date!.GetValueOrDefault().ConvertMiladiToShamsi(),
+                    sellTotal - sellDiscount - backOfSellTotal + buyDiscount - costTotal));
             }
 
             // Points are ordered by the Shamsi date text, so the order is by string comparison of
             // the converted dates.
-            return characters.OrderBy(a => a.Key);
+            return points.OrderBy(a => a.Key);
         }
 
         /// <summary>
@@ -290,15 +290,15 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // zero.
             foreach (var item in avgPrices.Keys)
             {
-                var laval = 0m;
+                var lastPrice = 0m;
                 var prices = avgPrices![item];
                 // Dates must be walked in ascending order so that a carried-forward price comes
                 // from an earlier day, never a later one.
-                foreach (var item2 in prices.Keys.OrderBy(a => a.Date))
+                foreach (var date in prices.Keys.OrderBy(a => a.Date))
                 {
-                    var price = Math.Abs(prices[item2]);
-                    if (price > 0) laval = price;
-                    else prices[item2] = laval;
+                    var price = Math.Abs(prices[date]);
+                    if (price > 0) lastPrice = price;
+                    else prices[date] = lastPrice;
                 }
                 avgPrices[item] = prices;
             }
