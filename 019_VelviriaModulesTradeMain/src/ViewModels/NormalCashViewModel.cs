@@ -133,7 +133,7 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
             return;
         }
         var factorArticles = new List<TrSellFactorArticles>();
-        var oba = new List<TrWarehouseFactorArticles>();
+        var accessoryArticles = new List<TrWarehouseFactorArticles>();
         if(OuterType != SellFactorOuterTypes.Main)
         {
             bool done = false;
@@ -146,7 +146,7 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
                 if(r.Result == ButtonResult.Yes)
                 {
                     done = true;
-                    oba.AddRange(r.Parameters.GetValue<IEnumerable<TrWarehouseFactorArticles>>("accessories"));
+                    accessoryArticles.AddRange(r.Parameters.GetValue<IEnumerable<TrWarehouseFactorArticles>>("accessories"));
                 }
             });
             
@@ -227,9 +227,9 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
         sellFactor = await sellService.InsertSimpleSellFactor(sellFactor);
 
         //warehouse factor
-        if(oba.Count > 0)
+        if(accessoryArticles.Count > 0)
         {
-            oba.ForEach(a =>
+            accessoryArticles.ForEach(a =>
             {
                 a.WarehouseId = Warehouse.Id;
                 // Accessory products that were not in the loaded stock map throw here, after the
@@ -243,7 +243,7 @@ public class NormalCashViewModel : ViewModelBase, INavigationAware
                 Desc = $"حواله خروج فاکتور شماره {UId}",
                 UId = 0,
                 UserId = ConstValues.User.Id,
-                WarehouseFactorArticles = oba,
+                WarehouseFactorArticles = accessoryArticles,
                 HasDoc = false
             };
             warehouseFactor = await sellService.InsertSimpleWarehouseFactor(warehouseFactor);

@@ -459,7 +459,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // Average prices are read up to the slip date. A product missing from the result is
             // costed at zero rather than failing. For example, an average of 12,500 and a quantity
             // of 4 gives a row FinalPrice of 50,000.
-            var productMojudis = await avgPriceService.GetAvgPrices(new AvgPriceRequest()
+            var avgPrices = await avgPriceService.GetAvgPrices(new AvgPriceRequest()
             {
                 ProductIds = Articles.Select(a => a.SellFactorArticle.ProductId),
                 EndDate = date
@@ -467,9 +467,9 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             var swfas = Articles.Select(a => new TrWarehouseFactorArticles
             {
-                FinalPrice = (productMojudis.ContainsKey(a.SellFactorArticle.ProductId) ? Convert.ToDecimal(productMojudis[a.SellFactorArticle.ProductId]) : 0) * a.SellFactorArticle.Quantity,
+                FinalPrice = (avgPrices.ContainsKey(a.SellFactorArticle.ProductId) ? Convert.ToDecimal(avgPrices[a.SellFactorArticle.ProductId]) : 0) * a.SellFactorArticle.Quantity,
                 Warehouse = a.SellFactorArticle.Warehouse,
-                Price = productMojudis.ContainsKey(a.SellFactorArticle.ProductId) ? Convert.ToDecimal(productMojudis[a.SellFactorArticle.ProductId]) : 0,
+                Price = avgPrices.ContainsKey(a.SellFactorArticle.ProductId) ? Convert.ToDecimal(avgPrices[a.SellFactorArticle.ProductId]) : 0,
                 Product = a.SellFactorArticle.Product,
                 Quantity = a.SellFactorArticle.Quantity,
                 Row = a.SellFactorArticle.Row,
