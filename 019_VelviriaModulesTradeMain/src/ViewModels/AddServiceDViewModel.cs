@@ -96,7 +96,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             }
             else
             {
-                var sellService = new TrServices()
+                var newService = new TrServices()
                 {
                     Name = Name,
                     TaxCode = TaxCode,
@@ -105,7 +105,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Unit = Unit,
                     Identifier = Identifier,
                 };
-                sellService = await productService.InsertService(sellService);
+                newService = await productService.InsertService(newService);
 
             }
             RequestClose(new DialogResult(ButtonResult.Yes));

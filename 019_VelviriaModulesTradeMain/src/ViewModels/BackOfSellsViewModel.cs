@@ -353,7 +353,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             }
             else
             {
-                var acc = new TrBackOfSells
+                var newBackOfSell = new TrBackOfSells
                 {
                     Articles = BackArticles.ToList(),
                     Date = date,
@@ -366,8 +366,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     SaleMaliId = ConstValues.SaleMali.Id,
                     Discount = DiscountAmount
                 };
-                await sellService.CreateBackOfSell(acc, false);
-                bos = new BackOfSellDto {BackOfSell = acc};
+                await sellService.CreateBackOfSell(newBackOfSell, false);
+                bos = new BackOfSellDto {BackOfSell = newBackOfSell};
             }
 
 
