@@ -44,7 +44,7 @@ class WarehouseFactorListViewModel : ViewModelBase, INavigationAware
         AddFactorCommand = new DelegateCommand(AddFactor);
         EditFactorCommand = new DelegateCommand<WarehouseFactorDto>(EditFactor);
         RemoveFactorCommand = new DelegateCommand<WarehouseFactorDto>(RemoveFactor);
-        RefreshCommand = new DelegateCommand(() => GetSellOrders());
+        RefreshCommand = new DelegateCommand(() => GetWarehouseFactors());
         PrintCommand = new DelegateCommand(Print);
     }
 
@@ -148,10 +148,10 @@ class WarehouseFactorListViewModel : ViewModelBase, INavigationAware
         // Loads only on the first navigation. Later returns to this view keep the current list
         // until RefreshCommand is run, because isLoaded stays true once a load has finished.
         if (isLoaded) return;
-        await GetSellOrders();
+        await GetWarehouseFactors();
     }
 
-    private async Task GetSellOrders()
+    private async Task GetWarehouseFactors()
     {
         var list = await sellService.GetAllWarehouseFactors(new SellFactorFindRequest());
         var warehouseFactors = list;
