@@ -403,10 +403,10 @@ internal class BuyOrderListViewModel : ViewModelBase, INavigationAware
             var customerDiscount = 0M;
             // Only articles with a positive customer percent count toward the customer discount.
             // For example, a 200,000 article at 5% adds 10,000.
-            foreach (var sellOrderArticles in BuyFactor.BuyFactor.BuyFactorArticles.Where(a =>
+            foreach (var article in BuyFactor.BuyFactor.BuyFactorArticles.Where(a =>
                          a.CustomerDiscountPercent > decimal.Zero))
             {
-                var per = sellOrderArticles.TotalPrice * (sellOrderArticles.CustomerDiscountPercent / 100);
+                var per = article.TotalPrice * (article.CustomerDiscountPercent / 100);
                 customerDiscount += per;
             }
 
@@ -527,12 +527,12 @@ internal class BuyOrderListViewModel : ViewModelBase, INavigationAware
         // stops the delete before any confirmation.
         if (obj.BuyFactor.BuyFactorArticles.Any(a => !a.Warehouse.HasAccessForAllUsers))
         {
-            foreach (var warehouses in obj.BuyFactor.BuyFactorArticles.Select(a => a.Warehouse)
+            foreach (var warehouse in obj.BuyFactor.BuyFactorArticles.Select(a => a.Warehouse)
                          .Where(a => !a.HasAccessForAllUsers))
             {
-                if (!warehouses.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
+                if (!warehouse.WarehouseAccesses.Any(a => a.UserId == ConstValues.User.Id))
                 {
-                    dialogService.ShowMessageDialog("هشدار", $"شما دسترسی کار با انبار {warehouses.Name} را ندارید");
+                    dialogService.ShowMessageDialog("هشدار", $"شما دسترسی کار با انبار {warehouse.Name} را ندارید");
                     return;
                 }
             }

@@ -872,19 +872,19 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         a.FinalPrice = a.Quantity * a.Price - a.Discount + a.Tax + a.Avarez;
                     });
 
-                    var fac = articles.Where(a => a.Product.ProductType == ProductTypes.Single).Select(a => a.Product);
+                    var singleProducts = articles.Where(a => a.Product.ProductType == ProductTypes.Single).Select(a => a.Product);
                     List<PrProduction> productions = new();
                     // Each Single-type product gets a temporary production whose components are
                     // scaled by the sold quantity. Only the first line with that product id
                     // supplies the quantity. For example, 3 units of a product whose first
                     // component set holds 0.2 of one component produce 0.6 of it.
-                    foreach (var multiDimProduct in fac)
+                    foreach (var singleProduct in singleProducts)
                     {
-                        decimal quantity = articles.FirstOrDefault(a => a.ProductId == multiDimProduct.Id)?.Quantity ?? 0;
+                        decimal quantity = articles.FirstOrDefault(a => a.ProductId == singleProduct.Id)?.Quantity ?? 0;
                         var prod = new PrProduction
                         {
                             Date = DateTime.Now.RemoveDSTFromDateTime(),
-                            ProductId = multiDimProduct.Id,
+                            ProductId = singleProduct.Id,
                             Quantity = quantity,
                             UId = 0,
                             UserId = ConstValues.User.Id,
@@ -892,7 +892,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             WarehouseId = Warehouse.Id,
                             ProductionReason = ProductionReasons.PreparingTheProduct,
                             SaleMaliId = ConstValues.SaleMali.Id,
-                            ProductionArticles = multiDimProduct.ProductComponents.Where(a => a.Name == multiDimProduct.ProductComponents.Select(x => x.Name).First()).Select(x => new PrProductionArticles
+                            ProductionArticles = singleProduct.ProductComponents.Where(a => a.Name == singleProduct.ProductComponents.Select(x => x.Name).First()).Select(x => new PrProductionArticles
                             {
                                 ComponentId = x.ComponentId,
                                 Quantity = x.Quantity * quantity,

@@ -213,9 +213,9 @@ class SellPreOrdersViewModel : ViewModelBase, INavigationAware
         // setting leaves them off.
         if (ConstValues.Settings.FirstOrDefault(a => a.Key == "EnableRemainingInInformalSellFactor")?.BoolValue == true)
         {
-            var fac = await floatService.GetFloatRemains(new Models.Dtos.FloatRequest { FloatItemIds = new List<int> { person.FloatItemId } });
+            var floatRemains = await floatService.GetFloatRemains(new Models.Dtos.FloatRequest { FloatItemIds = new List<int> { person.FloatItemId } });
             // The last entry's value is used; when the result is null, the balance becomes 0.
-            var remains = fac?.LastOrDefault().Value ?? 0;
+            var remains = floatRemains?.LastOrDefault().Value ?? 0;
             var preRemains = $"مانده حساب خریدار: {remains.ConvertDecimalToString()}";
             report.Dictionary.Variables["CustomerRemain"].Value = preRemains;
 
