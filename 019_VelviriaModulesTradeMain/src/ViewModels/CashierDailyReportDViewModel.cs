@@ -573,7 +573,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             // Cashier movement rows: inflows are positive and outflows are negated. For example, a
             // CashToCard of 400 is printed as −400.
-            var Items = new List<CostItem>
+            var cashierItems = new List<CostItem>
             {
                 new CostItem("موجودی اول روز صندوق",Price: cashReport.PreCashAmount,Source: ""),
 
@@ -584,7 +584,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // The card-to-cash row appears only for a positive amount. Zero and negative amounts
             // are left out.
             if (CardToCash > 0)
-                Items.Add(new CostItem("کارت به صندوق", CardToCash, "صندوق"));
+                cashierItems.Add(new CostItem("کارت به صندوق", CardToCash, "صندوق"));
 
 
             report.Dictionary.Variables["Date"].Value = Date;
@@ -607,7 +607,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             report.Dictionary.Variables["TotalCost"].Value = (costs.Sum(a => (long)a.Price)).ToString();
 
             #region SumTable
-            var Items1 = new List<dynamic>
+            var sellItems = new List<dynamic>
             {
                  new {
                     // A null terminal number concatenates as an empty string, so the row shows the
@@ -711,13 +711,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             #endregion
 
-            report.RegBusinessObject("SellItems", Items1);
-            report.RegBusinessObject("CashierItems", Items);
+            report.RegBusinessObject("SellItems", sellItems);
+            report.RegBusinessObject("CashierItems", cashierItems);
             report.RegBusinessObject("CostItems", costs);
 
             // A null collection yields an empty list. Broken lines come before expired ones in the
             // single merged BrokenItems source.
-            var broken1 = cashReport.DailyReportBrokens?.Select(a => new
+            var broken = cashReport.DailyReportBrokens?.Select(a => new
             {
                  name = a.Name,
                  desc = "شکسته",
@@ -731,7 +731,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                qnt = a.Quantity,
            })?.ToList() ?? new();
             var brokens = new List<dynamic>();
-            brokens.AddRange(broken1);
+            brokens.AddRange(broken);
             brokens.AddRange(expire);
             report.RegBusinessObject("BrokenItems", brokens);
             // The report is rendered first so that the viewer has pages to show.

@@ -491,8 +491,8 @@ internal class FactorTransferDViewModel : BindableBase, IDialogAware
         }
         // load companies
         Companies.AddRange(await orgRepo.GetOrganizations());
-        var satbAcceptableBottomParents = (await sharedAccountService.GetRawAccountsWithParent(true)).Result.Where(a => a.Children is null || !a.Children.Any()).ToList();
-        SourceAccounts.AddRange(satbAcceptableBottomParents);
+        var leafAccounts = (await sharedAccountService.GetRawAccountsWithParent(true)).Result.Where(a => a.Children is null || !a.Children.Any()).ToList();
+        SourceAccounts.AddRange(leafAccounts);
         var docs = await sharedAccountService.GetDocs(new()
         {
             FromNum = Factors.Min(a => a.DocUId),

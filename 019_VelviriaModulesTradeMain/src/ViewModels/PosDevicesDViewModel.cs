@@ -115,10 +115,10 @@ internal class PosDevicesDViewModel : BindableBase, IDialogAware
     {
         UId = await sellService.GetLatestPosDeviceUId();
         PosDevices.AddRange(await sellService.GetPosDevices());
-        var a = await accountService.GetRawAccountsWithParent(true);
+        var accounts = await accountService.GetRawAccountsWithParent(true);
         // Only accounts with no children are offered (a null Children counts as none), sorted by
         // account code.
-        Accounts.AddRange(a.Result.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
+        Accounts.AddRange(accounts.Result.Where(a => a.Children == null || a.Children.Count() == 0).OrderBy(a => a.Account.Code));
     }
 
     public record PSPModel(string Name, PSPs PSP);

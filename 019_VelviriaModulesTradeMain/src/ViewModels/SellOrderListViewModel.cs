@@ -163,7 +163,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             // pattern in that fixed order.
             var dto = await floatService.GetPerson(factor.SellFactor.CustomerId);
             var recipient = dto.Mobile;
-            var var = new List<VariableInput>
+            var variables = new List<VariableInput>
             {
                 new VariableInput(1, dto.FloatItem.Name),
                 new VariableInput(2, factor.Date),
@@ -172,7 +172,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             };
 
             var input = new PayamakInput(ConstValues.CompanyName, PatternTypes.SellFactorGeneral,
-                var, recipient, dto.FloatItemId);
+                variables, recipient, dto.FloatItemId);
 
             var result = await smsService.SendSms(input);
 
@@ -1067,10 +1067,10 @@ namespace Velviria.Modules.Trade.Main.ViewModels
             if (SellFactor == null)
                 return;
 
-            var ir = await sellService.GetSellFactor(SellFactor.Id);
+            var factor = await sellService.GetSellFactor(SellFactor.Id);
             // The accounting document is looked up by its warehouse-exit reference and the invoice
             // Id.
-            var doc = accountService.GetDocFromReference(DocReferenceTypes.خروج_از_انبار, ir.SellFactor.Id);
+            var doc = accountService.GetDocFromReference(DocReferenceTypes.خروج_از_انبار, factor.SellFactor.Id);
             if (doc == null)
             {
                 dialogService.ShowMessageDialog("هشدار", "سند فاکتور یافت نشد");
