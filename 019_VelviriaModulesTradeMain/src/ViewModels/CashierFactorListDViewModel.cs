@@ -320,7 +320,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     (SellFactor.SellFactor.Articles.Sum(a => a.Tax) + SellFactor.SellFactor.Articles.Sum(a => a.Avarez)).ToString();
             }
 
-            cashReport.RegBusinessObject("Items",SellFactor.SellFactor.Articles.Select(a=>new aa<string,decimal,decimal,decimal>(a.Product.Name,a.Quantity,a.Price,a.TotalPrice)));
+            cashReport.RegBusinessObject("Items",SellFactor.SellFactor.Articles.Select(a=>new CashReceiptLine<string,decimal,decimal,decimal>(a.Product.Name,a.Quantity,a.Price,a.TotalPrice)));
             await cashReport.RenderAsync();
 
             // Printing happens only if CashPrinterName is set in app settings; otherwise the

@@ -1,4 +1,4 @@
 namespace Velviria.Modules.Trade.Main.ViewModels;
 
 // One printed line of the cashier receipt: product name, quantity, unit price and line total.
-public record aa<T1, T2, T3, T4>(T1 Name, T2 Quantity, T3 Price, T4 TotalPrice);
+public record CashReceiptLine<T1, T2, T3, T4>(T1 Name, T2 Quantity, T3 Price, T4 TotalPrice);
