@@ -102,7 +102,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         public ObservableCollection<TrCats> Cats { get; set; } = new();
         public SmartCollection<ProductDto> Products { get; set; } = new();
         #endregion
-        #region központ
+        #region Constructor
         public ProductsViewModel(IDialogService dialogService,IProductService productService)
         {
             Title = "لیست کالا";
