@@ -233,8 +233,7 @@ internal class ExternalFactorsDViewModel : BindableBase, IDialogAware
     private int GetCustomerId(int warehouseId)
     {
         // Throws when the cashier settings have no branch person, which ends the import.
-        var customerId = ConstValues.User.UserCashierSettings.ShobePersonId ?? throw new Exception("shobe person id not found!");
-        return customerId;
+        return ConstValues.User.UserCashierSettings.ShobePersonId ?? throw new Exception("shobe person id not found!");
     }
 
     /// <summary>

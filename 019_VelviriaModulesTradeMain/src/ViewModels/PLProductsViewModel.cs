@@ -213,8 +213,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         {
             var nearestDiff = avgPrices![productId].Select(a => a.Key).Min(d => Math.Abs((d - date).Ticks));
             var nearest = avgPrices![productId].Select(a => a.Key).Where(d => Math.Abs((d - date).Ticks) == nearestDiff).First();
-            var price = avgPrices![productId][nearest];
-            return price;
+            return avgPrices![productId][nearest];
         }
 
         /// <summary>

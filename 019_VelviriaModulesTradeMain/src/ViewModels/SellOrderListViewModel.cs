@@ -572,8 +572,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 request = new SellFactorFindRequest();
             }
 
-            var count = sellService.GetAllSellFactorsCount(request);
-            return count;
+            return sellService.GetAllSellFactorsCount(request);
         }
 
         #endregion
@@ -1038,8 +1037,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         private decimal GetDiscountExtra(decimal discount, decimal totalPrice, decimal total)
         {
             var percent = total == 0 ? 0 : discount / total;
-            var result = totalPrice * percent;
-            return result;
+            return totalPrice * percent;
         }
 
         /// <summary>
@@ -1048,8 +1046,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
         /// </summary>
         private decimal GetDiscountPercent(decimal totalPrice, decimal discount)
         {
-            var result = totalPrice == 0 ? 0 : (discount / totalPrice) * 100;
-            return result;
+            return totalPrice == 0 ? 0 : (discount / totalPrice) * 100;
         }
 
         private string GetBox(TrProducts product, decimal quantity)

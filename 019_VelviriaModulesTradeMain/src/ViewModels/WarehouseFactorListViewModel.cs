@@ -153,8 +153,7 @@ class WarehouseFactorListViewModel : ViewModelBase, INavigationAware
 
     private async Task GetWarehouseFactors()
     {
-        var list = await sellService.GetAllWarehouseFactors(new SellFactorFindRequest());
-        var warehouseFactors = list;
+        var warehouseFactors = await sellService.GetAllWarehouseFactors(new SellFactorFindRequest());
         // The awaited call can resume off the UI thread, so the bound ObservableCollection is
         // cleared and refilled on the dispatcher. Clearing first makes a refresh replace the list
         // rather than append to it.
