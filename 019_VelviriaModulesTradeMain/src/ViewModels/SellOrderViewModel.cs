@@ -1528,18 +1528,18 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     var reportFile = "Reports/BuyFactor.mrt";
                     var report = new StiReport();
                     report.Load(reportFile);
-                    ((StiVariable)report.Dictionary.Variables["DocUId"]).Value =
+                    report.Dictionary.Variables["DocUId"].Value =
                         doc2.UId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                    ((StiVariable)report.Dictionary.Variables["UId"]).Value = buyFactor.UId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Person"]).Value = systemPerson.FloatItem.Name;
-                    ((StiVariable)report.Dictionary.Variables["Cost"]).Value = Cost.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Extra"]).Value = Extra.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Discount"]).Value = DiscountAmount.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Tax"]).Value = Taxes.ToString();
-                    ((StiVariable)report.Dictionary.Variables["FinalPrice"]).Value =
+                    report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                    report.Dictionary.Variables["UId"].Value = buyFactor.UId.ToString();
+                    report.Dictionary.Variables["Person"].Value = systemPerson.FloatItem.Name;
+                    report.Dictionary.Variables["Cost"].Value = Cost.ToString();
+                    report.Dictionary.Variables["Extra"].Value = Extra.ToString();
+                    report.Dictionary.Variables["Discount"].Value = DiscountAmount.ToString();
+                    report.Dictionary.Variables["Tax"].Value = Taxes.ToString();
+                    report.Dictionary.Variables["FinalPrice"].Value =
                         FinalPrice.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Title"]).Value = "قبض انبار";
+                    report.Dictionary.Variables["Title"].Value = "قبض انبار";
                     report.RegBusinessObject("Items", buyArticles.Select(a => new
                     {
                         ProductName = a.Product.Name,
@@ -1642,49 +1642,49 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 report.Load(reportFile);
                 if (report.Dictionary.Variables.Contains("Marketer"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["Marketer"]).Value = MarketerGroup?.Marketer?.Name;
+                    report.Dictionary.Variables["Marketer"].Value = MarketerGroup?.Marketer?.Name;
                 }
                 if (report.Dictionary.Variables.Contains("MarketerPhone"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["MarketerPhone"]).Value = MarketerGroup?.Marketer?.Phone;
+                    report.Dictionary.Variables["MarketerPhone"].Value = MarketerGroup?.Marketer?.Phone;
                 }
-                ((StiVariable)report.Dictionary.Variables["Deposit"]).Value = "";
-                ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                ((StiVariable)report.Dictionary.Variables["UId"]).Value = UId.ToString();
-                ((StiVariable)report.Dictionary.Variables["Person"]).Value = Person.FloatItem.Name;
-                ((StiVariable)report.Dictionary.Variables["Cost"]).Value = Cost.ToString();
-                ((StiVariable)report.Dictionary.Variables["Extra"]).Value = Extra.ToString();
-                ((StiVariable)report.Dictionary.Variables["FactorDiscount"]).Value = DiscountAmount.ToString();
-                ((StiVariable)report.Dictionary.Variables["Tax"]).Value = TotalTax.ToString();
-                ((StiVariable)report.Dictionary.Variables["FinalPrice"]).Value =
+                report.Dictionary.Variables["Deposit"].Value = "";
+                report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                report.Dictionary.Variables["UId"].Value = UId.ToString();
+                report.Dictionary.Variables["Person"].Value = Person.FloatItem.Name;
+                report.Dictionary.Variables["Cost"].Value = Cost.ToString();
+                report.Dictionary.Variables["Extra"].Value = Extra.ToString();
+                report.Dictionary.Variables["FactorDiscount"].Value = DiscountAmount.ToString();
+                report.Dictionary.Variables["Tax"].Value = TotalTax.ToString();
+                report.Dictionary.Variables["FinalPrice"].Value =
                     FinalPrice.ToString();
-                ((StiVariable)report.Dictionary.Variables["Address"]).Value = person.Address;
-                ((StiVariable)report.Dictionary.Variables["Phone"]).Value = person.Phone;
-                ((StiVariable)report.Dictionary.Variables["CompanyName"]).Value = ConstValues.CompanyName;
-                ((StiVariable)report.Dictionary.Variables["FactorType"]).Value = "فاکتور فروش";
-                ((StiVariable)report.Dictionary.Variables["FinalPriceValue"]).Value =
+                report.Dictionary.Variables["Address"].Value = person.Address;
+                report.Dictionary.Variables["Phone"].Value = person.Phone;
+                report.Dictionary.Variables["CompanyName"].Value = ConstValues.CompanyName;
+                report.Dictionary.Variables["FactorType"].Value = "فاکتور فروش";
+                report.Dictionary.Variables["FinalPriceValue"].Value =
                     NumberToWordsLib.HumanReadableInteger.NumberToText(FinalPrice, Language.Farsi) + " ریال";
-                ((StiVariable)report.Dictionary.Variables["Mobile"]).Value = person.Mobile;
-                ((StiVariable)report.Dictionary.Variables["PostalCode"]).Value = person.PostalCode;
-                ((StiVariable)report.Dictionary.Variables["FactorDesc"]).Value = Desc;
-                ((StiVariable)report.Dictionary.Variables["ExpireDate"]).Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
+                report.Dictionary.Variables["Mobile"].Value = person.Mobile;
+                report.Dictionary.Variables["PostalCode"].Value = person.PostalCode;
+                report.Dictionary.Variables["FactorDesc"].Value = Desc;
+                report.Dictionary.Variables["ExpireDate"].Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
                 if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
+                    report.Dictionary.Variables["TotalDiscountPercent"].Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
                 }
                 if (report.Dictionary.Variables.Contains("TotalQuantity"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["TotalQuantity"]).Value =
+                    report.Dictionary.Variables["TotalQuantity"].Value =
                         factor.Articles.Sum(x => x.Quantity).ConvertDecimalToString();
                 }
 
                 if (report.Dictionary.Variables.Contains("TotalPrice"))
                 {
-                    ((StiVariable)report.Dictionary.Variables["TotalPrice"]).Value =
+                    report.Dictionary.Variables["TotalPrice"].Value =
                         factor.Articles.Sum(x => x.Price).ConvertDecimalToString();
-                    ((StiVariable)report.Dictionary.Variables["TotalDiscount"]).Value =
+                    report.Dictionary.Variables["TotalDiscount"].Value =
                         factor.Articles.Sum(x => x.Discount).ConvertDecimalToString();
-                    ((StiVariable)report.Dictionary.Variables["TotalTax"]).Value =
+                    report.Dictionary.Variables["TotalTax"].Value =
                         factor.Articles.Sum(x => x.Tax + x.Avarez).ConvertDecimalToString();
                 }
 
@@ -1700,14 +1700,14 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     var remain = remains?.LastOrDefault().Value ?? 0m;
 
                     var remainString = $"مانده حساب خریدار: {remain.ConvertDecimalToString()}";
-                    ((StiVariable)report.Dictionary.Variables["CustomerRemain"]).Value = remainString;
+                    report.Dictionary.Variables["CustomerRemain"].Value = remainString;
 
                     var pureRemainString = $"مانده حساب بدون این فاکتور: {(remain - FinalPrice).ConvertDecimalToString()}";
                     // The line for the remain without this invoice is printed only when that
                     // figure is positive.
                     if ((remain - FinalPrice) > 0m)
                     {
-                        ((StiVariable)report.Dictionary.Variables["CustomerPureRemain"]).Value = pureRemainString;
+                        report.Dictionary.Variables["CustomerPureRemain"].Value = pureRemainString;
                     }
                 }
 
@@ -1725,8 +1725,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         }
                     }
 
-                    ((StiVariable)report.Dictionary.Variables["FirstCustomMessage"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "FirstCustomMessage")?.StringValue ?? string.Empty;
-                    ((StiVariable)report.Dictionary.Variables["SecondCustomMessage"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "SecondCustomMessage")?.StringValue ?? string.Empty;
+                    report.Dictionary.Variables["FirstCustomMessage"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "FirstCustomMessage")?.StringValue ?? string.Empty;
+                    report.Dictionary.Variables["SecondCustomMessage"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "SecondCustomMessage")?.StringValue ?? string.Empty;
                 }
 
                 report.RegBusinessObject("Items",
@@ -1785,36 +1785,36 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     report.Load(reportFile);
                     if (report.Dictionary.Variables.Contains("Marketer"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["Marketer"]).Value = MarketerGroup?.Marketer?.Name;
+                        report.Dictionary.Variables["Marketer"].Value = MarketerGroup?.Marketer?.Name;
                     }
                     if (report.Dictionary.Variables.Contains("MarketerPhone"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["MarketerPhone"]).Value = MarketerGroup?.Marketer?.Phone;
+                        report.Dictionary.Variables["MarketerPhone"].Value = MarketerGroup?.Marketer?.Phone;
                     }
-                    ((StiVariable)report.Dictionary.Variables["Deposit"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                    ((StiVariable)report.Dictionary.Variables["UId"]).Value = UId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Person"]).Value = Person.FloatItem.Name;
-                    ((StiVariable)report.Dictionary.Variables["Cost"]).Value = Cost.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Extra"]).Value = Extra.ToString();
-                    ((StiVariable)report.Dictionary.Variables["FactorDiscount"]).Value = DiscountAmount.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Tax"]).Value = TotalTax.ToString();
-                    ((StiVariable)report.Dictionary.Variables["FinalPrice"]).Value =
+                    report.Dictionary.Variables["Deposit"].Value = "";
+                    report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                    report.Dictionary.Variables["UId"].Value = UId.ToString();
+                    report.Dictionary.Variables["Person"].Value = Person.FloatItem.Name;
+                    report.Dictionary.Variables["Cost"].Value = Cost.ToString();
+                    report.Dictionary.Variables["Extra"].Value = Extra.ToString();
+                    report.Dictionary.Variables["FactorDiscount"].Value = DiscountAmount.ToString();
+                    report.Dictionary.Variables["Tax"].Value = TotalTax.ToString();
+                    report.Dictionary.Variables["FinalPrice"].Value =
                         FinalPrice.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Address"]).Value = person.Address;
-                    ((StiVariable)report.Dictionary.Variables["Phone"]).Value = person.Phone;
-                    ((StiVariable)report.Dictionary.Variables["CompanyName"]).Value = ConstValues.CompanyName;
-                    ((StiVariable)report.Dictionary.Variables["FactorType"]).Value = "فاکتور فروش";
-                    ((StiVariable)report.Dictionary.Variables["FinalPriceValue"]).Value =
+                    report.Dictionary.Variables["Address"].Value = person.Address;
+                    report.Dictionary.Variables["Phone"].Value = person.Phone;
+                    report.Dictionary.Variables["CompanyName"].Value = ConstValues.CompanyName;
+                    report.Dictionary.Variables["FactorType"].Value = "فاکتور فروش";
+                    report.Dictionary.Variables["FinalPriceValue"].Value =
                         NumberToWordsLib.HumanReadableInteger.NumberToText(FinalPrice, Language.Farsi) + " ریال";
-                    ((StiVariable)report.Dictionary.Variables["Mobile"]).Value = person.Mobile;
-                    ((StiVariable)report.Dictionary.Variables["PostalCode"]).Value = person.PostalCode;
-                    ((StiVariable)report.Dictionary.Variables["FactorDesc"]).Value = Desc;
-                    ((StiVariable)report.Dictionary.Variables["SumSpecValue"]).Value = totalCharsValue;
-                    ((StiVariable)report.Dictionary.Variables["SumQuantityValue"]).Value = totalQuantityValue;
+                    report.Dictionary.Variables["Mobile"].Value = person.Mobile;
+                    report.Dictionary.Variables["PostalCode"].Value = person.PostalCode;
+                    report.Dictionary.Variables["FactorDesc"].Value = Desc;
+                    report.Dictionary.Variables["SumSpecValue"].Value = totalCharsValue;
+                    report.Dictionary.Variables["SumQuantityValue"].Value = totalQuantityValue;
                     if (report.Dictionary.Variables.Contains("TotalDiscountPercent"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["TotalDiscountPercent"]).Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
+                        report.Dictionary.Variables["TotalDiscountPercent"].Value = (factor.Articles.Sum(a => a.FinalPrice) == 0 ? 0 : factor.Discount / factor.Articles.Sum(a => a.FinalPrice)).ToString();
                     }
                     if ((ConstValues.Settings.FirstOrDefault(a => a.Key == "EnableRemainingInInformalSellFactor")?.BoolValue ?? false))
                     {
@@ -1825,12 +1825,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         var remain = remains?.LastOrDefault().Value ?? 0m;
 
                         var remainString = $"مانده حساب خریدار: {remain.ConvertDecimalToString()}";
-                        ((StiVariable)report.Dictionary.Variables["CustomerRemain"]).Value = remainString;
+                        report.Dictionary.Variables["CustomerRemain"].Value = remainString;
 
                         var pureRemainString = $"مانده حساب بدون این فاکتور: {(remain - FinalPrice).ConvertDecimalToString()}";
                         if ((remain - FinalPrice) > 0m)
                         {
-                            ((StiVariable)report.Dictionary.Variables["CustomerPureRemain"]).Value = pureRemainString;
+                            report.Dictionary.Variables["CustomerPureRemain"].Value = pureRemainString;
                         }
                     }
                     report.RegBusinessObject("Items",
@@ -1861,38 +1861,38 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     var person = await floatService.GetPerson(Person.FloatItem.Id);
                     var report = new StiReport();
                     report.Load(reportFile);
-                    ((StiVariable)report.Dictionary.Variables["UId"]).Value = factor.FormalUId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                    ((StiVariable)report.Dictionary.Variables["TitleFactor"]).Value =
+                    report.Dictionary.Variables["UId"].Value = factor.FormalUId.ToString();
+                    report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                    report.Dictionary.Variables["TitleFactor"].Value =
                         "فاکتور فروش رسمی";
-                    ((StiVariable)report.Dictionary.Variables["SellerName"]).Value =
+                    report.Dictionary.Variables["SellerName"].Value =
                         ConstValues.CompanyName;
-                    ((StiVariable)report.Dictionary.Variables["SellerEghtesadiCode"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["SellerCodeMelli"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["SellerTell"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["SellerCodePosti"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["SellerBazaryab"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["SellerAddress"]).Value = "";
-                    ((StiVariable)report.Dictionary.Variables["PersonName"]).Value =
+                    report.Dictionary.Variables["SellerEghtesadiCode"].Value = "";
+                    report.Dictionary.Variables["SellerCodeMelli"].Value = "";
+                    report.Dictionary.Variables["SellerTell"].Value = "";
+                    report.Dictionary.Variables["SellerCodePosti"].Value = "";
+                    report.Dictionary.Variables["SellerBazaryab"].Value = "";
+                    report.Dictionary.Variables["SellerAddress"].Value = "";
+                    report.Dictionary.Variables["PersonName"].Value =
                         Person.FloatItem.Name;
-                    ((StiVariable)report.Dictionary.Variables["PersonEcoNumber"]).Value = person.EcoCode;
-                    ((StiVariable)report.Dictionary.Variables["PersonPostalCode"]).Value =
+                    report.Dictionary.Variables["PersonEcoNumber"].Value = person.EcoCode;
+                    report.Dictionary.Variables["PersonPostalCode"].Value =
                         person.PostalCode;
-                    ((StiVariable)report.Dictionary.Variables["PersonEstate"]).Value = person.Provience?.Name;
-                    ((StiVariable)report.Dictionary.Variables["PersonCity"]).Value = person.City?.Name;
-                    ((StiVariable)report.Dictionary.Variables["PersonNationalCode"]).Value = person.NationalCode;
-                    ((StiVariable)report.Dictionary.Variables["PersonAddress"]).Value = person.Address;
-                    ((StiVariable)report.Dictionary.Variables["PersonTell"]).Value = person.Phone;
-                    ((StiVariable)report.Dictionary.Variables["TotalWords"]).Value =
+                    report.Dictionary.Variables["PersonEstate"].Value = person.Provience?.Name;
+                    report.Dictionary.Variables["PersonCity"].Value = person.City?.Name;
+                    report.Dictionary.Variables["PersonNationalCode"].Value = person.NationalCode;
+                    report.Dictionary.Variables["PersonAddress"].Value = person.Address;
+                    report.Dictionary.Variables["PersonTell"].Value = person.Phone;
+                    report.Dictionary.Variables["TotalWords"].Value =
                         NumberToWordsLib.HumanReadableInteger.NumberToText(FinalPrice, Language.Farsi) + " ریال";
-                    ((StiVariable)report.Dictionary.Variables["CompAddress"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompAddress")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompSabtNum"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompSabtNum")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompPostalCode"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompPostalCode")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompPhone"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompPhone")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompSabt"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompSabt")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompEcoNumber"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompEcoNumber")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["CompName"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompName")?.StringValue;
-                    ((StiVariable)report.Dictionary.Variables["Desc"]).Value = factor.Desc;
+                    report.Dictionary.Variables["CompAddress"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompAddress")?.StringValue;
+                    report.Dictionary.Variables["CompSabtNum"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompSabtNum")?.StringValue;
+                    report.Dictionary.Variables["CompPostalCode"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompPostalCode")?.StringValue;
+                    report.Dictionary.Variables["CompPhone"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompPhone")?.StringValue;
+                    report.Dictionary.Variables["CompSabt"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompSabt")?.StringValue;
+                    report.Dictionary.Variables["CompEcoNumber"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompEcoNumber")?.StringValue;
+                    report.Dictionary.Variables["CompName"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "CompName")?.StringValue;
+                    report.Dictionary.Variables["Desc"].Value = factor.Desc;
 
                     if ((ConstValues.Settings.FirstOrDefault(a => a.Key == "EnableRemainingInFormalSellFactor")?.BoolValue ?? false)
                         && report.Dictionary.Variables.Contains("CustomerRemain"))
@@ -1905,12 +1905,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         var remain = remains?.LastOrDefault().Value ?? 0m;
 
                         var remainString = $"مانده حساب خریدار: {remain.ConvertDecimalToString()}";
-                        ((StiVariable)report.Dictionary.Variables["CustomerRemain"]).Value = remainString;
+                        report.Dictionary.Variables["CustomerRemain"].Value = remainString;
 
                         var pureRemainString = $"مانده حساب بدون این فاکتور: {(remain - FinalPrice).ConvertDecimalToString()}";
                         if ((remain - FinalPrice) > 0m)
                         {
-                            ((StiVariable)report.Dictionary.Variables["CustomerPureRemain"]).Value = pureRemainString;
+                            report.Dictionary.Variables["CustomerPureRemain"].Value = pureRemainString;
                         }
                     }
 
@@ -1958,27 +1958,27 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     report.Load(reportFile);
                     if (report.Dictionary.Variables.Contains("Marketer"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["Marketer"]).Value = MarketerGroup?.Marketer?.Name;
+                        report.Dictionary.Variables["Marketer"].Value = MarketerGroup?.Marketer?.Name;
                     }
                     if (report.Dictionary.Variables.Contains("MarketerPhone"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["MarketerPhone"]).Value = MarketerGroup?.Marketer?.Phone;
+                        report.Dictionary.Variables["MarketerPhone"].Value = MarketerGroup?.Marketer?.Phone;
                     }
-                    ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                    ((StiVariable)report.Dictionary.Variables["UId"]).Value = UId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Person"]).Value = Person.FloatItem.Name;
-                    ((StiVariable)report.Dictionary.Variables["FinalPrice"]).Value =
+                    report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                    report.Dictionary.Variables["UId"].Value = UId.ToString();
+                    report.Dictionary.Variables["Person"].Value = Person.FloatItem.Name;
+                    report.Dictionary.Variables["FinalPrice"].Value =
                         FinalPrice.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Address"]).Value = person.Address;
-                    ((StiVariable)report.Dictionary.Variables["Phone"]).Value = person.Phone;
-                    ((StiVariable)report.Dictionary.Variables["CompanyName"]).Value = ConstValues.CompanyName;
-                    ((StiVariable)report.Dictionary.Variables["FactorType"]).Value = "فاکتور فروش";
-                    ((StiVariable)report.Dictionary.Variables["FinalPriceValue"]).Value =
+                    report.Dictionary.Variables["Address"].Value = person.Address;
+                    report.Dictionary.Variables["Phone"].Value = person.Phone;
+                    report.Dictionary.Variables["CompanyName"].Value = ConstValues.CompanyName;
+                    report.Dictionary.Variables["FactorType"].Value = "فاکتور فروش";
+                    report.Dictionary.Variables["FinalPriceValue"].Value =
                         NumberToWordsLib.HumanReadableInteger.NumberToText(FinalPrice, Language.Farsi) + " ریال";
-                    ((StiVariable)report.Dictionary.Variables["Mobile"]).Value = person.Mobile;
-                    ((StiVariable)report.Dictionary.Variables["PostalCode"]).Value = person.PostalCode;
-                    ((StiVariable)report.Dictionary.Variables["FactorDesc"]).Value = Desc;
-                    ((StiVariable)report.Dictionary.Variables["ExpireDate"]).Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
+                    report.Dictionary.Variables["Mobile"].Value = person.Mobile;
+                    report.Dictionary.Variables["PostalCode"].Value = person.PostalCode;
+                    report.Dictionary.Variables["FactorDesc"].Value = Desc;
+                    report.Dictionary.Variables["ExpireDate"].Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
                     report.RegBusinessObject("Items",
                         Articles.Select(a => new
                         {
@@ -2009,11 +2009,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     report.Load(reportFile);
                     if (report.Dictionary.Variables.Contains("Marketer"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["Marketer"]).Value = MarketerGroup?.Marketer?.Name;
+                        report.Dictionary.Variables["Marketer"].Value = MarketerGroup?.Marketer?.Name;
                     }
                     if (report.Dictionary.Variables.Contains("MarketerPhone"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["MarketerPhone"]).Value = MarketerGroup?.Marketer?.Phone;
+                        report.Dictionary.Variables["MarketerPhone"].Value = MarketerGroup?.Marketer?.Phone;
                     }
                     // The customer-percentage part of the discount, computed per row from
                     // TotalPrice. Example: a row of 1,000,000 at 5% gives 50,000.
@@ -2024,34 +2024,34 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                         totalDiscount += currentDiscount;
                     }
 
-                    ((StiVariable)report.Dictionary.Variables["Date"]).Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
-                    ((StiVariable)report.Dictionary.Variables["UId"]).Value = UId.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Person"]).Value = factor.Customer.Name;
-                    ((StiVariable)report.Dictionary.Variables["FinalPrice"]).Value = FinalPrice.ToString();
-                    ((StiVariable)report.Dictionary.Variables["Address"]).Value = person.Address;
-                    ((StiVariable)report.Dictionary.Variables["Phone"]).Value = person.Phone;
-                    ((StiVariable)report.Dictionary.Variables["CompanyName"]).Value = ConstValues.CompanyName;
-                    ((StiVariable)report.Dictionary.Variables["FactorType"]).Value = "فاکتور فروش";
-                    ((StiVariable)report.Dictionary.Variables["FinalPriceValue"]).Value =
+                    report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
+                    report.Dictionary.Variables["UId"].Value = UId.ToString();
+                    report.Dictionary.Variables["Person"].Value = factor.Customer.Name;
+                    report.Dictionary.Variables["FinalPrice"].Value = FinalPrice.ToString();
+                    report.Dictionary.Variables["Address"].Value = person.Address;
+                    report.Dictionary.Variables["Phone"].Value = person.Phone;
+                    report.Dictionary.Variables["CompanyName"].Value = ConstValues.CompanyName;
+                    report.Dictionary.Variables["FactorType"].Value = "فاکتور فروش";
+                    report.Dictionary.Variables["FinalPriceValue"].Value =
                         NumberToWordsLib.HumanReadableInteger.NumberToText(FinalPrice, Language.Farsi) + " ریال";
-                    ((StiVariable)report.Dictionary.Variables["Mobile"]).Value = person.Mobile;
-                    ((StiVariable)report.Dictionary.Variables["PostalCode"]).Value = person.PostalCode;
-                    ((StiVariable)report.Dictionary.Variables["FactorDesc"]).Value = factor.Desc;
-                    ((StiVariable)report.Dictionary.Variables["ExpireDate"]).Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
-                    ((StiVariable)report.Dictionary.Variables["TotalPrice"]).Value = factor.Articles.Sum(a => a.TotalPrice).ToString();
-                    ((StiVariable)report.Dictionary.Variables["DiscountMain"]).Value = totalDiscount.ToString();
-                    ((StiVariable)report.Dictionary.Variables["DiscountExtra"]).Value = (factor.Articles.Sum(a => a.Discount) + factor.Discount - totalDiscount).ToString();
-                    ((StiVariable)report.Dictionary.Variables["CustomerRemain"]).Value = remain.Any() ? remain.First().Value.ToString() : "0";
-                    ((StiVariable)report.Dictionary.Variables["PersonUId"]).Value = person.UId.ToString();
+                    report.Dictionary.Variables["Mobile"].Value = person.Mobile;
+                    report.Dictionary.Variables["PostalCode"].Value = person.PostalCode;
+                    report.Dictionary.Variables["FactorDesc"].Value = factor.Desc;
+                    report.Dictionary.Variables["ExpireDate"].Value = factor.ExpireDate == null ? null : factor.ExpireDate.Value.ConvertMiladiToShamsi();
+                    report.Dictionary.Variables["TotalPrice"].Value = factor.Articles.Sum(a => a.TotalPrice).ToString();
+                    report.Dictionary.Variables["DiscountMain"].Value = totalDiscount.ToString();
+                    report.Dictionary.Variables["DiscountExtra"].Value = (factor.Articles.Sum(a => a.Discount) + factor.Discount - totalDiscount).ToString();
+                    report.Dictionary.Variables["CustomerRemain"].Value = remain.Any() ? remain.First().Value.ToString() : "0";
+                    report.Dictionary.Variables["PersonUId"].Value = person.UId.ToString();
 
                     if (report.Dictionary.Variables.Contains("User"))
-                        ((StiVariable)report.Dictionary.Variables["User"]).Value = ConstValues.User.Name;
+                        report.Dictionary.Variables["User"].Value = ConstValues.User.Name;
 
                     if (report.Dictionary.Variables.Contains("FirstSignature"))
                     {
-                        ((StiVariable)report.Dictionary.Variables["FirstSignature"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocFirstSignature")?.StringValue;
-                        ((StiVariable)report.Dictionary.Variables["SecondSignature"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocSecondSignature")?.StringValue;
-                        ((StiVariable)report.Dictionary.Variables["ThirdSignature"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocThirdSignature")?.StringValue;
+                        report.Dictionary.Variables["FirstSignature"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocFirstSignature")?.StringValue;
+                        report.Dictionary.Variables["SecondSignature"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocSecondSignature")?.StringValue;
+                        report.Dictionary.Variables["ThirdSignature"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "DocThirdSignature")?.StringValue;
                     }
 
                     if (report.Dictionary.Variables.Contains("FirstCustomMessage"))
@@ -2068,8 +2068,8 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                             }
                         }
 
-                        ((StiVariable)report.Dictionary.Variables["FirstCustomMessage"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "FirstCustomMessage")?.StringValue ?? string.Empty;
-                        ((StiVariable)report.Dictionary.Variables["SecondCustomMessage"]).Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "SecondCustomMessage")?.StringValue ?? string.Empty;
+                        report.Dictionary.Variables["FirstCustomMessage"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "FirstCustomMessage")?.StringValue ?? string.Empty;
+                        report.Dictionary.Variables["SecondCustomMessage"].Value = ConstValues.Settings.FirstOrDefault(a => a.Key == "SecondCustomMessage")?.StringValue ?? string.Empty;
                     }
 
                     report.RegBusinessObject("Items",
