@@ -1496,7 +1496,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 var account = accountService.GetSelectedAccount(SelectedAccountTypes.SellWarehouse).Payload;
                 var systemPerson = floatService.GetSystemPerson();
                 var personGroup = floatService.GetFloatGroups(FloatTypes.Person).First();
-                var floats2 = new List<FloatDocArticles>
+                var buyFloats = new List<FloatDocArticles>
                 {
                     new()
                     {
@@ -1521,7 +1521,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 };
                 buyFactor = buyService.InsertBuyFactor(buyFactor);
 
-                var doc2 = await accountService.AddBuyDoc(buyFactor, account, floats2);
+                var buyDoc = await accountService.AddBuyDoc(buyFactor, account, buyFloats);
                 dialogService.ShowMessageDialog("پیغام", "فاکتور خرید با موفقیت ثبت شد");
                 if (isPrint)
                 {
@@ -1529,7 +1529,7 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     var report = new StiReport();
                     report.Load(reportFile);
                     report.Dictionary.Variables["DocUId"].Value =
-                        doc2.UId.ToString();
+                        buyDoc.UId.ToString();
                     report.Dictionary.Variables["Date"].Value = DateTimeExtensions.ConvertMiladiToShamsi(Date);
                     report.Dictionary.Variables["UId"].Value = buyFactor.UId.ToString();
                     report.Dictionary.Variables["Person"].Value = systemPerson.FloatItem.Name;
@@ -1561,12 +1561,12 @@ namespace Velviria.Modules.Trade.Main.ViewModels
 
             if (IsReceived)
             {
-                var dialogParams2 = new DialogParameters();
+                var receiveDialogParams = new DialogParameters();
                 // The factor is also added to @params, which has already been shown. Only
-                // dialogParams2 reaches the receive dialog.
+                // receiveDialogParams reaches the receive dialog.
                 @params.Add("factor", factor);
-                dialogParams2.Add("factor", factor);
-                dialogService.ShowDialog("ReceiveFactorDView", dialogParams2);
+                receiveDialogParams.Add("factor", factor);
+                dialogService.ShowDialog("ReceiveFactorDView", receiveDialogParams);
             }
 
             if (isPrint)
