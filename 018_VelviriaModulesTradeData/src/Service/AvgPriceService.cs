@@ -225,7 +225,7 @@ public class AvgPriceService : IAvgPriceService
         var transfers = await tradeRepository.GetWarehouseTransfersForMojudi(avgPriceRequest);
         var backOfBuys = await tradeRepository.GetBackOfBuysForMojudis(avgPriceRequest);
         var backOfSells = await tradeRepository.GetBackOfSellsForMojudis(avgPriceRequest);
-        var anbargarda = await tradeRepository.GetAnbargardaniForMojudis(avgPriceRequest);
+        var anbargardanis = await tradeRepository.GetAnbargardaniForMojudis(avgPriceRequest);
 
         var list = new List<MojudiItem>();
 
@@ -276,7 +276,7 @@ public class AvgPriceService : IAvgPriceService
             list.Add(new MojudiItem(item.Key, item.Sum()));
         }
 
-        foreach (var item in anbargarda)
+        foreach (var item in anbargardanis)
         {
             list.Add(new MojudiItem(item.Key, item.Sum()));
         }

@@ -20,10 +20,10 @@ public partial class MojudiService : IMojudiService
         {
             var firstPeriod = rows.Sum(a => a.FirstPeriodQuantity);
             var inputs = rows.Where(a => a.IsInput).ToList();
-            var encounter = inputs.Sum(a => a.Input) + firstPeriod;
+            var totalInput = inputs.Sum(a => a.Input) + firstPeriod;
             var net = rows.Sum(a => a.Input) - rows.Sum(a => a.Output);
             var last = rows.OrderBy(a => a.MojudiItem.Date).ThenBy(a => a.Time).Last();
-            var price = encounter == 0 ? 0 : inputs.Sum(a => a.Input * a.MojudiItem.Price) / encounter;
+            var price = totalInput == 0 ? 0 : inputs.Sum(a => a.Input * a.MojudiItem.Price) / totalInput;
 
             var item = new ItemMojudtiDto
             {

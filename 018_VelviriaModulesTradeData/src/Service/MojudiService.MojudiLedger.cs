@@ -25,10 +25,10 @@ namespace Velviria.Modules.Trade.Data.Service
             var items = new List<SimpleProductMojudiDto>();
             // Opening-stock rows are fetched even when another type is filtered, because each
             // product's opening value is computed from this list below.
-            var lstFactorItems = await tradeRepository.GetFpMojudiForMojudi(request);
+            var fpItems = await tradeRepository.GetFpMojudiForMojudi(request);
             if (request.TransactionType == null || request.TransactionType == TransactionTypes.FirstPeriod)
             {
-                items.AddRange(lstFactorItems);
+                items.AddRange(fpItems);
             }
 
             if (request.TransactionType == null || request.TransactionType == TransactionTypes.BuyFactor)
@@ -94,20 +94,20 @@ namespace Velviria.Modules.Trade.Data.Service
             {
                 ProductIds = items.Select(a => a.ProductId).ToList()
             });
-            foreach (var items1 in grouped)
+            foreach (var productItems in grouped)
             {
                 var prodItems = new List<ProductItemMojudiDto>();
                 // Despite the name this is a value, quantity times price of the opening rows, e.g.
                 // 10 at 5 gives 50.
-                var firstPeriodQuantity = lstFactorItems.Where(a => a.ProductId == items1.FirstOrDefault().ProductId).Sum(a => a.Quantity * a.Price);
+                var firstPeriodQuantity = fpItems.Where(a => a.ProductId == productItems.FirstOrDefault().ProductId).Sum(a => a.Quantity * a.Price);
                 var totalBuyPrice = 0D;
                 var totalBuyAndCostPrice = 0D;
                 var totalSellPrice = 0D;
                 var totalQuantity = 0D;
                 var avgPrice = 0D;
-                for (int i = 0; i < items1.Count; i++)
+                for (int i = 0; i < productItems.Count; i++)
                 {
-                    var element = items1.ElementAt(i);
+                    var element = productItems.ElementAt(i);
 
                     // Transfer rows carry direction in the sign: positive is an inflow, otherwise
                     // the row keeps its IsInput value and only the magnitude is used.
@@ -136,7 +136,7 @@ namespace Velviria.Modules.Trade.Data.Service
                         {
                              // A sales return is priced at the previous row's price; a return
                              // that is the first row of its product (i = 0) keeps its own price.
-                             element.Price = i > 0 ? items1.ElementAt(i-1).Price : element.Price;
+                             element.Price = i > 0 ? productItems.ElementAt(i-1).Price : element.Price;
                                 totalBuyPrice += (element.Quantity * element.Price);
                         }else
                         {
@@ -193,10 +193,10 @@ namespace Velviria.Modules.Trade.Data.Service
                     if (!a.IsInput)
                         a.Price = a.Price - a.AvgPrice;
                 });
-                var product = lstProducts.FirstOrDefault(a => a.Id == items1.First().ProductId);
+                var product = lstProducts.FirstOrDefault(a => a.Id == productItems.First().ProductId);
                 result.Add(new GroupMojudiDto
                 {
-                    ProductId = items1.FirstOrDefault()?.ProductId ?? 0,
+                    ProductId = productItems.FirstOrDefault()?.ProductId ?? 0,
                     Items = prodItems,
                     Row = result.Count + 1,
                     ProductName = product?.Name,

@@ -15,7 +15,7 @@ namespace Velviria.Modules.Trade.Data.Service
         /// </summary>
         public List<ProductCostDto> GetProductCost(MojudiFindRequest request)
         {
-            var fructureProducts = tradeRepository.GetFpMojudisQueryable(request)
+            var fpProducts = tradeRepository.GetFpMojudisQueryable(request)
                 .Select(a => new ProductCostDto() { ProductId = (int)a.ProductId,AverageCost=a.Price*a.Quantity,Price=a.Price,Quantity=a.Quantity }).ToList();
 
             var buyProduct = tradeRepository.GetBuyMojudisQueryable(request)
@@ -26,7 +26,7 @@ namespace Velviria.Modules.Trade.Data.Service
                 .Select(a => new ProductCostDto() { ProductId = (int)a.ProductId,Quantity=a.Quantity,Price=a.Price,AverageCost=a.Price*a.Quantity}).ToList();
 
             List<ProductCostDto> products = new List<ProductCostDto>();
-            products.AddRange(fructureProducts);
+            products.AddRange(fpProducts);
             products.AddRange(buyProduct);
             // Lines with the same ProductId merge into one result; Price is left unset. Example:
             // 10 at 5 plus 30 at 7 gives (50+210)/40 = 6.5.

@@ -104,18 +104,18 @@ namespace Velviria.Modules.Trade.Data.Service
             // carried-forward balance row so the ledger starts with the correct quantity. Rows
             // without a date count as the default date and fall here whenever FromDate is set. An
             // empty FromDate counts as the default date too: nothing falls here, every row is kept.
-            List<SimpleProductMojudiDto> mojudiFalseAsIsInSelectedTime = allItems.Where(a => a.Date.GetValueOrDefault().Date < request.FromDate.GetValueOrDefault().Date && a.TransactionType != TransactionTypes.Mojudi).ToList();
-            if (mojudiFalseAsIsInSelectedTime.Any())
+            List<SimpleProductMojudiDto> rowsBeforeFromDate = allItems.Where(a => a.Date.GetValueOrDefault().Date < request.FromDate.GetValueOrDefault().Date && a.TransactionType != TransactionTypes.Mojudi).ToList();
+            if (rowsBeforeFromDate.Any())
             {
-                var input = mojudiFalseAsIsInSelectedTime.Where(a => a.IsInput).Sum(a => a.Quantity) - mojudiFalseAsIsInSelectedTime.Where(a => !a.IsInput).Sum(a => a.Quantity);
-                var falseMojudiMojudi = new SimpleProductMojudiDto()
+                var netQuantity = rowsBeforeFromDate.Where(a => a.IsInput).Sum(a => a.Quantity) - rowsBeforeFromDate.Where(a => !a.IsInput).Sum(a => a.Quantity);
+                var openingRow = new SimpleProductMojudiDto()
                 {
                     Date = request.FromDate.Value.Date,
-                    IsInput = input > 0,
-                    Quantity = Math.Abs(input),
+                    IsInput = netQuantity > 0,
+                    Quantity = Math.Abs(netQuantity),
                     TransactionType = TransactionTypes.MojudiAvalDore
                 };
-                allItems.Add(falseMojudiMojudi);
+                allItems.Add(openingRow);
 
             }
             // Mojudi rows are kept whatever their date. The order is date, then time, then
@@ -224,16 +224,16 @@ namespace Velviria.Modules.Trade.Data.Service
                 {
                     avgPrice = mojudi <= 0 ? avgPrice: (value - latestMojudiValue) / mojudi;
                 }
-                var suggesMojudi = new ProductItemMojudiDto() { MojudiItem = item, IsInput = item.IsInput, AvgPrice = avgPrice, Mojudi = mojudi };
+                var mojudiRow = new ProductItemMojudiDto() { MojudiItem = item, IsInput = item.IsInput, AvgPrice = avgPrice, Mojudi = mojudi };
                 if (i != 0)
                 {
                     // PrePeriodQuantity is the running quantity before this row; the first row
                     // leaves it at its default.
-                    suggesMojudi.PrePeriodQuantity = result[i - 1].Mojudi;
+                    mojudiRow.PrePeriodQuantity = result[i - 1].Mojudi;
                 }
-                suggesMojudi.Row = result.Count + 1;
-                suggesMojudi.Quantity = item.Quantity;
-                result.Add(suggesMojudi);
+                mojudiRow.Row = result.Count + 1;
+                mojudiRow.Quantity = item.Quantity;
+                result.Add(mojudiRow);
 
             }
             return result;

@@ -121,16 +121,16 @@ namespace Velviria.Modules.Trade.Data.Service
 
             // Entries are sorted on the Gregorian date and then on Time, so opening balances,
             // receipts and issues interleave in the order they happened.
-            var productMojudis2 = productMojudis
+            var sortedProductMojudis = productMojudis
                 .OrderBy(a => a.Date.ConvertShamsiToMiladi())
                 .ThenBy(a => a.Time)
                 .ToList();
 
             var groupedProductMojudis = new List<List<ProductMojudiDto>>();
-            foreach (var item in productMojudis2)
+            foreach (var item in sortedProductMojudis)
             {
                 // Rows are grouped by Product, and each group keeps the date order of
-                // productMojudis2. A product's group is created by its earliest entry.
+                // sortedProductMojudis. A product's group is created by its earliest entry.
                 if (!groupedProductMojudis.Any(a => a.Any(x => x.Product == item.Product)))
                     groupedProductMojudis.Add(new List<ProductMojudiDto> { item });
                 else

@@ -99,8 +99,8 @@ namespace Velviria.Modules.Trade.Data.Service
                         "گروه اصلی در گروه های فرعی نمی تواند خالی باشد");
                 // Relies on the ParentCat navigation being loaded; ParentCatId alone is not
                 // enough.
-                var preCat = trCat.ParentCat;
-                trCat.Level = (byte)(preCat.Level + 1);
+                var parentCat = trCat.ParentCat;
+                trCat.Level = (byte)(parentCat.Level + 1);
                 if (trCat.Level > 3)
                     return Response<TrCats>.Failure(ResponseStatus.Error,
                         "از دو سطح بالاتر نمی توان در دسته بندی ها تعریف کرد");
@@ -111,11 +111,11 @@ namespace Velviria.Modules.Trade.Data.Service
 
         public Response<TrPriceTypes> InsertPriceType(string priceTypeFormatted)
         {
-            var cat = new TrPriceTypes
+            var priceType = new TrPriceTypes
             {
                 Name = priceTypeFormatted
             };
-            return Response<TrPriceTypes>.Success(tradeRepository.InsertPriceType(cat));
+            return Response<TrPriceTypes>.Success(tradeRepository.InsertPriceType(priceType));
         }
 
         /// <summary>
@@ -153,9 +153,9 @@ namespace Velviria.Modules.Trade.Data.Service
                 if (preCat.ParentCatId == null || preCat.ParentCatId <= 0)
                     return Response<TrCats>.Failure(ResponseStatus.Error,
                         "دسته والد در دسته بندی های غیر ریشه ای نمی تواند خالی باشد");
-                var cat = preCat.ParentCat;
+                var parentCat = preCat.ParentCat;
               
-                    preCat.Level = (byte)(cat.Level + 1);
+                    preCat.Level = (byte)(parentCat.Level + 1);
                 if (preCat.Level > 3)
                     return Response<TrCats>.Failure(ResponseStatus.Error,
                         "از دو سطح بالاتر نمی توان در دسته بندی ها تعریف کرد");
@@ -339,7 +339,7 @@ namespace Velviria.Modules.Trade.Data.Service
                 var cat = allCats.First(a => a.Id == product.CatId);
 
                 
-                var req2 = new PLProductDto
+                var plProduct = new PLProductDto
                 {
                     CatId = cat.Id,
                     CatName = cat.Name,
@@ -369,9 +369,9 @@ namespace Velviria.Modules.Trade.Data.Service
                     sumAvgSell += item.Quantity * avgSellPrice;
                 }
 
-                req2.TotalAvgPrice = sumAvgSell;
+                plProduct.TotalAvgPrice = sumAvgSell;
 
-                result.Add(req2);
+                result.Add(plProduct);
             }
 
             return result;

@@ -1024,19 +1024,19 @@ namespace Velviria.Modules.Trade.Data.Service
         {
             var factors = await this.tradeRepository.GetSimpleSellFactors();
 
-            var elementalFactors = new List<TrSellFactors>();
+            var formalFactors = new List<TrSellFactors>();
             var informalFactors = new List<TrSellFactors>();
             if (formal)
             {
-                elementalFactors.AddRange(factors.Where(a => a.IsFormal || a.FactorType == FactorTypes.Device));
+                formalFactors.AddRange(factors.Where(a => a.IsFormal || a.FactorType == FactorTypes.Device));
 
-                elementalFactors = elementalFactors.OrderBy(a => a.Date).ThenBy(a => a.Time).ToList();
+                formalFactors = formalFactors.OrderBy(a => a.Date).ThenBy(a => a.Time).ToList();
 
                 var newUId = 0;
                 // The first factor by date gets FormalUId 1.
-                elementalFactors.ForEach(a => a.FormalUId = ++newUId);
+                formalFactors.ForEach(a => a.FormalUId = ++newUId);
 
-                elementalFactors = (await this.tradeRepository.UpdateSellFactors(elementalFactors)).ToList();
+                formalFactors = (await this.tradeRepository.UpdateSellFactors(formalFactors)).ToList();
             }
 
             if (informal)
