@@ -129,12 +129,12 @@ namespace Velviria.Modules.Production.Main.ViewModels
         }
 
         /// <summary>
-        /// v is the row index in ProductComponents. Average price and stock are fetched for the
+        /// rowIndex is the row index in ProductComponents. Average price and stock are fetched for the
         /// newly chosen component in that row's warehouse.
         /// </summary>
-        internal async void ComponentUpdated(int v, TrProducts product)
+        internal async void ComponentUpdated(int rowIndex, TrProducts product)
         {
-            var item = ProductComponents[v];
+            var item = ProductComponents[rowIndex];
             var avgPrices = await tradeService.GetAvgPrices(new() { ProductIds = new[] { product.Id } });
             var mojudis =
                 await tradeService.GetProductMojudis(new()
@@ -239,11 +239,11 @@ namespace Velviria.Modules.Production.Main.ViewModels
         public DelegateCommand<ProductionCostDto> RemoveCostCommand { get; set; }
         public DelegateCommand AddCostCommand { get; set; }
 
-        public AddProductionDViewModel(ISharedTradeServices warehouseService,
+        public AddProductionDViewModel(ISharedTradeServices tradeService,
             IProductionService productionService,
             IDialogService dialogService, ISharedAccountService sharedAccountService)
         {
-            this.tradeService = warehouseService;
+            this.tradeService = tradeService;
             this.productionService = productionService;
             this.dialogService = dialogService;
             this.sharedAccountService = sharedAccountService;
@@ -662,14 +662,14 @@ namespace Velviria.Modules.Production.Main.ViewModels
                 cts.Cancel();
             }
             DateTime date = PersianDateTime.Parse(pdate).ToDateTime();
-            var panel = await tradeService.GetProductMojudis(new AvgPriceRequest
+            var productMojudis = await tradeService.GetProductMojudis(new AvgPriceRequest
             {
                 ProductIds = new List<int> { id },
                 WarehouseId = Warehouse?.Id,
                 EndDate = date
             });
-            Mojudi = panel.LastOrDefault().Value;
-            return panel;
+            Mojudi = productMojudis.LastOrDefault().Value;
+            return productMojudis;
         }
 
         public async void OnDialogOpened(IDialogParameters parameters)

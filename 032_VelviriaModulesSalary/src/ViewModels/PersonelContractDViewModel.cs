@@ -424,7 +424,7 @@ namespace Velviria.Modules.Salary.ViewModels
             }
             else
             {
-                var add = new SalContracts
+                var newContract = new SalContracts
                 {
                     Code = Code,
                     FromDate = from,
@@ -460,11 +460,11 @@ namespace Velviria.Modules.Salary.ViewModels
                     },
                     UntilDate = until
                 };
-                salaryService.InsertPersonelContract(add);
+                salaryService.InsertPersonelContract(newContract);
                 dialogService.ShowMessageDialog("پیغام", "قرارداد با موفقیت افزوده شد");
                 // New rows continue the 1-based numbering from OnDialogOpened. With 3 contracts
                 // listed, the new one becomes row 4.
-                Contracts.Add(new ContractDto { Contract = add, Row = Contracts.Count + 1 });
+                Contracts.Add(new ContractDto { Contract = newContract, Row = Contracts.Count + 1 });
             }
 
             // The form is emptied after both insert and update. Ruling is cleared before the
@@ -509,9 +509,9 @@ namespace Velviria.Modules.Salary.ViewModels
         /// fails the first test. The third test catches a new range that fully encloses an existing
         /// one, which the first two would miss.
         /// </summary>
-        private bool ValidateDates(IEnumerable<ContractDto> enumerable, DateTime from, DateTime until)
+        private bool ValidateDates(IEnumerable<ContractDto> contracts, DateTime from, DateTime until)
         {
-            foreach (var c in enumerable)
+            foreach (var c in contracts)
             {
                 if (from.Date >= c.Contract.FromDate.Date && from.Date <= c.Contract.UntilDate.Date)
                     return false;
