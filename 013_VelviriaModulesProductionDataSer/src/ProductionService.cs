@@ -142,8 +142,7 @@ namespace Velviria.Modules.Production.Data.Service
             // Rows are numbered from 1 in insertion order: the finished product's debit first,
             // then one credit per component, then one credit per extra cost.
             doc.Children = GenerateProductionDocArticles(production);
-            doc = accountRepository.InsertDoc(doc);
-            return doc;
+            return accountRepository.InsertDoc(doc);
         }
 
         ICollection<AccDocArticles> GenerateProductionDocArticles(PrProduction production)

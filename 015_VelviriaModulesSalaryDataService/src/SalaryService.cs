@@ -38,8 +38,7 @@ namespace Velviria.Modules.Salary.Data.Service
         {
             // Each contract is wrapped with only Contract set; no other ContractDto field is
             // filled here.
-            var result = (await salaryRepository.GetContracts(from, to)).Select(a => new ContractDto { Contract = a }).ToList();
-            return result;
+            return (await salaryRepository.GetContracts(from, to)).Select(a => new ContractDto { Contract = a }).ToList();
         }
 
         public async Task<ContractDto> GetContract(DateTime from, DateTime to, int personelId)
@@ -64,8 +63,7 @@ namespace Velviria.Modules.Salary.Data.Service
         }
         public async Task<IEnumerable<ContractDto>> GetPersonelContracts(int personelId)
         {
-            var result = await salaryRepository.GetPersonelContracts(personelId);
-            return result;
+            return await salaryRepository.GetPersonelContracts(personelId);
         }
 
         public async Task<IEnumerable<FloatPersons>> GetPersonels()
@@ -77,8 +75,7 @@ namespace Velviria.Modules.Salary.Data.Service
         {
             // Lazy projection: a new RoleDto is built for each role on every enumeration, so two
             // passes give different wrapper instances.
-            var result = (await salaryRepository.GetRoles()).Select(a => new RoleDto { Role = a });
-            return result;
+            return (await salaryRepository.GetRoles()).Select(a => new RoleDto { Role = a });
         }
 
         public async Task<IEnumerable<SalRulings>> GetRulings()
@@ -101,8 +98,7 @@ namespace Velviria.Modules.Salary.Data.Service
             // Row numbers start at 1: the index from Select is 0-based and ++i bumps it first, so
             // the third tax rule gets Row 3. The list is built here, so each call numbers rules in
             // the order the repository returns them.
-            var result = (await salaryRepository.GetTaxRules()).Select((a, i) => new TaxRuleDto { TaxRule = a, Row = ++i }).ToList();
-            return result;
+            return (await salaryRepository.GetTaxRules()).Select((a, i) => new TaxRuleDto { TaxRule = a, Row = ++i }).ToList();
         }
 
         public async Task<IEnumerable<SalWorkPlaces>> GetWorkPlaces()
@@ -114,8 +110,7 @@ namespace Velviria.Modules.Salary.Data.Service
         {
             // Rows are 1-based as with tax rules, but this Select is not materialized, so
             // numbering happens each time the caller enumerates the result.
-            var result = (await salaryRepository.GetWorkshops()).Select((a, i) => new WorkshopDto { Workshop = a, Row = ++i });
-            return result;
+            return (await salaryRepository.GetWorkshops()).Select((a, i) => new WorkshopDto { Workshop = a, Row = ++i });
         }
 
         public async Task<SalPaySlips> InsertOrUpdatePaySlip(SalPaySlips paySlip)

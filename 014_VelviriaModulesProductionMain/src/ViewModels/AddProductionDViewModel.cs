@@ -523,8 +523,7 @@ namespace Velviria.Modules.Production.Main.ViewModels
                     }
 
                     IsBusy = true;
-                    var panel = await GetProductMojudiTask(Product.Product.Id, Date, cancellationSource);
-                    mojudis = panel;
+                    mojudis = await GetProductMojudiTask(Product.Product.Id, Date, cancellationSource);
                     ProductComponents.Clear();
                     ProductComponents.AddRange(await GetComponents(Product.Product, Formula, cancellationSource));
                     // Raised so the freshly loaded components get their Requirement and totals
@@ -532,8 +531,7 @@ namespace Velviria.Modules.Production.Main.ViewModels
                     RaisePropertyChanged(nameof(Quantity));
                     if (Product != null)
                     {
-                        var costs = await productionService.GetCosts(Product.Product.Id);
-                        allCosts = costs;
+                        allCosts = await productionService.GetCosts(Product.Product.Id);
                         Costs.Clear();
                         // Formula names are compared trimmed and case-insensitively, so saved
                         // costs still match when spacing or case differs.

@@ -37,8 +37,7 @@ namespace Velviria.Modules.Production.Main.Views
             // bottom. For example, with 3 components it is index 4.
             if (e.RowIndex > viewModel.ProductComponents.Count)
             {
-               var x=   e.RowData as ComponentDto;
-                this.viewModel.RowAdded(x);
+                this.viewModel.RowAdded(e.RowData as ComponentDto);
 
             }
 

@@ -37,8 +37,7 @@ namespace Velviria.Modules.Production.Main.Views
             {
                 // Decimal division keeps the fraction for Math.Ceiling: 45 records at 20 per page
                 // gives 2.25, so 3 pages.
-                var xx = Math.Ceiling(Convert.ToDecimal(count) / Convert.ToDecimal(pager.PageSize));
-                pager.PageCount = Convert.ToInt32(xx);
+                pager.PageCount = Convert.ToInt32(Math.Ceiling(Convert.ToDecimal(count) / Convert.ToDecimal(pager.PageSize)));
             }
             else
             {

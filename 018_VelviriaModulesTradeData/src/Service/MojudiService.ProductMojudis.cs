@@ -206,7 +206,7 @@ namespace Velviria.Modules.Trade.Data.Service
         {
             // Opening balances have no transaction of their own, so TransactionUId takes the row
             // Id and the total is computed as price times quantity.
-            var fps = tradeRepository.GetFpMojudisQueryable(request)
+            return tradeRepository.GetFpMojudisQueryable(request)
                 .Include(a => a.Warehouse)
                 .Include(a => a.Product)
                 .Select(a => new ProductMojudiDto()
@@ -219,8 +219,6 @@ namespace Velviria.Modules.Trade.Data.Service
                     EventQuantity = a.Quantity,
                     EventTotalPrice = a.Price * a.Quantity
                 }).ToList();
-
-            return fps;
         }
     }
 }

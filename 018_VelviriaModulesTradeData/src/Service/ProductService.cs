@@ -240,8 +240,7 @@ namespace Velviria.Modules.Trade.Data.Service
         public async Task<TrProducts> UpdateProductComponents(TrProducts product)
         {
             product.ProductType = ProductTypes.Production;
-            product = await tradeRepository.UpdateSimpleProduct(product);
-            return product;
+            return await tradeRepository.UpdateSimpleProduct(product);
         }
 
         public async Task<IEnumerable<ProductDto>> GetProductionProducts()

@@ -826,8 +826,7 @@ namespace Velviria.Modules.Trade.Data.Service
                 MarketerId = a.Key.MarketerId,
             }).ToList();
 
-            var allBacks = await this.tradeRepository.GetBackOfSellArticles(req);
-            var backs = allBacks;
+            var backs = await this.tradeRepository.GetBackOfSellArticles(req);
 
             var allReceives = await this.accountService.GetAccountRemain(new AccFindRequest()
             {
@@ -1048,9 +1047,7 @@ namespace Velviria.Modules.Trade.Data.Service
                 // The first non-formal factor by date gets UId 1. Formal factors keep their UId.
                 informalFactors.ForEach(a => a.UId = ++newUId);
 
-                var x = await this.tradeRepository.UpdateSellFactors(informalFactors);
-
-                informalFactors = x.ToList();
+                informalFactors = (await this.tradeRepository.UpdateSellFactors(informalFactors)).ToList();
             }
         }
 

@@ -281,8 +281,7 @@ public class TaxService : ITaxService
             // with no return keep their full quantity, and a full return yields zero.
             var backQuantity = backOfSellArticles?.FirstOrDefault(a => a.SellFactorArticleId == article.Id)?.Quantity ?? 0;
 
-            var q = article.Quantity;
-            var quantity = decimal.Parse((q - backQuantity).ToString("0.########"));
+            var quantity = decimal.Parse((article.Quantity - backQuantity).ToString("0.########"));
             var price = decimal.Parse(article.Price.ToString("0.########"));
             var totalCost = Convert.ToDecimal(Convert.ToInt64(article.Tax + article.Avarez));
             var fee = Convert.ToInt64(Math.Round(price * quantity, 0, MidpointRounding.ToNegativeInfinity));
@@ -377,7 +376,6 @@ public class TaxService : ITaxService
         // Unlike sending, a token failure here propagates to the caller.
         await taxApi.RequestTokenAsync();
 
-        var result = await taxApi.InquiryByReferenceIdAsync(references);
-        return result;
+        return await taxApi.InquiryByReferenceIdAsync(references);
     }
 }

@@ -444,11 +444,9 @@ internal class PersonelPaySlipDViewModel : BindableBase, IDialogAware
     /// </summary>
     void SetSalaryValues(int workingDays, SalDefs def)
     {
-        var val = def.BaseMonthlySalary
+        PayBaseSalary = def.BaseMonthlySalary
             * (decimal)workingDays
             / totalDays;
-
-        PayBaseSalary = val;
 
         CalculateExtras();
     }
