@@ -16,14 +16,14 @@ namespace Velviria.Modules.Trade.Data.Service
         public List<ProductCostDto> GetProductCost(MojudiFindRequest request)
         {
             var fpProducts = tradeRepository.GetFpMojudisQueryable(request)
-                .Select(a => new ProductCostDto() { ProductId = (int)a.ProductId,AverageCost=a.Price*a.Quantity,Price=a.Price,Quantity=a.Quantity }).ToList();
+                .Select(a => new ProductCostDto() { ProductId = a.ProductId,AverageCost=a.Price*a.Quantity,Price=a.Price,Quantity=a.Quantity }).ToList();
 
             var buyProduct = tradeRepository.GetBuyMojudisQueryable(request)
-                .Select(a => new ProductCostDto() { ProductId = (int)a.ProductId,Quantity=a.Quantity,Price=a.Price,AverageCost=a.Price*a.Quantity
+                .Select(a => new ProductCostDto() { ProductId = a.ProductId,Quantity=a.Quantity,Price=a.Price,AverageCost=a.Price*a.Quantity
                 }).ToList();
             // These lines are queried but never added to products, so they affect no result.
             var sellProduct = tradeRepository.GetSellMojudisQueryable(request)
-                .Select(a => new ProductCostDto() { ProductId = (int)a.ProductId,Quantity=a.Quantity,Price=a.Price,AverageCost=a.Price*a.Quantity}).ToList();
+                .Select(a => new ProductCostDto() { ProductId = a.ProductId,Quantity=a.Quantity,Price=a.Price,AverageCost=a.Price*a.Quantity}).ToList();
 
             List<ProductCostDto> products = new List<ProductCostDto>();
             products.AddRange(fpProducts);

@@ -76,7 +76,7 @@ public class TaxService : ITaxService
             // Quantity times price is rounded toward negative infinity, so 2.5 units at 1001 gives
             // 2502.5 and becomes 2502, never 2503.
             var fee = Convert.ToInt64(Math.Round(price * quantity, 0, MidpointRounding.ToNegativeInfinity));
-            var prdis = Convert.ToInt64(Convert.ToInt64(article.Discount));
+            var prdis = Convert.ToInt64(article.Discount);
             var priceAfterDiscount = fee - prdis;
             long fTax;
             if (totalCost != decimal.Zero)
@@ -84,7 +84,7 @@ public class TaxService : ITaxService
                 // Example with a combined rate of 0.09: 10000 after discount gives 900 VAT, and
                 // 10005 gives 900.45, which floors to 900.
                 var val = Convert.ToDecimal(priceAfterDiscount) * avarez;
-                fTax = Convert.ToInt64(Math.Round(Convert.ToDecimal(val), 0, MidpointRounding.ToNegativeInfinity));
+                fTax = Convert.ToInt64(Math.Round(val, 0, MidpointRounding.ToNegativeInfinity));
             }
             else
                 fTax = 0;
@@ -246,7 +246,7 @@ public class TaxService : ITaxService
             Tins = input.CompAcoNumber,
             Tprdis = tprdis,
             Tadis = Convert.ToInt64(Math.Round(Convert.ToDecimal(articles.Sum(a => a.Adis)), 0)),
-            Tdis = Convert.ToInt64(tdis),
+            Tdis = tdis,
             Tvam = tvam,
             Todam = 0,
             Tbill = Convert.ToInt64(articles.Sum(a => a.Tsstam)),
@@ -285,14 +285,14 @@ public class TaxService : ITaxService
             var price = decimal.Parse(article.Price.ToString("0.########"));
             var totalCost = Convert.ToDecimal(Convert.ToInt64(article.Tax + article.Avarez));
             var fee = Convert.ToInt64(Math.Round(price * quantity, 0, MidpointRounding.ToNegativeInfinity));
-            var prdis = Convert.ToInt64(Convert.ToInt64(article.Discount));
+            var prdis = Convert.ToInt64(article.Discount);
             var priceAfterDiscount = fee - prdis;
 
             long fTax;
             if (totalCost != decimal.Zero)
             {
                 var val = Convert.ToDecimal(priceAfterDiscount) * avarez;
-                fTax = Convert.ToInt64(Math.Round(Convert.ToDecimal(val), 0, MidpointRounding.ToNegativeInfinity));
+                fTax = Convert.ToInt64(Math.Round(val, 0, MidpointRounding.ToNegativeInfinity));
             }
             else
                 fTax = 0;
