@@ -225,7 +225,7 @@ public class TaxService : ITaxService
 
         // In sell invoices inty comes from PersonType, while the header's Inty depends only on
         // whether an economic code is present.
-        var inty = input.PersonType == 0 ? 1 : 2;
+        var inty = input.PersonType == PersonTypes.Person ? 1 : 2;
         var tinb = string.IsNullOrEmpty(factor.Customer?.Person?.EcoCode) ? null : factor.Customer?.Person?.EcoCode?.Trim();
         var bid = string.IsNullOrEmpty(factor.Customer?.Person?.NationalCode) ? null : factor.Customer?.Person?.NationalCode?.Trim();
         var bbc = string.IsNullOrEmpty(factor.Customer?.Person?.ShobeCode) ? null : factor.Customer?.Person?.ShobeCode?.Trim();

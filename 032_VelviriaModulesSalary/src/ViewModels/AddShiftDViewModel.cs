@@ -210,9 +210,7 @@ internal class AddShiftDViewModel : BindableBase, IDialogAware
     private WorkingDays GetWorkingDays()
     {
         var val = 0;
-        // Saturday adds the literal 1 rather than a WorkingDays member, so it has to stay the bit
-        // no other day uses.
-        if (IsSaturday) val += 1;
+        if (IsSaturday) val += (int)WorkingDays.Saturday;
         if (IsSunday) val += (int)WorkingDays.Sunday;
         if (IsMonday) val += (int)WorkingDays.Monday;
         if (IsTuesday) val += (int)WorkingDays.Tuesday;
@@ -223,13 +221,12 @@ internal class AddShiftDViewModel : BindableBase, IDialogAware
     }
 
     /// <summary>
-    /// Same packing as GetWorkingDays for the part-time checkboxes, including the literal 1 for
-    /// Saturday.
+    /// Same packing as GetWorkingDays for the part-time checkboxes.
     /// </summary>
     private WorkingDays GetPartTimeDays()
     {
         var val = 0;
-        if (IsSaturdayPart) val += 1;
+        if (IsSaturdayPart) val += (int)WorkingDays.Saturday;
         if (IsSundayPart) val += (int)WorkingDays.Sunday;
         if (IsMondayPart) val += (int)WorkingDays.Monday;
         if (IsTuesdayPart) val += (int)WorkingDays.Tuesday;
