@@ -21,15 +21,15 @@ namespace Velviria.Modules.Salary.Data.Service
         }
 
         /// <summary>
-        /// Sets every pay slip to status C in memory before saving them all in one repository call.
-        /// The passed objects keep status C even when the save fails. An empty list still goes to
+        /// Sets every pay slip to status Submitted in memory before saving them all in one repository call.
+        /// The passed objects keep status Submitted even when the save fails. An empty list still goes to
         /// the repository.
         /// </summary>
         public async Task<List<SalPaySlips>> FinilizePaySlips(List<SalPaySlips> payslips)
         {
             payslips.ForEach(a =>
             {
-                a.Status = PaySlipStatuses.C;
+                a.Status = PaySlipStatuses.Submitted;
             });
             return await salaryRepository.UpdatePaySlips(payslips);
         }

@@ -393,7 +393,7 @@ internal class PersonelPaySlipDViewModel : BindableBase, IDialogAware
                 Reward = Reward,
                 ShortageHoursTicks = ShortageHours.Ticks,
                 UntilDate = PersianDateTime.Parse(UntilDate).ToDateTime(),
-                Status = PaySlipStatuses.Confirmed,
+                Status = PaySlipStatuses.Temporary,
                 WorkingDays = WorkingDays,
                 TaxPercent = taxPercent,
                 TaxTotal = PaySumTax,
