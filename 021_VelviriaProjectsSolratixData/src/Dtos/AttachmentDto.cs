@@ -25,8 +25,7 @@ namespace Velviria.Projects.Solratix.Data.Dtos
         private string GetFileNameFromUrl(string docUrl)
         {
             var urlSplited = docUrl.Substring(docUrl.LastIndexOf("/") + 1, docUrl.LastIndexOf(".") - docUrl.LastIndexOf("/") - 1);
-            var nameSplited = urlSplited.Substring(0, urlSplited.Length - 36);
-            return nameSplited;
+            return urlSplited.Substring(0, urlSplited.Length - 36);
         }
     }
 }

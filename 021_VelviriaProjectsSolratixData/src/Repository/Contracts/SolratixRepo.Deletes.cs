@@ -76,9 +76,7 @@ public partial class SolratixRepo : ISolratixRepo
         bool hasAnyCounterItems = await context.Set<AkTurnReportItems>().AnyAsync(a => a.TurnId == turnId);
         var hasAnySurgery = await context.Set<AkSurgery>().AnyAsync(a => a.TurnId == turnId);
 
-        bool canDelete = !hasAnyCounterItems && !hasAnySurgery;
-
-        return canDelete;
+        return !hasAnyCounterItems && !hasAnySurgery;
     }
 
     /// <summary>
@@ -170,7 +168,6 @@ public partial class SolratixRepo : ISolratixRepo
 ";
         // A null FromTime becomes DateTime's default date. Only the date part is passed, to match
         // CONVERT(DATE, ...).
-        var result = await connection.QueryAsync<DoctorSurgeryReportDto>(query, new { date = req.FromTime.GetValueOrDefault().Date, doctorId = req.DoctorId, clinicId = req.ClinicId });
-        return result;
+        return await connection.QueryAsync<DoctorSurgeryReportDto>(query, new { date = req.FromTime.GetValueOrDefault().Date, doctorId = req.DoctorId, clinicId = req.ClinicId });
     }
 }

@@ -53,13 +53,11 @@ public partial class SolratixRepo : ISolratixRepo
     public async Task<List<AkServiceSections>> GetServiceCategories(AkCategories? category)
     {
         // A null category returns every section together with its services.
-        var res = await context.Set<AkServiceSections>()
+        return await context.Set<AkServiceSections>()
             .Where(a => category == null || a.Category == category)
             .Include(a => a.Services)
             .AsSplitQuery()
             .ToListAsync();
-
-        return res;
     }
 
     /// <summary>
@@ -67,12 +65,11 @@ public partial class SolratixRepo : ISolratixRepo
     /// </summary>
     public async Task<List<AkServices>> FindServices(AkCategories? category)
     {
-        var res = await context.AkServices
+        return await context.AkServices
                    .Where(a => category == null || a.Section.Category == category)
                    .Include(a => a.Section)
                    .ToListAsync()
                ?? Enumerable.Empty<AkServices>().ToList();
-        return res;
     }
 
     public async Task<Dictionary<string, string>> GetMobileNationalCodes()
@@ -86,11 +83,9 @@ public partial class SolratixRepo : ISolratixRepo
 
         // When one mobile number has several national codes, DistinctBy keeps only the first one
         // returned, so ToDictionary never sees a duplicate key.
-        var data = result
+        return result
             .DistinctBy(a => a.Mobile)
             .ToDictionary(a => a.Mobile, a => a.NationalCode);
-
-        return data;
     }
 
     /// <summary>

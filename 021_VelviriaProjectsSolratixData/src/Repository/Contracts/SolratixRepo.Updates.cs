@@ -227,7 +227,7 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
 
         public async Task<PatientDto> GetPatient(int patientId)
         {
-            var q = await context.Set<AkPatients>()
+            return await context.Set<AkPatients>()
                 .Where(a => a.Id == patientId)
                 .Include(a => a.Attachments)
                 .ThenInclude(a => a.User)
@@ -235,8 +235,6 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
                 {
                     Patient = a
                 }).FirstOrDefaultAsync();
-
-            return q;
         }
 
         public async Task<IEnumerable<PatientFindDto>> GetPatientsForSearch()
@@ -244,8 +242,7 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
             // With SQL Server's default null handling, FullName is NULL when either Name or
             // LastName is NULL.
             var q = @"SELECT Id as PatientId, (Name + ' ' + LastName) as FullName, Mobile, NationalCode FROM AkPatients p";
-            var r = await connection.QueryAsync<PatientFindDto>(q);
-            return r;
+            return await connection.QueryAsync<PatientFindDto>(q);
         }
 
         
@@ -292,21 +289,19 @@ namespace Velviria.Projects.Solratix.Data.Repository.Contracts
 
         public async Task<List<AkSurgeryServices>> GetSurgeryServices(IEnumerable<int> surgeryIds)
         {
-            var res = await context.Set<AkSurgeryServices>()
+            return await context.Set<AkSurgeryServices>()
                 .Where(a => surgeryIds.Contains(a.SurgeryId))
                 .Include(a => a.Service)
                 .ThenInclude(a => a.Section)
                 .ToListAsync();
-            return res;
         }
 
         public async Task<List<AkSurgeryReceives>> GetSurgeryReceives(IEnumerable<int> surgeryIds)
         {
-            var res = await context.Set<AkSurgeryReceives>()
+            return await context.Set<AkSurgeryReceives>()
                 .Where(a => surgeryIds.Contains(a.SurgeryId))
                 .Include(a => a.User)
                 .ToListAsync();
-            return res;
         }
 
         public async Task<IEnumerable<SurgeryReceiveDto>> GetSurgeryReceives(int surgeryId)
