@@ -19,15 +19,15 @@ public partial class SolratixRepo : ISolratixRepo
         var patientIds = invalidTurns.Select(a => a.PatientId).Distinct().ToList();
         // Surgeries for every affected patient are loaded in one query, so the loop below does not
         // query once per visit.
-        var afu = await context.Set<AkSurgery>().Where(a => patientIds.Contains(a.PatientId)).ToListAsync();
+        var surgeries = await context.Set<AkSurgery>().Where(a => patientIds.Contains(a.PatientId)).ToListAsync();
         var toUpdate = new List<AkTurns>();
         var toDelete = new List<AkTurns>();
         foreach (var turn in invalidTurns)
         {
             // The patient's most recent surgery by Date is used whatever its status. For example,
             // surgeries dated the 3rd and the 10th mean the visit links to the 10th.
-            var by = afu.OrderByDescending(x => x.Date).FirstOrDefault(a => a.PatientId == turn.PatientId);
-            if (by == null)
+            var lastSurgery = surgeries.OrderByDescending(x => x.Date).FirstOrDefault(a => a.PatientId == turn.PatientId);
+            if (lastSurgery == null)
             {
                 toDelete.Add(turn);
                 continue;
@@ -35,7 +35,7 @@ public partial class SolratixRepo : ISolratixRepo
             // The visit becomes a post-operation follow-up tied to that surgery. Visits whose
             // patient has no surgery are left unchanged.
             turn.TurnType = AkTurnTypes.Surgery;
-            turn.RefSurgeryId = by.Id;
+            turn.RefSurgeryId = lastSurgery.Id;
             toUpdate.Add(turn);
         }
         // All conversions are written in a single SaveChanges call.
@@ -61,9 +61,9 @@ public partial class SolratixRepo : ISolratixRepo
         if (services != null && services.Any())
             services.ForEach(a => a.IsDeleted = true);
 
-        var ressives = await context.Set<AkTurnReceives>().Where(a => a.TurnId == turnId).ToListAsync();
-        if (ressives != null && ressives.Any())
-            ressives.ForEach(a => a.IsDeleted = true);
+        var receives = await context.Set<AkTurnReceives>().Where(a => a.TurnId == turnId).ToListAsync();
+        if (receives != null && receives.Any())
+            receives.ForEach(a => a.IsDeleted = true);
 
         await context.SaveChangesAsync();
     }
@@ -104,9 +104,9 @@ public partial class SolratixRepo : ISolratixRepo
         if (services != null && services.Any())
             services.ForEach(a => a.IsDeleted = true);
 
-        var ressives = await context.Set<AkSurgeryReceives>().Where(a => a.SurgeryId == surgeryId).ToListAsync();
-        if (ressives != null && ressives.Any())
-            ressives.ForEach(a => a.IsDeleted = true);
+        var receives = await context.Set<AkSurgeryReceives>().Where(a => a.SurgeryId == surgeryId).ToListAsync();
+        if (receives != null && receives.Any())
+            receives.ForEach(a => a.IsDeleted = true);
 
         await context.SaveChangesAsync();
     }
