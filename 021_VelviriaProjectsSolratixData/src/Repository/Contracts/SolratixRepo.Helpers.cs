@@ -92,7 +92,7 @@ public partial class SolratixRepo : ISolratixRepo
     /// The latest turn for the surgery decides the text; with no matching turn the text is the
     /// in-progress one.
     /// </summary>
-    private async Task<string?> IsSurgeryDone(int surgeryId)
+    private async Task<string?> GetLatestPostupStatus(int surgeryId)
     {
         var res = await context.Set<AkTurns>()
             .Where(a => a.RefSurgeryId == surgeryId)

@@ -23,7 +23,7 @@ public partial class SolratixRepo : ISolratixRepo
 
     public async Task<List<AkServiceSections>> GetFullSections(AkCategories? category = null) => await GetServiceCategories(category);
 
-    public async Task<string> GetPostupStatus(int surgeryId) => await IsSurgeryDone(surgeryId);
+    public async Task<string> GetPostupStatus(int surgeryId) => await GetLatestPostupStatus(surgeryId);
 
     /// <summary>
     /// Statuses a turn holds while the patient is still to be reached or to arrive: the booking
