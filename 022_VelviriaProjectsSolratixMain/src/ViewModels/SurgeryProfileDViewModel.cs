@@ -714,33 +714,33 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
             // The argument is the grid's unbound-row event args. Setting Handled keeps the grid
             // from replacing the value set here.
-            var obj1 = (GridUnBoundRowEventsArgs)obj;
-            if (obj1.Column.MappingName == "Price")
+            var args = (GridUnBoundRowEventsArgs)obj;
+            if (args.Column.MappingName == "Price")
             {
                 // "n0" formats with group separators and no decimals.
-                obj1.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Price));
-                obj1.Handled = true;
+                args.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Price));
+                args.Handled = true;
             }
-            else if (obj1.Column.MappingName == "Paid")
+            else if (args.Column.MappingName == "Paid")
             {
-                obj1.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Paid));
-                obj1.Handled = true;
+                args.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Paid));
+                args.Handled = true;
             }
-            else if (obj1.Column.MappingName == "Remain")
+            else if (args.Column.MappingName == "Remain")
             {
-                obj1.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Remain));
-                obj1.Handled = true;
+                args.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Remain));
+                args.Handled = true;
             }
-            else if (obj1.Column.MappingName == "SurgeryService.Service.Section.Name")
+            else if (args.Column.MappingName == "SurgeryService.Service.Section.Name")
             {
                 // The section-name cell of the summary row shows any overpayment. For example,
                 // 1,200 paid against 1,000 of services shows 200; otherwise it shows 0.
-                obj1.Value = String.Format("اضافه دریافت:  {0:n0}", (subTotalPaid) > SurgeryServices.Sum(x => x.Price)
+                args.Value = String.Format("اضافه دریافت:  {0:n0}", (subTotalPaid) > SurgeryServices.Sum(x => x.Price)
                     ? subTotalPaid - SurgeryServices.Sum(x => x.Price)
                     : 0m);
 
 
-                obj1.Handled = true;
+                args.Handled = true;
             }
         }
 
@@ -754,11 +754,11 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             decimal subTotalPaid = SurgeryRecevies.Where(a => a.Receive.ReceiveType == SurgeryReceiveTypes.Pledge || a.Receive.ReceiveType == SurgeryReceiveTypes.Cast).Sum(a => a.Receive.Amount) -
                 SurgeryRecevies.Where(a => a.Receive.ReceiveType == SurgeryReceiveTypes.Return).Sum(a => a.Amount);
 
-            var obj1 = (GridUnBoundRowEventsArgs)obj;
-            if (obj1.Column.MappingName == "Amount")
+            var args = (GridUnBoundRowEventsArgs)obj;
+            if (args.Column.MappingName == "Amount")
             {
-                obj1.Value = String.Format("{0:n0}", subTotalPaid);
-                obj1.Handled = true;
+                args.Value = String.Format("{0:n0}", subTotalPaid);
+                args.Handled = true;
             }           
         }
 

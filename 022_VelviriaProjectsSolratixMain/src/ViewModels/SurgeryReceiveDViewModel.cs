@@ -334,30 +334,30 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
 
             // The argument is the grid's unbound-row event data. Only the columns listed below get
             // a computed value; any other column is left to the grid.
-            var a1 = (GridUnBoundRowEventsArgs)obj;
+            var args = (GridUnBoundRowEventsArgs)obj;
 
-            if (a1.Column.MappingName == "Price")
+            if (args.Column.MappingName == "Price")
             {
-                a1.Value = string.Format("{0:n0}", SurgeryServices.Sum(a => a.Price));
-                a1.Handled = true;
+                args.Value = string.Format("{0:n0}", SurgeryServices.Sum(a => a.Price));
+                args.Handled = true;
             }
-            else if (a1.Column.MappingName == "Paid")
+            else if (args.Column.MappingName == "Paid")
             {
-                a1.Value = string.Format("{0:n0}", SurgeryServices.Sum(a => a.Paid));
-                a1.Handled = true;
+                args.Value = string.Format("{0:n0}", SurgeryServices.Sum(a => a.Paid));
+                args.Handled = true;
             }
-            else if (a1.Column.MappingName == "Remain")
+            else if (args.Column.MappingName == "Remain")
             {
-                a1.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Remain));
-                a1.Handled = true;
+                args.Value = String.Format("{0:n0}", SurgeryServices.Sum(a => a.Remain));
+                args.Handled = true;
             }
-            else if (a1.Column.MappingName == "SurgeryService.Service.Section.Name")
+            else if (args.Column.MappingName == "SurgeryService.Service.Section.Name")
             {
                 // Overpayment is whatever net received exceeds the total price, shown in the
                 // section-name column of the summary row. When nothing is overpaid it shows 0,
                 // never a negative value.
-                a1.Value = string.Format("اضافه دریافت:  {0:n0}", totalReceived > SurgeryServices.Sum(x => x.Price) ? totalReceived - SurgeryServices.Sum(x => x.Price) : decimal.Zero);
-                a1.Handled = true;
+                args.Value = string.Format("اضافه دریافت:  {0:n0}", totalReceived > SurgeryServices.Sum(x => x.Price) ? totalReceived - SurgeryServices.Sum(x => x.Price) : decimal.Zero);
+                args.Handled = true;
             }
         }
 
@@ -369,13 +369,13 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             var totalReceived = Receives.Where(a => a.Receive.ReceiveType == SurgeryReceiveTypes.FromPatientAccount || a.Receive.ReceiveType == SurgeryReceiveTypes.Instant).Sum(a => a.Receive.Amount) -
                 Receives.Where(a => a.Receive.ReceiveType == SurgeryReceiveTypes.ToPatientAccount).Sum(a => a.Amount);
 
-            var a1 = (GridUnBoundRowEventsArgs)obj;
+            var args = (GridUnBoundRowEventsArgs)obj;
 
             // The receives summary shows the net received, not the plain sum of the Amount column.
-            if (a1.Column.MappingName == "Amount")
+            if (args.Column.MappingName == "Amount")
             {
-                a1.Value = string.Format("{0:n0}", totalReceived);
-                a1.Handled = true;
+                args.Value = string.Format("{0:n0}", totalReceived);
+                args.Handled = true;
             }
         }
 
