@@ -230,7 +230,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         {
             this.repo = repo;
             this.dialogService = dialogService;
-            PropertyChanged += AddSurgeryDViewModel_PropertyChanged;
+            PropertyChanged += AddSkinTurnDViewModel_PropertyChanged;
             AddServiceCommand = new DelegateCommand(AddService);
             SubmitCommand = new DelegateCommand(Submit);
             SetSummariesCommand = new DelegateCommand<object>(SetSummaries);
@@ -459,7 +459,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             Amount = 0;
         }
 
-        private async void AddSurgeryDViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private async void AddSkinTurnDViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // isLoaded is switched on before the edit branch in OnDialogOpened, so the assignments
             // made there also run through this handler.

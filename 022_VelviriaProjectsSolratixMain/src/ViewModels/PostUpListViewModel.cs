@@ -507,7 +507,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             // Handles filter changes centrally. Every named filter property refreshes the list
             // from here, so setting one of them in code also triggers a query unless isLock is
             // set.
-            PropertyChanged += TurnListViewModel_PropertyChanged;
+            PropertyChanged += PostUpListViewModel_PropertyChanged;
         }
 
         void GridExport()
@@ -773,7 +773,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         }
 
 
-        void TurnListViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        void PostUpListViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // These names are raised by the refresh cycle itself. Reacting to them would start
             // another refresh and loop.

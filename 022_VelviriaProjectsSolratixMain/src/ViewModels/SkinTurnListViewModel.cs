@@ -182,7 +182,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             TurnStatuses = Enum.GetValues(typeof(AkTurnStatuses)).Cast<AkTurnStatuses>().ToList()
                 .Select(a => new TurnListViewModel.TurnStatusModel(a.GetDescription(), a)).ToList();
 
-            PropertyChanged += TurnListViewModel_PropertyChanged;
+            PropertyChanged += SkinTurnListViewModel_PropertyChanged;
         }
 
         private void GridExport()
@@ -342,7 +342,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
         /// This handler drives refreshes from the view's property changes. ClearFilters sets isLock
         /// so the many property changes it makes don't each trigger a query.
         /// </summary>
-        private void TurnListViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void SkinTurnListViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             List<string> props = new List<string>
             {

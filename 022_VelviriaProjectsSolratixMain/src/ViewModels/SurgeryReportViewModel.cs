@@ -161,7 +161,7 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
         GridExportCommand = new DelegateCommand(GridExport);
         SetSummariesCommand = new DelegateCommand<object>(SetSummaries);
         PaymentDetailCommand = new DelegateCommand<SurgeryReportItem>(PaymentDetail);
-        PropertyChanged += TurnListViewModel_PropertyChanged;
+        PropertyChanged += SurgeryReportViewModel_PropertyChanged;
     }
 
     #endregion
@@ -246,7 +246,7 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
 
     #region Private Methods
     
-    private void TurnListViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private void SurgeryReportViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         // Choosing a start date also sets the end date to match, so a new start date alone gives a
         // single-day range until the end is changed.
