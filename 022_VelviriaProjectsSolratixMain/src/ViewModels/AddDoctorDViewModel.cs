@@ -284,11 +284,11 @@ internal class AddDoctorDViewModel : BindableBase, IDialogAware
             return;
         }
 
-        var asvc = await repo.GetServices();
-        allServices = asvc;
+        var services = await repo.GetServices();
+        allServices = services;
         // Each service carries its own section, so sections are collected from the services and
         // reduced to one per Id.
-        Sections.AddRange(asvc.Select(a => a.Section).DistinctBy(a => a.Id));
+        Sections.AddRange(services.Select(a => a.Section).DistinctBy(a => a.Id));
         // Each WorkingDays value becomes one selectable day row, labelled with its description.
         enumList = Enum.GetValues(typeof(WorkingDays)).Cast<WorkingDays>().ToList();
         WeekDays.AddRange(enumList.Select(a => new WeekDayModel

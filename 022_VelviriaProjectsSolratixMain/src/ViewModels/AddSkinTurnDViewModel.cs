@@ -650,9 +650,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
                 {
                     // A turn counts for the doctor only if its first service belongs to the
                     // SkinHair category. A turn with no services is not counted.
-                    var temp = turns.Count(a => a.DoctorId == Doctor.Doctor.Id && 
+                    var doctorTurns = turns.Count(a => a.DoctorId == Doctor.Doctor.Id && 
                     a.Services.FirstOrDefault()?.Service?.Section?.Category == AkCategories.SkinHair);
-                    DayLogs.Add(new AddTurnDViewModel.DayLogModel($"پزشک {Doctor.Doctor.Name} در این روز {temp} نوبت دارد", AddTurnDViewModel.DayLogTypes.DoctorTurns));
+                    DayLogs.Add(new AddTurnDViewModel.DayLogModel($"پزشک {Doctor.Doctor.Name} در این روز {doctorTurns} نوبت دارد", AddTurnDViewModel.DayLogTypes.DoctorTurns));
                 }
                 if (Service != null)
                 {

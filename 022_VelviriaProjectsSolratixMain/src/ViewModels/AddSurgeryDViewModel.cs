@@ -350,7 +350,7 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
                 preSurgeryTask.Add(add);
             }
         }
-        var q = new AkSurgery()
+        var surgery = new AkSurgery()
         {
             Clinic = Clinic,
             Date = dt,
@@ -376,9 +376,9 @@ internal class AddSurgeryDViewModel : BindableBase, IDialogAware
             a.Receive.ReceiveType == SurgeryReceiveTypes.Return).Sum(a => a.Amount);
         // The payment is complete when the net received is at least the total service price; zero
         // services are rejected earlier, so the total is never an empty sum here.
-        q.IsCompletePayment = receiveAmount >= q.SurgeryServices.Sum(x => x.Price);
+        surgery.IsCompletePayment = receiveAmount >= surgery.SurgeryServices.Sum(x => x.Price);
 
-        q = await repo.InsertSurgery(q);
+        surgery = await repo.InsertSurgery(surgery);
         RequestClose(new DialogResult(ButtonResult.Yes));
     }
 

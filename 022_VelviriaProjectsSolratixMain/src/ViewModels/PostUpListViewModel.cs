@@ -1055,9 +1055,9 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             allPatients.AddRange(await repo.GetPatientsForSearch());
             Patients.AddRange(allPatients);
 
-            var sectionss = await repo.GetSections();
+            var sections = await repo.GetSections();
             // Only sections in the PostUp category are shown.
-            Sections.AddRange(sectionss.Where(a => a.Category == AkCategories.PostUp));
+            Sections.AddRange(sections.Where(a => a.Category == AkCategories.PostUp));
 
             allServices = await repo.GetServices();
             // The starting services list is limited to the post-up sections. Later, clearing the

@@ -414,14 +414,14 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
             if (surgeryReceives.Any(x => x.SurgeryId == a.Surgery.Id))
                 a.Surgery.SurgeryReceives = surgeryReceives.Where(x => x.SurgeryId == a.Surgery.Id).ToList();
         });
-        var temp = new List<SurgeryReportItem>();
-        foreach (var turn in res)
+        var reportItems = new List<SurgeryReportItem>();
+        foreach (var surgery in res)
         {
             // A surgery with no service list adds no rows, so its receipts do not appear in the
             // totals.
-            if (turn.Services is null) continue;
-            var totalServices = turn.Services.Sum(a => a.Price);
-            var paid = turn.Receives?.Sum(a => a.Amount) ?? 0;
+            if (surgery.Services is null) continue;
+            var totalServices = surgery.Services.Sum(a => a.Price);
+            var paid = surgery.Receives?.Sum(a => a.Amount) ?? 0;
             var cashback = 0m;
             // Cashback is only the amount paid beyond the full price of all services. For example,
             // services totalling 800 with 1000 received give 200; when payment is at or below the
@@ -433,26 +433,26 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
             // services first. Each row takes the lesser of its price and what is still left; for
             // example, a payment of 600 over services of 500 and 300 gives rows paid 500 and 100,
             // with remainders 0 and 200.
-            foreach (var service in turn.Services.OrderByDescending(a => a.SurgeryService.Price))
+            foreach (var service in surgery.Services.OrderByDescending(a => a.SurgeryService.Price))
             {
                 service.Paid = paid > service.Price ? service.Price : paid;
                 var serviceReport = new SurgeryReportItem
                 {
-                    SurgeryId = turn.Surgery.Id,
-                    Date = turn.Date,
-                    Doctor = turn.Surgery.Doctor.Name,
-                    Patient = turn.Surgery.Patient.Name + " " + turn.Surgery.Patient.LastName,
-                    Row = temp.Count + 1,
-                    TurnStatus = turn.SurgeryStatus,
-                    Clinic = turn.Surgery.Clinic.Name,
+                    SurgeryId = surgery.Surgery.Id,
+                    Date = surgery.Date,
+                    Doctor = surgery.Surgery.Doctor.Name,
+                    Patient = surgery.Surgery.Patient.Name + " " + surgery.Surgery.Patient.LastName,
+                    Row = reportItems.Count + 1,
+                    TurnStatus = surgery.SurgeryStatus,
+                    Clinic = surgery.Surgery.Clinic.Name,
                     Paid = service.Paid,
                     Remain = service.Price - service.Paid,
                     Service = service.Service,
                     ServicePrice = service.Price,
-                    Cashback = i == turn.Services.Count - 1 ? cashback : 0
+                    Cashback = i == surgery.Services.Count - 1 ? cashback : 0
 
                 };
-                temp.Add(serviceReport);
+                reportItems.Add(serviceReport);
                 // Reduce the pool by what this row took so later, cheaper rows only see the
                 // leftover; once it reaches zero, the rest are fully unpaid.
                 paid -= service.Paid;
@@ -461,7 +461,7 @@ internal class SurgeryReportViewModel : ViewModelBase, INavigationAware
         }
 
         // Every row of a refresh is added here in one pass, after the list was cleared earlier.
-        SurgeryResult.AddRange(temp.OrderByDescending(a => a.Date));
+        SurgeryResult.AddRange(reportItems.OrderByDescending(a => a.Date));
         SurgeryResult.Refresh();
         // This is set only after the grid holds the full result; Refresh resets it to false at the
         // start.
