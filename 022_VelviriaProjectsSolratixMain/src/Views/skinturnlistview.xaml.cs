@@ -69,7 +69,7 @@ public partial class SkinTurnListView : UserControl {
 				IWorksheet sheet = workbook.Worksheets[0];
 				// Maps each numeric column's index to a sheet column letter; a numeric column at
 				// index 2 is passed 3 and gets "C".
-				var dic = datagrid.Columns.Where(a => a is GridNumericColumn).ToDictionary(a => datagrid.Columns.IndexOf(a), a => colIncrement(datagrid.Columns.IndexOf(a) + 1));
+				var dic = datagrid.Columns.Where(a => a is GridNumericColumn).ToDictionary(a => datagrid.Columns.IndexOf(a), a => GetColumnLetter(datagrid.Columns.IndexOf(a) + 1));
 				foreach (var item in dic)
 					for (var i = 1; i <= sheet.Rows.Length; i++) {
 						double result;
@@ -135,7 +135,7 @@ public partial class SkinTurnListView : UserControl {
 
 		}
 	}
-	internal static string colIncrement(int colIndex) {
+	internal static string GetColumnLetter(int colIndex) {
 		switch (colIndex) {
 			case 0:
 				return "A";
