@@ -60,7 +60,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             set { SetProperty(ref gender, value); }
         }
 
-        public List<AddTurnDViewModel.GenderModel> Genders { get; set; } = ((Genders[])Enum.GetValues(typeof(Genders))).Cast<Genders>().Select(a =>
+        public List<AddTurnDViewModel.GenderModel> Genders { get; set; } = ((Genders[])Enum.GetValues(typeof(Genders))).Select(a =>
         new AddTurnDViewModel.GenderModel(a.GetDescription(), a)).ToList();
         public int MaxNationalLength
         {

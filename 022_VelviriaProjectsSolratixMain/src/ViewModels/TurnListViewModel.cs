@@ -450,7 +450,7 @@ namespace Velviria.Projects.Solratix.Main.ViewModels
             }
             // The user id is mapped to a personnel record, because CounterId stores personnel ids,
             // not user ids.
-            var p = await repo.GetPersonel((int)ConstValues.User.Id);
+            var p = await repo.GetPersonel(ConstValues.User.Id);
             var personelId = p.Id;
             if (turns.Any(a => a.Turn.CounterId != personelId))
             {
