@@ -39,9 +39,9 @@ public class CommissionRepo : GenericRepository<ArgonCommissions>, ICommissionRe
                 Amount = a.Commission,
                 Date = a.CreatedDateTime,
                 Serial = a.Serial.ToString(),
-                Side = a.CommissionType == 0 ? PriceSides.Debit : PriceSides.Credit,
+                Side = a.CommissionType == ArgonCommissionTypes.Commission ? PriceSides.Debit : PriceSides.Credit,
                 Time = a.CreatedDateTime.TimeOfDay,
-                BalanceType = a.CommissionType == 0 ? ArgBalanceTypes.BuyCommission : ArgBalanceTypes.ReferralCommission,
+                BalanceType = a.CommissionType == ArgonCommissionTypes.Commission ? ArgBalanceTypes.BuyCommission : ArgBalanceTypes.ReferralCommission,
                 Price = a.Price * 10
             }).AsNoTracking().ToListAsync();
     }
