@@ -111,9 +111,9 @@ namespace Velviria.Projects.Argon.Data.Repository
             var buys = await GetBuyFactors(request);
             var offsets = await GetOffsets(request);
             var agents = new List<ArgonSellFactorDto>();
-            // The results of the three queries are cast and concatenated in the order sells, buys,
-            // offsets. No reordering by date follows.
-            agents.AddRange((IEnumerable<ArgonSellFactorDto>)sells);
+            // The buy and offset results are cast, and the three are concatenated in the order
+            // sells, buys, offsets. No reordering by date follows.
+            agents.AddRange(sells);
             agents.AddRange(buys.OfType<ArgonSellFactorDto>());
             agents.AddRange(offsets.OfType<ArgonSellFactorDto>());
             return agents;
