@@ -20,9 +20,7 @@ public partial class ArgonRepo : IArgonRepo
     public async Task<IEnumerable<DocDto>> GetDocsAsync()
     {
 
-        var result = await DbConnection.QueryAsync<DocDto>("GetDocs", null, commandType: CommandType.StoredProcedure);
-
-        return result;
+        return await DbConnection.QueryAsync<DocDto>("GetDocs", null, commandType: CommandType.StoredProcedure);
     }
 
     #endregion

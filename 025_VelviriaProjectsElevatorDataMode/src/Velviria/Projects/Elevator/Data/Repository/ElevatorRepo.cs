@@ -168,11 +168,9 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .ToListAsync();
 
             // Groups contract ranges per person; persons without contracts are absent.
-            var dict = result.GroupBy(a => a.PersonId)
+            return result.GroupBy(a => a.PersonId)
                 .ToDictionary(a => a.Key,
                     a => a.Select(x => new DateRange(x.StartDate, x.EndDate, x.Id)).ToList());
-
-            return dict;
         }
 
         public async Task<int> GetNextServiceUId()
@@ -573,11 +571,7 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .ToListAsync();
             // Row numbers start at 1 and follow the query's result order. The sequence is lazy, so
             // they are assigned on each enumeration.
-            return repairs.Select((a, i) =>
-            {
-                var r = new RepairDto(a, i + 1);
-                return r;
-            });
+            return repairs.Select((a, i) => new RepairDto(a, i + 1));
         }
 
         /// <summary>
@@ -586,7 +580,7 @@ namespace Velviria.Projects.Elevator.Data.Repository
         /// </summary>
         public async Task<TrSellFactors> GetSellFactor(int? sellFactorId)
         {
-            var sellFactor = await context.TrSellFactors
+            return await context.TrSellFactors
                 .Where(a => a.Id == sellFactorId)
                 .OrderByDescending(a => a.Date)
                 .ThenByDescending(a => a.UId)
@@ -616,8 +610,6 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .ThenInclude(a => a.Doc)
                 .AsSplitQuery()
                 .FirstAsync();
-
-            return sellFactor;
         }
 
         public async Task<FloatPersons> GetPerson(int id)
@@ -645,20 +637,14 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .ToListAsync();
 
             // Row numbers start at 1 in the order the plans were returned.
-            return plans.Select((a, i) =>
-            {
-                var r = new ServicePlanDto(a, i + 1);
-                return r;
-            }).ToList();
+            return plans.Select((a, i) => new ServicePlanDto(a, i + 1)).ToList();
         }
 
         public async Task<List<int>> GetCustomersThatHasServiceInDate(DateTime date, IEnumerable<int> customerIds)
         {
-            var serviceArticles = await context.Set<ElServiceArticles>().Where(a => a.Service.Date.Date == date.Date &&
+            return await context.Set<ElServiceArticles>().Where(a => a.Service.Date.Date == date.Date &&
                                                                                     customerIds.Contains(a.CustomerId))
                 .AsNoTracking().Select(a => a.CustomerId).ToListAsync();
-
-            return serviceArticles;
         }
 
         public async Task<IEnumerable<ElContract>> GetContracts(DateTime startDate, DateTime endDate)
@@ -837,20 +823,18 @@ SELECT sf.Id, sf.UId, sf.Date, sf.Time, sf.IsFormal, sf.Cost, sf.Extra, sf.Disco
         /// </summary>
         public async Task<Dictionary<int, DateTime?>> GetLatestServiceDates(List<int> personIds)
         {
-            var services = await context.Set<ElServiceArticles>().Include(a => a.Service).AsNoTracking()
+            return await context.Set<ElServiceArticles>().Include(a => a.Service).AsNoTracking()
                 .Where(a => personIds.Contains(a.CustomerId)).GroupBy(a => a.CustomerId)
                 .ToDictionaryAsync(a => a.Key,
                     a => a.OrderByDescending(x => x.Service.Date).FirstOrDefault()?.Service?.Date);
-            return services;
         }
 
         public async Task<Dictionary<int, DateTime?>> GetLatestReservedDates(List<int> personIds)
         {
-            var services = await context.Set<ElServicePlan>().Where(a => personIds.Contains(a.PersonId))
+            return await context.Set<ElServicePlan>().Where(a => personIds.Contains(a.PersonId))
                 .GroupBy(a => a.PersonId)
                 .ToDictionaryAsync(a => a.Key,
                     a => a.OrderByDescending(x => x.Date).FirstOrDefault()?.Date);
-            return services;
         }
 
         public async Task<List<int>> GetCustomerIdsInPlan(DateTime date)
