@@ -473,7 +473,7 @@ namespace Velviria.Projects.Elevator.Data.Service
                 docArticles.Add(new AccDocArticles
                 {
                     Account = offerAccount,
-                    Amount = Convert.ToDecimal(price) * factorArticle.Quantity,
+                    Amount = price * factorArticle.Quantity,
                     CreatedAt = DateTime.Now,
                     Desc = factorArticle.Desc,
                     Row = docArticles.Count + 1,
@@ -484,7 +484,7 @@ namespace Velviria.Projects.Elevator.Data.Service
                 docArticles.Add(new AccDocArticles
                 {
                     AccountId = GetRelatedAccountId(factorArticle.Product.CatId, cats),
-                    Amount = Convert.ToDecimal(price) * factorArticle.Quantity,
+                    Amount = price * factorArticle.Quantity,
                     CreatedAt = DateTime.Now,
                     Desc = factorArticle.Desc,
                     Row = docArticles.Count + 1,
