@@ -110,13 +110,13 @@ namespace Velviria.Projects.Argon.Data.Repository
             var sells = await GetSellFactors(request);
             var buys = await GetBuyFactors(request);
             var offsets = await GetOffsets(request);
-            var agents = new List<ArgonSellFactorDto>();
+            var factors = new List<ArgonSellFactorDto>();
             // The buy and offset results are cast, and the three are concatenated in the order
             // sells, buys, offsets. No reordering by date follows.
-            agents.AddRange(sells);
-            agents.AddRange(buys.OfType<ArgonSellFactorDto>());
-            agents.AddRange(offsets.OfType<ArgonSellFactorDto>());
-            return agents;
+            factors.AddRange(sells);
+            factors.AddRange(buys.OfType<ArgonSellFactorDto>());
+            factors.AddRange(offsets.OfType<ArgonSellFactorDto>());
+            return factors;
         }
 
         public async Task<FloatPersons?> GetPerson(int personId)

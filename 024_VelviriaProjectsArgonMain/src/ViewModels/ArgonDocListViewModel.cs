@@ -35,7 +35,7 @@ namespace Velviria.Projects.Argon.Main.ViewModels
         public DelegateCommand<DocDto> PlatformCompareCommand { get; set; }
         private ArgonDocFindRequest filterRequest = new();
         public ObservableCollection<object> SelectedDocs { get; set; } = new ObservableCollection<object>();
-        private List<DocDto> factors = new();
+        private List<DocDto> docs = new();
         /// <summary>
         /// True selects the referral commission subject, so the first load lists referral
         /// documents.
@@ -141,12 +141,12 @@ namespace Velviria.Projects.Argon.Main.ViewModels
             });
             // The same list instance is returned on every call, so an earlier result changes when
             // the next page loads.
-            factors.Clear();
+            docs.Clear();
             res.ForEach(a =>
                 a.Articles = a.Articles.OrderBy(e => e.Article.Type).ToList());
             res.ForEach(a => a.Doc.Children = a.Doc.Children.OrderBy(e => e.Type).ToList());
-            factors.AddRange(res);
-            return factors;
+            docs.AddRange(res);
+            return docs;
         }
     }
 }

@@ -86,9 +86,9 @@ internal partial class ArgonOffsetMonitorDViewModel : BindableBase, IDialogAware
         MainLogs.Add(new LogModel($"تعداد {offsets.Count()} تهاتر در نرم افزار یافت شد"));
         MainLogs.Add(new LogModel("در حال دریافت تهاترهای پلتفرم"));
 
-        var invoice =
+        var response =
             await argonService.GetInvoices(from, until, InvoiceTypes.Offset);
-        if (invoice.Status != ResponseStatus.Success)
+        if (response.Status != ResponseStatus.Success)
         {
             MainLogs.Add(new LogModel("خطا در دریافت تهاترهای پلتفرم"));
             return;
@@ -96,7 +96,7 @@ internal partial class ArgonOffsetMonitorDViewModel : BindableBase, IDialogAware
 
         // Inclusive on both ends by calendar date, so an invoice filled at 23:59 on the until day
         // is kept. This is a deferred query, re-run by each Count, Select and First below.
-        invoices = invoice.Payload.Where(a => a.FillDateTime.Date >= from.Date && a.FillDateTime.Date <= until.Date);
+        invoices = response.Payload.Where(a => a.FillDateTime.Date >= from.Date && a.FillDateTime.Date <= until.Date);
         MainLogs.Add(new LogModel($"تعداد {invoices.Count()} تهاتر در پلتفرم یافت شد"));
         MainLogs.Add(new LogModel("بررسی شناسه های تهاترهای دو سامانه"));
 

@@ -43,11 +43,11 @@ internal class ArgonPaymentListViewModel : ViewModelBase, INavigationAware
 
     #endregion
 
-    public ArgonPaymentListViewModel(IArgonRepo exchequerService, IDialogService dialogService)
+    public ArgonPaymentListViewModel(IArgonRepo argonRepo, IDialogService dialogService)
     {
         RefreshCommand = new DelegateCommand(Refresh);
         Title = "لیست پرداخت ها";
-        this.argonRepo = exchequerService;
+        this.argonRepo = argonRepo;
         this.dialogService = dialogService;
 
         PlatformCompareCommand = new DelegateCommand<PaymentDto>(PlatformCompare);

@@ -70,15 +70,15 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 			MainLogs.Add(new($"تعداد {payments.SelectMany(a => a.Articles).Count()} پرداخت در نرم افزار یافت شد"));
 
 			MainLogs.Add(new("در حال دریافت پرداختهای پلتفرم"));
-			var tmp = await argonService.GetWithdraws(from, until);
-			if (tmp.Status != ResponseStatus.OK)
+			var response = await argonService.GetWithdraws(from, until);
+			if (response.Status != ResponseStatus.OK)
 			{
 				MainLogs.Add(new("خطا در دریافت پرداختهای پلتفرم"));
 				return;
 			}
 			// Filtered by calendar day on both ends, so any time-of-day in from or until is
 			// ignored and records created on the until day are kept.
-			withdraws = tmp.Payload.Where(a => a.CreatedAt.Date >= from.Date && a.CreatedAt.Date <= until.Date);
+			withdraws = response.Payload.Where(a => a.CreatedAt.Date >= from.Date && a.CreatedAt.Date <= until.Date);
 			MainLogs.Add(new($"تعداد {withdraws.Count()} پرداخت در پلتفرم یافت شد"));
 
 
@@ -121,10 +121,10 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 					TxLogSubject = "در حال بررسی پرداخت با شناسه " + article.PaymentArticle.PeygiriNum + " ...";
 					// When several withdrawals share an id, only the first is compared; ids
 					// without a platform record were already reported above and are skipped here.
-					var completePersonalInfo = withdraws.FirstOrDefault(a => a.Id.ToString() == article.PaymentArticle.PeygiriNum);
-					if (completePersonalInfo != null)
+					var withdraw = withdraws.FirstOrDefault(a => a.Id.ToString() == article.PaymentArticle.PeygiriNum);
+					if (withdraw != null)
 					{
-						var differents = GetDifferents(article.PaymentArticle, completePersonalInfo);
+						var differents = GetDifferents(article.PaymentArticle, withdraw);
 						if (differents.Any())
 						{
 							foreach (var diff in differents)

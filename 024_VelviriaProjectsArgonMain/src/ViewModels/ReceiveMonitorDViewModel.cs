@@ -71,15 +71,15 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 			MainLogs.Add(new($"تعداد {receives.SelectMany(a => a.Articles).Count()} دریافت در نرم افزار یافت شد"));
 
 			MainLogs.Add(new("در حال دریافت دریافتهای پلتفرم"));
-			var tmp = await argonService.GetDeposits(from, until);
-			if (tmp.Status != ResponseStatus.OK)
+			var response = await argonService.GetDeposits(from, until);
+			if (response.Status != ResponseStatus.OK)
 			{
 				MainLogs.Add(new("خطا در دریافت دریافتهای پلتفرم"));
 				return;
 			}
 			// Filtered by calendar day on both ends, so any time-of-day in from or until is
 			// ignored and records created on the until day are kept.
-			deposits = tmp.Payload.Where(a => a.CreatedAt.Date >= from.Date && a.CreatedAt.Date <= until.Date);
+			deposits = response.Payload.Where(a => a.CreatedAt.Date >= from.Date && a.CreatedAt.Date <= until.Date);
 			MainLogs.Add(new($"تعداد {deposits.Count()} دریافت در پلتفرم یافت شد"));
 
 
@@ -121,10 +121,10 @@ namespace Velviria.Projects.Argon.Main.ViewModels
 					// When several deposits share an id, only the first is compared; book articles
 					// without a platform record are skipped because they were already reported as
 					// missing.
-					var completePersonalInfo = deposits.FirstOrDefault(a => a.Id.ToString() == article.ReceiveArticle.PeygiriNum);
-					if (completePersonalInfo != null)
+					var deposit = deposits.FirstOrDefault(a => a.Id.ToString() == article.ReceiveArticle.PeygiriNum);
+					if (deposit != null)
 					{
-						var differents = GetDifferents(article.ReceiveArticle, completePersonalInfo);
+						var differents = GetDifferents(article.ReceiveArticle, deposit);
 						if (differents.Any())
 						{
 							foreach (var diff in differents)
