@@ -415,9 +415,9 @@ namespace Velviria.Projects.Elevator.Main.ViewModels
                     // The incoming date is applied before the customers are added, because
                     // AddSelectedCustomers uses Date to choose the active contracts.
                     Date = navigationContext.Parameters.GetValue<DateTime>("date");
-                    var customersFromMuchsimpleList = navigationContext.Parameters.GetValue<List<CustomerDto>>("selectedCustomers");
+                    var selectedCustomers = navigationContext.Parameters.GetValue<List<CustomerDto>>("selectedCustomers");
 
-                    FilteredCustomers.AddRange(customersFromMuchsimpleList);
+                    FilteredCustomers.AddRange(selectedCustomers);
                     // Every passed customer is marked selected, so the command below adds all of
                     // them and then removes them from the filter list.
                     FilteredCustomers.ForEach(a => a.IsSelected = true);

@@ -42,18 +42,18 @@ namespace Velviria.Projects.Elevator.Data.Repository
 
         public List<FloatPersons> GetPersons(int groupId)
         {
-            var plans = context.Set<ElPersonGroupItem>().Where(a => a.GroupId == groupId)
+            var groupItems = context.Set<ElPersonGroupItem>().Where(a => a.GroupId == groupId)
                 .Include(a => a.Person).ThenInclude(a => a.FloatItem);
 
-            return plans.Select(a => a.Person).ToList();
+            return groupItems.Select(a => a.Person).ToList();
         }
 
         public async Task<List<FloatPersons>> GetPersonsAsync(int groupId)
         {
-            var plans =
+            var groupItems =
                 context.Set<ElPersonGroupItem>().Where(a => a.GroupId == groupId)
                     .Include(a => a.Person).ThenInclude(a => a.FloatItem);
-            return await plans.Select(a => a.Person).ToListAsync();
+            return await groupItems.Select(a => a.Person).ToListAsync();
         }
 
         public async Task<ElPersonGroup> InsertPersonGroup(ElPersonGroup group)
