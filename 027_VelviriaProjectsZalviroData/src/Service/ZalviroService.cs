@@ -312,7 +312,7 @@ namespace Velviria.Projects.Zalviro.Data.Service
         {
             var units = await GetUnits();
             var serviceAccounts = await repo.GetServiceAccounts();
-            int latestSellUId = await repo.GetLatestServiceFactorUId();
+            int latestServiceFactorUId = await repo.GetLatestServiceFactorUId();
 
             List<TrServiceFactors> result = new List<TrServiceFactors>();
             var dbSerials = await repo.GetServiceFactorSerials();
@@ -466,11 +466,11 @@ namespace Velviria.Projects.Zalviro.Data.Service
             int latestFormalUId = await repo.GetLatestFormalFactorUId();
 
             List<TrSellFactors> result = new List<TrSellFactors>();
-            var dbSerialsPairs = await repo.GetSellFactorSerials();
+            var dbFactorDates = await repo.GetSellFactorSerials();
             // The map is rekeyed from customer id to national code. It holds the dates on which
             // each customer already has a sell factor, and persons[a.Key] throws if a stored
             // customer id is absent from persons.
-            var customerDates = dbSerialsPairs.ToDictionary(a => persons[a.Key], a => a.Value);
+            var customerDates = dbFactorDates.ToDictionary(a => persons[a.Key], a => a.Value);
 
             // Rows whose customer already has a factor on the row's date are skipped, and the rest
             // are grouped per national code and date. An unreadable date becomes DateTime.MinValue and is
@@ -479,14 +479,14 @@ namespace Velviria.Projects.Zalviro.Data.Service
             foreach (var group in groups)
             {
                 // The group's first row supplies the person and the date for the whole group.
-                var nationalCode = group.First().Person;
+                var person = group.First().Person;
                 DateTime date = GetDateFromString(group.First().Date);
                 TrSellFactors factor = new TrSellFactors
                 {
-                    CustomerId = persons.First(a => a.Value == nationalCode.NationalCode).Key,
+                    CustomerId = persons.First(a => a.Value == person.NationalCode).Key,
                     Date = date,
                     Time = TimeSpan.Parse("23:59:00"),
-                    Desc = $"بابت فروش قطعه یا خدمات به {nationalCode.PersonName}",
+                    Desc = $"بابت فروش قطعه یا خدمات به {person.PersonName}",
                     FactorType = FactorTypes.SellFactor,
                     FloatGroupId = default_float_group_id,
                     SaleMaliId = sale_mali_id,
