@@ -14,7 +14,7 @@ public interface IZalviroRepo
     Task<KeyValuePair<int, string>> GetOutsourceService();
     Task<Dictionary<int, string>> GetPersons();
     Task<Dictionary<int, string>> GetProducts();
-    Task<Dictionary<int, List<DateTime>>> GetSellFactorSerials();
+    Task<Dictionary<int, List<DateTime>>> GetCustomerSellFactorDates();
     Task<Dictionary<int, int>> GetServiceAccounts();
     Task<List<string>> GetServiceFactorSerials();
     Task<Dictionary<int, string>> GetServices();

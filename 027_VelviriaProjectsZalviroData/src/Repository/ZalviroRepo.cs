@@ -125,7 +125,7 @@ public class ZalviroRepo : IZalviroRepo
             .ToDictionaryAsync(a => a.Id, a => a.Identifier);
     }
 
-    public async Task<Dictionary<int, List<DateTime>>> GetSellFactorSerials()
+    public async Task<Dictionary<int, List<DateTime>>> GetCustomerSellFactorDates()
     {
         // Only customers with a national or economic code are included, matching the persons
         // GetPersons returns.

@@ -466,7 +466,7 @@ namespace Velviria.Projects.Zalviro.Data.Service
             int latestFormalUId = await repo.GetLatestFormalFactorUId();
 
             List<TrSellFactors> result = new List<TrSellFactors>();
-            var dbFactorDates = await repo.GetSellFactorSerials();
+            var dbFactorDates = await repo.GetCustomerSellFactorDates();
             // The map is rekeyed from customer id to national code. It holds the dates on which
             // each customer already has a sell factor, and persons[a.Key] throws if a stored
             // customer id is absent from persons.
