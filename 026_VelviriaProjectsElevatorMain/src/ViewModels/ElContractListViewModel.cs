@@ -41,8 +41,7 @@ internal class ElContractListViewModel : ViewModelBase, INavigationAware
         if (e.Column.MappingName == "Item.Price")
         {
             // Rounds the summed prices toward negative infinity and formats with thousands
-            // separators and no decimals, e.g. 1234.7 shows as "1,235"? no: 1234.7 becomes 1234
-            // and shows as "1,234".
+            // separators and no decimals, e.g. 1234.7 becomes 1234 and shows as "1,234".
             e.Value = string.Format("{0:n0}", Math.Round(Result.Sum(a => a.Item.Price), 0, MidpointRounding.ToNegativeInfinity));
             e.Handled = true;
         }
