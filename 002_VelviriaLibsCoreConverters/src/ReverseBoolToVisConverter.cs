@@ -10,17 +10,17 @@ namespace Velviria.Libs.Core.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Anything that does not parse as "true" or "false", including an empty string, falls
-            // through to Collapsed.
+            // through to Visible.
             if (bool.TryParse (value.ToString (), out var val))
             {
                 if (val)
                 {
-                    // Only a value that parses as true is shown.
-                    return Visibility.Visible;
+                    // Only a value that parses as true is hidden.
+                    return Visibility.Collapsed;
                 }
             }
 
-            return Visibility.Collapsed;
+            return Visibility.Visible;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
