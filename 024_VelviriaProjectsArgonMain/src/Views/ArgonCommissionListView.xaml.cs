@@ -45,12 +45,12 @@ namespace Velviria.Projects.Argon.Main.Views
             var pageNumber = System.Convert.ToInt32(currentPageIndex / currentPageSize) + 1;
 
             var result = viewModel.GetCommissions(pageNumber, currentPageSize);
-            // The page count is reset from the server's TotalPages on every load, so it follows
-            // changes in the record count.
-            pager.PageCount = result.TotalPages;
 
             if (result != null)
             {
+                // The page count is reset from the server's TotalPages on every load, so it follows
+                // changes in the record count.
+                pager.PageCount = result.TotalPages;
                 pager.LoadDynamicItems(e.StartIndex, result.Items);
             }
         }
