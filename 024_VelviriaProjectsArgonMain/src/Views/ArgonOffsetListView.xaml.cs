@@ -46,11 +46,11 @@ namespace Velviria.Projects.Argon.Main.Views
             var pageNumber = System.Convert.ToInt32(currentPageIndex / currentPageSize) + 1;
 
             var result = viewModel.GetOffsets(pageNumber, currentPageSize);
-            // TotalPages from each response resets the pager's page count.
-            pager.PageCount = result.TotalPages;
 
             if (result != null)
             {
+                // TotalPages from each response resets the pager's page count.
+                pager.PageCount = result.TotalPages;
                 pager.LoadDynamicItems(e.StartIndex, result.Items);
             }
         }
