@@ -118,7 +118,7 @@ FETCH NEXT @Take ROWS ONLY;
             // Dapper splits each row on the columns named Id, so the SELECT aliases and their
             // order must stay aligned with the seven types here, from surgery through checklist.
             return (await connection.QueryAsync<AkSurgery, AkPatients, AkClinics, AkDoctors, AkPersonels, MainUsers, AkSurgeryCheckList, AkSurgery>
-                (get, (s, p, c, d, per, u, ch) => { s.Patient = p; s.Clinic = c; s.Doctor = d; s.Personel = per; per.User = u; s.SurgeryCheckList = ch; return s; }, req))
+                (get, (s, p, c, d, per, u, ch) => { s.Patient = p; s.Clinic = c; s.Doctor = d; s.Personel = per; if (per != null) per.User = u; s.SurgeryCheckList = ch; return s; }, req))
                 .DistinctBy(a => a.Id).Select((a, i) => new SurgeryDto() { Surgery = a, Row = i + 1 }).ToList();
         }
 
