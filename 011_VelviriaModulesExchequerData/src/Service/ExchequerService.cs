@@ -324,14 +324,14 @@ namespace Velviria.Modules.Exchequer.Data.Service
 		/// </summary>
 		public async Task<ExReceives> InsertReceive(ExReceives receive)
 		{
-			await exchequerRepository.BeginTransaction();
-
 			var doc = GetReceiveDoc(receive);
 			receive.DocReference = new AccDocReferences()
 			{
 				Doc = doc,
 				DocReferenceType = DocReferenceTypes.Receive
 			};
+
+			await exchequerRepository.BeginTransaction();
 			try
 			{
 				receive = await exchequerRepository.InsertReceive(receive);

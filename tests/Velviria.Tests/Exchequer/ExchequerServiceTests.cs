@@ -55,6 +55,19 @@ public class ExchequerServiceTests
     }
 
     [Fact]
+    public async Task A_receipt_whose_voucher_cannot_be_built_does_not_block_the_next_one()
+    {
+        using var db = new ExchequerDb();
+        var article = db.CashArticle(500, db.Ali);
+        article.Person = null;
+        await Assert.ThrowsAnyAsync<Exception>(() => db.Receive(1, article));
+
+        await db.Receive(1, db.CashArticle(500, db.Ali));
+
+        Assert.Single(db.FreshContext().ExReceives);
+    }
+
+    [Fact]
     public async Task A_payment_issues_our_cheque_and_spends_a_received_one()
     {
         using var db = new ExchequerDb();
