@@ -1,3 +1,5 @@
+using System.Collections.Specialized;
+using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -131,5 +133,17 @@ public class LauncherStartTests
         var stored = db.NewContext().MainSettings.ToList();
         Assert.True(stored.Single(a => a.Key == "CheckInventory").BoolValue);
         Assert.Equal(0.1m, stored.Single(a => a.Key == "Tax" && a.SaleMaliId == saleMali.Id).DecimalValue);
+    }
+
+    [Fact]
+    public void A_server_company_database_logs_in_with_the_user_and_password_of_the_settings()
+    {
+        var services = new ServiceCollection();
+        Velviria.Libs.Data.DI.RegsiterData(services, new NameValueCollection { ["IsServer"] = "true", ["ServerDbUser"] = "velviria", ["ServerDbPassword"] = "pass-1" }, 1, "Velviria-2");
+        using var scope = services.BuildServiceProvider().CreateScope();
+
+        var connection = new SqlConnectionStringBuilder(scope.ServiceProvider.GetRequiredService<DatabaseContext>().Database.GetConnectionString());
+
+        Assert.Equal(("Velviria-2", "velviria", "pass-1"), (connection.InitialCatalog, connection.UserID, connection.Password));
     }
 }

@@ -18,7 +18,7 @@ namespace Velviria.Libs.Data
 
             if (isServer)
             {
-                connectionString = $"Data Source={cld(numVM)};Initial Catalog={databaseName};User=sa; Password = <DB_PASSWORD>;MultipleActiveResultSets=True;TrustServerCertificate=True";
+                connectionString = $"Data Source={cld(numVM)};Initial Catalog={databaseName};User={appSettings["ServerDbUser"]}; Password = {appSettings["ServerDbPassword"]};MultipleActiveResultSets=True;TrustServerCertificate=True";
             }
             else
             {
