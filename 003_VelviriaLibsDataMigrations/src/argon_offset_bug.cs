@@ -31,6 +31,17 @@ namespace Velviria.Libs.Data.Migrations
                 name: "IX_ArgOffsets_SellerIdId",
                 table: "ArgOffsets");
 
+            // SellerId is added while the old columns still stand, so each existing row takes
+            // its seller from them instead of the column default 0.
+            migrationBuilder.AddColumn<int>(
+                name: "SellerId",
+                table: "ArgOffsets",
+                type: "int",
+                nullable: false,
+                defaultValue: 0);
+
+            migrationBuilder.Sql("UPDATE ArgOffsets SET SellerId = COALESCE(SellerIdId, SellerId1, 0)");
+
             migrationBuilder.DropColumn(
                 name: "SellerId1",
                 table: "ArgOffsets");
@@ -39,23 +50,13 @@ namespace Velviria.Libs.Data.Migrations
                 name: "SellerIdId",
                 table: "ArgOffsets");
 
-            // The non-null column needs a default because existing rows have no value to fill it
-            // with.
-            migrationBuilder.AddColumn<int>(
-                name: "SellerId",
-                table: "ArgOffsets",
-                type: "int",
-                nullable: false,
-                defaultValue: 0);
-
             migrationBuilder.CreateIndex(
                 name: "IX_ArgOffsets_SellerId",
                 table: "ArgOffsets",
                 column: "SellerId");
 
-            // Existing rows get SellerId 0 from the column default, and SQL Server checks them
-            // when the key is added. So the table must be empty, or FloatItems must hold a row
-            // with Id 0, or this step fails.
+            // SQL Server checks the existing rows when the key is added, so a row that had no
+            // seller in either old column (and kept 0) makes this step fail.
             migrationBuilder.AddForeignKey(
                 name: "FK_ArgOffsets_FloatItems_SellerId",
                 table: "ArgOffsets",
