@@ -25,21 +25,21 @@ namespace Velviria.Libs.Data.Migrations
                 type: "int",
                 nullable: true);
 
-            // Non-nullable with default 0, so every existing product row is filled with 0 rather
-            // than left empty. This must hold before the foreign keys below are added.
+            // UnitId is nullable, so existing product rows stay without a unit. WarehouseId is
+            // not, and existing rows get warehouse 1, the one service products were sold from
+            // before they recorded their own.
             migrationBuilder.AddColumn<int>(
                 name: "UnitId",
                 table: "ElServiceArticleProducts",
                 type: "int",
-                nullable: false,
-                defaultValue: 0);
+                nullable: true);
 
             migrationBuilder.AddColumn<int>(
                 name: "WarehouseId",
                 table: "ElServiceArticleProducts",
                 type: "int",
                 nullable: false,
-                defaultValue: 0);
+                defaultValue: 1);
 
             // Indexes are created after the columns exist and before the foreign keys. This lets
             // lookups and delete checks on the referenced tables use an index.
@@ -63,10 +63,9 @@ namespace Velviria.Libs.Data.Migrations
                 table: "ElServiceArticleProducts",
                 column: "WarehouseId");
 
-            // Existing rows got 0 in UnitId and WarehouseId, so this constraint can only be added
-            // if TrUnits and TrWarehouses each hold a row with Id 0 or this table is empty.
-            // Otherwise the checked constraint fails and the migration stops here. Restrict means
-            // a unit still used by a product cannot be deleted.
+            // SQL Server checks the existing rows when these constraints are added: a null unit
+            // passes, and warehouse 1 must exist if the table holds rows. Restrict means a unit
+            // still used by a product cannot be deleted.
             migrationBuilder.AddForeignKey(
                 name: "FK_ElServiceArticleProducts_TrUnits_UnitId",
                 table: "ElServiceArticleProducts",
