@@ -429,9 +429,10 @@ public class AvgPriceService : IAvgPriceService
                             break;
                         }
 
-                        // After a successful swap the scan restarts from the first transaction,
-                        // because the swap can change the running stock of every position before
-                        // it.
+                        // After a successful swap the scan restarts from the first transaction
+                        // with the stock back at zero, because the swap can change the running
+                        // stock of every position before it.
+                        inventory = default;
                         j = -1;
                     }
                 }

@@ -49,6 +49,22 @@ public class TradeDocumentTests
     }
 
     [Fact]
+    public async Task The_correction_moves_a_same_day_buy_ahead_of_each_sale_that_would_make_stock_negative()
+    {
+        using var db = new TradeDb();
+        var milk = db.Product("شیر", 1);
+        await db.Sell(Day1, db.Main, (milk, 2, 200));
+        db.Buy(Day1, db.Main, (milk, 2, 100)).Time = new TimeSpan(11, 0, 0);
+        await db.Sell(Day2, db.Main, (milk, 2, 200));
+        db.Buy(Day2, db.Main, (milk, 2, 100)).Time = new TimeSpan(11, 0, 0);
+        db.Context.SaveChanges();
+
+        var rows = await db.Get<IAvgPriceService>().GetCorrectionAvgPrices([milk.Id], null, null);
+
+        Assert.Equal([TransactionTypes.PDS, TransactionTypes.SDS, TransactionTypes.PDS, TransactionTypes.SDS], rows.Select(a => a.TxType));
+    }
+
+    [Fact]
     public async Task Returns_bring_sold_goods_back_take_bought_goods_out_and_book_a_balanced_voucher()
     {
         using var db = new TradeDb();
