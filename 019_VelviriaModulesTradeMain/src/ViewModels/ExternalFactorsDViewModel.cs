@@ -243,8 +243,8 @@ internal class ExternalFactorsDViewModel : BindableBase, IDialogAware
     {
         var request = new RestRequest("/api/v2/jwt/", Method.Post);
         request.AlwaysMultipartFormData = true;
-        request.AddParameter("username", "shop-user");
-        request.AddParameter("password", "PASSWORD_PLACEHOLDER");
+        request.AddParameter("username", System.Configuration.ConfigurationManager.AppSettings["ExternalShopUser"]);
+        request.AddParameter("password", System.Configuration.ConfigurationManager.AppSettings["ExternalShopPassword"]);
         try
         {
             var response = await client.ExecuteAsync(request);
