@@ -105,13 +105,11 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                     Product = value.Product;
                     Unit = value.Unit;
                     HasTax = value.Tax > 0;
-                    // Setting DiscountAmount before Quantity means the derived DiscountPercent
-                    // uses TotalPrice from price and tax only, with whatever quantity the previous
-                    // row left.
-                    DiscountAmount = value.Discount;
                     // The editable quantity starts from what is still outstanding, not the
-                    // originally requested amount.
+                    // originally requested amount. It is set before DiscountAmount so the derived
+                    // DiscountPercent uses this row's quantity.
                     Quantity = value.Remain;
+                    DiscountAmount = value.Discount;
                     setFinalPrice();
                 }
             }
