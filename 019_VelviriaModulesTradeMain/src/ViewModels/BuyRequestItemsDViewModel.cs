@@ -199,10 +199,13 @@ namespace Velviria.Modules.Trade.Main.ViewModels
                 return false;
             locker = true;
 
+            // The percent is of the total before any discount; TotalPrice has the previous
+            // discount already taken off.
+            var total = HasTax ? Quantity * Price * 1.09m : Quantity * Price;
             if (fromAmount)
-                DiscountPercent = TotalPrice == 0 ? 0 : (DiscountAmount / TotalPrice) * 100;
+                DiscountPercent = total == 0 ? 0 : (DiscountAmount / total) * 100;
             else
-                DiscountAmount = TotalPrice == 0 ? 0 : TotalPrice * (DiscountPercent / 100);
+                DiscountAmount = total == 0 ? 0 : total * (DiscountPercent / 100);
             setFinalPrice();
             locker = false;
             return true;
