@@ -14,8 +14,8 @@ namespace Velviria.Libs.Data.Migrations
         protected override void Up(MigrationBuilder migrationBuilder)
         {
             // A non-null column added to a table that already has rows needs a default. Existing
-            // rows get 1 here, and the UPDATE statements at the end of Up replace it with each
-            // row's UnitId. New rows inserted without a value also get 1.
+            // rows get 1 here, and the UPDATE statements before the foreign keys replace it with
+            // each row's UnitId. New rows inserted without a value also get 1.
             migrationBuilder.AddColumn<int>(
                 name: "UserUnitId",
                 table: "TrWarehouseTransferArticles",
@@ -106,9 +106,17 @@ namespace Velviria.Libs.Data.Migrations
                 table: "TrBuyFactorArticles",
                 column: "UserUnitId");
 
-            // The foreign key is checked against the rows as they stand, all holding 1 at this
-            // point. If any of these tables has rows, TrUnits must contain Id 1 or adding the
-            // constraint fails.
+            // The copies run before the foreign keys are added, so each existing article row
+            // holds its own unit, not the default 1, when the constraints check the rows.
+            migrationBuilder.Sql("UPDATE TrSellFactorArticles SET UserUnitId = UnitId");
+            migrationBuilder.Sql("UPDATE TrBuyFactorArticles SET UserUnitId = UnitId");
+            migrationBuilder.Sql("UPDATE TrBuyRequestArticles SET UserUnitId = UnitId");
+            migrationBuilder.Sql("UPDATE TrPreOrderArticles SET UserUnitId = UnitId");
+            migrationBuilder.Sql("UPDATE TrWarehouseFactorArticles SET UserUnitId = UnitId");
+            migrationBuilder.Sql("UPDATE TrWarehouseTransferArticles SET UserUnitId = UnitId");
+
+            // The foreign key is checked against the rows as they stand, each holding the UnitId
+            // copied above, which already names a row of TrUnits.
             migrationBuilder.AddForeignKey(
                 name: "FK_TrBuyFactorArticles_TrUnits_UserUnitId",
                 table: "TrBuyFactorArticles",
@@ -156,17 +164,6 @@ namespace Velviria.Libs.Data.Migrations
                 principalTable: "TrUnits",
                 principalColumn: "Id",
                 onDelete: ReferentialAction.NoAction);
-
-
-            // These copies run after the foreign keys exist, so every UnitId value copied must
-            // match an Id in TrUnits or the UPDATE fails. Until they run, every existing article
-            // row holds the default unit 1, not its own unit.
-            migrationBuilder.Sql("UPDATE TrSellFactorArticles SET UserUnitId = UnitId");
-            migrationBuilder.Sql("UPDATE TrBuyFactorArticles SET UserUnitId = UnitId");
-            migrationBuilder.Sql("UPDATE TrBuyRequestArticles SET UserUnitId = UnitId");
-            migrationBuilder.Sql("UPDATE TrPreOrderArticles SET UserUnitId = UnitId");
-            migrationBuilder.Sql("UPDATE TrWarehouseFactorArticles SET UserUnitId = UnitId");
-            migrationBuilder.Sql("UPDATE TrWarehouseTransferArticles SET UserUnitId = UnitId");
 
         }
 
