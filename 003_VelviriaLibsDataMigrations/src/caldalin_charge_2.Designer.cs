@@ -8,8 +8,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230519143518_caldalin_charge_2")]
     public partial class caldalin_charge_2 : Migration
     {
         protected override void Down(MigrationBuilder migrationBuilder)
