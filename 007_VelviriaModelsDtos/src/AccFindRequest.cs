@@ -19,6 +19,7 @@ namespace Velviria.Models.Dtos
         public int? ProjectGroupId { get; set; }
         public int? CostCenterId { get; set; }
         public int? CostCenterGroupId { get; set; }
+        public int? ActivityGroupId { get; set; }
         public List<int> Codings { get; set; }
         public bool? WithFloats { get; set; }
         public DocCats? DocCat { get; set; }

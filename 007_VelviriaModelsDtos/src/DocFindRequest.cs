@@ -24,6 +24,8 @@ namespace Velviria.Models.Dtos
         public int? ProjectGroupId { get; set; }
         public int? CostCenterId { get; set; }
         public int? CostCenterGroupId { get; set; }
+        public int? ActivityId { get; set; }
+        public int? ActivityGroupId { get; set; }
         public int? AccountId { get; set; }
         public AccountTypes? AccountType { get; set; }
         public bool? WithPreAmount { get; set; }

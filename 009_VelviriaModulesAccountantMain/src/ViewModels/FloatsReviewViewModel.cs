@@ -866,8 +866,7 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
 
     private void GenerateRequest(ref DocFindRequest request)
     {
-        // The "all groups" entry (-1) means no group filter is sent. Activity sets no filter at
-        // all.
+        // The "all groups" entry (-1) means no group filter is sent.
         int? groupId = FloatGroup.Id != -1 ? FloatGroup.Id : null;
         // This requires Float to be set. The group report path calls the other overload, which
         // does not read Float.
@@ -886,6 +885,10 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
                 request.ProjectGroupId = groupId;
                 request.ProjectId = itemId;
                 break;
+            case FloatTypes.Activity:
+                request.ActivityGroupId = groupId;
+                request.ActivityId = itemId;
+                break;
         }
     }
 
@@ -902,6 +905,9 @@ internal class FloatsReviewViewModel : ViewModelBase, INavigationAware
                 break;
             case FloatTypes.Project:
                 request.ProjectGroupId = groupId;
+                break;
+            case FloatTypes.Activity:
+                request.ActivityGroupId = groupId;
                 break;
         }
     }

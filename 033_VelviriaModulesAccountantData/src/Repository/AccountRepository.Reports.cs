@@ -88,8 +88,8 @@ public partial class AccountRepository
     public async Task<IEnumerable<FloatReviewDto>> GetFloatReviewReport(DocFindRequest r)
     {
         var saleMaliId = AccQueries.CurrentSaleMaliId;
-        var itemId = r.PersonId ?? r.ProjectId ?? r.CostCenterId;
-        var groupId = r.PersonGroupId ?? r.ProjectGroupId ?? r.CostCenterGroupId;
+        var itemId = r.PersonId ?? r.ProjectId ?? r.CostCenterId ?? r.ActivityId;
+        var groupId = r.PersonGroupId ?? r.ProjectGroupId ?? r.CostCenterGroupId ?? r.ActivityGroupId;
         var from = r.WithPreAmount == true ? null : r.From?.Date;
         var until = r.Until?.Date;
         var rows = await context.FloatDocArticles
@@ -133,6 +133,7 @@ public partial class AccountRepository
             FloatTypes.Person => r.PersonGroupId,
             FloatTypes.Project => r.ProjectGroupId,
             FloatTypes.CostCenter => r.CostCenterGroupId,
+            FloatTypes.Activity => r.ActivityGroupId,
             _ => null
         };
         var codings = r.Codings?.Any() == true ? r.Codings : null;

@@ -76,4 +76,18 @@ public class ReportTests
         var review = await db.Repo.GetLedgerArticles(new DocFindRequest(), db.Customers, false);
         Assert.All(review, a => Assert.Equal("علی", a.Person));
     }
+
+    [Fact]
+    public async Task An_activitys_statement_holds_only_that_activitys_lines()
+    {
+        using var db = await Seeded();
+        var works = new Velviria.Models.Entities.FloatGroups { Name = "فعالیت ها", FloatType = FloatTypes.Activity };
+        var build = new Velviria.Models.Entities.FloatItems { Name = "ساخت", FloatType = FloatTypes.Activity };
+        db.Context.AddRange(works, build);
+        await db.Context.SaveChangesAsync();
+        await db.Doc(June1, Line(db.Rent, ArticleNature.Bed, 50, build, works), Line(db.Cash, ArticleNature.Bes, 50));
+
+        var statement = await db.Repo.GetFloatReviewReport(new DocFindRequest { ActivityId = build.Id, ActivityGroupId = works.Id });
+        Assert.Equal([(50m, 0m)], statement.Select(a => (a.BedAmount, a.BesAmount)));
+    }
 }
