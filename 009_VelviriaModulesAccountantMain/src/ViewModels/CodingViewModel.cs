@@ -375,7 +375,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                     // The account is added to both the visible list and the parent's Children. If
                     // only one were updated, the delete child-count check and later reselection
                     // would disagree with what is shown.
-                    MoeinAccount.Children.Add(account);
+                    (MoeinAccount.Children ??= new List<AccAccounts>()).Add(account);
                 }
             });
         }
