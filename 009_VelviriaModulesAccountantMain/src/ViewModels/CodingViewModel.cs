@@ -390,7 +390,7 @@ namespace Velviria.Modules.Accountant.Main.ViewModels
                 {
                     var account = r.Parameters.GetValue<AccAccounts>("account");
                     MoeinAccounts.Add(account);
-                    KolAccount.Children.Add(account);
+                    (KolAccount.Children ??= new List<AccAccounts>()).Add(account);
                 }
             });
         }
