@@ -136,7 +136,7 @@ internal class BreakingReportViewModel : ViewModelBase, INavigationAware
     public ObservableCollection<object> SelectedMainCats { get; set; } = new();
     public ObservableCollection<object> SelectedSubCats { get; set; } = new();
     /// <summary>
-    /// Id 0 shows all products. Otherwise only products whose category's parent is this subcategory
+    /// Id 0 shows all products. Otherwise products in this subcategory or in its child categories
     /// are shown.
     /// </summary>
     public TrCats SubCat
@@ -154,7 +154,7 @@ internal class BreakingReportViewModel : ViewModelBase, INavigationAware
 
                     return;
                 }
-                Products.AddRange(allProducts.Where(a => a.Cat.ParentCatId == value.Id));
+                Products.AddRange(allProducts.Where(a => a.CatId == value.Id || a.Cat.ParentCatId == value.Id));
             }
         }
     }
