@@ -52,6 +52,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
     private AccountDto shobeAccount;
     private string name;
     private string editedName;
+    private string editedRoleName;
     private int password;
     private int editedPassword;
     private MainRoles role;
@@ -448,6 +449,12 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
         set => SetProperty(ref editedName, value);
     }
 
+    public string EditedRoleName
+    {
+        get => editedRoleName;
+        set => SetProperty(ref editedRoleName, value);
+    }
+
     public string Name
     {
         get => name;
@@ -462,7 +469,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
             SetProperty(ref role, value);
             if (value is null) return;
             UpdatePermissions(value);
-            EditedName = value.Name;
+            EditedRoleName = value.Name;
             BuyCredit = value.BuyCredit;
             SellCredit = value.SellCredit;
             BuyRequestCredit = value.BuyRequestCredit;
@@ -1041,7 +1048,7 @@ internal class SettingsDViewModel : BindableBase, IDialogAware
     {
         if (Role is null) return;
 
-        Role.Name = EditedName;
+        Role.Name = EditedRoleName;
         Role.BuyCredit = BuyCredit;
         Role.SellCredit = SellCredit;
         Role.BuyRequestCredit = BuyRequestCredit;
