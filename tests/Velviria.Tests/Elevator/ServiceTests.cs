@@ -127,7 +127,7 @@ public class ServiceTests
         var taha = await db.Serviceman("طاها");
         var first = await db.Visit(hasan, new DateTime(2024, 5, 1, 10, 0, 0), ElServiceStatuses.Closed, (ali, true));
         var second = await db.Visit(taha, new DateTime(2024, 5, 3), ElServiceStatuses.Init, (reza, false));
-        await db.Visit(hasan, new DateTime(2024, 5, 9), ElServiceStatuses.Closed, (reza, true));
+        var later = await db.Visit(hasan, new DateTime(2024, 5, 9), ElServiceStatuses.Closed, (reza, true));
         var from = new DateTime(2024, 5, 1);
         var until = new DateTime(2024, 5, 3);
 
@@ -139,8 +139,8 @@ public class ServiceTests
         Assert.Equal([second.Id], await Find(new ServiceFindRequest { From = from, Until = until, CustomerId = reza.Id }));
         Assert.Equal([first.Id], await Find(new ServiceFindRequest { From = from, Until = until, ServicemanId = hasan.Id }));
         Assert.Equal([second.Id], await Find(new ServiceFindRequest { From = from, Until = until, ServiceStatus = ElServiceStatuses.Init }));
-        // A missing Until stands for the minimum date, so nothing after it is found.
-        Assert.Empty(await Find(new ServiceFindRequest { From = from }));
+        // A missing Until leaves the range open, so a customer-only search finds all its visits.
+        Assert.Equal([second.Id, later.Id], await Find(new ServiceFindRequest { CustomerId = reza.Id }));
     }
 
     [Fact]

@@ -253,8 +253,8 @@ namespace Velviria.Projects.Elevator.Data.Repository
         }
 
         /// <summary>
-        /// From and Until default to the minimum date when missing; a missing Until thus matches
-        /// only services dated on that minimum day.
+        /// A missing From defaults to the minimum date; a missing Until leaves the range open at
+        /// its end.
         /// </summary>
         public async Task<List<ElService>> GetServices(ServiceFindRequest request)
         {
@@ -268,7 +268,7 @@ namespace Velviria.Projects.Elevator.Data.Repository
                 .AsSplitQuery()
                 .AsNoTracking()
                 .Where(a => (a.Date.Date >= request.From.GetValueOrDefault().Date) &&
-                            (a.Date.Date <= request.Until.GetValueOrDefault().Date) &&
+                            (!request.Until.HasValue || a.Date.Date <= request.Until.Value.Date) &&
                             (!request.CustomerId.HasValue || a.Articles.Any(x => x.CustomerId == request.CustomerId)) &&
                             (!request.ServicemanId.HasValue || a.ServicemanId == request.ServicemanId) &&
                             (!request.ServiceStatus.HasValue || a.Status == request.ServiceStatus))
