@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Velviria.Libs.Data.Migrations
 {
-    [DbContext(typeof(DatabaseContext))]
-    [Migration("20230820141813_ak_preSurgeryTasks")]
     public partial class ak_preSurgeryTasks : Migration
     {
         protected override void Up(MigrationBuilder migrationBuilder)
